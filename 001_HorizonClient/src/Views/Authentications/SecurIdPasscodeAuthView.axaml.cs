@@ -1,0 +1,35 @@
+using System.Diagnostics.CodeAnalysis;
+using Avalonia.Automation;
+using Avalonia.Controls;
+using Horizon.Client.Assets;
+using Horizon.Client.Controls;
+using Horizon.Client.Extensions;
+using Horizon.Client.Markups;
+using Horizon.Client.SDK;
+
+namespace Horizon.Client.Views.Authentications
+{
+    /// <summary>
+    /// The markup's compiled bindings expect a SecurIdPasscodeAuthViewModel as DataContext.
+    /// </summary>
+    public class SecurIdPasscodeAuthView : UserControl
+    {
+        public SecurIdPasscodeAuthView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Passing false skips loading the markup, leaving the control without its children and
+        /// bindings.
+        /// </summary>
+        [ExcludeFromCodeCoverage]
+        public void InitializeComponent(bool loadXaml = true)
+        {
+            if (loadXaml)
+            {
+                Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Horizon.Client.SDK
+{
+    public enum HorizonAppMultiSessionMode
+    {
+        Disabled,
+        DefaultOff,
+        DefaultOn,
+        EnabledEnforced,
+    }
+}

@@ -1,0 +1,1104 @@
+using EvteTo.Horizon.Client.Contracts;
+using EvteTo.Horizon.Client.Controls.Extensions;
+using EvteTo.Horizon.Client.Events;
+using EvteTo.Horizon.Client.Extensions;
+using EvteTo.Horizon.Client.Infra;
+using EvteTo.Horizon.Client.Models.Requests;
+using EvteTo.Horizon.Client.UI.Contracts;
+using EvteTo.Horizon.Client.UI.Properties;
+using EvteTo.Horizon.Client.UI.ViewModels;
+using EvteTo.Horizon.Client.UI.Views;
+using Microsoft.Extensions.Localization;
+using Microsoft.Extensions.Logging;
+using Prism.Events;
+using Prism.Ioc;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Media;
+
+namespace EvteTo.Horizon.Client.UI.Services;
+
+internal class MainAppService : BaseApplicationService
+{
+    private readonly IEventAggregator eventAggregator;
+    private readonly IRegionService regionService;
+    private readonly IContentDialogService contentDialogService;
+    private readonly IFileInstallationService fileInstallationService;
+    private readonly ILogger logger;
+    private readonly IParametricLauncher parametricLauncher;
+    private readonly IJumpListService jumpListService;
+    private readonly IServerSettingsViewService serverSettingsViewService;
+    private readonly IAboutViewService aboutViewService;
+    private readonly ITimerService timerService;
+    private readonly IProcessManagerViewService processManagerViewService;
+    private IAutoUpdateService autoUpdateService;
+    private IDirectDownloadUpdateService directDownloadUpdateService;
+    private IHotKeyService hotKeyService;
+    private IProcessIdentity processIdentity;
+    private Prism.Commands.DelegateCommand aboutCommand;
+    private Prism.Commands.DelegateCommand exitCommand;
+    private Prism.Commands.DelegateCommand settingsCommand;
+    private Prism.Commands.DelegateCommand showClientCommand;
+    private Prism.Commands.DelegateCommand processManagerCommand;
+    private IDialogWindowEx aboutDialog;
+    private IDialogWindowEx settingsDialog;
+    private bool isLaunchMinimized;
+    private bool isProcessManagerAvailable;
+
+    protected override ILogger Logger => logger;
+
+    /// <summary>
+    /// The main window can be shown only when no desktop name is forced by policy and the current
+    /// server is not in Ws1 mode. Otherwise the about and settings views open as separate dialogs.
+    /// </summary>
+    public override bool CanShowMainWindow => string.IsNullOrEmpty(groupPolicies.DesktopName) && serverService?.Current?.IsWs1Mode != true;
+
+    /// <summary>
+    /// Settings are offered only from the server home page, and not when policy hides them from the
+    /// notification menu.
+    /// </summary>
+    public bool CanShowSettings => !(groupPolicies.HideSettingsInNotificationMenu ?? false) && regionService.IsActiveView("MainRegion", "ServerHomeView");
+
+    /// <summary>
+    /// Every condition must hold. The flag is set when a server loads and cleared on logout, on
+    /// logging out, on idle timeout and on broker timeout.
+    /// </summary>
+    public bool CanShowProcessManager => isProcessManagerAvailable
+                                         && app?.Policies?.DisableProcessManager != true
+                                         && app?.Unattended != true
+                                         && serverService?.Current is not null
+                                         && !serverService.Current.IsTitanMode
+                                         && !serverService.Current.IsOnRampMode
+                                         && !serverService.Current.IsExternalDeploymentMode
+                                         && serverService.Current.IsProcessManagerSupported;
+
+    public ImageSource NotifyIcon => app.Icon;
+
+    /// <summary>
+    /// A new command is built on every get. It only refreshes the two menu flags so that the
+    /// context menu shows current values when it opens.
+    /// </summary>
+    public Prism.Commands.DelegateCommand ShowContextMenuCommand => new(() =>
+        {
+            RaisePropertyChanged(nameof(CanShowSettings));
+            RaisePropertyChanged(nameof(CanShowProcessManager));
+        });
+
+    /// <summary>
+    /// Commands are created lazily once and then reused for the lifetime of the service.
+    /// </summary>
+    public Prism.Commands.DelegateCommand AboutCommand => aboutCommand ??= new Prism.Commands.DelegateCommand(() =>
+        {
+            if (CanShowMainWindow)
+            {
+                // A dialog left over from dialog mode is closed before the in-window page is
+                // shown, so the view never appears twice.
+                if (aboutDialog?.IsWindow ?? false)
+                {
+                    aboutDialog.Close();
+                }
+
+                // Leaving background mode is required before the window can be shown.
+                serverService.IsBackground = false;
+                OnClientShow();
+
+                // The page is navigated to only when it is not already active, so repeated clicks
+                // do not stack navigations.
+                if (!regionService.IsActiveView("MainRegion", "AboutView"))
+                {
+                    aboutViewService.NavigateToPage();
+                }
+            }
+            else
+            {
+                // In dialog mode an existing dialog is reused and brought to front rather than
+                // opened a second time.
+                if (aboutDialog?.IsWindow ?? false)
+                {
+                    aboutDialog.Activate();
+                }
+                else
+                {
+                    aboutDialog = aboutViewService.ShowDialog();
+                }
+            }
+        });
+
+    public Prism.Commands.DelegateCommand ShowClientCommand => showClientCommand ??= new Prism.Commands.DelegateCommand(() =>
+        {
+            logger.For().Info("The user clicked 'Show Renvivan Horizon Client'.");
+
+            if (CanShowMainWindow)
+            {
+                serverService.IsBackground = false;
+                // Once the user asks for the window, it may be restored from minimized, as
+                // OnClientShow checks this flag.
+                isLaunchMinimized = false;
+
+                OnClientShow();
+            }
+            else
+            {
+                logger.For().Info("The main window can not be shown.");
+            }
+        });
+
+    public Prism.Commands.DelegateCommand ExitCommand => exitCommand ??= new Prism.Commands.DelegateCommand(async () =>
+        {
+            logger.For().Info("The user clicked 'Exit', will exit the client.");
+
+            // Shutdown(true) runs only after confirmation, or at once when there are no meaningful
+            // sessions.
+            if (await RequestClientExitAsync())
+            {
+                serverService.Shutdown(true);
+            }
+        });
+
+    public Prism.Commands.DelegateCommand SettingsCommand => settingsCommand ??= new Prism.Commands.DelegateCommand(() =>
+        {
+            logger.For().Info("The user clicked 'Settings'.");
+
+            if (!CanShowSettings)
+            {
+                logger.For().Debug("We can't show settings.");
+            }
+            else if (CanShowMainWindow)
+            {
+                if (settingsDialog?.IsWindow ?? false)
+                {
+                    settingsDialog.Close();
+                }
+
+                serverService.IsBackground = false;
+                OnClientShow();
+
+                serverSettingsViewService.NavigateToPage(serverService.Current, SettingType.Desktop);
+            }
+            else
+            {
+                if (settingsDialog?.IsWindow ?? false)
+                {
+                    settingsDialog.Activate();
+                }
+                else
+                {
+                    // The dialog reference is kept so later clicks can activate it and logging out
+                    // can close it.
+                    settingsDialog = serverSettingsViewService.ShowDialog(serverService.Current, SettingType.Desktop);
+                }
+            }
+        });
+
+    public Prism.Commands.DelegateCommand ProcessManagerCommand => processManagerCommand ??= new Prism.Commands.DelegateCommand(() =>
+        {
+            logger.For().Info("The user clicked 'Process Manager'.");
+
+            // Without a current server there is nothing to manage, so the click is ignored.
+            if (serverService.Current is not null)
+            {
+                processManagerViewService.ShowDialog(serverService.Current);
+            }
+        });
+
+    public MainAppService(IApplication app, IAboutViewService aboutViewService,
+                          IRegionService regionService, IEventAggregator eventAggregator,
+                          IFileInstallationService fileInstallationService,
+                          IStringLocalizer localizer,
+                          IClientService clientService, IServerService serverService,
+                          IContentDialogService contentDialogService, INotificationService notificationService,
+                          IServerSettingsViewService serverSettingsViewService,
+                          IProcessManagerViewService processManagerViewService,
+                          IProcessIdentity processIdentity, IParametricLauncher parametricLauncher,
+                          IAutoUpdateService autoUpdateService,
+                          IJumpListService jumpListService, IHotKeyService hotKeyService,
+                          ITimerService timerService)
+        : base(app, clientService, serverService, localizer, notificationService)
+    {
+        logger = app.GetLogger<MainAppService>();
+        this.eventAggregator = eventAggregator;
+        this.fileInstallationService = fileInstallationService;
+        this.aboutViewService = aboutViewService;
+        this.regionService = regionService;
+        this.contentDialogService = contentDialogService;
+        this.processIdentity = processIdentity;
+        this.autoUpdateService = autoUpdateService;
+        this.parametricLauncher = parametricLauncher;
+        this.jumpListService = jumpListService;
+        this.serverSettingsViewService = serverSettingsViewService;
+        this.processManagerViewService = processManagerViewService;
+        this.hotKeyService = hotKeyService;
+        this.timerService = timerService;
+    }
+
+    /// <summary>
+    /// The main window is passed as both owner and second window argument. Callers pass
+    /// showInTaskbar false for desktop logoff, reset and restart confirmations.
+    /// </summary>
+    protected async Task<ModernWpf.Controls.ContentDialogResult> ShowContentDialogAsync(ModernWpf.Controls.ContentDialog dialog, bool showInTaskbar = true) =>
+        await contentDialogService.ShowAsync(dialog, MainWindow, MainWindow, false, showInTaskbar).ConfigureAwait(true);
+
+    /// <summary>
+    /// Priority order: the policy's enforced URL, then the user's auto connect server, then the
+    /// policy's auto connect URL. The first one that is not null wins.
+    /// </summary>
+    private void RequestAutoConnectToServer()
+    {
+        var uri = groupPolicies.EnforcedServerURL.BuildHttpsUri();
+
+        if (uri is not null)
+        {
+            logger.For().Debug("Forced to connect to server '{ServerURL}' by policy setting.", groupPolicies.EnforcedServerURL);
+        }
+        else if ((uri = preference.AutoConnectServer) is not null)
+        {
+            logger.For().Debug("Connect to user configured auto connect server '{AutoConnectServer}'.", preference.AutoConnectServer);
+        }
+        else if ((uri = groupPolicies.AutoConnectServerURL.BuildHttpsUri()) is not null)
+        {
+            logger.For().Debug("Connect to policy configured auto connect server '{ServerURL}'.", groupPolicies.AutoConnectServerURL);
+        }
+
+        if (uri is not null)
+        {
+            var server = serverService.Resolve(uri);
+            serverService.RequestConnect(new ServerConnectRequest(server, serverService));
+        }
+    }
+
+    private async Task<bool> RequestClientExitAsync()
+    {
+        // With no current server or no meaningful sessions, the client exits without asking.
+        if (!(serverService.Current?.MeaningfulSessions.Any() ?? false))
+        {
+            return true;
+        }
+
+        var dialog = contentDialogService.CreateReadableContentDialog(Resources.ExitApplicationConfirm_Title, Resources.ExitApplicationConfirm_Text);
+        dialog.PrimaryButtonText = Resources.YES_Text;
+        dialog.CloseButtonText = Resources.NO_Text;
+        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+
+        var result = await contentDialogService.ShowAsync(dialog, MainWindow, MainWindow, false, true).ConfigureAwait(true);
+
+        // Closing the dialog or choosing No both count as declining.
+        return result == ModernWpf.Controls.ContentDialogResult.Primary;
+    }
+
+    private void StartServices()
+    {
+        logger.For().Info("Starting services...");
+        // Arguments from another process instance are passed to the launcher.
+        processIdentity?.StartAsync(args => { parametricLauncher.Invoke(args, false); });
+        // The hotkey is bound to the main window handle, so this must run after the window exists,
+        // as it does in Startup.
+        hotKeyService?.RegisterGrabDesktopHotKey(MainWindow.Handle());
+        jumpListService?.SetUpAsync();
+        autoUpdateService?.Startup(groupPolicies.AutoUpdateURL);
+        notificationService?.ShowIcon(this);
+    }
+
+    /// <summary>
+    /// Each service is set to null after stopping. This makes a second call from OnExit after
+    /// OnClientQuit harmless, since the null-conditional calls then skip.
+    /// </summary>
+    private void ShutdownServices()
+    {
+        logger.For().Info("Shuting down all services...");
+        processIdentity?.Stop();
+        processIdentity = null;
+
+        autoUpdateService?.Shutdown();
+        autoUpdateService = null;
+
+        notificationService?.HideIcon();
+        notificationService = null;
+
+        // Unregistering uses the window handle, so MainWindow must still exist at this point.
+        hotKeyService?.UnregisterGrabDesktopHotKey(MainWindow.Handle());
+        hotKeyService = null;
+    }
+
+    public override void Startup()
+    {
+        // While launched minimized, OnClientShow does not restore the window. The first state
+        // change by the user clears the flag.
+        isLaunchMinimized = app.IsLaunchMinimized;
+        if (isLaunchMinimized)
+        {
+            MainWindow.WindowState = WindowState.Minimized;
+            MainWindow.StateChanged += (s, e) => { isLaunchMinimized = false; };
+        }
+
+        if (!MainWindow.IsVisible)
+        {
+            try
+            {
+                logger.For().Debug("Showing main window ...");
+                // Show throws InvalidOperationException if the window was already closed, and the
+                // client then quits instead of starting.
+                MainWindow.Show();
+            }
+            catch (InvalidOperationException ex)
+            {
+                logger.For().Exception(ex, "The main window has been closed.");
+                OnClientQuit();
+                return;
+            }
+        }
+
+        logger.For().Debug("Starting {service} ...", nameof(MainAppService));
+
+        // The window handle is needed to initialize the client service; without a handle or a
+        // successful Initialize the client quits.
+        var hWnd = MainWindow?.Handle() ?? IntPtr.Zero;
+
+        clientService.MainWindowHandle = hWnd;
+
+        if (hWnd == IntPtr.Zero || !clientService.Initialize())
+        {
+            OnClientQuit();
+            return;
+        }
+
+        // The server service starts before auto connect, because connecting needs the resolved
+        // server.
+        serverService.Startup();
+        if (app.ParametricType == ParametricType.ShowClient)
+        {
+            RequestAutoConnectToServer();
+        }
+
+        // Services start last, after the window handle and client service are ready.
+        StartServices();
+    }
+
+    public override void Shutdown()
+    {
+        // IsBackground is read before Shutdown, because Shutdown may change it.
+        var background = serverService.IsBackground;
+
+        // Shutdown(false) returns false while sessions must keep the client alive. In that case
+        // the client stays in the background, and the toast is sent only when it was not already
+        // there and an application session is running.
+        if (serverService.Shutdown(false))
+        {
+            processIdentity?.Stop();
+        }
+        else if (!background && (serverService.Current?.MeaningfulSessions.Any(s => s.IsApplication) ?? false))
+        {
+            notificationService.SendToastNotification(Resources.RunInBackground_Title, Resources.RunInBackground_Text);
+        }
+    }
+
+    public override void OnExit()
+    {
+        ShutdownServices();
+        base.OnExit();
+    }
+
+    public override void OnClientShow()
+    {
+        base.OnClientShow();
+
+        // The window may already be destroyed during quit, so it is checked before any Show call.
+        if (!(MainWindow?.IsWindow() ?? false))
+        {
+            logger.For().Debug("The main window has been closed. Can't show it again.");
+        }
+        else
+        {
+            logger.For().Debug("The client is requested to show main window.");
+            if (MainWindow?.IsVisible is false)
+            {
+                MainWindow?.Show();
+            }
+
+            // A minimized window is restored only when it was not launched minimized, or when the
+            // user has since changed its state.
+            if (!isLaunchMinimized && (MainWindow?.WindowState == WindowState.Minimized))
+            {
+                MainWindow?.RestoreWindow();
+            }
+
+            MainWindow?.SetForeground();
+        }
+    }
+
+    public override void OnClientHide()
+    {
+        base.OnClientHide();
+
+        if (!(MainWindow?.IsWindow() ?? false))
+        {
+            logger.For().Debug("The main window has been closed. Can't hide it again.");
+        }
+        else
+        {
+            logger.For().Debug("The client is requested to hide main window.");
+            if (MainWindow?.IsVisible == true)
+            {
+                MainWindow?.Hide();
+            }
+        }
+    }
+
+    public override void OnClientQuit()
+    {
+        ShutdownServices();
+
+        // The about dialog would outlive the main window, so it is closed here. Services are shut
+        // down before the base quit.
+        if (aboutDialog?.IsWindow ?? false)
+        {
+            aboutDialog.Close();
+        }
+
+        processManagerViewService.Close();
+
+        base.OnClientQuit();
+    }
+
+    public override void OnClientAbout()
+    {
+        base.OnClientAbout();
+        regionService.NavigateTo("AboutView", "MainRegion");
+    }
+
+    public override void OnClientSettings()
+    {
+        base.OnClientSettings();
+        regionService.NavigateTo("ClientSettingsView", "MainRegion");
+    }
+
+    public override void OnNewServerAdding()
+    {
+        base.OnNewServerAdding();
+        regionService.NavigateTo("NewServerView", "MainRegion");
+    }
+
+    public override void OnNewServerCancelled()
+    {
+        base.OnNewServerCancelled();
+        regionService.NavigateTo("ServersView", "MainRegion");
+    }
+
+    public override void OnServerAuthenticate(IAuthenticationScreen screen)
+    {
+        base.OnServerAuthenticate(screen);
+        // The screen name is used as the view name, so each authentication screen must be
+        // registered as a view.
+        regionService.NavigateTo(screen.Name, "MainRegion", new Prism.Regions.NavigationParameters { { "screen", screen } });
+        OnClientShow();
+    }
+
+    public override void OnServerAuthenticating(ServerAuthenticatingEventArgs args)
+    {
+        base.OnServerAuthenticating(args);
+        regionService.NavigateTo("AuthenticatingView", "MainRegion", new Prism.Regions.NavigationParameters
+        {
+            { "server", args.Server },
+            { "endpoint", args.AuthenticationEndpoint }
+        });
+    }
+
+    public override void OnServerAuthenticationFailed(ServerAuthenticationFailedEventArgs args)
+    {
+        base.OnServerAuthenticationFailed(args);
+        regionService.NavigateTo("AuthenticationFailedView", "MainRegion", new Prism.Regions.NavigationParameters
+        {
+            { "server", args.Server },
+            { "error", args.Error }
+        });
+    }
+
+    public override void OnServerCertificateError(ServerCertificateErrorEventArgs args)
+    {
+        base.OnServerCertificateError(args);
+        regionService.NavigateTo("CertificateErrorView", "MainRegion", new Prism.Regions.NavigationParameters { { "args", args } });
+    }
+
+    public override void OnServerConnected(IServer server)
+    {
+        base.OnServerConnected(server);
+        // Connecting can change Ws1 mode, which CanShowMainWindow depends on.
+        RaisePropertyChanged(nameof(CanShowMainWindow));
+    }
+
+    public override void OnServerConnecting(IServer server)
+    {
+        base.OnServerConnecting(server);
+        // Open dialogs are hidden so the connecting page is not covered.
+        contentDialogService.Hide(MainWindow);
+        regionService.NavigateTo("ConnectingView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        OnClientShow();
+    }
+
+    public override void OnServerConnectionFailed(ConnectionFailedEventArgs args)
+    {
+        base.OnServerConnectionFailed(args);
+        regionService.NavigateTo("ConnectFailedView", "MainRegion", new Prism.Regions.NavigationParameters { { "args", args } });
+    }
+
+    public override async void OnServerDisconnectRequest(ServerDisconnectRequestEventArgs args)
+    {
+        base.OnServerDisconnectRequest(args);
+
+        // A server that is not logged in is disconnected without asking.
+        if (args.Server.IsLoggedIn)
+        {
+            ModernWpf.Controls.ContentDialogResult result;
+
+            if (args.SignOut)
+            {
+                result = await ShowContentDialogAsync(new SignoutConfirmView { DataContext = new SignoutConfirmViewModel(args.Server) }).ConfigureAwait(true);
+            }
+            else
+            {
+                result = await ShowContentDialogAsync(new ServerLogOffConfirmView { DataContext = new ServerLogOffConfirmViewModel(args.Server) }).ConfigureAwait(true);
+            }
+
+            // Only the secondary button cancels pending actions; the view models handle the other
+            // choices.
+            if (result == ModernWpf.Controls.ContentDialogResult.Secondary)
+            {
+                serverService.CancelPendingActions();
+            }
+        }
+        else
+        {
+            logger.For().Debug("Don't show confirm but just disconnect a not logged in server.");
+            args.Server.Disconnect(false);
+        }
+    }
+
+    public override async void OnServerEntitlementNotFound()
+    {
+        base.OnServerEntitlementNotFound();
+
+        var view = new ContentDialogContextView { DataContext = new ContentDialogContextViewModel(groupPolicies, Resources.LaunchItemNotFound_Text) };
+        var dialog = contentDialogService.CreateReadableContentDialog(Resources.ItemNotFound_Title, view);
+        dialog.PrimaryButtonText = Resources.OK_Text;
+        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+
+        // Any button press, but not a plain dismiss, cancels the Ws1 flow.
+        if (await ShowContentDialogAsync(dialog).ConfigureAwait(true) != ModernWpf.Controls.ContentDialogResult.None)
+        {
+            if (serverService.Current?.IsWs1Mode ?? false)
+            {
+                serverService.Cancelled();
+            }
+        }
+    }
+
+    public override void OnServerHome(IServer server)
+    {
+        base.OnServerHome(server);
+        regionService.NavigateTo("ServerHomeView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+    }
+
+    public override async void OnServerError(ServerGeneralErrorEventArgs args)
+    {
+        base.OnServerError(args);
+
+        var view = new ContentDialogContextView { DataContext = new ContentDialogContextViewModel(groupPolicies, args.Message) };
+        var dialog = contentDialogService.CreateReadableContentDialog(GetErrorTitle(args.Kind), view);
+        dialog.PrimaryButtonText = Resources.OK_Text;
+        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+
+        await ShowContentDialogAsync(dialog).ConfigureAwait(true);
+
+        // The server is disconnected only after the user closes the error dialog.
+        args.Server?.Disconnect(false);
+    }
+
+    public override async void OnUnsupportedVersionError(BrokerUnsupportedVersionErrorEventArgs args)
+    {
+        base.OnUnsupportedVersionError(args);
+
+        var view = new ContentDialogContextView { DataContext = new ContentDialogContextViewModel(groupPolicies, args.Message) };
+        var dialog = contentDialogService.CreateReadableContentDialog(Resources.BrokerAlert_Title, view);
+        dialog.PrimaryButtonText = Resources.OK_Text;
+        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+
+        await ShowContentDialogAsync(dialog).ConfigureAwait(true);
+
+        serverService.LoggedOut(args.Server);
+    }
+
+    public override async void OnServerIdleTimeout(IServer server)
+    {
+        base.OnServerIdleTimeout(server);
+        processManagerViewService.Close();
+        isProcessManagerAvailable = false;
+        RaisePropertyChanged(nameof(CanShowProcessManager));
+
+        // The confirmation flag is reset before any dialog, so reconnecting starts unconfirmed.
+        server.GetStuffBackConfirmed = false;
+        if (groupPolicies.DisableClientIdleTimeOutMessage ?? false)
+        {
+            logger.For().Debug("Don't pop up the idle timeout dialog as the GPO DisableClientIdleTimeOutMessage is enabled.");
+        }
+        else if (server?.IsReauthAvailable != true
+            || (server.IsSamlAuthenticated && serverService.IsBackground && (serverService.Current?.HasDesktopSession ?? false)))
+        {
+            logger.For().Debug("Pop up session disconnected dialog as current login type doesn't support reauth.");
+            await ShowContentDialogAsync(new ApplicationSessionsDisconnectedView()).ConfigureAwait(true);
+        }
+        else if (serverService.IsBackground && serverService.Current?.HasDesktopSession == false)
+        {
+            logger.For().Debug("Don't pop up idle timeout dialog as client will quit immediately");
+        }
+        else
+        {
+            var dialog = new ReconnectConfirmView
+            {
+                DataContext = new ReconnectConfirmViewModel(server)
+            };
+
+            await ShowContentDialogAsync(dialog).ConfigureAwait(true);
+        }
+    }
+
+    public override async void OnServerIdleTimeoutWarn(IdleTimeoutWarningEventArgs args)
+    {
+        base.OnServerIdleTimeoutWarn(args);
+
+        // PromptTimeBeforeIdleTimeout is in seconds; the dialog is hidden one second early, so a
+        // prompt time of 30 hides it after 29000 ms. A prompt time of 0 gives -1000, which
+        // Task.Delay rejects, so the dialog would then stay until closed by hand.
+        var milliseconds = (args.PromptTimeBeforeIdleTimeout - 1) * 1000;
+
+        var dialog = new IdleTimeoutWarningView();
+        // The delay runs off the UI thread, so hiding the dialog must be marshalled back through
+        // RunOnUIThread. The task is not awaited, which keeps the dialog open while it waits.
+        var task = Task.Run(async () =>
+        {
+            await Task.Delay(milliseconds).ContinueWith(_ => { app.RunOnUIThread(() => dialog.Hide(), false); },
+                                                        TaskContinuationOptions.NotOnCanceled);
+        });
+        // This await returns when the user closes the dialog or when the timer hides it, whichever
+        // comes first.
+        await ShowContentDialogAsync(dialog).ConfigureAwait(true);
+    }
+
+    public override void OnServerLoaded(IServer server)
+    {
+        base.OnServerLoaded(server);
+
+        isProcessManagerAvailable = true;
+        RaisePropertyChanged(nameof(CanShowProcessManager));
+
+        // The settings page is kept open while the server loads, so the user's edits are not lost.
+        if (regionService.IsActiveView("MainRegion", "ServerSettingsView"))
+        {
+            return;
+        }
+
+        regionService.NavigateTo("ServerHomeView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+    }
+
+    public override void OnServerLoggedIn(IServer server)
+    {
+        base.OnServerLoggedIn(server);
+
+        fileInstallationService.Start(server);
+    }
+
+    public override void OnServerLoggedOut(IServer server)
+    {
+        base.OnServerLoggedOut(server);
+
+        processManagerViewService.Close();
+        isProcessManagerAvailable = false;
+        RaisePropertyChanged(nameof(CanShowMainWindow));
+        RaisePropertyChanged(nameof(CanShowProcessManager));
+        regionService.NavigateTo("ServersView", "MainRegion");
+    }
+
+    public override async void OnServerLoggingOffDesktop(LogoffDesktopRequestEventArgs args)
+    {
+        base.OnServerLoggingOffDesktop(args);
+
+        var dialog = contentDialogService.CreateReadableContentDialog(Resources.LogoffDesktopConfirm_Title, Resources.LogoffDesktopConfirm_Text);
+        dialog.PrimaryButtonText = Resources.OK_Text;
+        dialog.CloseButtonText = Resources.Cancel_Text;
+        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+
+        var result = await ShowContentDialogAsync(dialog, false).ConfigureAwait(true);
+
+        if (result == ModernWpf.Controls.ContentDialogResult.Primary)
+        {
+            args.Server.LogoffDesktop(args.EntitlementId);
+        }
+    }
+
+    public override void OnServerLoggingOut(IServer server)
+    {
+        base.OnServerLoggingOut(server);
+
+        // Installations stop and all windows tied to the server close before the logging out page
+        // is shown.
+        fileInstallationService.Stop();
+        processManagerViewService.Close();
+        isProcessManagerAvailable = false;
+        RaisePropertyChanged(nameof(CanShowProcessManager));
+        contentDialogService.Hide(MainWindow);
+
+        if (settingsDialog?.IsWindow ?? false)
+        {
+            settingsDialog.Close();
+        }
+
+        regionService.NavigateTo("LoggingOutView", "MainRegion");
+    }
+
+    public override void OnServerNotInComplianceError(NotInComplianceErrorEventArgs args)
+    {
+        base.OnServerNotInComplianceError(args);
+        regionService.NavigateTo("NotInComplianceErrorView", "MainRegion", new Prism.Regions.NavigationParameters { { "message", args.ErrorMessage }, { "server", args.Server } });
+    }
+
+    public override void OnServerReAuthCanceled(IServer server)
+    {
+        base.OnServerReAuthCanceled(server);
+
+        regionService.NavigateTo("ServerHomeView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+    }
+
+    public override void OnServerRefreshed(IServer server)
+    {
+        base.OnServerRefreshed(server);
+        // The refresh page would replace an open settings page, so it is skipped then.
+        if (regionService.IsActiveView("MainRegion", "ServerSettingsView"))
+        {
+            return;
+        }
+
+        regionService.NavigateTo("RefreshingView", "MainRegion");
+    }
+
+    public override async void OnServerResetingDesktop(ResetDesktopRequestEventArgs args)
+    {
+        base.OnServerResetingDesktop(args);
+
+        var dialog = contentDialogService.CreateReadableContentDialog(Resources.ResetDesktopConfirm_Text, Resources.ResetDesktopDescription_Text);
+        dialog.PrimaryButtonText = Resources.OK_Text;
+        dialog.CloseButtonText = Resources.Cancel_Text;
+        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+
+        var result = await ShowContentDialogAsync(dialog, false).ConfigureAwait(true);
+
+        if (result == ModernWpf.Controls.ContentDialogResult.Primary)
+        {
+            args.Server.ResetDesktop(args.EntitlementId);
+        }
+    }
+
+    public override async void OnServerRestartingDesktop(RestartDesktopRequestEventArgs args)
+    {
+        base.OnServerRestartingDesktop(args);
+
+        var dialog = contentDialogService.CreateReadableContentDialog(Resources.RestartDesktopConfirm_Text, Resources.RestartDesktopDescription_Text);
+        dialog.PrimaryButtonText = Resources.OK_Text;
+        dialog.CloseButtonText = Resources.Cancel_Text;
+        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+
+        var result = await ShowContentDialogAsync(dialog, false).ConfigureAwait(true);
+
+        if (result == ModernWpf.Controls.ContentDialogResult.Primary)
+        {
+            args.Server.RestartDesktop(args.EntitlementId);
+        }
+    }
+
+    public override void OnServerRestrictClientVersionWarn(ClientVersionWarningEventArgs args)
+    {
+        base.OnServerRestrictClientVersionWarn(args);
+
+        if (!string.IsNullOrEmpty(args.WarningMessage))
+        {
+            if (args.ShouldShowUpdateButton)
+            {
+                notificationService?.SendNotificationWithButton(args.Title, args.WarningMessage, Resources.Update_Text, () => PerformUpdateSmartly(args.ClientUpdateInfo));
+            }
+            else
+            {
+                notificationService?.SendNotification(args.Title, args.WarningMessage);
+            }
+        }
+    }
+
+    public override void OnServerSettings(Prism.Regions.NavigationParameters parameters)
+    {
+        base.OnServerSettings(parameters);
+        regionService.NavigateTo("ServerSettingsView", "MainRegion", parameters);
+    }
+
+    public override void OnServerShortcutsConfirm(IServer server)
+    {
+        base.OnServerShortcutsConfirm(server);
+        // Shortcut prompts are not shown while the client runs in the background.
+        if (serverService.IsBackground)
+        {
+            logger.For().Debug("Ignore installing shortcuts due to the client is in background.");
+            return;
+        }
+
+        app.RunOnUIThread(async () =>
+        {
+            var result = await ShowContentDialogAsync(new ShortcutInstallConfirmView()).ConfigureAwait(true);
+            // A plain dismiss leaves the choice unanswered; Primary means install and any other
+            // button means decline.
+            if (result != ModernWpf.Controls.ContentDialogResult.None)
+            {
+                server.UserConfirmedShortcutsInstall(result == ModernWpf.Controls.ContentDialogResult.Primary);
+            }
+        }, true);
+    }
+
+    public override async void OnServerSwitchProtocol(SwitchProtocolEventArgs args)
+    {
+        base.OnServerSwitchProtocol(args);
+
+        var view = new SwitchProtocolView { DataContext = new SwitchProtocolViewModel(args.EntitlementId, args.ExistingProtocol, args.Server) };
+        await ShowContentDialogAsync(view).ConfigureAwait(true);
+    }
+
+    public override async void OnServerTimeout(BrokerTimeoutEventArgs args)
+    {
+        base.OnServerTimeout(args);
+        processManagerViewService.Close();
+        isProcessManagerAvailable = false;
+        RaisePropertyChanged(nameof(CanShowProcessManager));
+
+        var server = args.Server;
+
+        if (!(groupPolicies.DisableServerSessionTimeOutMessage ?? false))
+        {
+            var view = new BrokerSessionTimeoutView
+            {
+                DataContext = new BrokerSessionTimeoutViewModel(localizer, server.HasMeaningfulForeverSession, args.Message)
+            };
+
+            await ShowContentDialogAsync(view).ConfigureAwait(true);
+        }
+        else
+        {
+            logger.LogDebug("No server session time out message to pop up because the GPO DisableServerSessionTimeOutMessage is enabled.");
+        }
+
+        // A server with a meaningful forever session stays logged in; only the tray icon is
+        // hidden.
+        if (!server.HasMeaningfulForeverSession)
+        {
+            regionService.NavigateTo("LoggedOutView", "MainRegion");
+            serverService.LoggedOut(server);
+        }
+        else
+        {
+            logger.For().Debug("Don't log off from server as client has meaningful forever session running.");
+            notificationService.HideIcon();
+        }
+    }
+
+    public override async void OnCodeMonitorError(CodeMonitorErrorEventArgs args)
+    {
+        base.OnCodeMonitorError(args);
+        regionService.NavigateTo("ServersView", "MainRegion");
+
+        var view = new CodeMonitorErrorView
+        {
+            DataContext = new CodeMonitorErrorViewModel(localizer, args.Message)
+        };
+
+        await ShowContentDialogAsync(view).ConfigureAwait(true);
+    }
+
+    public override async void OnServerTimeoutWarn(BrokerSessionTimeoutWarningEventArgs args)
+    {
+        // The base handler is skipped too when the policy hides timeout messages.
+        if (!(groupPolicies.DisableServerSessionTimeOutMessage ?? false))
+        {
+            base.OnServerTimeoutWarn(args);
+            // A warning time of zero or less shows no dialog.
+            if (args.WarningTime > 0)
+            {
+                var view = new BrokerSessionTimeoutWarningView
+                {
+                    DataContext = new BrokerSessionTimeoutWarningViewModel(localizer, timerService, args.WarningTime, args.WarningMessage)
+                };
+
+                await ShowContentDialogAsync(view).ConfigureAwait(true);
+            }
+        }
+        else
+        {
+            logger.LogDebug("No server session time out warning to pop up because the GPO DisableServerSessionTimeOutMessage is enabled.");
+        }
+    }
+
+    public override void OnServerUnlocking(IServer server)
+    {
+        base.OnServerUnlocking(server);
+        contentDialogService.Hide(MainWindow);
+        regionService.NavigateTo("AuthenticatingView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+    }
+
+    public override async void OnServerWarning(ServerGeneralWarningEventArgs args)
+    {
+        base.OnServerWarning(args);
+
+        // The process manager handles warnings about its own actions, so no second dialog appears.
+        if (processManagerViewService.TryHandleActionWarning(args.Server, args.Kind, args.Message))
+        {
+            return;
+        }
+
+        var view = new ContentDialogContextView { DataContext = new ContentDialogContextViewModel(groupPolicies, args.Message) };
+        var dialog = contentDialogService.CreateReadableContentDialog(Resources.BrokerWarning_Title, view);
+        dialog.PrimaryButtonText = Resources.OK_Text;
+        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+
+        // The warning is owned by a visible process manager window when there is one, so it shows
+        // on top of it.
+        var owner = FindProcessManagerWindow() ?? MainWindow;
+        await contentDialogService.ShowAsync(dialog, owner, MainWindow, false, true).ConfigureAwait(true);
+    }
+
+    private Window FindProcessManagerWindow()
+    {
+        var windows = System.Windows.Application.Current?.Windows;
+        if (windows is null)
+        {
+            return null;
+        }
+
+        foreach (Window window in windows)
+        {
+            if (window is ProcessManagerDialog && window.IsVisible)
+            {
+                return window;
+            }
+        }
+
+        return null;
+    }
+
+    public override void OnSessionConnected(ISession session)
+    {
+        base.OnSessionConnected(session);
+        // Prelaunch sessions are not reported as connected to the server service.
+        if (!session.InPrelaunchMode)
+        {
+            serverService.SessionConnected(session.Server);
+        }
+    }
+
+    public override void OnSessionDisconnected(SessionDisconnectedEventArgs args)
+    {
+        var session = args.Session;
+        var disconnectedReason = session.DisconnectedReason;
+        if (!session.InPrelaunchMode)
+        {
+            // Check whether the session got to disconnected state because the keylogger blocking was not satisfied.
+            if (disconnectedReason == SessionDisconnectedReason.KeyloggerValidationFailed
+                || disconnectedReason == SessionDisconnectedReason.KeyloggerRestrictionFailed)
+            {
+                eventAggregator.GetEvent<KeyloggerBlockingNotSatisfiedEvent>().Publish(new KeyloggerBlockingNotSatisfiedEventArgs { Server = session.Server });
+                // The error is cleared here, before the base handler runs, because the keylogger
+                // helper page takes over. Moving this after the base call would let the base
+                // handler see the error.
+                args.Error = null;
+            }
+        }
+
+        base.OnSessionDisconnected(args);
+    }
+
+    public override void OnSessionLaunchCancelled(IServer server)
+    {
+        base.OnSessionLaunchCancelled(server);
+        regionService.NavigateTo("ServerHomeView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+    }
+
+    public override void OnSessionLaunchFailed(LaunchFailedEventArgs args)
+    {
+        base.OnSessionLaunchFailed(args);
+
+        var parameters = new Prism.Regions.NavigationParameters
+        {
+            { "message", args.ErrorMessage },
+            { "server", args.Server }
+        };
+
+        if (args.ShouldShowUpdateButton)
+        {
+            parameters.Add("buttonLabelText", Resources.Update_Text);
+            parameters.Add("buttonClickedCommand", new Action(() => PerformUpdateSmartly(args.ClientUpdateInfo)));
+        }
+
+        regionService.NavigateTo("LaunchFailedView", "MainRegion", parameters);
+    }
+
+    public override void OnSessionLaunching(SessionLaunchingEventArgs args)
+    {
+        base.OnSessionLaunching(args);
+        contentDialogService.Hide(MainWindow);
+
+        regionService.NavigateTo("LaunchingView", "MainRegion", new Prism.Regions.NavigationParameters
+        {
+            { "server", args.Server},
+            { "launchItem", args.Entitlement}
+        });
+    }
+
+    public override async void OnSmartCardRemoved(IServer server)
+    {
+        base.OnSmartCardRemoved(server);
+        server.Disconnect(false);
+
+        await ShowContentDialogAsync(new SmartCardRemovalView()).ConfigureAwait(true);
+    }
+
+    public override void OnKeyloggerBlockingNotSatisfied(KeyloggerBlockingNotSatisfiedEventArgs args)
+    {
+        base.OnKeyloggerBlockingNotSatisfied(args);
+        regionService.NavigateTo("KeyloggerBlockingHelperView", "MainRegion", new Prism.Regions.NavigationParameters { { "application", app }, { "region", "MainRegion" }, { "server", args.Server } });
+    }
+
+    public override void OnNetworkValidationFailed(NetworkValidationFailedEventArgs args)
+    {
+        base.OnNetworkValidationFailed(args);
+        regionService.NavigateTo("NetworkValidationFailedView", "MainRegion", new Prism.Regions.NavigationParameters { { "message", args.Message }, { "server", args.Server } });
+    }
+
+    public void PerformUpdateSmartly(IClientUpdateInfo clientUpdateInfo)
+    {
+        // The comparison is exact and case sensitive, and UpdateURL must not be null.
+        if (clientUpdateInfo.UpdateURL.Equals("LATEST"))
+        {
+            // An update URL of "LATEST" is an indication of performing auto update.
+            eventAggregator.GetEvent<CheckForAutoUpdateEvent>().Publish();
+        }
+        else
+        {
+            // Ask AutoUpdateService to skip this update check.
+            autoUpdateService.SkipCurrentAutoUpdateCheck();
+
+            // Abort AutoUpdateService in advance.
+            autoUpdateService.Abort();
+
+            // Close Auto Update notification window in advance.
+            autoUpdateService.CloseAutoUpdateWindow();
+
+            // Resolve direct download update service.
+            directDownloadUpdateService = ContainerLocator.Container.Resolve<IDirectDownloadUpdateService>();
+
+            // Launch direct download update
+            eventAggregator.GetEvent<DirectDownloadUpdateEvent>().Publish(new DirectDownloadUpdateEventArgs { ClientUpdateInfo = clientUpdateInfo });
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+using EvteTo.Horizon.Client.UI.ViewModels;
+
+namespace EvteTo.Horizon.Client.UI.Views
+{
+    public partial class ClientSettingsView : UserControl
+    {
+        public ClientSettingsView()
+        {
+            // Loads the XAML markup. Named elements exist only after this call.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Windows.Controls;
+
+namespace EvteTo.Horizon.Client.UI.Views.Settings;
+
+public partial class GeolocationSharingSettingView : UserControl
+{
+    public GeolocationSharingSettingView()
+    {
+        // Builds the visual tree declared in the XAML, so named elements are null until this
+        // returns.
+        InitializeComponent();
+    }
+}

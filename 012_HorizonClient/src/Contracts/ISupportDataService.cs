@@ -1,0 +1,10 @@
+namespace Horizon.Client.Contracts
+{
+    public interface ISupportDataService
+    {
+        /// <summary>
+        /// Gathers client logs for support.
+        /// </summary>
+        void CollectLogs();
+    }
+}

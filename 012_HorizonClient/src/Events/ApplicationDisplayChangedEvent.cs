@@ -1,0 +1,9 @@
+using Prism.Events;
+
+namespace Horizon.Client.Events
+{
+    /// <summary>
+    /// Carries no payload.
+    /// </summary>
+    public class ApplicationDisplayChangedEvent : PubSubEvent { }
+}

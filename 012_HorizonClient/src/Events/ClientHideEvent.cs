@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace Horizon.Client.Events
+{
+    /// <summary>
+    /// Event raised when Horizon Client Wayland needs to request GNOME to hide all remote app windows.
+    /// 
+    /// IMPORTANT: This event only used by Horizon Client Wayland singleton instance.
+    /// </summary>
+    public class ClientHideEvent: PubSubEvent {}
+}

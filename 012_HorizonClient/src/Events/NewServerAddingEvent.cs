@@ -1,0 +1,8 @@
+using Prism.Events;
+
+namespace Horizon.Client.Events;
+
+/// <summary>
+/// Carries no payload.
+/// </summary>
+public class NewServerAddingEvent : PubSubEvent { }

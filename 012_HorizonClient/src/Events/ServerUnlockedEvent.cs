@@ -1,0 +1,9 @@
+using Horizon.Client.Contracts;
+using Prism.Events;
+
+namespace Horizon.Client.Events;
+
+/// <summary>
+/// Published with the server once it is unlocked.
+/// </summary>
+public class ServerUnlockedEvent : PubSubEvent<IServer>;

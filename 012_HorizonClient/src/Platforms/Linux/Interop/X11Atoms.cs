@@ -1,0 +1,37 @@
+namespace Horizon.Client.Platforms.Linux.Interop;
+/// <summary>
+/// Refer ICCCM and EWMH specification for Atoms
+/// </summary>
+public class X11Atoms
+{
+    /// <summary>
+    /// Unsigned constant used as an argument in few X11 functions
+    /// </summary>
+    public static nint XA_CARDINAL { get; } = 6;
+    /// <summary>
+    /// Unsigned constant referring to an atom child type in
+    /// specification where they are referred as children of a window
+    /// Complex types can have simple types as children
+    /// </summary>
+    public static nint XA_ATOM { get; } = 4;
+    /// <summary>
+    /// Connection to the X server, opened once
+    /// </summary>
+    public static nint Display { get; } = XLib.XOpenDisplay(nint.Zero);
+    /// <summary>
+    /// Atom used to see if Window manager supports a particular atom
+    /// </summary>
+    public static nint _NET_SUPPORTED { get; } = XLib.XInternAtom(Display, "_NET_SUPPORTED", true);
+    /// <summary>
+    /// Atom to a complex type required to make a window go fulscreen
+    /// </summary>
+    public static nint _NET_WM_FULLSCREEN_MONITORS { get; } = XLib.XInternAtom(Display,"_NET_WM_FULLSCREEN_MONITORS", false);
+    /// <summary>
+    /// Atom for basic type of window
+    /// </summary>
+    public static nint _NET_WM_WINDOW_TYPE { get; } = XLib.XInternAtom(Display, "_NET_WM_WINDOW_TYPE", false);
+    /// <summary>
+    /// Atom for Child type
+    /// </summary>
+    public static nint _NET_WM_WINDOW_TYPE_DOCK { get; } = XLib.XInternAtom(Display, "_NET_WM_WINDOW_TYPE_DOCK", false);
+}

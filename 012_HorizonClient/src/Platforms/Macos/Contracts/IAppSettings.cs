@@ -1,0 +1,7 @@
+namespace Horizon.Client.Platforms.Macos.Contracts
+{
+    public interface IAppSettings
+    {
+        string HelpSearchingProductName { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Horizon.Client.ViewModels
+{
+    public partial class MainWindowViewModel : ViewModelBase
+    {
+        /// <summary>
+        /// Has no dependencies or state of its own beyond ViewModelBase.
+        /// </summary>
+        public MainWindowViewModel()
+        {
+        }
+    }
+}
