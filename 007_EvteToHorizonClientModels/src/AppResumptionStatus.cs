@@ -1,4 +1,4 @@
-namespace EvteTo.Horizon.Client.Models
+namespace Horizon.Client.Models
 {
     /// <summary>
     /// App Resumption status.

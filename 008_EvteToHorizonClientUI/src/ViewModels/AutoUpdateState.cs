@@ -1,9 +1,9 @@
-namespace EvteTo.Horizon.Client.UI.ViewModels
+namespace Horizon.Client.Models.Services
 {
    /// <summary>
    /// Explicit values keep each state's number stable if members are reordered.
    /// </summary>
-   internal enum AutoUpdateState
+   public enum AutoUpdateState
    {
       None = 0,
       UrlUnsecure = 1,
@@ -15,6 +15,9 @@ namespace EvteTo.Horizon.Client.UI.ViewModels
       Verifying = 7,
       Extracting = 8,
       DownloadFailed = 9,
-      WaitForInstall = 10
+      WaitForInstall = 10,
+      Installing = 11,
+      Installed = 12,
+      InstallFailed = 13
    }
 }

@@ -15,6 +15,10 @@ public class X11Atoms
     /// </summary>
     public static nint XA_ATOM { get; } = 4;
     /// <summary>
+    /// Predefined atom of the WINDOW type
+    /// </summary>
+    public static nint XA_WINDOW { get; } = 33;
+    /// <summary>
     /// Connection to the X server, opened once
     /// </summary>
     public static nint Display { get; } = XLib.XOpenDisplay(nint.Zero);
@@ -34,4 +38,20 @@ public class X11Atoms
     /// Atom for Child type
     /// </summary>
     public static nint _NET_WM_WINDOW_TYPE_DOCK { get; } = XLib.XInternAtom(Display, "_NET_WM_WINDOW_TYPE_DOCK", false);
+    /// <summary>
+    /// ICCCM atom a window manager puts on managed top-level windows
+    /// </summary>
+    public static nint WM_STATE { get; } = XLib.XInternAtom(Display, "WM_STATE", false);
+    /// <summary>
+    /// Atom for the virtual desktop a window is on
+    /// </summary>
+    public static nint _NET_WM_DESKTOP { get; } = XLib.XInternAtom(Display, "_NET_WM_DESKTOP", false);
+    /// <summary>
+    /// Atom for the virtual desktop shown now
+    /// </summary>
+    public static nint _NET_CURRENT_DESKTOP { get; } = XLib.XInternAtom(Display, "_NET_CURRENT_DESKTOP", false);
+    /// <summary>
+    /// Atom for the window that has the focus
+    /// </summary>
+    public static nint _NET_ACTIVE_WINDOW { get; } = XLib.XInternAtom(Display, "_NET_ACTIVE_WINDOW", false);
 }

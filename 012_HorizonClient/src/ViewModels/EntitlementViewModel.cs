@@ -1,0 +1,96 @@
+using Horizon.Client.Contracts;
+using Horizon.Client.Events;
+using Horizon.Client.Extensions;
+using Horizon.Client.Models.Requests;
+using Horizon.Client.SDK;
+using Microsoft.Extensions.Logging;
+using Prism.Commands;
+using Prism.Events;
+
+namespace Horizon.Client.ViewModels
+{
+    /// <summary>
+    /// One desktop or application tile of a server's entitlement lists.
+    /// </summary>
+    public class EntitlementViewModel : ViewModelBase, IEntitlementItem
+    {
+        private readonly IServer server;
+        private readonly IServerService serverService;
+        private readonly IEventAggregator eventAggregator;
+        private readonly IGroupPolicies groupPolicies;
+        private readonly ILogger logger;
+        private readonly IServerSettingsService serverSettingsService;
+
+        private DelegateCommand? launchCommand;
+        private DelegateCommand? toggleFavoriteCommand;
+        private DelegateCommand? settingsCommand;
+
+        public EntitlementViewModel(IHorizonEntitlement entitlement, IServer server,
+            IServerService serverService, IEventAggregator eventAggregator, IGroupPolicies groupPolicies,
+            ILogger logger, IEntitlementItemService entitlementItemService,
+            IServerSettingsService serverSettingsService)
+        {
+            Entitlement = entitlement;
+            this.server = server;
+            this.serverService = serverService;
+            this.eventAggregator = eventAggregator;
+            this.groupPolicies = groupPolicies;
+            this.logger = logger;
+            this.serverSettingsService = serverSettingsService;
+        }
+
+        public IHorizonEntitlement Entitlement { get; }
+
+        public string Name => Entitlement.Name;
+
+        public bool IsApplication => Entitlement.IsApplication;
+
+        public string Icon => Entitlement.AppPreferredIcon;
+
+        /// <summary>
+        /// Reads and writes the server's own flag, so every list showing this entitlement agrees.
+        /// </summary>
+        public bool IsFavorite
+        {
+            get => Entitlement.IsFavorite;
+            set
+            {
+                if (Entitlement.IsFavorite != value)
+                {
+                    Entitlement.IsFavorite = value;
+                    RaisePropertyChanged();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Favourites are off for an anonymous sign-in and when policy hides them, as in the lists.
+        /// </summary>
+        public bool CanToggleFavorite => !server.IsAnonymousAuthenticated && groupPolicies.HideFavoriteInToolbar != true;
+
+        /// <summary>
+        /// Queues a manual launch on the server and asks its scheduler to run it, the way the
+        /// other launch requests reach the server.
+        /// </summary>
+        public DelegateCommand LaunchCommand => launchCommand ??= new DelegateCommand(() =>
+        {
+            logger?.For().Debug("Request launch of {Entitlement}.", Entitlement.Name);
+            server.RequestEntitlementAction(new EntitlementLaunchRequest(serverService) { Entitlement = Entitlement.Id });
+            eventAggregator.GetEvent<EntitlementRequestEvent>().Publish(server);
+        });
+
+        public DelegateCommand ToggleFavoriteCommand => toggleFavoriteCommand ??=
+            new DelegateCommand(() => IsFavorite = !IsFavorite, () => CanToggleFavorite);
+
+        /// <summary>
+        /// Opens the server settings page of this item's kind, with the item picked.
+        /// </summary>
+        public DelegateCommand SettingsCommand => settingsCommand ??= new DelegateCommand(() =>
+            serverSettingsService.NavigateToPage(server, IsApplication ? SettingType.Applications : SettingType.Desktops, Entitlement.Id));
+
+        /// <summary>
+        /// Called when the server has fetched the icons, so the tile reads its icon again.
+        /// </summary>
+        public void UpdateIcon() => RaisePropertyChanged(nameof(Icon));
+    }
+}
