@@ -1,7 +1,3 @@
-using Horizon.Client.SDK.EventClasses;
-using Horizon.Client.SDK.EventClasses.ClientEventClasses;
-using Horizon.Client.SDK.EventClasses.KeyMapping;
-using Horizon.Client.SDK.Exceptions;
 using Horizon.Client.SDK.Extensions;
 using Horizon.Client.SDK.NativeApi;
 

@@ -1,4 +1,3 @@
-using Horizon.Client.SDK.Exceptions;
 using Horizon.Client.SDK.NativeApi;
 using Horizon.Client.SDK.Extensions;
 

@@ -1,4 +1,3 @@
-using Horizon.Client.SDK.Exceptions;
 using Horizon.Client.SDK.NativeApi;
 
 namespace Horizon.Client.SDK

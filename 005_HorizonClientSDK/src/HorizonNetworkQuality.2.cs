@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 
+namespace Horizon.Client.SDK.NativeApi;
+
 public enum HzNetworkQuality
 {
     /// <summary>

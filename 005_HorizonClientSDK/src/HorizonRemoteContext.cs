@@ -26,10 +26,10 @@ namespace Horizon.Client.SDK
             // The callback object is kept in a field so that it stays reachable for as long as
             // this context lives, since native code calls back into it.
             eventCallback = new HorizonEventCallback(
-                (evt, ptr) =>
+                (evt, ptr, userData) =>
                 {
                     // Events not listed here are ignored, so the payload is never read for them.
-                    switch (evt)
+                    switch ((NativeApi.HzEvent)evt)
                     {
                         case NativeApi.HzEvent.OnReconnecting:
                             Reconnecting?.Invoke();
@@ -128,13 +128,13 @@ namespace Horizon.Client.SDK
             int progress = *(int*)args.ToPointer();
             var state = new HorizonOperationState { Progress = progress };
             // Negative progress means failure, 0 to 99 means still running, and 100 or more means
-            // finished. For example, -1 gives Failed, 42 gives Started, and 100 or 150 gives
-            // Finished.
+            // finished. For example, -1 gives Failed, 42 gives InProgress, and 100 or 150 gives
+            // Completed.
             state.State = progress switch
             {
                 < 0 => HorizonOperationState.States.Failed,
-                < 100 => HorizonOperationState.States.Started,
-                _ => HorizonOperationState.States.Finished
+                < 100 => HorizonOperationState.States.InProgress,
+                _ => HorizonOperationState.States.Completed
             };
             // The state is raised asynchronously on the UI thread, so the native callback thread
             // does not wait for subscribers to finish.
@@ -213,7 +213,7 @@ namespace Horizon.Client.SDK
                 using var list = new HorizonList(native, NativeApi.HzRunningApplication.FreeList);
                 foreach (var item in list)
                 {
-                    result.Add(new HorizonRunningApplication(item));
+                    result.Add(new HorizonRunningApplication(item, false));
                 }
                 return result;
             }
@@ -257,9 +257,9 @@ namespace Horizon.Client.SDK
         }
 
         /// <summary>
-        /// The protocol is read through the session API using this context's handle.
+        /// The protocol is read from the session this context belongs to.
         /// </summary>
-        public HorizonProtocol Protocol => NativeApi.HzSession.GetProtocol(Handle);
+        public HorizonProtocol Protocol => Session.Protocol;
 
         public event HorizonEventHandler<HorizonFolderRedirectionMode> FolderRedirectionReady;
         public event HorizonEventHandler<bool> NetworkQualitySettingEnableDisplayUpdate;

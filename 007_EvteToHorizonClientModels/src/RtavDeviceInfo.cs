@@ -1,32 +1,35 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+#if EVTETO_MODELS
 using EvteTo.Horizon.Client.Contracts;
 using EvteTo.Horizon.Client.SDK;
 using EvteTo.Horizon.Client.Models.Contracts;
+#endif
 
-namespace EvteTo.Horizon.Client.Models
+namespace Horizon.Client.SDK
 {
-    public class RtavDeviceInfo : IRtavDeviceInfo
+    public class HorizonRtavDeviceInfo
     {
-        public RtavDeviceInfo() { }
+        public HorizonRtavDeviceInfo() { }
 
         /// <summary>
-        /// Leaves MicrophoneOption at the enum's default value.
+        /// Leaves Option at the enum's default value.
         /// </summary>
-        public RtavDeviceInfo(string id, string name)
+        public HorizonRtavDeviceInfo(string id, string name)
         {
             Id = id;
             Name = name;
         }
 
-        public RtavDeviceInfo(string id, string name, RtavMicrophoneOption option)
+        public HorizonRtavDeviceInfo(string id, string name, HorizonRtavDeviceOption option)
         {
             Id = id;
             Name = name;
-            MicrophoneOption = option;
+            Option = option;
         }
 
+#if EVTETO_MODELS
         public RtavDeviceInfo(IHorizonRtavDeviceInfo devInfo)
         {
             Id = devInfo.Id;
@@ -34,12 +37,13 @@ namespace EvteTo.Horizon.Client.Models
             // Devices built from the SDK always start with the Private microphone option.
             MicrophoneOption = RtavMicrophoneOption.Private;
         }
+#endif
 
         public string Id { get; private set; }
 
         public string Name { get; private set; }
 
-        public RtavMicrophoneOption MicrophoneOption { get; private set; }
+        public HorizonRtavDeviceOption Option { get; set; }
 
         public override string ToString()
         {
@@ -47,6 +51,8 @@ namespace EvteTo.Horizon.Client.Models
         }
     }
 
+#if EVTETO_MODELS
+    // The other version's running-application model; the SDK builds only the device info above.
     public class RunningApplication : IRunningApplication
     {
         /// <summary>
@@ -72,4 +78,5 @@ namespace EvteTo.Horizon.Client.Models
             this.runningApp = runnningApp;
         }
     }
+#endif
 }

@@ -120,7 +120,7 @@ internal static partial class HzEntitlement
     internal static extern void SetFullResolutionForRetinaEnabled(nint entitlement, bool enabled);
 
     [SysCom.DllImport("clientSdkCPrimitive", EntryPoint = "HzEntitlement_GetMonitors")]
-    internal static extern int GetMonitors(nint entitlement, IList<int> monitors, int size);
+    internal static extern int GetMonitors(nint entitlement, int[] monitors, int size);
 
     [SysCom.DllImport("clientSdkCPrimitive", EntryPoint = "HzEntitlement_SetMonitors")]
     internal static extern void SetMonitors(nint entitlement, int[] monitors, int num);
@@ -221,6 +221,6 @@ internal static partial class HzEntitlement
     [SysCom.DllImport("clientSdkCPrimitive", EntryPoint = "HzEntitlement_SetLaunchContext")]
     internal static extern void SetLaunchContext(nint entitlement, string launchContext);
 
-    [SysCom.LibraryImport("clientSdkCPrimitive", EntryPoint = "HzEntitlement_SetSamlArtifact")]
-    internal static unsafe partial void SetSamlArtifact(nint entitlement, byte* saml);
+    [SysCom.LibraryImport("clientSdkCPrimitive", EntryPoint = "HzEntitlement_SetSamlArtifact", StringMarshalling = SysCom.StringMarshalling.Utf8)]
+    internal static partial void SetSamlArtifact(nint entitlement, string saml);
 }

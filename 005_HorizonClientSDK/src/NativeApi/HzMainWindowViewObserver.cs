@@ -14,4 +14,16 @@ public static class HzMainWindowViewObserver
     /// </summary>
     [DllImport("clientSdkCPrimitive", EntryPoint = "HzMainWindowViewObserver_OnViewChanged", ExactSpelling = true)]
     internal unsafe static extern void OnViewChangedNative(byte* regionName, byte* targetViewName);
+
+    /// <summary>
+    /// Passes both names as NUL-terminated UTF-8, pinned for the call.
+    /// </summary>
+    public static unsafe void OnMainWindowViewChanged(string regionName, string targetViewName)
+    {
+        fixed (byte* region = System.Text.Encoding.UTF8.GetBytes(regionName + '\0'))
+        fixed (byte* target = System.Text.Encoding.UTF8.GetBytes(targetViewName + '\0'))
+        {
+            OnViewChangedNative(region, target);
+        }
+    }
 }

@@ -300,7 +300,6 @@ internal static class HzRemoteContext {
     /// topWindow is a native window handle passed through unchanged.
     /// </summary>
     [DllImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetTopWindow", ExactSpelling = true)]
-    [LibraryImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetTopWindow")]
     internal static extern void SetTopWindow( nint context, nint topWindow);
 
     /// <summary>
@@ -318,15 +317,12 @@ internal static class HzRemoteContext {
     /// must be ones the native side accepts.
     /// </summary>
     [DllImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpColorDepth", ExactSpelling = true)]
-    [LibraryImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpColorDepth")]
     internal static extern void SetRdpColorDepth(nint context, int colorDepth);
     
     [DllImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpAudioRedirectionMode", ExactSpelling = true)]
-    [LibraryImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpAudioRedirectionMode")]
     internal static extern void SetRdpAudioRedirectionMode(nint context, int audioMode);
     
     [DllImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpKeyboardHookMode", ExactSpelling = true)]
-    [LibraryImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpKeyboardHookMode")]
     internal static extern void SetRdpKeyboardHookMode(nint context, int keyboardMode);
     
     /// <summary>
@@ -334,23 +330,18 @@ internal static class HzRemoteContext {
     /// side.
     /// </summary>
     [DllImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpBitmapCacheSize", ExactSpelling = true)]
-    [LibraryImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpBitmapCacheSize")]
     internal static extern void SetRdpBitmapCacheSize(nint context, int size);
     
     [DllImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpBitmapVirtualCacheSize", ExactSpelling = true)]
-    [LibraryImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpBitmapVirtualCacheSize")]
     internal static extern void SetRdpBitmapVirtualCacheSize(nint context, int size);
     
     [DllImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpBitmapVirtualCache16BppSize", ExactSpelling = true)]
-    [LibraryImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpBitmapVirtualCache16BppSize")]
     internal static extern void SetRdpBitmapVirtualCache16BppSize(nint context, int size);
     
     [DllImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpBitmapVirtualCache24BppSize", ExactSpelling = true)]
-    [LibraryImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpBitmapVirtualCache24BppSize")]
     internal static extern void SetRdpBitmapVirtualCache24BppSize(nint context, int size);
     
     [DllImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpBitmapVirtualCache32BppSize", ExactSpelling = true)]
-    [LibraryImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpBitmapVirtualCache32BppSize")]
     internal static extern void SetRdpBitmapVirtualCache32BppSize(nint context, int size);
 
     [DllImport("clientSdkCPrimitive", EntryPoint = "HzRemoteContext_SetRdpDisableWallpaper")]

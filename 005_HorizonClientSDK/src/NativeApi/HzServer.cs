@@ -529,15 +529,15 @@ namespace Horizon.Client.SDK.NativeApi
         /// go through ReturnConstStringMarshaller instead of the default UTF-8 marshaller, whose
         /// unmanaged-to-managed path frees the native buffer after copying it.
         /// </summary>
-        [LibraryImport(__DllName, EntryPoint="HzServer_GetUrl", ExactSpelling=true, StringMarshalling=StringMarshalling.Utf8)]
+        [LibraryImport(__DllName, EntryPoint="HzServer_GetUrl", StringMarshalling=StringMarshalling.Utf8)]
         [return: MarshalUsing(typeof(ReturnConstStringMarshaller))]
         public static partial string GetUrl(nint server);
 
-        [LibraryImport(__DllName, EntryPoint="HzServer_GetEffectiveUrl", ExactSpelling=true, StringMarshalling=StringMarshalling.Utf8)]
+        [LibraryImport(__DllName, EntryPoint="HzServer_GetEffectiveUrl", StringMarshalling=StringMarshalling.Utf8)]
         [return: MarshalUsing(typeof(ReturnConstStringMarshaller))]
         public static partial string GetEffectiveUrl(nint server);
 
-        [LibraryImport(__DllName, EntryPoint="HzServer_GetGuid", ExactSpelling=true, StringMarshalling=StringMarshalling.Utf8)]
+        [LibraryImport(__DllName, EntryPoint="HzServer_GetGuid", StringMarshalling=StringMarshalling.Utf8)]
         [return: MarshalUsing(typeof(ReturnConstStringMarshaller))]
         public static partial string GetGuid(nint server);
 
@@ -545,7 +545,7 @@ namespace Horizon.Client.SDK.NativeApi
         /// The managed name drops the "Get" prefix, but the export is still
         /// HzServer_GetSignedInUser.
         /// </summary>
-        [LibraryImport(__DllName, EntryPoint="HzServer_GetSignedInUser", ExactSpelling=true, StringMarshalling=StringMarshalling.Utf8)]
+        [LibraryImport(__DllName, EntryPoint="HzServer_GetSignedInUser", StringMarshalling=StringMarshalling.Utf8)]
         [return: MarshalUsing(typeof(ReturnConstStringMarshaller))]
         public static partial string SignedInUser(nint server);
 
@@ -553,20 +553,30 @@ namespace Horizon.Client.SDK.NativeApi
         /// Generated LibraryImport code needs explicit bool marshalling. U1 here reads a
         /// single-byte native result.
         /// </summary>
-        [LibraryImport(__DllName, EntryPoint="HzServer_IsAnonymousAuthenticated", ExactSpelling=true)]
+        [LibraryImport(__DllName, EntryPoint="HzServer_IsAnonymousAuthenticated")]
         [return: MarshalAs(UnmanagedType.U1)]
         public static partial bool IsAnonymousAuthenticated(nint server);
 
-        [LibraryImport(__DllName, EntryPoint="HzServer_GetSignedInUserName", ExactSpelling=true, StringMarshalling=StringMarshalling.Utf8)]
+        [LibraryImport(__DllName, EntryPoint="HzServer_GetSignedInUserName", StringMarshalling=StringMarshalling.Utf8)]
         [return: MarshalUsing(typeof(ReturnConstStringMarshaller))]
         public static partial string GetSignedInUserName(nint server);
 
-        [LibraryImport(__DllName, EntryPoint="HzServer_IsLoggedIn", ExactSpelling=true)]
+        [LibraryImport(__DllName, EntryPoint="HzServer_IsLoggedIn")]
         [return: MarshalAs(UnmanagedType.U1)]
         public static partial bool IsLoggedIn(nint server);
 
-        [LibraryImport(__DllName, EntryPoint="HzServer_GetWorkspaceOneHostname", ExactSpelling=true, StringMarshalling=StringMarshalling.Utf8)]
+        [LibraryImport(__DllName, EntryPoint="HzServer_GetWorkspaceOneHostname", StringMarshalling=StringMarshalling.Utf8)]
         [return: MarshalUsing(typeof(ReturnConstStringMarshaller))]
         public static partial string GetWorkspaceOneHostname(nint server);
+
+        [DllImport(__DllName, EntryPoint="HzServer_SetGuid", ExactSpelling=true)]
+        public static extern void SetGuid(nint server, string guid);
+
+        [LibraryImport(__DllName, EntryPoint="HzServer_GetUserPreference", StringMarshalling=StringMarshalling.Utf8)]
+        [return: MarshalUsing(typeof(ReturnConstStringMarshaller))]
+        public static partial string GetUserPreference(nint server, string preference);
+
+        [DllImport(__DllName, EntryPoint="HzServer_OnResumingFromWakeUpPrepareLaunchDone", ExactSpelling=true)]
+        public static extern void OnResumingFromWakeUpPrepareLaunchDone(nint server, string entitlementId);
     }
 }

@@ -1,0 +1,672 @@
+// Stand-in for the native engine, which can't be had: plays a broker from an INI data file (broker.ini beside it, or $HORIZON_STANDIN_DATA).
+#define _GNU_SOURCE
+#include <arpa/inet.h>
+#include <dlfcn.h>
+#include <fnmatch.h>
+#include <ifaddrs.h>
+#include <libgen.h>
+#include <pthread.h>
+#include <stdarg.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <strings.h>
+#include <sys/utsname.h>
+#include <time.h>
+#include <unistd.h>
+#include "exports.h"
+
+enum { E_CONNECTING = 1, E_CONNECTED, E_HANDOFF, E_CONNECTION_FAILED, E_AUTH_REQUIRED, E_AUTHENTICATING, E_AUTH_FAILED, E_LOGGED_IN, E_LOADED,
+       E_ALL_ICONS_READY = 11, E_LOCKED, E_UNLOCKED = 14, E_LAUNCHING = 16, E_LAUNCH_FAILED, E_LAUNCH_DONE, E_PRELAUNCH_FAILED,
+       E_SESSION_READY = 23, E_SESSION_CONNECTING, E_SESSION_LOADING, E_SESSION_CONNECTED, E_SESSION_DISCONNECTED = 31, E_SESSION_ENDED = 33,
+       E_LOGGING_OUT = 38, E_LOGGED_OUT = 40, E_ERROR_WARNING = 60, E_CERTIFICATE_ERROR = 66, E_LAST = 115 };
+enum { A_DISCLAIMER = 1, A_SECURID_PASSCODE, A_SECURID_NEXT_TOKENCODE, A_PASSWORD = 6, A_PASSWORD_EXPIRED, A_CERT_AUTH, A_ANONYMOUS = 15, A_OAUTH_CODE = 18 };
+enum { T_SERVER = 1, T_ENT, T_SESSION, T_AUTH, T_CERTERR, T_CONN, T_CERTS, T_CERT, T_CTX, T_BLOB };
+
+static pthread_mutex_t L = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;  // guards all state; never held while calling managed code
+#define LOCK pthread_mutex_lock(&L)
+#define UNLOCK pthread_mutex_unlock(&L)
+static char *sdup(const char *s) { return s ? strdup(s) : NULL; }
+static void set(char **dst, const char *s) { char *o = *dst; *dst = sdup(s); free(o); }
+static char *fmt(const char *f, ...) { va_list a; va_start(a, f); char *s = NULL; if (vasprintf(&s, f, a) < 0) s = NULL; va_end(a); return s; }
+static int same(const char *a, const char *b) { return a && b && !strcasecmp(a, b); }
+
+// ---- data file ----
+typedef struct { char *k, *v; } Kv;
+typedef struct { char *kind, *name; Kv *kv; int n; } Sec;
+static Sec *secs; static int nsecs, loaded, delay_ms;
+static char datapath[4096];
+
+static char *trim(char *s) { while (*s == ' ' || *s == '\t') s++; char *e = s + strlen(s); while (e > s && strchr(" \t\r\n", e[-1])) *--e = 0; return s; }
+static const char *get(Sec *s, const char *k) { for (int i = 0; s && i < s->n; i++) if (!strcasecmp(s->kv[i].k, k)) return s->kv[i].v; return NULL; }
+static void put(Sec *s, const char *k, const char *v) {
+  for (int i = 0; i < s->n; i++) if (!strcasecmp(s->kv[i].k, k)) { set(&s->kv[i].v, v); return; }
+  s->kv = realloc(s->kv, (s->n + 1) * sizeof(Kv)); s->kv[s->n++] = (Kv){ strdup(k), strdup(v) };
+}
+static int flag(Sec *s, const char *k, int dflt) { const char *v = get(s, k); return v && *v ? strchr("yYtT1", *v) != NULL : dflt; }
+static int num(Sec *s, const char *k, int dflt) { const char *v = get(s, k); return v && *v ? atoi(v) : dflt; }
+// Walks a comma-separated list: returns the next trimmed item in buf, or 0 at the end.
+static int item(const char **p, char *buf, size_t n) {
+  while (*p && **p) { const char *c = strchr(*p, ','); size_t len = c ? (size_t)(c - *p) : strlen(*p);
+    snprintf(buf, n, "%.*s", (int)len, *p); *p = c ? c + 1 : *p + len; char *t = trim(buf); memmove(buf, t, strlen(t) + 1); if (*buf) return 1; }
+  return 0;
+}
+static int inlist(const char *list, const char *x) { char b[256]; while (item(&list, b, sizeof b)) if (same(b, x)) return 1; return 0; }
+static Sec *find(const char *kind, const char *name) { for (int i = 0; i < nsecs; i++) if (same(secs[i].kind, kind) && (name ? same(secs[i].name, name) : !secs[i].name)) return &secs[i]; return NULL; }
+
+static void load(void) {
+  if (loaded) return; loaded = 1;
+  const char *env = getenv("HORIZON_STANDIN_DATA"); Dl_info di;
+  if (env && *env) snprintf(datapath, sizeof datapath, "%s", env);
+  else if (dladdr((void *)load, &di) && di.dli_fname) { char *c = strdup(di.dli_fname); snprintf(datapath, sizeof datapath, "%s/broker.ini", dirname(c)); free(c); }
+  FILE *f = fopen(datapath, "r"); char line[8192]; Sec *cur = NULL;
+  while (f && fgets(line, sizeof line, f)) {
+    char *s = trim(line);
+    if (!*s || *s == ';' || *s == '#') continue;
+    if (*s == '[') { char *e = strchr(s, ']'); if (e) *e = 0; s = trim(s + 1); char *sp = strpbrk(s, " \t");
+      secs = realloc(secs, (nsecs + 1) * sizeof(Sec)); cur = &secs[nsecs++]; *cur = (Sec){ 0 };
+      if (sp) { *sp = 0; cur->name = strdup(trim(sp + 1)); } cur->kind = strdup(s); continue; }
+    char *eq = strchr(s, '='); if (!eq || !cur) continue; *eq = 0; put(cur, trim(s), trim(eq + 1));
+  }
+  if (f) fclose(f);
+  delay_ms = num(find("client", NULL), "delay_ms", 0);
+}
+static int serves(Sec *u, const char *host) { const char *l = get(u, "servers"); return !l || !*l || inlist(l, host); }
+static Sec *user_for(const char *host, const char *name, const char *need) {
+  if (!name) return NULL; const char *n = strrchr(name, '\\'); n = n ? n + 1 : name; char b[256]; snprintf(b, sizeof b, "%s", n); char *at = strchr(b, '@'); if (at) *at = 0;
+  Sec *u = find("user", b); return u && serves(u, host) && (!need || get(u, need)) ? u : NULL;
+}
+static size_t unbase64(const char *in, unsigned char **out) {
+  static const char *tab = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/"; size_t n = 0; unsigned v = 0; int bits = 0;
+  *out = malloc(strlen(in) * 3 / 4 + 3);
+  for (; *in && *in != '='; in++) { const char *p = strchr(tab, *in); if (!p) continue; v = v << 6 | (unsigned)(p - tab); if ((bits += 6) >= 8) (*out)[n++] = (unsigned char)(v >> (bits -= 8)); }
+  return n;
+}
+
+// ---- objects: a type tag and a reference count; Clone adds a reference and returns the same handle ----
+typedef struct Handler { struct Obj *owner; HzEventCb cb; void *ud; struct Handler *next; } Handler;
+typedef struct Obj { int tag, rc; void (*dtor)(struct Obj *); Handler *hs; } Obj;
+static void *mk(size_t size, int tag, void (*dtor)(Obj *)) { Obj *o = calloc(1, size); o->tag = tag; o->rc = 1; o->dtor = dtor; return o; }
+static void *ref(void *o) { if (o) { LOCK; ((Obj *)o)->rc++; UNLOCK; } return o; }
+static void unref(void *p) { Obj *o = p; if (!o) return; LOCK; if (--o->rc == 0) { if (o->dtor) o->dtor(o); free(o); } UNLOCK; }
+static void *is(void *p, int tag) { return p && ((Obj *)p)->tag == tag ? p : NULL; }
+static void *add_handler(void *o, HzEventCb cb, void *ud) {
+  if (!o || !cb) return NULL; Handler *h = calloc(1, sizeof *h); h->owner = ref(o); h->cb = cb; h->ud = ud;
+  LOCK; h->next = ((Obj *)o)->hs; ((Obj *)o)->hs = h; UNLOCK; return h;
+}
+void HzEventToken_Free(void *t) {
+  Handler *h = t; if (!h) return; LOCK;
+  for (Handler **p = &h->owner->hs; *p; p = &(*p)->next) if (*p == h) { *p = h->next; break; }
+  UNLOCK; unref(h->owner); free(h);
+}
+typedef struct { Obj o; size_t n; unsigned char d[]; } Blob;
+static Blob *blob(const void *p, size_t n) { Blob *b = mk(sizeof(Blob) + n + 1, T_BLOB, NULL); b->n = n; if (p) memcpy(b->d, p, n); return b; }
+
+// ---- the loop: a time-ordered queue serviced by HzClient_RunLoop ----
+typedef struct Item { double due; long seq; Obj *target; int code; Obj *hold; void *arg; HzInvokeCb fn; void *ud; char *log; int level; struct Item *next; } Item;
+static pthread_mutex_t Q = PTHREAD_MUTEX_INITIALIZER; static pthread_cond_t QC = PTHREAD_COND_INITIALIZER;
+static Item *queue; static long seqn; static int stopping, stopped;
+static HzLogCb log_cb; static int log_min = 3;
+static double now(void) { struct timespec t; clock_gettime(CLOCK_REALTIME, &t); return t.tv_sec + t.tv_nsec / 1e9; }
+static void enqueue(Item *it) {
+  pthread_mutex_lock(&Q); it->seq = seqn++; Item **p = &queue;
+  while (*p && (*p)->due <= it->due) p = &(*p)->next;
+  it->next = *p; *p = it; pthread_cond_signal(&QC); pthread_mutex_unlock(&Q);
+}
+static void say(int level, const char *f, ...) {
+  if (!log_cb || level < log_min) return; va_list a; va_start(a, f); Item *it = calloc(1, sizeof *it);
+  if (vasprintf(&it->log, f, a) < 0) { free(it); va_end(a); return; } va_end(a); it->level = level; it->due = now(); enqueue(it);
+}
+typedef struct Server Server;
+static void keep(Server *s, int code, Obj *hold);
+static void run(Item *it) {
+  if (it->fn) it->fn(it->ud);
+  if (it->log && log_cb) log_cb("standin", it->level, it->log);
+  if (it->target) {
+    LOCK; int n = 0; for (Handler *h = it->target->hs; h; h = h->next) n++;
+    HzEventCb cbs[n ? n : 1]; void *uds[n ? n : 1]; n = 0; for (Handler *h = it->target->hs; h; h = h->next) { cbs[n] = h->cb; uds[n++] = h->ud; } UNLOCK;
+    while (n--) cbs[n](it->code, it->arg, uds[n]);  // in the order of registration
+    if (it->target->tag == T_SERVER) keep((Server *)it->target, it->code, it->hold); else unref(it->hold);
+    unref(it->target);
+  }
+  free(it->log); free(it);
+}
+void HzClient_RunLoop(void) {
+  pthread_mutex_lock(&Q); stopped = 0;
+  while (!stopping) {
+    if (!queue) { pthread_cond_wait(&QC, &Q); continue; }
+    double d = queue->due - now();
+    if (d > 0) { struct timespec t; clock_gettime(CLOCK_REALTIME, &t); long ns = t.tv_nsec + (long)(d * 1e9); t.tv_sec += ns / 1000000000; t.tv_nsec = ns % 1000000000; pthread_cond_timedwait(&QC, &Q, &t); continue; }
+    Item *it = queue; queue = it->next; pthread_mutex_unlock(&Q); run(it); pthread_mutex_lock(&Q);
+  }
+  stopping = 0; pthread_mutex_unlock(&Q);
+}
+void HzClient_StopLoop(void) { pthread_mutex_lock(&Q); stopping = stopped = 1; pthread_cond_broadcast(&QC); pthread_mutex_unlock(&Q); }
+bool HzClient_InvokeAsync(HzInvokeCb cb, void *ud) { if (!cb || stopped) return false; Item *it = calloc(1, sizeof *it); it->fn = cb; it->ud = ud; it->due = now(); enqueue(it); return true; }
+void HzClient_SetupLog(int32_t level, int32_t maxDebugLogs, HzLogCb cb) { (void)maxDebugLogs; log_cb = cb; log_min = level; }
+
+// ---- client ----
+static int cert_mode = 2, fips, split_mks, mic_opt, audio_opt, printer_redirect, printer_opt, protect, unity_off, ghi_mks;
+static char locale[64];
+bool HzClient_Init(const char *loc) { LOCK; load(); snprintf(locale, sizeof locale, "%s", loc ? loc : ""); int n = nsecs; UNLOCK;
+  say(3, "Client initialised for locale '%s' with broker data %s (%d sections)", locale, datapath, n); return true; }
+void HzClient_Exit(void) { say(3, "Client exits"); }
+void HzClient_SetCertificateMode(int32_t m) { cert_mode = m; }
+void HzClient_SetFIPSModeEnabled(int32_t v) { fips = v; }            bool HzClient_IsFIPSModeEnabled(void) { return fips; }
+void HzClient_SetSplitMKSWindowAllowed(int32_t v) { split_mks = v; } bool HzClient_IsSplitMKSWindowAllowed(void) { return split_mks; }
+void HzClient_SetMicrophoneDeviceOption(int32_t v) { mic_opt = v; } int32_t HzClient_GetMicrophoneDeviceOption(void) { return mic_opt; }
+void HzClient_SetAudioOutDeviceSelectOption(int32_t v) { audio_opt = v; } int32_t HzClient_GetAudioOutDeviceSelectOption(void) { return audio_opt; }
+bool HzClient_SetPrinterRedirect(int32_t v) { printer_redirect = v; return true; }
+bool HzClient_SetPrinterRedirectOption(int32_t v) { printer_opt = v; return true; } int32_t HzClient_GetPrinterRedirectOption(void) { return printer_opt; }
+void HzClient_SetHznProtectServiceEnabled(int32_t v) { protect = v; } bool HzClient_IsHznProtectServiceEnabled(void) { return protect; }
+void HzClient_SetForceUnityOff(int32_t v) { unity_off = v; }         bool HzClient_GetForceUnityOff(void) { return unity_off; }
+void HzClient_SetGHIMessagesOverMKSControl(int32_t v) { ghi_mks = v; } bool HzClient_GetGHIMessagesOverMKSControl(void) { return ghi_mks; }
+static const char *client_kv(const char *k) { LOCK; load(); const char *v = get(find("client", NULL), k); UNLOCK; return v; }
+const char *HzClient_GetMarketVersion(void) { return client_kv("market_version"); }
+const char *HzClient_GetProductVersion(void) { return client_kv("product_version"); }
+const char *HzClient_GetBuildNumber(void) { return client_kv("build_number"); }
+const char *HzClient_GetCopyrightYears(void) { return client_kv("copyright_years"); }
+const char *HzClient_GetClientType(void) { static struct utsname u; uname(&u); return u.sysname; }
+const char *HzClient_GetHostName(void) { static char h[256]; gethostname(h, sizeof h - 1); return h; }
+const char *HzClient_GetDomain(void) { static char d[256]; if (getdomainname(d, sizeof d - 1) || !strcmp(d, "(none)")) d[0] = 0; return d; }
+static const char *iface(int mac) {
+  static char ip[64], hw[32]; struct ifaddrs *a, *i; ip[0] = hw[0] = 0; if (getifaddrs(&a)) return "";
+  for (i = a; i; i = i->ifa_next) if (i->ifa_addr && i->ifa_addr->sa_family == AF_INET && strcmp(i->ifa_name, "lo")) {
+    inet_ntop(AF_INET, &((struct sockaddr_in *)i->ifa_addr)->sin_addr, ip, sizeof ip);
+    char p[300]; snprintf(p, sizeof p, "/sys/class/net/%s/address", i->ifa_name); FILE *f = fopen(p, "r");
+    if (f) { if (fgets(hw, sizeof hw, f)) trim(hw); else hw[0] = 0; fclose(f); } break; }
+  freeifaddrs(a); char *t = trim(hw); memmove(hw, t, strlen(t) + 1); return mac ? hw : ip;
+}
+const char *HzClient_GetIpAddress(void) { return iface(0); }
+const char *HzClient_GetMacAddress(void) { return iface(1); }
+
+// ---- lists ----
+typedef struct Node { void *data; struct Node *next; } Node;
+void *HzList_Create(void) { return NULL; }
+void *HzList_Append(void *l, void *d) { Node *n = calloc(1, sizeof *n), **p = (Node **)&l; n->data = d; while (*p) p = &(*p)->next; *p = n; return l; }
+int32_t HzList_Length(void *l) { int n = 0; for (Node *x = l; x; x = x->next) n++; return n; }
+void *HzList_GetData(void *l, int32_t i) { for (Node *x = l; x; x = x->next) if (i-- == 0) return x->data; return NULL; }
+void HzList_Foreach(void *l, HzForeachCb f, void *ud) { for (Node *x = l; x && f; x = x->next) if (!f(x->data, ud)) break; }
+static void free_list(void *l) { for (Node *x = l, *nx; x; x = nx) { nx = x->next; unref(x->data); free(x); } }
+typedef struct { int n; char **v; } StrList;
+void *HzStringList_Create(void) { return calloc(1, sizeof(StrList)); }
+void HzStringList_Append(void *p, const char *s) { StrList *l = p; if (!l) return; l->v = realloc(l->v, (l->n + 1) * sizeof(char *)); l->v[l->n++] = strdup(s ? s : ""); }
+int32_t HzStringList_Length(void *p) { return p ? ((StrList *)p)->n : 0; }
+const char *HzStringList_GetString(void *p, int32_t i) { StrList *l = p; return l && i >= 0 && i < l->n ? l->v[i] : NULL; }
+void HzStringList_Foreach(void *p, HzForeachCb f, void *ud) { StrList *l = p; for (int i = 0; l && f && i < l->n; i++) if (!f(l->v[i], ud)) break; }
+void *HzStringList_Free(void *p) { StrList *l = p; for (int i = 0; l && i < l->n; i++) free(l->v[i]); if (l) free(l->v); free(l); return NULL; }
+static StrList *strlist(const char *csv) { StrList *l = HzStringList_Create(); char b[256]; while (item(&csv, b, sizeof b)) HzStringList_Append(l, b); return l; }
+void *HzString_Get(void *s) { return s; }
+void *HzString_Free(void *s) { free(s); return NULL; }
+typedef struct { StrList folders; int removable; } FolderRedir;
+void *HzFolderRedirSetting_Create(void) { return calloc(1, sizeof(FolderRedir)); }
+void *HzFolderRedirSetting_AddSharedFolder(void *p, const char *f) { if (p) HzStringList_Append(&((FolderRedir *)p)->folders, f); return p; }
+void *HzFolderRedirSetting_SetAllowAccessRemovable(void *p, int32_t v) { if (p) ((FolderRedir *)p)->removable = v; return p; }
+void *HzFolderRedirSetting_Free(void *p) { FolderRedir *r = p; if (r) { for (int i = 0; i < r->folders.n; i++) free(r->folders.v[i]); free(r->folders.v); free(r); } return NULL; }
+
+// ---- certificates ----
+typedef struct { Obj o; Blob *der; Sec *user; } Cert;
+typedef struct { Obj o; int n; Cert *v[16]; } Certs;
+static void cert_dtor(Obj *o) { unref(((Cert *)o)->der); }
+static void certs_dtor(Obj *o) { Certs *c = (Certs *)o; for (int i = 0; i < c->n; i++) unref(c->v[i]); }
+static Cert *cert_from(const char *b64, Sec *user) { if (!b64 || !*b64) return NULL; unsigned char *d; size_t n = unbase64(b64, &d); Cert *c = mk(sizeof *c, T_CERT, cert_dtor); c->der = blob(d, n); c->user = user; free(d); return c; }
+static Certs *certs(void) { return mk(sizeof(Certs), T_CERTS, certs_dtor); }
+static void certs_add(Certs *l, Cert *c) { if (c && l->n < 16) l->v[l->n++] = ref(c); }
+int32_t HzCertificates_GetCount(void *p) { Certs *c = is(p, T_CERTS); return c ? c->n : 0; }
+void *HzCertificates_GetCertificate(void *p, int32_t i) { Certs *c = is(p, T_CERTS); return c && i >= 0 && i < c->n ? c->v[i] : NULL; }
+void *HzCertificates_Free(void *p) { unref(is(p, T_CERTS)); return NULL; }
+int32_t HzCertificate_GetDERSize(void *p) { Cert *c = is(p, T_CERT); return c ? (int32_t)c->der->n : 0; }
+void *HzCertificate_GetDERData(void *p) { Cert *c = is(p, T_CERT); return c ? c->der->d : NULL; }
+void *HzCertificate_Clone(void *p) { return ref(is(p, T_CERT)); }
+void HzCertificate_Free(void *p) { unref(is(p, T_CERT)); }
+bool HzCertificate_IsPinRequired(void *p) { Cert *c = is(p, T_CERT); return c && c->user && get(c->user, "pin"); }
+
+// ---- broker state ----
+typedef struct Session Session;
+typedef struct Ent {
+  Obj o; Server *srv; Sec *user, *item; char *id, *sessid, *cmdline, *launch_ctx; int desktop, protos[3], nprotos, pref_proto, layout, dpi, pref_dpi, multi,
+  usb_start, usb_insert, fav, cstate; HzSize view, res, pref_res; StrList urls; Session *sess; struct Ent *next;
+} Ent;
+struct Session { Obj o; Server *srv; Ent *ent; char *id; int proto, state, prelaunch, activated, reason, width, height; Session *next; };
+typedef struct { Obj o; Session *sess; } Ctx;
+typedef struct { Obj o; Server *srv; } Conn;
+typedef struct { Obj o; Conn *conn; char *url, *msg; int code; Cert *cert; } CertErr;
+typedef struct {
+  Obj o; int type, type2fa, reauth, readonly, hide; char *user, *domain, *domains, *err, *disclaimer, *label2fa, *ulabel, *plabel, *anon, *anon_default, *auth_url; Certs *cards;
+} Auth;
+struct Server {
+  Obj o; char *url, *host, *guid, *ws1, *err, *tried; Sec *sec, *user; int state, step, nsteps, sub, locked, reauth, anon, pending, nsess;
+  int anon_enabled, as_current_user, card_sso, cards_only, true_sso, deleted; char steps[8][16]; Cert *cert; Certs *cards; Conn *wait;
+  Obj *kept[E_LAST + 1][4]; int nkept[E_LAST + 1]; Ent *ents; Session *sessions; Kv *prefs; int nprefs; char *autoconnect; double next_due;
+};
+enum { S_IDLE, S_CONNECTING, S_AUTH, S_LOGGED_IN };
+
+static void keep(Server *s, int code, Obj *hold) {
+  if (code < 0 || code > E_LAST) { unref(hold); return; }
+  LOCK; Obj **slot = &s->kept[code][s->nkept[code]++ % 4], *old = *slot; *slot = hold; UNLOCK; unref(old);  // payloads stay readable for the next 3 events of their kind
+}
+// Posts an event to target's handlers; hold is the object that keeps arg alive (its reference passes to the queue).
+static void post(Server *s, void *target, int code, void *hold, void *arg) {
+  Item *it = calloc(1, sizeof *it); double t = now(); if (s->next_due > t) t = s->next_due; it->due = s->next_due = t + delay_ms / 1000.0;
+  it->target = ref(target); it->code = code; it->hold = hold; it->arg = arg; enqueue(it);
+}
+static void emit(Server *s, int code, void *hold, void *arg) { post(s, s, code, hold, arg); }
+static void emit_msg(Server *s, int code, char *msg) { Blob *b = blob(msg, strlen(msg)); free(msg); emit(s, code, b, b->d); }
+static const char *ent_name(Ent *e) { const char *n = get(e->item, "name"); return n ? n : e->id; }
+
+// ---- authentication ----
+static void auth_dtor(Obj *o) { Auth *a = (Auth *)o; char **f[] = { &a->user, &a->domain, &a->domains, &a->err, &a->disclaimer, &a->label2fa, &a->ulabel, &a->plabel, &a->anon, &a->anon_default, &a->auth_url };
+  for (size_t i = 0; i < sizeof f / sizeof *f; i++) free(*f[i]); unref(a->cards); }
+static const char *cur_step(Server *s) { return s->state == S_AUTH && s->step < s->nsteps ? s->steps[s->step] : ""; }
+static void login_done(Server *s);
+static void require(Server *s) {
+  if (s->step >= s->nsteps) { login_done(s); return; }
+  const char *st = s->steps[s->step]; Auth *a = mk(sizeof *a, T_AUTH, auth_dtor);
+  a->type = s->sub ? s->sub : !strcmp(st, "disclaimer") ? A_DISCLAIMER : !strcmp(st, "securid") ? A_SECURID_PASSCODE : !strcmp(st, "smartcard") ? A_CERT_AUTH
+          : !strcmp(st, "oauth") ? A_OAUTH_CODE : !strcmp(st, "anonymous") ? A_ANONYMOUS : A_PASSWORD;
+  a->user = sdup(s->user ? s->user->name : s->tried); a->readonly = s->user != NULL; a->reauth = s->reauth; a->hide = flag(s->sec, "hide_domains", 0);
+  a->err = s->err; s->err = NULL; a->disclaimer = sdup(get(s->sec, "disclaimer")); a->auth_url = sdup(get(s->sec, "auth_url"));
+  a->type2fa = !strcmp(st, "securid") ? (same(get(s->sec, "securid_type"), "radius") ? 1 : 0) : -1;
+  a->label2fa = sdup(get(s->sec, "passcode_title")); a->ulabel = sdup(get(s->sec, "username_label")); a->plabel = sdup(get(s->sec, "passcode_label"));
+  char *doms = sdup(get(s->sec, "domains")), *anon = NULL; a->cards = ref(s->cards);
+  for (int i = 0; i < nsecs; i++) { Sec *u = &secs[i]; if (!same(u->kind, "user") || !serves(u, s->host)) continue;
+    const char *d = get(u, "domain"); if (!get(s->sec, "domains") && d && *d && !inlist(doms, d)) { char *n = doms ? fmt("%s,%s", doms, d) : sdup(d); free(doms); doms = n; }
+    if (flag(u, "anonymous", 0)) { char *n = anon ? fmt("%s,%s", anon, u->name) : sdup(u->name); free(anon); anon = n; } }
+  a->domains = doms; a->anon = anon; char b[256]; const char *p = anon; if (item(&p, b, sizeof b)) a->anon_default = sdup(b);
+  const char *ud = s->user ? get(s->user, "domain") : NULL; p = doms; a->domain = sdup(ud ? ud : item(&p, b, sizeof b) ? b : NULL);
+  say(3, "%s: authentication required, type %d", s->host, a->type); emit(s, E_AUTH_REQUIRED, a, a);
+}
+static void advance(Server *s) { s->sub = 0; s->step = s->reauth ? s->nsteps : s->step + 1; require(s); }
+static void fail(Server *s, const char *msg) { set(&s->err, msg); emit_msg(s, E_AUTH_FAILED, strdup(msg)); require(s); }
+static Ent *make_ent(Server *s, Sec *u, Sec *it, int desktop) {
+  Ent *e = mk(sizeof *e, T_ENT, NULL); e->srv = s; e->user = u; e->item = it; e->id = it->name; e->desktop = desktop; e->fav = inlist(get(u, "favorites"), it->name);
+  const char *p = get(it, "protocols"); char b[32]; if (!p) p = "blast";
+  while (item(&p, b, sizeof b) && e->nprotos < 3) { int v = same(b, "pcoip") ? 1 : same(b, "blast") ? 2 : same(b, "rdp") ? 4 : 0; if (v) e->protos[e->nprotos++] = v; }
+  e->layout = num(it, "layout", 0); e->next = s->ents; s->ents = e; return e;
+}
+static void login_done(Server *s) {
+  if (s->reauth) { s->reauth = s->locked = 0; s->state = S_LOGGED_IN; emit(s, E_UNLOCKED, NULL, NULL); return; }
+  s->state = S_LOGGED_IN; int have = 0;
+  for (Ent *e = s->ents; e; e = e->next) have |= e->user == s->user;
+  const char *l = s->user ? get(s->user, "entitlements") : NULL; char b[256]; Sec *it;
+  while (!have && item(&l, b, sizeof b)) { if ((it = find("desktop", b))) make_ent(s, s->user, it, 1); else if ((it = find("app", b))) make_ent(s, s->user, it, 0); }
+  say(3, "%s: logged in as %s", s->host, s->user ? s->user->name : "(nobody)");
+  emit(s, E_LOGGED_IN, NULL, NULL); emit(s, E_LOADED, NULL, NULL);
+}
+static bool at_step(Server *s, const char *st, int sub) { if (strcmp(cur_step(s), st) || s->sub != sub) return false; emit(s, E_AUTHENTICATING, NULL, NULL); return true; }
+bool HzServer_SubmitWindowsPassword(void *p, const char *user, const char *pwd, const char *domain) {
+  Server *s = is(p, T_SERVER); bool ok = false; LOCK;
+  if (s && at_step(s, "password", 0)) { ok = true; set(&s->tried, user); Sec *u = user_for(s->host, user, "password"); const char *d = get(u, "domain");
+    if (!u || (s->user && u != s->user) || strcmp(get(u, "password"), pwd ? pwd : "") || (domain && *domain && d && *d && !same(d, domain))) fail(s, "Unknown user name or bad password.");
+    else { s->user = u; if (flag(u, "expired", 0)) { s->sub = A_PASSWORD_EXPIRED; set(&s->err, "Your password has expired and must be changed."); require(s); } else advance(s); } }
+  UNLOCK; return ok;
+}
+bool HzServer_SubmitKioskWindowsPassword(void *p, const char *a, const char *pwd, const char *d) { return HzServer_SubmitWindowsPassword(p, a, pwd, d); }
+bool HzServer_SubmitWindowsPasswordChange(void *p, const char *user, const char *old, const char *nw, const char *confirm) {
+  Server *s = is(p, T_SERVER); bool ok = false; LOCK;
+  if (s && at_step(s, "password", A_PASSWORD_EXPIRED)) { ok = true; (void)user;
+    if (strcmp(get(s->user, "password"), old ? old : "")) fail(s, "The old password is incorrect.");
+    else if (!nw || !*nw || strcmp(nw, confirm ? confirm : "")) fail(s, "The new passwords do not match or are empty.");
+    else if (!strcmp(nw, old)) fail(s, "The new password must differ from the old one.");
+    else { put(s->user, "password", nw); put(s->user, "expired", "no"); say(3, "%s: password of %s changed", s->host, s->user->name); advance(s); } }
+  UNLOCK; return ok;
+}
+bool HzServer_SubmitSecurIdPasscode(void *p, const char *user, const char *code) {
+  Server *s = is(p, T_SERVER); bool ok = false; LOCK;
+  if (s && at_step(s, "securid", 0)) { ok = true; set(&s->tried, user); Sec *u = user_for(s->host, user, "passcode");
+    if (!u || (s->user && u != s->user) || strcmp(get(u, "passcode"), code ? code : "")) fail(s, "Access denied.");
+    else { s->user = u; const char *nt = get(u, "next_tokencode"); if (nt && *nt) { s->sub = A_SECURID_NEXT_TOKENCODE; require(s); } else advance(s); } }
+  UNLOCK; return ok;
+}
+bool HzServer_SubmitSecurIdNextTokencode(void *p, const char *code) {
+  Server *s = is(p, T_SERVER); bool ok = false; LOCK;
+  if (s && at_step(s, "securid", A_SECURID_NEXT_TOKENCODE)) { ok = true;
+    if (strcmp(get(s->user, "next_tokencode"), code ? code : "")) { s->sub = 0; s->user = NULL; fail(s, "Access denied."); } else advance(s); }
+  UNLOCK; return ok;
+}
+bool HzServer_SubmitAnonymousLogin(void *p, const char *account) {
+  Server *s = is(p, T_SERVER); bool ok = false; LOCK;
+  if (s && at_step(s, "anonymous", 0)) { ok = true; Sec *u = user_for(s->host, account, NULL);
+    if (!u || !flag(u, "anonymous", 0)) fail(s, "The anonymous account is not available."); else { s->user = u; s->anon = 1; advance(s); } }
+  UNLOCK; return ok;
+}
+static bool card_auth(void *p, void *cert, const char *pin, int check_pin) {
+  Server *s = is(p, T_SERVER); Cert *c = is(cert, T_CERT); bool ok = false; LOCK;
+  if (s && at_step(s, "smartcard", 0)) { ok = true;
+    if (!c || !c->user || !serves(c->user, s->host) || (s->user && c->user != s->user)) fail(s, "The certificate is not accepted.");
+    else if (check_pin && strcmp(get(c->user, "pin") ? get(c->user, "pin") : "", pin ? pin : "")) fail(s, "The PIN is incorrect.");
+    else { s->user = c->user; advance(s); } }
+  UNLOCK; return ok;
+}
+bool HzServer_SubmitSmartCardAuth(void *p, void *cert, const char *pin, const char *hint) { (void)hint; return card_auth(p, cert, pin, 1); }
+bool HzServer_SubmitCertificateAuth(void *p, void *cert) { return card_auth(p, cert, NULL, 0); }
+static bool oauth(void *p, const char *key, const char *value) {
+  Server *s = is(p, T_SERVER); bool ok = false; LOCK;
+  if (s && at_step(s, "oauth", 0)) { ok = true; Sec *found = NULL;
+    for (int i = 0; i < nsecs && value && *value; i++) if (same(secs[i].kind, "user") && serves(&secs[i], s->host) && get(&secs[i], key) && !strcmp(get(&secs[i], key), value)) found = &secs[i];
+    if (!found || (s->user && found != s->user)) fail(s, "The authorization was not accepted."); else { s->user = found; advance(s); } }
+  UNLOCK; return ok;
+}
+bool HzServer_SubmitOAuthCode(void *p, const char *code, const char *tenant, const char *redirect) { (void)tenant; (void)redirect; return oauth(p, "oauth_code", code); }
+bool HzServer_SubmitOAuthRefreshToken(void *p, const char *token, const char *tenant) { (void)tenant; return oauth(p, "oauth_token", token); }
+bool HzServer_ContinueAuthentication(void *p) {
+  Server *s = is(p, T_SERVER); bool ok = false; LOCK; if (s && !strcmp(cur_step(s), "disclaimer")) { ok = true; advance(s); } UNLOCK; return ok;
+}
+void HzServer_AuthenticationCanceled(void *p) { Server *s = is(p, T_SERVER); LOCK; if (s && s->state == S_AUTH) { s->step = s->sub = 0; s->user = NULL; } UNLOCK; }
+
+// ---- servers: connection and certificates ----
+static void server_dtor(Obj *o) {
+  Server *s = (Server *)o; for (int i = 0; i <= E_LAST; i++) for (int j = 0; j < 4; j++) unref(s->kept[i][j]);
+  for (Ent *e = s->ents, *n; e; e = n) { n = e->next; unref(e); } for (Session *x = s->sessions, *n; x; x = n) { n = x->next; unref(x); }
+  for (int i = 0; i < s->nprefs; i++) { free(s->prefs[i].k); free(s->prefs[i].v); }
+  free(s->prefs); free(s->url); free(s->host); free(s->guid); free(s->ws1); free(s->err); free(s->tried); free(s->autoconnect); unref(s->cert); unref(s->cards); unref(s->wait);
+}
+void *HzServer_Create(const char *url) {
+  LOCK; load(); Server *s = mk(sizeof *s, T_SERVER, server_dtor); s->url = sdup(url ? url : "");
+  const char *h = strstr(s->url, "://"); h = h ? h + 3 : s->url; s->host = strndup(h, strcspn(h, ":/?#"));
+  s->sec = find("server", s->host); s->cert = cert_from(get(s->sec, "certificate_der"), NULL); s->cards = certs();
+  unsigned char r[16]; FILE *f = fopen("/dev/urandom", "r"); if (!f || fread(r, 1, 16, f) != 16) for (int i = 0; i < 16; i++) r[i] = (unsigned char)rand(); if (f) fclose(f);
+  s->guid = fmt("%02x%02x%02x%02x-%02x%02x-%02x%02x-%02x%02x-%02x%02x%02x%02x%02x%02x", r[0], r[1], r[2], r[3], r[4], r[5], r[6], r[7], r[8], r[9], r[10], r[11], r[12], r[13], r[14], r[15]);
+  const char *l = get(s->sec, "auth"); char b[16]; while (s->sec && s->nsteps < 8 && item(&l, b, sizeof b)) strcpy(s->steps[s->nsteps++], b);
+  for (int i = 0; i < nsecs; i++) if (same(secs[i].kind, "user") && serves(&secs[i], s->host)) { Cert *c = cert_from(get(&secs[i], "smartcard_der"), &secs[i]); certs_add(s->cards, c); unref(c); }
+  UNLOCK; say(3, "Server %s created (%s)", s->host, s->sec ? "known" : "unknown"); return s;
+}
+void HzServer_Free(void *p) { unref(is(p, T_SERVER)); }
+void *HzServer_AddEventHandler(void *p, HzEventCb cb, void *ud) { return add_handler(is(p, T_SERVER), cb, ud); }
+static void connected(Server *s) { s->state = S_AUTH; s->step = s->sub = 0; s->user = NULL; emit(s, E_CONNECTED, NULL, NULL); require(s); }
+static void conn_dtor(Obj *o) { unref(((Conn *)o)->srv); }
+static void certerr_dtor(Obj *o) { CertErr *c = (CertErr *)o; unref(c->conn); unref(c->cert); free(c->url); free(c->msg); }
+bool HzServer_Connect(void *p) {
+  Server *s = is(p, T_SERVER); if (!s) return false; LOCK;
+  if (s->state != S_IDLE) { UNLOCK; return false; }
+  s->state = S_CONNECTING; emit(s, E_CONNECTING, NULL, NULL);
+  const char *c = get(s->sec, "certificate"); int valid = !c || same(c, "valid"), selfsigned = same(c, "self-signed");
+  say(3, "%s: connecting, certificate %s, client certificate mode %d", s->host, c ? c : "valid", cert_mode);
+  if (!s->sec) { s->state = S_IDLE; emit_msg(s, E_CONNECTION_FAILED, fmt("Couldn't connect to the server %s: the host is unknown.", s->host)); }
+  else if (valid || cert_mode == 3) connected(s);
+  else if (cert_mode == 1) { s->state = S_IDLE; emit_msg(s, E_CONNECTION_FAILED, fmt("The certificate of %s is not trusted.", s->host)); }
+  else {
+    Conn *cn = mk(sizeof *cn, T_CONN, conn_dtor); cn->srv = ref(s); unref(s->wait); s->wait = ref(cn);
+    CertErr *e = mk(sizeof *e, T_CERTERR, certerr_dtor); e->conn = cn; e->url = sdup(s->url); e->code = selfsigned ? 1 : 0; e->cert = ref(s->cert);
+    e->msg = selfsigned ? fmt("The certificate of %s is self-signed.", s->host) : fmt("The certificate of %s is invalid.", s->host);
+    emit(s, E_CERTIFICATE_ERROR, e, e);
+  }
+  UNLOCK; return true;
+}
+bool HzConnection_Proceed(void *p) {
+  Conn *c = is(p, T_CONN); bool ok = false; LOCK; Server *s = c ? c->srv : NULL;
+  if (s && s->wait == c && s->state == S_CONNECTING) { unref(s->wait); s->wait = NULL;
+    if (same(get(s->sec, "certificate"), "self-signed")) { ok = true; connected(s); }
+    else { s->state = S_IDLE; emit_msg(s, E_CONNECTION_FAILED, fmt("The certificate of %s is invalid; the connection can't go on.", s->host)); } }
+  UNLOCK; return ok;
+}
+void *HzConnection_Clone(void *p) { return ref(is(p, T_CONN)); }
+void HzConnection_Free(void *p) { unref(is(p, T_CONN)); }
+void *HzCertificateError_Clone(void *p) { return ref(is(p, T_CERTERR)); }
+void HzCertificateError_Free(void *p) { unref(is(p, T_CERTERR)); }
+int32_t HzCertificateError_GetErrorCode(void *p) { CertErr *e = is(p, T_CERTERR); return e ? e->code : 0; }
+const char *HzCertificateError_GetErrorMessage(void *p) { CertErr *e = is(p, T_CERTERR); return e ? e->msg : NULL; }
+const char *HzCertificateError_GetUrl(void *p) { CertErr *e = is(p, T_CERTERR); return e ? e->url : NULL; }
+void *HzCertificateError_GetConnection(void *p) { CertErr *e = is(p, T_CERTERR); return e ? e->conn : NULL; }
+void *HzCertificateError_GetCertificates(void *p) { CertErr *e = is(p, T_CERTERR); Certs *l = certs(); if (e) certs_add(l, e->cert); return l; }
+int32_t HzServer_GetCertificateState(void *p) { Server *s = is(p, T_SERVER); const char *c = s ? get(s->sec, "certificate") : "x"; return !c || same(c, "valid") ? 3 : 1; }
+void *HzServer_GetCertificates(void *p) { Server *s = is(p, T_SERVER); Certs *l = certs(); if (s) certs_add(l, s->cert); return l; }
+
+static void end_session(Session *x, int stays, const char *why);
+bool HzServer_Disconnect(void *p, int32_t fullyLogout) {
+  Server *s = is(p, T_SERVER); if (!s) return false; LOCK; int was = s->state;
+  if (was == S_LOGGED_IN) emit(s, E_LOGGING_OUT, NULL, NULL);
+  while (s->sessions) end_session(s->sessions, s->sessions->state == 1 || s->sessions->ent->sessid != NULL, "The client signed out of the server.");
+  unref(s->wait); s->wait = NULL; s->state = S_IDLE; s->step = s->sub = s->locked = s->reauth = s->anon = s->pending = 0; s->user = NULL; set(&s->err, NULL); set(&s->tried, NULL);
+  if (was != S_IDLE) emit(s, E_LOGGED_OUT, NULL, NULL);
+  UNLOCK; say(3, "%s: disconnected%s", s->host, fullyLogout ? " and logged out" : ""); return true;
+}
+void HzServer_LockSSO(void *p) { Server *s = is(p, T_SERVER); LOCK; if (s && s->state == S_LOGGED_IN && !s->locked) { s->locked = 1; emit(s, E_LOCKED, NULL, NULL); } UNLOCK; }
+bool HzServer_UnlockSSO(void *p) {
+  Server *s = is(p, T_SERVER); bool ok = false; LOCK;
+  if (s && s->state == S_LOGGED_IN && s->locked) { ok = true; s->reauth = 1; s->state = S_AUTH; s->sub = 0;
+    for (s->step = 0; s->step < s->nsteps - 1 && !strcmp(s->steps[s->step], "disclaimer"); s->step++) {}
+    require(s); }
+  UNLOCK; return ok;
+}
+
+// ---- servers: state kept and returned ----
+const char *HzServer_GetUrl(void *p) { Server *s = is(p, T_SERVER); return s ? s->url : NULL; }
+const char *HzServer_GetEffectiveUrl(void *p) { Server *s = is(p, T_SERVER); return s ? s->url : NULL; }
+const char *HzServer_GetGuid(void *p) { Server *s = is(p, T_SERVER); return s ? s->guid : NULL; }
+void HzServer_SetGuid(void *p, const char *g) { Server *s = is(p, T_SERVER); LOCK; if (s && g && *g) set(&s->guid, g); UNLOCK; }
+bool HzServer_IsLoggedIn(void *p) { Server *s = is(p, T_SERVER); return s && s->state == S_LOGGED_IN; }
+bool HzServer_IsAnonymousAuthenticated(void *p) { Server *s = is(p, T_SERVER); return s && s->state == S_LOGGED_IN && s->anon; }
+const char *HzServer_GetSignedInUserName(void *p) { Server *s = is(p, T_SERVER); return s && s->state == S_LOGGED_IN && s->user ? s->user->name : NULL; }
+const char *HzServer_GetSignedInUser(void *p) {
+  static __thread char b[512]; Server *s = is(p, T_SERVER); if (!s || s->state != S_LOGGED_IN || !s->user) return NULL; const char *d = get(s->user, "domain");
+  snprintf(b, sizeof b, "%s%s%s", d && *d ? d : "", d && *d ? "\\" : "", s->user->name); return b;
+}
+bool HzServer_IsHideServerInfo(void *p) { Server *s = is(p, T_SERVER); return s && flag(s->sec, "hide_server_info", 0); }
+#define PAIR(T, SET, GET, F) void HzServer_##SET(void *p, T v) { Server *s = is(p, T_SERVER); if (s) s->F = v; } bool HzServer_##GET(void *p) { Server *s = is(p, T_SERVER); return s && s->F; }
+PAIR(int32_t, SetAnonymousLoginEnabled, GetAnonymousLoginEnabled, anon_enabled)
+PAIR(int32_t, SetLogInAsCurrentUserEnabled, IsLogInAsCurrentUserEnabled, as_current_user)
+PAIR(int32_t, SetEnableSmartCardSSO, GetEnableSmartCardSSO, card_sso)
+PAIR(int32_t, SetListSmartCardCertsOnly, GetListSmartCardCertsOnly, cards_only)
+PAIR(int32_t, SetTrueSSOUnlockEnabled, GetTrueSSOUnlockEnabled, true_sso)
+PAIR(int32_t, SetIsDeleteServer, GetIsDeleteServer, deleted)
+void HzServer_SetWorkspaceOneHostname(void *p, const char *h) { Server *s = is(p, T_SERVER); LOCK; if (s) set(&s->ws1, h); UNLOCK; }
+const char *HzServer_GetWorkspaceOneHostname(void *p) { Server *s = is(p, T_SERVER); return s ? s->ws1 : NULL; }
+void HzServer_SetUserPreference(void *p, const char *k, const char *v) {
+  Server *s = is(p, T_SERVER); if (!s || !k) return; LOCK; int i = 0; while (i < s->nprefs && strcmp(s->prefs[i].k, k)) i++;
+  if (i == s->nprefs) { s->prefs = realloc(s->prefs, (i + 1) * sizeof(Kv)); s->prefs[s->nprefs++] = (Kv){ strdup(k), NULL }; } set(&s->prefs[i].v, v); UNLOCK;
+}
+const char *HzServer_GetUserPreference(void *p, const char *k) {
+  Server *s = is(p, T_SERVER); const char *v = NULL; LOCK; for (int i = 0; s && k && i < s->nprefs; i++) if (!strcmp(s->prefs[i].k, k)) v = s->prefs[i].v; UNLOCK; return v;
+}
+bool HzServer_IsAutoConnectTo(void *p, const char *id) { Server *s = is(p, T_SERVER); LOCK; bool r = s && inlist(s->autoconnect, id); UNLOCK; return r; }
+void HzServer_SetAutoConnectTo(void *p, const char *id, int32_t on) {
+  Server *s = is(p, T_SERVER); if (!s || !id) return; LOCK; char *n = NULL, b[256]; const char *l = s->autoconnect;
+  while (item(&l, b, sizeof b)) if (!same(b, id)) { char *t = n ? fmt("%s,%s", n, b) : sdup(b); free(n); n = t; }
+  if (on) { char *t = n ? fmt("%s,%s", n, id) : sdup(id); free(n); n = t; } free(s->autoconnect); s->autoconnect = n; UNLOCK;
+}
+
+// ---- entitlements ----
+static Ent *lookup(Server *s, const char *idOrName, const char *pattern) {
+  for (Ent *e = s->ents; e; e = e->next) if (e->user == s->user && s->state == S_LOGGED_IN &&
+      ((idOrName && (same(e->id, idOrName) || same(ent_name(e), idOrName))) || (pattern && *pattern && !fnmatch(pattern, ent_name(e), FNM_CASEFOLD)))) return e;
+  return NULL;
+}
+void *HzServer_CreateEntitlements(void *p) {
+  Server *s = is(p, T_SERVER); void *l = NULL; LOCK;
+  for (Ent *e = s ? s->ents : NULL; e; e = e->next) if (s->state == S_LOGGED_IN && e->user == s->user) l = HzList_Append(l, ref(e));
+  UNLOCK; return l;
+}
+void *HzServer_LookupEntitlement(void *p, const char *id) { Server *s = is(p, T_SERVER); LOCK; Ent *e = s ? ref(lookup(s, id, NULL)) : NULL; UNLOCK; return e; }
+void *HzServer_LookupEntitlementwithPattern(void *p, const char *id, const char *pat) { Server *s = is(p, T_SERVER); LOCK; Ent *e = s ? ref(lookup(s, id, pat)) : NULL; UNLOCK; return e; }
+void HzServer_RefreshLaunchItemList(void *p) { Server *s = is(p, T_SERVER); LOCK; if (s && s->state == S_LOGGED_IN) emit(s, E_LOADED, NULL, NULL); UNLOCK; }
+void HzServer_DownloadAllIcons(void *p) { Server *s = is(p, T_SERVER); LOCK; if (s && s->state == S_LOGGED_IN) emit(s, E_ALL_ICONS_READY, NULL, NULL); UNLOCK; }
+void *HzServer_GetFavoriteList(void *p) {
+  Server *s = is(p, T_SERVER); StrList *l = HzStringList_Create(); LOCK;
+  for (Ent *e = s ? s->ents : NULL; e; e = e->next) if (e->user == s->user && e->fav) HzStringList_Append(l, e->id); UNLOCK; return l;
+}
+void *HzServer_SetFavoriteList(void *p, void *list) {
+  Server *s = is(p, T_SERVER); StrList *l = list; LOCK;
+  for (Ent *e = s ? s->ents : NULL; e; e = e->next) if (e->user == s->user) { e->fav = 0; for (int i = 0; l && i < l->n; i++) e->fav |= same(l->v[i], e->id); }
+  UNLOCK; return NULL;
+}
+#define ENT(ret, name, dflt, expr) ret HzEntitlement_##name(void *p) { Ent *e = is(p, T_ENT); if (!e) return dflt; LOCK; ret r = (expr); UNLOCK; return r; }
+#define ENTSET(T, name, field) void HzEntitlement_##name(void *p, T v) { Ent *e = is(p, T_ENT); if (e) { LOCK; e->field = v; UNLOCK; } }
+void *HzEntitlement_Clone(void *p) { return ref(is(p, T_ENT)); }
+void HzEntitlement_Free(void *p) { unref(is(p, T_ENT)); }
+void HzEntitlement_FreeList(void *l) { free_list(l); }
+ENT(const char *, GetId, NULL, e->id)
+ENT(const char *, GetName, NULL, ent_name(e))
+ENT(const char *, GetOriginId, NULL, e->id)
+ENT(const char *, GetSessionId, NULL, e->sessid)
+ENT(int32_t, GetConnectionState, 0, e->cstate)
+ENT(bool, CanLogoff, false, flag(e->item, "can_logoff", 1))
+ENT(bool, CanReset, false, flag(e->item, "can_reset", 0))
+ENT(bool, CanRestart, false, flag(e->item, "can_restart", 0) && e->desktop)
+ENT(bool, CanPreLaunch, false, flag(e->item, "prelaunch", 0))
+ENT(bool, IsDesktop, false, e->desktop)
+ENT(bool, IsApplication, false, !e->desktop)
+ENT(bool, IsCollaboration, false, flag(e->item, "collaboration", 0))
+ENT(bool, HasRemotableAssests, false, flag(e->item, "remotable_assets", 0))
+ENT(bool, IsFavorite, false, e->fav)
+ENT(bool, IsMultiLaunchMode, false, e->multi)
+ENT(int32_t, GetAppMultiSessionMode, 0, num(e->item, "multi_session_mode", 0))
+ENT(int32_t, GetDefaultProtocol, 0, e->nprotos ? e->protos[0] : 0)
+ENT(int32_t, GetPreferreddProtocol, 0, e->pref_proto ? e->pref_proto : e->nprotos ? e->protos[0] : 0)
+ENT(int32_t, GetDesktopLayout, 0, e->layout)
+ENT(int32_t, GetPreferredDesktopLayout, 0, e->layout)
+ENT(int32_t, GetRemoteSystemDPI, 0, e->dpi)
+ENT(int32_t, GetPreferredRemoteSystemDPI, 0, e->pref_dpi)
+ENT(HzSize, GetViewSize, (HzSize){ 0 }, e->view)
+ENT(HzSize, GetRemoteResolution, (HzSize){ 0 }, e->res)
+ENT(HzSize, GetPreferredRemoteResolution, (HzSize){ 0 }, e->pref_res)
+ENT(bool, GetAutoConnectUsbOnStartup, false, e->usb_start)
+ENT(bool, GetAutoConnectUsbOnInsert, false, e->usb_insert)
+ENTSET(int32_t, SetPreferredProtocol, pref_proto)
+ENTSET(int32_t, SetDesktopLayout, layout)
+ENTSET(int32_t, SetRemoteSystemDPI, dpi)
+ENTSET(int32_t, SetPreferredRemoteSystemDPI, pref_dpi)
+ENTSET(HzSize, SetViewSize, view)
+ENTSET(HzSize, SetRemoteResolution, res)
+ENTSET(HzSize, SetPreferredRemoteResolution, pref_res)
+ENTSET(int32_t, SetMultiLaunchMode, multi)
+ENTSET(int32_t, SetAutoConnectUsbOnStartup, usb_start)
+ENTSET(int32_t, SetAutoConnectUsbOnInsert, usb_insert)
+ENTSET(int32_t, SetFavorite, fav)
+int32_t HzEntitlement_GetSupportedProtocols(void *p, void *buf, int32_t size) {
+  Ent *e = is(p, T_ENT); int n = 0; for (; e && buf && n < e->nprotos && n < size; n++) ((int32_t *)buf)[n] = e->protos[n]; return n;
+}
+void HzEntitlement_SetAppCommandLine(void *p, const char *c) { Ent *e = is(p, T_ENT); LOCK; if (e) set(&e->cmdline, c); UNLOCK; }
+void HzEntitlement_SetLaunchContext(void *p, const char *c) { Ent *e = is(p, T_ENT); LOCK; if (e) set(&e->launch_ctx, c); UNLOCK; }
+void HzEntitlement_AddRedirectUrl(void *p, const char *u) { Ent *e = is(p, T_ENT); LOCK; if (e) HzStringList_Append(&e->urls, u); UNLOCK; }
+void HzEntitlement_ClearRedirectUrls(void *p) { Ent *e = is(p, T_ENT); LOCK; if (e) { for (int i = 0; i < e->urls.n; i++) free(e->urls.v[i]); e->urls.n = 0; } UNLOCK; }
+void *HzEntitlement_GetRedirectUrls(void *p) { Ent *e = is(p, T_ENT); StrList *l = HzStringList_Create(); LOCK; for (int i = 0; e && i < e->urls.n; i++) HzStringList_Append(l, e->urls.v[i]); UNLOCK; return l; }
+
+// ---- launch and sessions ----
+static void session_dtor(Obj *o) { Session *x = (Session *)o; unref(x->ent); free(x->id); }
+static Session *launch(Server *s, Ent *e, int prelaunch) {
+  emit(s, E_LAUNCHING, ref(e), e);
+  const char *err = get(e->item, "launch_error");
+  if (err && *err) { emit_msg(s, prelaunch ? E_PRELAUNCH_FAILED : E_LAUNCH_FAILED, fmt("%s: %s", ent_name(e), err)); return NULL; }
+  Session *x = e->sess;
+  if (!x) {
+    x = mk(sizeof *x, T_SESSION, session_dtor); x->srv = s; x->ent = ref(e); x->id = e->sessid ? sdup(e->sessid) : fmt("%s-%d", e->id, ++s->nsess);
+    x->next = s->sessions; s->sessions = x; e->sess = x; x->prelaunch = prelaunch;
+    x->proto = e->nprotos ? e->protos[0] : 2; for (int i = 0; i < e->nprotos; i++) if (e->protos[i] == e->pref_proto) x->proto = e->pref_proto;
+  }
+  s->pending = 1; say(3, "%s: session %s of %s ready to connect", s->host, x->id, e->id);
+  emit(s, E_SESSION_READY, ref(x), x); return x;
+}
+static bool start(void *p, void *ent, int prelaunch) {
+  Server *s = is(p, T_SERVER); Ent *e = is(ent, T_ENT); bool ok = false; LOCK;
+  if (s && e && e->srv == s && s->state == S_LOGGED_IN && !s->locked && e->user == s->user) {
+    if (prelaunch && !flag(e->item, "prelaunch", 0)) emit_msg(s, E_PRELAUNCH_FAILED, fmt("%s can't be pre-launched.", ent_name(e)));
+    else ok = launch(s, e, prelaunch) != NULL; }
+  UNLOCK; return ok;
+}
+bool HzServer_Launch(void *p, void *e) { return start(p, e, 0); }
+bool HzServer_PreLaunch(void *p, void *e) { return start(p, e, 1); }
+bool HzServer_HasPendingLaunch(void *p) { Server *s = is(p, T_SERVER); return s && s->pending; }
+void HzServer_CancelLaunchItemConnect(void *p) {
+  Server *s = is(p, T_SERVER); if (!s) return; LOCK; s->pending = 0;
+  for (Session *x = s->sessions, *n; x; x = n) { n = x->next; if (x->state == 0) end_session(x, x->ent->sessid != NULL, "The launch was cancelled."); } UNLOCK;
+}
+// Ends a session: it stays on the broker (disconnected, can be reconnected) or is gone (logged off, reset, restarted).
+static void end_session(Session *x, int stays, const char *why) {
+  Server *s = x->srv; Ent *e = x->ent;
+  if (x->state == 1) { Blob *b = blob(why, strlen(why)); post(s, x, E_SESSION_DISCONNECTED, b, b->d); }  // args: the UTF-8 reason, read during the callback
+  if (x->state != 2) { x->state = 2; emit(s, E_SESSION_ENDED, ref(x), x); }
+  for (Session **q = &s->sessions; *q; q = &(*q)->next) if (*q == x) { *q = x->next; unref(x); break; }
+  if (e->sess == x) e->sess = NULL;
+  if (stays) { e->cstate = 1; if (!e->sessid) e->sessid = sdup(x->id); } else { e->cstate = 0; set(&e->sessid, NULL); }
+  if (!s->sessions) s->pending = 0;
+}
+void *HzSession_Clone(void *p) { return ref(is(p, T_SESSION)); }
+void HzSession_Free(void *p) { unref(is(p, T_SESSION)); }
+void HzSession_FreeList(void *l) { free_list(l); }
+void *HzSession_AddEventHandler(void *p, HzEventCb cb, void *ud) { return add_handler(is(p, T_SESSION), cb, ud); }
+static Session *sess_of(void *p) { Ctx *c = is(p, T_CTX); return c ? c->sess : is(p, T_SESSION); }
+#define SESS(ret, name, dflt, expr) ret HzSession_##name(void *p) { Session *x = sess_of(p); if (!x) return dflt; LOCK; ret r = (expr); UNLOCK; return r; }
+SESS(int32_t, GetProtocol, 0, x->proto)
+SESS(const char *, GetId, NULL, x->id)
+SESS(const char *, GetName, NULL, ent_name(x->ent))
+SESS(const char *, GetOriginId, NULL, x->ent->id)
+SESS(int32_t, GetLogoffAfterDisconnectMins, 0, num(x->ent->item, "logoff_after_disconnect_mins", 0))
+SESS(bool, IsForeverSession, false, flag(x->ent->item, "forever_session", 0))
+SESS(bool, IsMultiLaunchMode, false, x->ent->multi)
+SESS(bool, CanReset, false, flag(x->ent->item, "can_reset", 0))
+SESS(bool, CanRestart, false, flag(x->ent->item, "can_restart", 0) && x->ent->desktop)
+SESS(bool, IsDesktop, false, x->ent->desktop)
+SESS(bool, IsApplication, false, !x->ent->desktop)
+SESS(bool, IsCollaboration, false, flag(x->ent->item, "collaboration", 0))
+SESS(bool, IsActivated, false, x->activated)
+SESS(bool, InPrelaunchMode, false, x->prelaunch)
+SESS(int32_t, GetDisconnectedReason, 0, x->reason)
+void HzSession_SetActivated(void *p, int32_t v) { Session *x = sess_of(p); if (x) x->activated = v; }
+bool HzSession_Connect(void *p, void *ctx, int32_t w, int32_t h) {
+  Session *x = is(p, T_SESSION); bool ok = false; (void)ctx; LOCK;
+  if (x && x->state == 0 && x->srv->state == S_LOGGED_IN) { Server *s = x->srv; ok = true; x->state = 1; x->width = w; x->height = h; x->prelaunch = 0; s->pending = 0;
+    x->ent->cstate = 2; set(&x->ent->sessid, x->id);
+    post(s, x, E_SESSION_CONNECTING, NULL, NULL); post(s, x, E_SESSION_LOADING, NULL, NULL); post(s, x, E_SESSION_CONNECTED, NULL, NULL);
+    emit(s, E_SESSION_CONNECTED, NULL, NULL); emit(s, E_LAUNCH_DONE, NULL, NULL); say(3, "%s: session %s connected at %dx%d", s->host, x->id, w, h); }
+  UNLOCK; return ok;
+}
+void HzSession_Disconnect(void *p) { Session *x = sess_of(p); LOCK; if (x && x->state != 2) end_session(x, x->state == 1 || x->ent->sessid != NULL, "The session was disconnected."); UNLOCK; }
+// Log off, reset and restart end the session for good when the data allows it; a refusal comes back as Error_Warning (60).
+static bool end_for_good(Server *s, Ent *e, const char *what, const char *key, int dflt) {
+  if (!flag(e->item, key, dflt) || (!strcmp(key, "can_restart") && !e->desktop)) { emit_msg(s, E_ERROR_WARNING, fmt("%s of %s is not allowed.", what, ent_name(e))); return false; }
+  if (e->sess) { char *why = fmt("The session ended: %s.", what); end_session(e->sess, 0, why); free(why); } else { e->cstate = 0; set(&e->sessid, NULL); }
+  say(3, "%s: %s of %s", s->host, what, e->id); emit(s, E_LOADED, NULL, NULL); return true;
+}
+static void sess_op(void *p, const char *what, const char *key, int dflt) { Session *x = sess_of(p); LOCK; if (x && x->state != 2) end_for_good(x->srv, x->ent, what, key, dflt); UNLOCK; }
+void HzSession_Logoff(void *p) { sess_op(p, "Log off", "can_logoff", 1); }
+void HzSession_Reset(void *p) { sess_op(p, "Reset", "can_reset", 0); }
+void HzSession_Restart(void *p) { sess_op(p, "Restart", "can_restart", 0); }
+static bool srv_op(void *p, const char *id, const char *what, const char *key, int dflt, int need_session, int desktop) {
+  Server *s = is(p, T_SERVER); bool ok = false; LOCK; Ent *e = s ? lookup(s, id, NULL) : NULL;
+  if (e && (desktop < 0 || e->desktop == desktop) && (!need_session || e->sess || e->sessid)) ok = end_for_good(s, e, what, key, dflt);
+  UNLOCK; return ok;
+}
+bool HzServer_LogoffDesktop(void *p, const char *id) { return srv_op(p, id, "Log off", "can_logoff", 1, 1, -1); }
+bool HzServer_ResetDesktop(void *p, const char *id) { return srv_op(p, id, "Reset", "can_reset", 0, 0, 1); }
+bool HzServer_RestartDesktop(void *p, const char *id) { return srv_op(p, id, "Restart", "can_restart", 0, 0, 1); }
+bool HzServer_ResetAppSession(void *p, const char *id) { return srv_op(p, id, "Reset", "can_reset", 0, 1, 0); }
+bool HzServer_LogoffDesktopAndReconnect(void *p, const char *id) {
+  Server *s = is(p, T_SERVER); LOCK; bool ok = srv_op(p, id, "Log off", "can_logoff", 1, 1, -1); Ent *e = ok ? lookup(s, id, NULL) : NULL; if (e) launch(s, e, 0); UNLOCK; return ok;
+}
+
+// ---- remote context: no display; it answers from the session and its entitlement ----
+static void ctx_dtor(Obj *o) { unref(((Ctx *)o)->sess); }
+void *HzSession_CreateRemoteContext(void *p) { Session *x = is(p, T_SESSION); if (!x) return NULL; Ctx *c = mk(sizeof *c, T_CTX, ctx_dtor); c->sess = ref(x); return c; }
+void HzRemoteContext_Free(void *p) { unref(is(p, T_CTX)); }
+void *HzRemoteContext_AddEventHandler(void *p, HzEventCb cb, void *ud) { return add_handler(is(p, T_CTX), cb, ud); }
+HzSize HzRemoteContext_GetInitialViewSize(void *p) {
+  Session *x = sess_of(p); HzSize z = { 1024, 768 }; if (!x) return z; LOCK; Ent *e = x->ent;
+  if (x->width > 0) z = (HzSize){ x->width, x->height }; else if (e->view.width > 0) z = e->view; else if (e->res.width > 0) z = e->res; UNLOCK; return z;
+}
+int32_t HzRemoteContext_GetDesktopLayout(void *p) { Session *x = sess_of(p); return x ? x->ent->layout : 0; }
+void HzRemoteContext_SetDesktopLayout(void *p, int32_t v) { Session *x = sess_of(p); if (x) x->ent->layout = v; }
+bool HzRemoteContext_HasRemotableContent(void *p) { Session *x = sess_of(p); return x && x->state == 1 && flag(x->ent->item, "remotable_assets", 0); }
+
+// ---- authentication info ----
+#define AUTH(ret, name, dflt, expr) ret HzAuthInfo_##name(void *p) { Auth *a = is(p, T_AUTH); return a ? (expr) : dflt; }
+void *HzAuthInfo_Clone(void *p) { return ref(is(p, T_AUTH)); }
+void HzAuthInfo_Free(void *p) { unref(is(p, T_AUTH)); }
+AUTH(int32_t, GetAuthType, 0, a->type)
+AUTH(int32_t, Get2FAAuthType, -1, a->type2fa)
+AUTH(const char *, GetUsername, NULL, a->user)
+AUTH(const char *, GetDomain, NULL, a->domain)
+AUTH(const char *, GetErrorMessage, NULL, a->err)
+AUTH(const char *, GetDisclaimer, NULL, a->disclaimer)
+AUTH(const char *, GetAuthUrl, NULL, a->auth_url)
+AUTH(const char *, Get2FALabel, NULL, a->label2fa)
+AUTH(const char *, Get2FAUsernameLabel, NULL, a->ulabel)
+AUTH(const char *, Get2FAPasscodeLabel, NULL, a->plabel)
+AUTH(const char *, GetAnonymousDefaultAccount, NULL, a->anon_default)
+AUTH(bool, IsReauth, false, a->reauth)
+AUTH(bool, IsUserReadOnly, false, a->readonly)
+AUTH(bool, IsHideDomainList, false, a->hide)
+AUTH(void *, GetDomains, NULL, strlist(a->domains))         // a fresh list each time: the caller frees it
+AUTH(void *, GetAnonymousAccounts, NULL, strlist(a->anon))
+void *HzAuthInfo_GetSmartCardCerts(void *p) { Auth *a = is(p, T_AUTH); Certs *l = certs(); for (int i = 0; a && a->cards && i < a->cards->n; i++) certs_add(l, a->cards->v[i]); return l; }
+void HzServer_OnResumingFromWakeUpPrepareLaunchDone(void *p, const char *id) { Server *s = is(p, T_SERVER); if (s) say(3, "%s: prepared launch of %s after wake-up", s->host, id ? id : ""); }
