@@ -79,8 +79,13 @@ namespace Horizon.Client.ViewModels
             eventAggregator.GetEvent<EntitlementRequestEvent>().Publish(server);
         });
 
-        public DelegateCommand ToggleFavoriteCommand => toggleFavoriteCommand ??=
-            new DelegateCommand(() => IsFavorite = !IsFavorite, () => CanToggleFavorite);
+        public DelegateCommand ToggleFavoriteCommand => toggleFavoriteCommand ??= new DelegateCommand(() =>
+        {
+            if (CanToggleFavorite)
+            {
+                IsFavorite = !IsFavorite;
+            }
+        });
 
         /// <summary>
         /// Opens the server settings page of this item's kind, with the item picked.
