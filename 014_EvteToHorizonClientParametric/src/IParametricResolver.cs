@@ -1,4 +1,4 @@
-namespace EvteTo.Horizon.Client.Parametric
+namespace Horizon.Client.Parametrics
 {
     internal interface IParametricResolver
     {
@@ -6,6 +6,8 @@ namespace EvteTo.Horizon.Client.Parametric
         /// Fills the given result from the raw arguments instead of returning a new preference
         /// object.
         /// </summary>
-        void Resolve(string[] args, ParametricPreference result);
+        void Resolve(string[] args, ParametricPreference result) => throw new NotSupportedException();
+
+        Task<bool> ResolveAsync(ParametricRequest request);
     }
 }

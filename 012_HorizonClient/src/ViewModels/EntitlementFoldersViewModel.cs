@@ -171,7 +171,7 @@ namespace Horizon.Client.ViewModels
                 owner: windowManager.MainWindow,
                 onClose: null,
                 closeButtonTooltipText: null,
-                closeDialogToken: contentDialogCloseToken);
+                closeToken: contentDialogCloseToken);
         }
 
         [RelayCommand]

@@ -1,6 +1,6 @@
 namespace Horizon.Client.Models.Emitters;
 
-using Contracts;
+using Horizon.Client.Contracts;
 
 /// <summary>
 /// Installs shortcuts only when the server has them configured, letting policy override user

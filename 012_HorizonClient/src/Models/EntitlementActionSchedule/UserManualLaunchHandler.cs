@@ -2,7 +2,7 @@ namespace Horizon.Client.Models.EntitlementActionSchedule;
 
 using System.Collections.Concurrent;
 using Extensions;
-using Contracts;
+using Horizon.Client.Contracts;
 using Events;
 using Microsoft.Extensions.Logging;
 using Prism.Events;

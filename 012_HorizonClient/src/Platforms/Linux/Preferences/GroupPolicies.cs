@@ -302,9 +302,9 @@ public class GroupPolicies : IGroupPolicies
     /// Non-nullable uint, so an unset value reads as 0 rather than null. Consumers cannot tell
     /// "unset" from an explicit zero count.
     /// </summary>
-    public uint BENITTcpConnectCount { get; }
+    public uint? BENITTcpConnectCount { get; }
 
-    public uint BENITUdpSendCount { get; }
+    public uint? BENITUdpSendCount { get; }
 
     public string? TunnelProxyBypassList { get; }
 
@@ -338,7 +338,7 @@ public class GroupPolicies : IGroupPolicies
     /// Non-nullable, so this defaults to 0 ms. Any consumer using it as a latency cap gets zero
     /// unless it treats 0 as "no limit".
     /// </summary>
-    public uint MouseMoveMaxLatencyMsec { get; }
+    public uint? MouseMoveMaxLatencyMsec { get; }
 
     public bool? HideRestartDesktopInDesktopContextMenu { get; }
 
@@ -399,7 +399,7 @@ public class GroupPolicies : IGroupPolicies
     /// Like the other non-nullable uint settings, BlastCloseTimeoutMsec and
     /// ProxyFailoverPingTimeoutSec read as 0 when not configured.
     /// </summary>
-    public uint BlastCloseTimeoutMsec { get; }
+    public uint? BlastCloseTimeoutMsec { get; }
 
     public bool? BlockMultipleInstances { get; }
     /// <summary>
@@ -446,4 +446,15 @@ public class GroupPolicies : IGroupPolicies
     public bool? LocalIMESupport { get; } = false;
 
     public bool? SyncToggleKeysSupport { get; } = true;
+
+    public bool? AllowBlastDynamicPath { get; }
+    public string? AzureActiveDirectoryClientId { get; }
+    public string? AzureActiveDirectoryDeviceResourceUriPrefix { get; }
+    public bool? AzureActiveDirectoryLoginVADCEnabled { get; }
+    public bool? DontDisplayLastDomain { get; }
+    public bool? DontDisplayLastUserName { get; }
+    public bool? EnableCollaboration { get; }
+    public bool? EnableExternalDeployment { get; }
+    public bool? EnableMultiDeviceRTAVSelection { get; }
+    public bool? UrlRedirToConnectedAgent { get; }
 }

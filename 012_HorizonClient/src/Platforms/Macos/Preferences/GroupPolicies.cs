@@ -252,7 +252,7 @@ namespace Horizon.Client.Platforms.Macos.Preferences
 
         public string DecodeCapsProbingMode { get; }
 
-        public uint DecoderImageCacheSize { get; }
+        public uint? DecoderImageCacheSize { get; }
 
         public uint? UDPVersion { get; }
 
@@ -344,9 +344,9 @@ namespace Horizon.Client.Platforms.Macos.Preferences
 
         public string BENITServerConnectionMode { get; }
 
-        public uint BENITTcpConnectCount { get; }
+        public uint? BENITTcpConnectCount { get; }
 
-        public uint BENITUdpSendCount { get; }
+        public uint? BENITUdpSendCount { get; }
 
         public string TunnelProxyBypassList { get; }
 
@@ -378,7 +378,7 @@ namespace Horizon.Client.Platforms.Macos.Preferences
 
         public string VirtualChannelDLLs { get; }
 
-        public uint MouseMoveMaxLatencyMsec { get; }
+        public uint? MouseMoveMaxLatencyMsec { get; }
 
         public bool? HideRestartDesktopInDesktopContextMenu { get; }
 
@@ -437,7 +437,7 @@ namespace Horizon.Client.Platforms.Macos.Preferences
         public string[] DeniedMacAddressList =>
             UserDefaults.GetListString("DeniedMacAddressList")?.ToArray();
 
-        public uint BlastCloseTimeoutMsec { get; }
+        public uint? BlastCloseTimeoutMsec { get; }
 
         public bool? BlockMultipleInstances { get; }
 
@@ -482,5 +482,15 @@ namespace Horizon.Client.Platforms.Macos.Preferences
         public bool? EnableGreenboxSupport => UserDefaults.GetBool("enableGreenboxSupport");
 
         public bool? EnableMultiDeviceRTAVSelection => UserDefaults.GetBool("enableMultiDeviceRTAVSelection");
+
+        public bool? AllowBlastDynamicPath { get; }
+        public string? AzureActiveDirectoryClientId { get; }
+        public string? AzureActiveDirectoryDeviceResourceUriPrefix { get; }
+        public bool? AzureActiveDirectoryLoginVADCEnabled { get; }
+        public bool? DontDisplayLastDomain { get; }
+        public bool? DontDisplayLastUserName { get; }
+        public bool? EnableCollaboration { get; }
+        public bool? EnableExternalDeployment { get; }
+        public bool? UrlRedirToConnectedAgent { get; }
     }
 }

@@ -968,6 +968,10 @@ public class GroupPolicies : IGroupPolicies
     public bool? EnableNewServerSelectionWindow { get; }
     public bool? EnableEmailAddressLookup { get; }
     public bool? EnableGreenboxSupport { get; }
+    public bool? DisableClientDriveRedirection { get; }
+    public bool? DontDisplayLastDomain { get; }
+    public bool? EnableCollaboration { get; }
+    public bool? EnableMultiDeviceRTAVSelection { get; }
     #endregion
     public bool? DisableOOBE => (disableOOBE ??= new GroupPolicy(ClientRegistry, "DisableOOBE")).GetValue<bool>();
 

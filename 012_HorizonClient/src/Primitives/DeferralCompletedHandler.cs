@@ -1,0 +1,3 @@
+namespace Horizon.Client.Primitives;
+
+public delegate void DeferralCompletedHandler();

@@ -1,0 +1,5 @@
+namespace Horizon.Client.Remote.Services;
+
+public interface IRemoteWindowService
+{
+}

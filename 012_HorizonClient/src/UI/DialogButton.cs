@@ -1,0 +1,12 @@
+namespace Horizon.Client.UI
+{
+    /// <summary>
+    /// A button of a dialog.
+    /// </summary>
+    public enum DialogButton
+    {
+        None,
+        Primary,
+        Close
+    }
+}

@@ -1,0 +1,6 @@
+namespace Horizon.Client.UI
+{
+    public interface IRemoteControl
+    {
+    }
+}

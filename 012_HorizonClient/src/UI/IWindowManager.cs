@@ -1,0 +1,7 @@
+namespace Horizon.Client.UI
+{
+    public interface IWindowManager
+    {
+        IWindow? MainWindow { get; }
+    }
+}
