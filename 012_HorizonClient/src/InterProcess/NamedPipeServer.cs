@@ -10,7 +10,6 @@ namespace Horizon.Client.InterProcess
     using System.Threading.Tasks;
     using Contracts;
     using Extensions;
-    using Horizon.Client.Models.Commands;
     using Microsoft.Extensions.Logging;
 
     /// <summary>
