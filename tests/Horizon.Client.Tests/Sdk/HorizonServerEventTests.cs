@@ -1,4 +1,6 @@
+using System.Threading.Channels;
 using Horizon.Client.SDK;
+using Horizon.Client.SDK.Extensions;
 using Xunit;
 
 namespace Horizon.Client.Tests.Sdk;
@@ -43,7 +45,7 @@ public sealed class RunningClient : IDisposable
 
 public class HorizonServerEventTests(RunningClient client) : IClassFixture<RunningClient>
 {
-    private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
+    private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(5);
 
     [Fact]
     public async Task ConnectingToAKnownBrokerAsksForTheFirstAuthenticationStep()
@@ -71,5 +73,146 @@ public class HorizonServerEventTests(RunningClient client) : IClassFixture<Runni
         Assert.True(server.Connect());
 
         Assert.Contains("nowhere.example.test", await failed.Task.WaitAsync(Timeout));
+    }
+
+    [Fact]
+    public async Task AWrongPasswordIsAskedAgainAndTheRightOneSignsInWithTheUsersEntitlementsUntilSignOut()
+    {
+        using var server = HorizonFactory.CreateServer(new Uri("https://broker.example.test"));
+        var log = await ConnectToPasswordStepAsync(server);
+
+        Assert.True(server.SubmitWindowsPassword("alice", "wrong".ToSecureString(), "CORP"));
+        Assert.Equal(
+            ["Authenticating", "AuthenticationFailed Unknown user name or bad password.", "AuthenticationRequired WindowsPassword Unknown user name or bad password."],
+            await log.Until("AuthenticationRequired"));
+        Assert.True(server.SubmitWindowsPassword("alice", "secret".ToSecureString(), "CORP"));
+        Assert.Equal(["Authenticating", "LoggedIn", "Loaded"], await log.Until("Loaded"));
+
+        Assert.True(server.IsLoggedIn);
+        Assert.Equal(@"CORP\alice", server.SignedInUser);
+        Assert.Equal(
+            ["calc Calculator app Blast", "notepad Notepad app Blast,RDP", "win11 Windows 11 desktop Blast,PCoIP,RDP"],
+            server.Entitlements.Select(e => $"{e.Id} {e.Name} {(e.IsDesktop ? "desktop" : "app")} {string.Join(',', e.SupportedProtocols)}").Order());
+        Assert.Equal(["notepad"], server.Favorites);
+
+        server.Disconnect(true);
+        Assert.Equal(["LoggingOut", "LoggedOut"], await log.Until("LoggedOut"));
+        Assert.False(server.IsLoggedIn);
+    }
+
+    [Fact]
+    public async Task ALaunchedDesktopConnectsStaysOnTheBrokerWhenDisconnectedAndIsGoneWhenLoggedOff()
+    {
+        using var server = HorizonFactory.CreateServer(new Uri("https://broker.example.test"));
+        var log = await ConnectToPasswordStepAsync(server);
+        Assert.True(server.SubmitWindowsPassword("alice", "secret".ToSecureString(), "CORP"));
+        await log.Until("Loaded");
+        using var desktop = server.LookupEntitlement("Windows 11");
+
+        Assert.True(server.Launch(desktop));
+        Assert.Equal(["Launching win11", "SessionReadyToConnect win11-1 Blast"], await log.Until("SessionReadyToConnect"));
+        Assert.True(log.Session!.Connect(1920, 1080));
+        Assert.Equal(["session.Connecting", "session.Loading", "session.Connected", "SessionConnected"], await log.Until("SessionConnected"));
+        Assert.Equal(HorizonEntitlementConnectionState.Connected, desktop.ConnectionState);
+
+        log.Session.Disconnect();
+        Assert.Equal(["session.Disconnected The session was disconnected.", "SessionEnded win11-1"], await log.Until("SessionEnded"));
+        Assert.Equal(HorizonEntitlementConnectionState.Disconnected, desktop.ConnectionState);
+        Assert.Equal("win11-1", desktop.SessionId);
+
+        Assert.True(server.LogoffDesktop("win11"));
+        await log.Until("Loaded");
+        Assert.Equal(HorizonEntitlementConnectionState.Unknown, desktop.ConnectionState);
+        Assert.Null(desktop.SessionId);
+    }
+
+    [Fact]
+    public async Task AKioskDesktopSignedInAnonymouslyRefusesToBeLoggedOff()
+    {
+        using var server = HorizonFactory.CreateServer(new Uri("https://kiosk.example.test"));
+        var log = Watch(server);
+        Assert.True(server.Connect());
+        await log.Until("AuthenticationRequired");
+        Assert.True(server.SubmitAnonymousLogin(log.Authentication!.AnonymousDefaultAccount));
+        await log.Until("Loaded");
+        Assert.True(server.IsAnonymousAuthenticated);
+        var kiosk = Assert.Single(server.Entitlements);
+        Assert.False(kiosk.CanLogoff);
+        Assert.True(server.Launch(kiosk));
+        await log.Until("SessionReadyToConnect");
+
+        Assert.False(server.LogoffDesktop("kiosk"));
+        Assert.Equal(["ErrorWarning Log off of Kiosk Desktop is not allowed."], await log.Until("ErrorWarning"));
+    }
+
+    /// <summary>
+    /// Connects, accepts the disclaimer and waits until the broker asks for a password.
+    /// </summary>
+    private static async Task<EventLog> ConnectToPasswordStepAsync(IHorizonServer server)
+    {
+        var log = Watch(server);
+        Assert.True(server.Connect());
+        await log.Until("AuthenticationRequired");
+        Assert.True(server.ContinueAuthentication());
+        Assert.Equal(["AuthenticationRequired WindowsPassword"], await log.Until("AuthenticationRequired"));
+        return log;
+    }
+
+    /// <summary>
+    /// Records the server's events, and those of the session it offers, as text in the order they come.
+    /// </summary>
+    private static EventLog Watch(IHorizonServer server)
+    {
+        var log = new EventLog();
+        server.AuthenticationRequired += auth =>
+        {
+            log.Authentication = auth;
+            log.Add($"AuthenticationRequired {auth.AuthType}{(auth.Error is null ? "" : $" {auth.Error}")}");
+        };
+        server.Authenticating += () => log.Add("Authenticating");
+        server.AuthenticationFailed += error => log.Add($"AuthenticationFailed {error.Message}");
+        server.LoggedIn += () => log.Add("LoggedIn");
+        server.Loaded += _ => log.Add("Loaded");
+        server.Launching += entitlement => log.Add($"Launching {entitlement.Id}");
+        server.SessionReadyToConnect += session =>
+        {
+            log.Session = session;
+            session.Connecting += () => log.Add("session.Connecting");
+            session.Loading += () => log.Add("session.Loading");
+            session.Connected += () => log.Add("session.Connected");
+            session.Disconnected += reason => log.Add($"session.Disconnected {reason.Error}");
+            log.Add($"SessionReadyToConnect {session.Id} {session.Protocol}");
+        };
+        server.SessionConnected += () => log.Add("SessionConnected");
+        server.SessionEnded += session => log.Add($"SessionEnded {session.Id}");
+        server.ErrorWarning += error => log.Add($"ErrorWarning {error.Message}");
+        server.LoggingOut += () => log.Add("LoggingOut");
+        server.LoggedOut += () => log.Add("LoggedOut");
+        return log;
+    }
+
+    private sealed class EventLog
+    {
+        private readonly Channel<string> events = Channel.CreateUnbounded<string>();
+
+        public IHorizonAuthentication? Authentication { get; set; }
+
+        public IHorizonSession? Session { get; set; }
+
+        public void Add(string text) => events.Writer.TryWrite(text);
+
+        /// <summary>
+        /// Reads the events that came since the last call, up to and with the first one of the given name.
+        /// </summary>
+        public async Task<List<string>> Until(string name)
+        {
+            var seen = new List<string>();
+            do
+            {
+                seen.Add(await events.Reader.ReadAsync().AsTask().WaitAsync(Timeout));
+            }
+            while (seen[^1].Split(' ')[0] != name);
+            return seen;
+        }
     }
 }
