@@ -15,6 +15,7 @@ namespace Horizon.Client.Platforms.Linux.Preferences
         private readonly GlobalPreferences globalPrefs;
         private readonly RecentBrokerList recentBrokerList;
         private readonly TrustedBrokerList trustedBrokerList;
+        private readonly KeyComboFilterList keyComboFilterList;
         public const int OOBEVersion = 1; /* Increments OOBE for new features */ // User dismissed OOBEVersion is inserted to the GlobalPreferences, which will be less than OOBEVersion defined in code.
 
         public Preference(string directory, ILoggerFactory loggerFactory)
@@ -23,6 +24,7 @@ namespace Horizon.Client.Platforms.Linux.Preferences
             globalPrefs = new GlobalPreferences(Path.Join(directory, "horizon-preferences"), loggerFactory);
             recentBrokerList = new RecentBrokerList(Path.Join(directory, "horizon-recent-brokers"), loggerFactory);
             trustedBrokerList = new TrustedBrokerList(Path.Join(directory, "horizon-trusted-brokers"), loggerFactory);
+            keyComboFilterList = new KeyComboFilterList(Path.Join(directory, "horizon-keycombos-filter"), loggerFactory, this);
         }
         #region IPreference
         public ApplicationReconnectBehavior AppReconnectBehavior
@@ -61,6 +63,8 @@ namespace Horizon.Client.Platforms.Linux.Preferences
         }
 
         public bool AutoCheckForUpdate { get; set; }
+        public List<HotKey> KeyComboFilters => keyComboFilterList.KeyComboFilters;
+        public bool SendCADToVMEnabled => globalPrefs.GetValue<bool>("view.sendCADToVM", false);
         public string GlobalDefaultServer
         {
             get => globalPrefs.GetString("view.defaultBroker");
