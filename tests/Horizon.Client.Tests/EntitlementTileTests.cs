@@ -1,0 +1,98 @@
+using System.ComponentModel;
+using System.Reflection;
+using Horizon.Client.Contracts;
+using Horizon.Client.Events;
+using Horizon.Client.Models.Requests;
+using Horizon.Client.SDK;
+using Horizon.Client.ViewModels;
+using Microsoft.Extensions.Logging.Abstractions;
+using Prism.Events;
+using Xunit;
+
+namespace Horizon.Client.Tests;
+
+public class EntitlementTileTests
+{
+    /// <summary>
+    /// Stands in for an interface: records calls, and a property returns what was set or given.
+    /// </summary>
+    public class Fake<T> : DispatchProxy where T : class
+    {
+        public Dictionary<string, object?> Values { get; } = [];
+        public List<(string Name, object?[] Args)> Calls { get; } = [];
+
+        public static (T Object, Fake<T> Fake) Create()
+        {
+            var proxy = DispatchProxy.Create<T, Fake<T>>();
+            return (proxy, (Fake<T>)(object)proxy);
+        }
+
+        protected override object? Invoke(MethodInfo? method, object?[]? args)
+        {
+            Calls.Add((method!.Name, args ?? []));
+            if (method.Name.StartsWith("set_"))
+            {
+                Values[method.Name[4..]] = args![0];
+                return null;
+            }
+            var name = method.Name.StartsWith("get_") ? method.Name[4..] : method.Name;
+            if (Values.TryGetValue(name, out var value)) return value;
+            return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+        }
+    }
+
+    private static (EntitlementViewModel Tile, IHorizonEntitlement Entitlement, Fake<IServer> Server, Fake<IServerService> ServerService, Fake<IGroupPolicies> Policies, IEventAggregator Events) CreateTile()
+    {
+        var (entitlement, fakeEntitlement) = Fake<IHorizonEntitlement>.Create();
+        fakeEntitlement.Values["Id"] = "desktop-1";
+        fakeEntitlement.Values["Name"] = "Desktop 1";
+        var (server, fakeServer) = Fake<IServer>.Create();
+        fakeServer.Values["LookupEntitlement"] = entitlement;
+        var (serverService, fakeServerService) = Fake<IServerService>.Create();
+        var (policies, fakePolicies) = Fake<IGroupPolicies>.Create();
+        var events = new EventAggregator();
+        var tile = new EntitlementViewModel(entitlement, server, serverService, events, policies, NullLogger.Instance,
+            Fake<IEntitlementItemService>.Create().Object, Fake<IServerSettingsService>.Create().Object);
+        return (tile, entitlement, fakeServer, fakeServerService, fakePolicies, events);
+    }
+
+    [Fact]
+    public void LaunchQueuesAManualLaunchThatLaunchesTheTilesEntitlement()
+    {
+        var (tile, entitlement, server, serverService, _, events) = CreateTile();
+        IServer? woken = null;
+        events.GetEvent<EntitlementRequestEvent>().Subscribe(s => woken = s, ThreadOption.PublisherThread, true);
+
+        tile.LaunchCommand.Execute();
+
+        // The request goes to the server's scheduler as a manual launch, and the scheduler is woken.
+        var action = Assert.Single(server.Calls, c => c.Name == nameof(IServer.RequestEntitlementAction)).Args[0];
+        var request = Assert.IsType<EntitlementLaunchRequest>(action);
+        Assert.Equal("desktop-1", request.Entitlement);
+        Assert.Null(request.ParametricPreference);
+        Assert.False(request.HighPriority);
+        Assert.NotNull(woken);
+
+        // Run as the scheduler would: the server is asked to launch this entitlement.
+        Assert.True(request.Execute(woken!));
+        var launch = Assert.Single(server.Calls, c => c.Name == nameof(IServer.RequestLaunch));
+        Assert.Same(entitlement, launch.Args[0]);
+        Assert.Contains(serverService.Calls, c => c.Name == nameof(IServerService.ShowClient));
+    }
+
+    [Fact]
+    public void FavouriteFlipsTheEntitlementsFlagUnlessPolicyHidesFavourites()
+    {
+        var (tile, entitlement, _, _, policies, _) = CreateTile();
+        var changed = new List<string?>();
+        ((INotifyPropertyChanged)tile).PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+
+        tile.ToggleFavoriteCommand.Execute();
+        Assert.True(entitlement.IsFavorite);
+        Assert.Equal([nameof(EntitlementViewModel.IsFavorite)], changed);
+
+        policies.Values[nameof(IGroupPolicies.HideFavoriteInToolbar)] = (bool?)true;
+        tile.ToggleFavoriteCommand.Execute();
+        Assert.True(entitlement.IsFavorite);
+    }
+}
