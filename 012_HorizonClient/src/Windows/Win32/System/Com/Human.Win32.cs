@@ -870,7 +870,7 @@ namespace Windows.Win32.System.Com.StructuredStorage
                     public Windows.Win32.System.Com.IStream_unmanaged* pStream;
 
                     [global::System.Runtime.InteropServices.FieldOffsetAttribute(0)]
-                    public Windows.Win32.System.Com.IStorage_unmanaged* pStorage;
+                    public Windows.Win32.System.Com.StructuredStorage.IStorage_unmanaged* pStorage;
 
                     [global::System.Runtime.InteropServices.FieldOffsetAttribute(0)]
                     public Windows.Win32.System.Com.VERSIONEDSTREAM_unmanaged* pVersionedStream;

@@ -1,0 +1,10 @@
+using System.CodeDom.Compiler;
+
+namespace Windows.Win32.System.Com;
+
+// https://learn.microsoft.com/en-us/windows/win32/api/propidlbase/ns-propidlbase-versionedstream
+[GeneratedCode("Microsoft.Windows.CsWin32", "0.3.106+a37a0b4b70")]
+public unsafe struct VERSIONEDSTREAM_unmanaged {
+    public Guid guidVersion;
+    public IStream_unmanaged* pStream;
+}
