@@ -15,7 +15,7 @@ public static class DoubleExtensions
     /// <summary>
     ///     Clamps the value to the range; min and max may be given in either order.
     /// </summary>
-    public static double Clamp(double val, double min, double max)
+    public static double Clamp(this double val, double min, double max)
     {
         // The bounds are swapped so that Clamp(5, 10, 0) returns 5.
         if (min > max)

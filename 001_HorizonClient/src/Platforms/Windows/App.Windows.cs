@@ -106,13 +106,13 @@ namespace Horizon.Client.Platforms.Windows
             // Create menu items
             _showClientMenuItem = new NativeMenuItem
             {
-                Header = Resources.ShowClient_Text,
+                Header = Assets.Resources.ShowClient_Text,
                 Command = appModel.ShowClientCommand
             };
 
             _aboutMenuItem = new NativeMenuItem
             {
-                Header = Resources.AboutHorizonClient_Text,
+                Header = Assets.Resources.AboutHorizonClient_Text,
                 Command = appModel.AboutCommand
             };
 
@@ -125,12 +125,12 @@ namespace Horizon.Client.Platforms.Windows
                     _aboutMenuItem,
                     new NativeMenuItem
                     {
-                        Header = Resources.Settings_Text,
+                        Header = Assets.Resources.Settings_Text,
                         Command = appModel.SettingsCommand
                     },
                     new NativeMenuItem
                     {
-                        Header = Resources.Exit_Text,
+                        Header = Assets.Resources.Exit_Text,
                         Command = appModel.ExitCommand
                     }
                 }

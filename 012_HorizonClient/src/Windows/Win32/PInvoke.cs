@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
 using Windows.Win32.Foundation;
 using Windows.Win32.Graphics.Gdi;
+using Windows.Win32.System.Com.StructuredStorage;
 using Windows.Win32.System.SystemInformation;
 using Windows.Win32.UI.HiDpi;
 using Windows.Win32.UI.WindowsAndMessaging;
@@ -52,13 +53,13 @@ public static partial class PInvoke {
     public static extern int GetSystemMetrics(SYSTEM_METRICS_INDEX nIndex);
 
     // https://learn.microsoft.com/en-us/windows/win32/api/winuser/nf-winuser-enumdisplaymonitors
-    [DllImport("USER32.dll", ExactSpelling = true), DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
     [SupportedOSPlatform("windows5.0")]
-    public static extern unsafe BOOL EnumDisplayMonitors(HDC hdc, RECT* lprcClip, MONITORENUMPROC lpfnEnum, LPARAM dwData);
-
     public static unsafe BOOL EnumDisplayMonitors(HDC hdc, RECT? lprcClip, MONITORENUMPROC lpfnEnum, LPARAM dwData) {
         RECT lprcClipLocal = lprcClip ?? default;
-        return EnumDisplayMonitors(hdc, lprcClip.HasValue ? &lprcClipLocal : null, lpfnEnum, dwData);
+        return LocalExternFunction(hdc, lprcClip.HasValue ? &lprcClipLocal : null, lpfnEnum, dwData);
+
+        [DllImport("USER32.dll", ExactSpelling = true, EntryPoint = "EnumDisplayMonitors"), DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+        static extern unsafe BOOL LocalExternFunction(HDC hdc, RECT* lprcClip, MONITORENUMPROC lpfnEnum, LPARAM dwData);
     }
 
     // https://learn.microsoft.com/en-us/windows/win32/api/winuser/nf-winuser-getmonitorinfow
@@ -136,4 +137,24 @@ public static partial class PInvoke {
             return SetCurrentProcessExplicitAppUserModelID(AppIDLocal);
         }
     }
+
+    // OLE32.dll
+
+    // https://learn.microsoft.com/en-us/windows/win32/api/combaseapi/nf-combaseapi-propvariantclear
+    [DllImport("OLE32.dll", ExactSpelling = true), DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+    [SupportedOSPlatform("windows5.0")]
+    public static extern unsafe HRESULT PropVariantClear(PROPVARIANT* pvar);
+
+    public static unsafe HRESULT PropVariantClear(ref PROPVARIANT pvar) {
+        fixed (PROPVARIANT* pvarLocal = &pvar) {
+            return PropVariantClear(pvarLocal);
+        }
+    }
+
+    // CRYPTUI.dll
+
+    // https://learn.microsoft.com/en-us/windows/win32/api/cryptuiapi/nf-cryptuiapi-cryptuidlgviewcontext
+    [DllImport("CRYPTUI.dll", ExactSpelling = true, SetLastError = true), DefaultDllImportSearchPaths(DllImportSearchPath.System32)]
+    [SupportedOSPlatform("windows5.1.2600")]
+    public static extern unsafe BOOL CryptUIDlgViewContext(uint dwContextType, void* pvContext, HWND hwnd, char* pwszTitle, uint dwFlags, void* pvReserved);
 }

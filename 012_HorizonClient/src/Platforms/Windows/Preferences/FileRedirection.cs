@@ -38,7 +38,7 @@ public class FileRedirection
     /// The passed-in extensions are not used, and the result is an empty FileRedirection element.
     /// </summary>
     public FileRedirection(HorizonAppExtensions appExtensions)
-        : this(null)
+        : this((XElement)null)
     {
     }
 }

@@ -479,11 +479,11 @@ public class GroupPolicies : IGroupPolicies
             // The order of these checks makes the oldest enabled version the minimum; reordering
             // would narrow the range.
             if (isTLS11)
-                verRange.MinVer = HorizonTlsVersion.TLSv1_1;
+                verRange.MinVer = HorizonTlsVersion.TlsV11;
             else if (isTLS12)
-                verRange.MinVer = HorizonTlsVersion.TLSv1_2;
+                verRange.MinVer = HorizonTlsVersion.TlsV12;
             else if (EnableTLSv13 == true)
-                verRange.MinVer = HorizonTlsVersion.TLSv1_3;
+                verRange.MinVer = HorizonTlsVersion.TlsV13;
             else
                 return null;
 
@@ -491,11 +491,11 @@ public class GroupPolicies : IGroupPolicies
             // came from TLS 1.1 or 1.2 one of these branches matches, and if it came from TLS 1.3
             // the first one does.
             if (EnableTLSv13 == true)
-                verRange.MaxVer = HorizonTlsVersion.TLSv1_3;
+                verRange.MaxVer = HorizonTlsVersion.TlsV13;
             else if (isTLS12)
-                verRange.MaxVer = HorizonTlsVersion.TLSv1_2;
+                verRange.MaxVer = HorizonTlsVersion.TlsV12;
             else if (isTLS11)
-                verRange.MaxVer = HorizonTlsVersion.TLSv1_1;
+                verRange.MaxVer = HorizonTlsVersion.TlsV11;
 
             return verRange;
         }
@@ -667,9 +667,9 @@ public class GroupPolicies : IGroupPolicies
             var result = (certificateVerification ??= new GroupPolicy(SecurityRegistry, "CertCheckMode")).GetValue<int>();
             return result switch
             {
-                2 => HorizonCertificateMode.NoSecurity,
-                0 => HorizonCertificateMode.FullSecurity,
-                1 => HorizonCertificateMode.WarnInvalid,
+                2 => HorizonCertificateMode.NotVerified,
+                0 => HorizonCertificateMode.OnlyTrusted,
+                1 => HorizonCertificateMode.AllowWarnAndContinue,
                 _ => null
             };
         }

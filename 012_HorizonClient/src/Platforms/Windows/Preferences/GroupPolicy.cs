@@ -30,12 +30,12 @@ public class GroupPolicy : IGroupPolicy
     (RegistryHive.LocalMachine, @"software\", true)];
 
 
-  public GroupPolicy(string keyName, string valueName, RegScope scope = RegScope.ALL,
+  public GroupPolicy(string keyName, string valueName, RegScope hive = RegScope.ALL,
                      string? legacyKeyName = null)
   {
     this.KeyName = keyName;
     this.ValueName = valueName;
-    this.Scope = scope;
+    this.Scope = hive;
     // With no explicit legacy key, one is derived only when the key contains the current vendor
     // prefix, by swapping in the older prefix; otherwise the legacy fallback is skipped.
     this.legacyKeyName = legacyKeyName ?? (keyName.Contains(RenvivanKeyPrefix)

@@ -3,7 +3,7 @@ using Horizon.Client.UI;
 
 namespace Horizon.Client.Platforms.Windows.Services
 {
-    public class CertificateService : Contracts.ICertificateService
+    public class CertificateService : Client.Contracts.ICertificateService
     {
         public void ViewCertificates(System.Security.Cryptography.X509Certificates.X509Certificate2Collection? certificates, string server, IWindow? windowParent)
         {

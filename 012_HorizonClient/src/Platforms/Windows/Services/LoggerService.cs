@@ -10,7 +10,7 @@ using Horizon.Client.Contracts;
 using Microsoft.Extensions.Logging;
 using Prism.Ioc;
 using Serilog;
-using Serilog.Enrichers.Thread;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 using Serilog.Extensions.Logging;
 using Serilog.Sinks.File;
 using Microsoft.Extensions.Primitives;
