@@ -1,5 +1,4 @@
 using Horizon.Client.Platforms.Windows.Contracts;
-using Horizon.Client.Platforms.Windows.Services.External;
 using Microsoft.Extensions.Logging;
 using System.Text.Json;
 using Horizon.Client.Contracts;
