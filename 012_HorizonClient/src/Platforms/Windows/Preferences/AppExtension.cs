@@ -4,7 +4,7 @@ using Horizon.Client.Extensions;
 namespace Horizon.Client.Platforms.Windows.Preferences;
 
 /// <summary>
-/// Wraps one Extension XML element of an AppExtensionInfo. Reads go straight to that element.
+/// Wraps one Extension XML element of an AppExtensionInfo: a file extension and its display name.
 /// </summary>
 public class AppExtension
 {
