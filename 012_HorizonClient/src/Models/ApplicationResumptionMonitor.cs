@@ -54,7 +54,7 @@ public class ApplicationResumptionMonitor : IApplicationResumptionMonitor
             // Leaves the status at Init so no refresh is requested and no resumption happens.
             if (server!.AppReconnectBehavior == ApplicationReconnectBehavior.Never)
             {
-                logger.Info("Skipping Refresh Launch Items because AppSessionReconnectBehavior is set to Never");
+                logger.For().Info("Skipping Refresh Launch Items because AppSessionReconnectBehavior is set to Never");
                 return;
             }
             server?.RequestRefreshLaunchItemList(true);
@@ -73,7 +73,7 @@ public class ApplicationResumptionMonitor : IApplicationResumptionMonitor
             // Only application sessions with remotable assets are queued for relaunch.
             pendingItems = new Queue<IHorizonEntitlement>(
                 server!.GetEntitlements().Where(item => item.IsApplicationSession && item.HasRemotableAssests));
-            logger.Debug($"Ready to resume {pendingItems.Count} application sessions.");
+            logger.For().Debug($"Ready to resume {pendingItems.Count} application sessions.");
         }
     }
 
@@ -82,7 +82,7 @@ public class ApplicationResumptionMonitor : IApplicationResumptionMonitor
     /// </summary>
     public void CacnelAppResumption()
     {
-        logger.Debug("Cancel application resumption, Status will be Done!");
+        logger.For().Debug("Cancel application resumption, Status will be Done!");
         this.eventAggregator.GetEvent<CancelAppResumptionEvent>().Publish(this.server);
 
         // The queue is dropped and Done set even when nothing was pending, so later reconnect
@@ -104,11 +104,11 @@ public class ApplicationResumptionMonitor : IApplicationResumptionMonitor
             {
                 var item = pendingItems.Dequeue();
                 server!.RequestLaunch(item, null);
-                logger.Debug($"Resume application session {item.Id}");
+                logger.For().Debug($"Resume application session {item.Id}");
             }
             else
             {
-                logger.Debug($"Application resumption is done.");
+                logger.For().Debug($"Application resumption is done.");
                 pendingItems = null;
                 SetState(AppResumptionStatus.Done);
             }
@@ -141,7 +141,7 @@ public class ApplicationResumptionMonitor : IApplicationResumptionMonitor
 
     private void SetState(AppResumptionStatus nextStatus)
     {
-        logger.Debug($"Application resumption state from {this.status} to {nextStatus}");
+        logger.For().Debug($"Application resumption state from {this.status} to {nextStatus}");
         this.status = nextStatus;
     }
 
@@ -158,7 +158,7 @@ public class ApplicationResumptionMonitor : IApplicationResumptionMonitor
             {
                 pendingItems?.Clear();
                 pendingItems = null;
-                logger.Debug("Application resumption monitor is disposing");
+                logger.For().Debug("Application resumption monitor is disposing");
             }
             disposed = true;
         }

@@ -37,7 +37,7 @@ public class AuthenticationEndpoint : IAuthenticationEndpoint
         logger = loggerFactory.GetLogger<AuthenticationEndpoint>();
         State = $"{Platform.Current.ProcessId}-{DateTime.Now.Ticks}-{Guid.NewGuid()}";
         
-        logger.Debug("New authentication endpoint for '{State}'", State);
+        logger.For().Debug("New authentication endpoint for '{State}'", State);
         Server = server;
 
         // The handler runs on the UI thread and unsubscribes itself on first use, so the OAuth
@@ -53,13 +53,13 @@ public class AuthenticationEndpoint : IAuthenticationEndpoint
         subscription?.Dispose();
         eventAggregator.GetEvent<ClientShowEvent>().Publish();
 
-        logger.Debug("Submiting authentication: {State}", State);
+        logger.For().Debug("Submiting authentication: {State}", State);
         Server.SubmitOAuthCode(code, domain, redirectUrl, version);
     }
 
     public void OnAuthCallback(string code, string domain, int version)
     {
-        logger.Debug("Handling authentication callback: {State}", State);
+        logger.For().Debug("Handling authentication callback: {State}", State);
         // RedirectUri must be the exact callback URI that was listening, so TryStart has to have
         // succeeded first.
         eventAggregator.GetEvent<ServerOAuthCallbackEvent>().Publish(new ServerOAuthCallbackEventArgs
@@ -81,14 +81,14 @@ public class AuthenticationEndpoint : IAuthenticationEndpoint
 
     public void QuitClientGracefully()
     {
-        logger.Debug("Handling authentication callback to quit client");
+        logger.For().Debug("Handling authentication callback to quit client");
         Stop();
         serverService.Shutdown(true);
     }
 
     public void OnAuthDone()
     {
-        logger.Debug("Openning authentication done page: {State}", State);
+        logger.For().Debug("Openning authentication done page: {State}", State);
         this.timeout?.Dispose();
         // After sign-in completes, the listener stops within 2 seconds; each new timer replaces
         // any earlier one.
@@ -120,7 +120,7 @@ public class AuthenticationEndpoint : IAuthenticationEndpoint
             httpListener.Start();
             Callback = callback;
 
-            logger.Debug("Listening for {Callback}: {State}", Callback, State);
+            logger.For().Debug("Listening for {Callback}: {State}", Callback, State);
             return true;
         }
         catch
@@ -137,7 +137,7 @@ public class AuthenticationEndpoint : IAuthenticationEndpoint
     /// </summary>
     public void Stop()
     {
-        logger.Debug("Stopping the authentication endpoint.");
+        logger.For().Debug("Stopping the authentication endpoint.");
         subscription?.Dispose();
         subscription = null;
         timeout?.Dispose();
@@ -149,7 +149,7 @@ public class AuthenticationEndpoint : IAuthenticationEndpoint
         }
         catch (Exception ex)
         {
-            logger.Exception(ex, "Failed to stop the HTTP listener.");
+            logger.For().Exception(ex, "Failed to stop the HTTP listener.");
         }
         finally
         {

@@ -166,7 +166,7 @@ public class Server : IServer
   {
     logger
       .For()
-      .Info("Connecting to {server} by {parametricType}", Uri, parametricPreference?.ParametricType ?? ParametricType.None);
+      .Info("Connecting to {server} by {parametricType}", Uri, parametricPreference?.ParametricType ?? ParametricType.User);
 
     this.entitlementActionScheduler.Start();
     this.ParametricPreference = parametricPreference;
@@ -354,7 +354,7 @@ public class Server : IServer
       return false;
     }
 
-    if (auth.AuthType != HorizonAuthType.Password)
+    if (auth.AuthType != HorizonAuthType.WindowsPassword)
     {
       return false;
     }
@@ -432,7 +432,7 @@ public class Server : IServer
               // showing the auth view all touch UI state.
               app.Invoke(() =>
               {
-                if (bioAuthResult == BiometricsAuthenticationResult.Succeeded)
+                if (bioAuthResult == BiometricsAuthenticationResult.Success)
                 {
                   // The credential is fetched again after a successful prompt. The one read
                   // earlier has already been cleared by the time the callback runs.
@@ -587,7 +587,7 @@ public class Server : IServer
 
       // OAuth never goes through AutoLogin. The saved refresh token is single-use, so it is
       // cleared before it is submitted.
-      if (auth.AuthType == HorizonAuthType.OAuth)
+      if (auth.AuthType == HorizonAuthType.OAuthRefreshToken)
       {
         // Workspace ONE access always submits a null token and domain and relies on the broker's
         // own flow.
@@ -626,7 +626,7 @@ public class Server : IServer
       cachedSignedInUPN = server.SignedInUser;
       cachedSignedInUserName = server.SignedInUserName;
 
-      if (ParametricPreference?.ParametricType is ParametricType.WSNM or ParametricType.CSEPS)
+      if (ParametricPreference?.ParametricType is ParametricType.URI)
       {
         if (ParametricPreference?.IsShadowSession == true)
         {
@@ -1291,7 +1291,7 @@ public class Server : IServer
     {
       logger.For().Warn("PCoIP protocol specified via controller API is not supported and will be discarded.");
     }
-    if (protocol == HorizonProtocol.PCoIP || protocol == HorizonProtocol.Auto)
+    if (protocol == HorizonProtocol.PCoIP || protocol == HorizonProtocol.Unknown)
     {
       protocol = null;
     }
@@ -1803,7 +1803,7 @@ public class Server : IServer
 
       // App launches always span all the selected app monitors, and the view size is their
       // combined bounds.
-      entitlement.DesktopLayout = HorizonDesktopLayout.FullscreenMultiMonitorsSpanning;
+      entitlement.DesktopLayout = HorizonDesktopLayout.MultiMonitor;
       entitlement.ViewSize = monitorService.GetBounds(preference.AppSelectedMonitors).Size.ToHorizonSize();
       entitlement.Monitors = monitorService.ValidateMonitors(preference.AppSelectedMonitors);
 
@@ -1877,12 +1877,12 @@ public class Server : IServer
     // Only layouts that are forced from outside matter here. A non-windowed forced layout, or none
     // at all, together with explicit launch-parameter monitors, switches to selected-monitor mode.
     var monitor = groupPolicies.DesktopLayout ?? parametricPreference?.DesktopLayout;
-    if (monitor is not (HorizonDesktopLayout.WindowLarge or HorizonDesktopLayout.WindowSmall or HorizonDesktopLayout.WindowCustom))
+    if (monitor is not (HorizonDesktopLayout.Maximized or HorizonDesktopLayout.WindowSmall or HorizonDesktopLayout.Windowed))
     {
       // CLI, URI: Monitors should have not-null not-empty value
       if (parametricPreference?.Monitors is { Count: > 0 })
       {
-        launchDesktopLayout = HorizonDesktopLayout.FullscreenMultiMonitors;
+        launchDesktopLayout = HorizonDesktopLayout.FullscreenSelected;
       }
     }
 
@@ -1890,39 +1890,39 @@ public class Server : IServer
     // Downgrade these multi-monitor layouts to Current Display to avoid rendering issues.
     if (entitlement.IsCollaboration)
     {
-      if (launchDesktopLayout == HorizonDesktopLayout.FullscreenMultiMonitors ||
-          launchDesktopLayout == HorizonDesktopLayout.FullscreenMultiMonitorsSpanning ||
-          launchDesktopLayout == HorizonDesktopLayout.Window)
+      if (launchDesktopLayout == HorizonDesktopLayout.FullscreenSelected ||
+          launchDesktopLayout == HorizonDesktopLayout.MultiMonitor ||
+          launchDesktopLayout == HorizonDesktopLayout.Fullscreen)
       {
-        launchDesktopLayout = HorizonDesktopLayout.FullscreenCurrentMonitor;
+        launchDesktopLayout = HorizonDesktopLayout.FullscreenSingle;
       }
     }
 
     // The value is mapped to the SDK's layout enum. What is sent is desktopLayout, while
     // launchDesktopLayout keeps the client's own meaning.
-    desktopLayout = (HorizonDesktopLayout)launchDesktopLayout.ToHzDesktopLayout();
+    desktopLayout = (HorizonDesktopLayout)HorizonDesktopDisplay.ToHzDesktopLayout(launchDesktopLayout);
 
-    if (launchDesktopLayout == HorizonDesktopLayout.FullscreenMultiMonitors)
+    if (launchDesktopLayout == HorizonDesktopLayout.FullscreenSelected)
     {
       // ALL_MONITORS is not supported in 8.18.0 GA, use FULLSCREEN_MULTI_MONITOR instead.
-      desktopLayout = HorizonDesktopLayout.FullscreenMultiMonitorsSpanning;
+      desktopLayout = HorizonDesktopLayout.MultiMonitor;
     }
 
     // Explicit monitors are kept only for selected-monitor mode. Launch-parameter monitors take
     // precedence over the ones saved for the desktop.
-    var selectedMonitors = launchDesktopLayout != HorizonDesktopLayout.FullscreenMultiMonitors
+    var selectedMonitors = launchDesktopLayout != HorizonDesktopLayout.FullscreenSelected
                            ? new List<int>()
                            : parametricPreference?.Monitors ?? desktop.SelectedMonitors;
 
-    if (launchDesktopLayout == HorizonDesktopLayout.FullscreenMultiMonitors)
+    if (launchDesktopLayout == HorizonDesktopLayout.FullscreenSelected)
     {
       // Multi-monitor mode. Only valid monitors are kept.
       selectedMonitors = monitorService.ValidateMonitors(selectedMonitors);
       // Once invalid monitors are removed, two or more monitors span. One monitor or none falls
       // back to a window the size of that monitor.
-      desktopLayout = selectedMonitors.Count > 1 ? HorizonDesktopLayout.FullscreenMultiMonitorsSpanning : HorizonDesktopLayout.Window;
+      desktopLayout = selectedMonitors.Count > 1 ? HorizonDesktopLayout.MultiMonitor : HorizonDesktopLayout.Fullscreen;
     }
-    else if (launchDesktopLayout == HorizonDesktopLayout.FullscreenCurrentMonitor)
+    else if (launchDesktopLayout == HorizonDesktopLayout.FullscreenSingle)
     {
       // Current monitor mode. The primary monitor is used.
       selectedMonitors = new List<int>() { monitorService.Primary.Index };
@@ -1997,14 +1997,14 @@ public class Server : IServer
       // Full-screen layouts without an explicit monitor list are sized as a single-monitor window.
       // Selected-monitor mode with monitors keeps its layout, so the size covers the union of
       // those monitors.
-      if (!(launchDesktopLayout == HorizonDesktopLayout.FullscreenMultiMonitors
+      if (!(launchDesktopLayout == HorizonDesktopLayout.FullscreenSelected
             && selectedMonitors is { Count: > 0 }))
       {
-        if (launchDesktopLayout == HorizonDesktopLayout.FullscreenMultiMonitors
-            || launchDesktopLayout == HorizonDesktopLayout.FullscreenMultiMonitorsSpanning
-            || launchDesktopLayout == HorizonDesktopLayout.FullscreenCurrentMonitor)
+        if (launchDesktopLayout == HorizonDesktopLayout.FullscreenSelected
+            || launchDesktopLayout == HorizonDesktopLayout.MultiMonitor
+            || launchDesktopLayout == HorizonDesktopLayout.FullscreenSingle)
         {
-          launchDesktopLayout = HorizonDesktopLayout.Window;
+          launchDesktopLayout = HorizonDesktopLayout.Fullscreen;
         }
       }
 
@@ -2099,9 +2099,9 @@ public class Server : IServer
     return desktopLayout switch
     {
       HorizonDesktopLayout.WindowSmall   => SystemParameters.Current.GetWindowSmallDisplaySize(monitor).ToHorizonSize(),
-      HorizonDesktopLayout.WindowLarge   => SystemParameters.Current.GetWindowLargeDisplaySize(monitor).ToHorizonSize(),
-      HorizonDesktopLayout.WindowCustom  => desktopSize.Scale(monitor.Scaling),
-      HorizonDesktopLayout.Window        => monitor.Bounds.Size.ToHorizonSize(),
+      HorizonDesktopLayout.Maximized     => SystemParameters.Current.GetWindowLargeDisplaySize(monitor).ToHorizonSize(),
+      HorizonDesktopLayout.Windowed      => desktopSize.Scale(monitor.Scaling),
+      HorizonDesktopLayout.Fullscreen    => monitor.Bounds.Size.ToHorizonSize(),
       _                                  => monitorService.GetBounds(selectedMonitors).Size.ToHorizonSize()
     };
   }
@@ -2219,7 +2219,7 @@ public class Server : IServer
       HorizonServer.RevokeOta(ota);
       // Only a masked form of the OTA is logged, and the secure string is cleared after it is
       // revoked.
-      logger.For().Trace("The OTA {Ota} is revoked.", SecureStringExtensions.ToPlainString(ota).MaskMiddle());
+      logger.For().Trace("The OTA {Ota} is revoked.", SecureStringExtensions.ToPlainString(ota).MaskMiddle(4, "****"));
       ota.Clear();
     }
   }

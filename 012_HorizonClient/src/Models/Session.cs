@@ -128,7 +128,7 @@ public class Session : ISession
 
         // Application windows always follow the current display, so width and height are passed as
         // zero.
-        this.remoteConnection?.OnDisplayLayoutChanged(HorizonDesktopLayout.CurrentDisplay, 0, 0, null);
+        this.remoteConnection?.OnDisplayLayoutChanged(HorizonDesktopLayout.FullscreenSingle, 0, 0, null);
     }
     public string Id => this.session?.Id;
 

@@ -31,12 +31,12 @@ public class ShortcutsInstallEmitter : IShortcutsInstallEmitter
             if (startupMode.InstallShortcutsThenQuit || server.ServerPreference.InstallShortcutEnabled)
             {
                 // Not awaited; installation continues in the background.
-                server.InstallShortcutsAsync();
+                server.InstallShortcutsAsync(false);
             }
         }
         else if (groupPolicies.AutoInstallShortcuts.Value) 
         {
-            server.InstallShortcutsAsync();
+            server.InstallShortcutsAsync(false);
         }
     }
 

@@ -63,7 +63,7 @@ namespace Horizon.Client.Models.Requests
 
             if (entitlement == null)
             {
-                if (ParametricPreference?.ParametricType is ParametricType.Desktop or ParametricType.Application 
+                if (ParametricPreference?.ParametricType is ParametricType.URI 
                     && ParametricPreference?.IsShadowSession == true)
                 {
                     // On the first miss for a shadow session it queues itself, records the name

@@ -139,12 +139,12 @@ namespace Horizon.Client.Models.Services
 			// before this method runs, as Startup does.
 			HorizonCertificateMode certificateMode = (groupPolicies.CertificateVerification ?? preference.CertificateVerification);
 			if (client.EnableFIPSMode)
-				certificateMode = HorizonCertificateMode.Strict;
+				certificateMode = HorizonCertificateMode.OnlyTrusted;
 
 			client.CertificateMode = certificateMode;
 
 			// The protocol certificate mode is left untouched when verification is ignored.
-			if (certificateMode != HorizonCertificateMode.Ignore)
+			if (certificateMode != HorizonCertificateMode.NotVerified)
 				client.ProtocolCertificateMode = preference.GetProtocolCertificateMode(groupPolicies);
 
 			// TLS range and cipher settings are assigned only when policy or preference gives one,
@@ -164,7 +164,7 @@ namespace Horizon.Client.Models.Services
 
 		public void SetupLogger()
 		{
-			HorizonLogLevel logLevel = loggerService.VerbeAll ? HorizonLogLevel.All : loggerService.LogLevel.ToHorizonLogLevel();
+			HorizonLogLevel logLevel = loggerService.VerbeAll ? HorizonLogLevel.Verb : loggerService.LogLevel.ToHorizonLogLevel();
 			// Negative counts are clamped to zero.
 			int maxDebugLogs = loggerService.MaxDebugLogs > 0 ? loggerService.MaxDebugLogs : 0;
 			client.SetupLogger(logLevel, maxDebugLogs, (domain, level, message) =>
@@ -205,7 +205,7 @@ namespace Horizon.Client.Models.Services
 			client.BENITServerUdpSendCount = PreferenceDefaults.GetTcpCount(groupPolicies.BENITUdpSendCount);
 
 			client.TunnelProxyBypassList = groupPolicies.TunnelProxyBypassList ?? string.Empty;
-			client.ProxyFailoverPingTimeoutSec = groupPolicies.ProxyFailoverPingTimeoutSec ?? 0;
+			client.ProxyFailoverPingTimeoutSec = groupPolicies.ProxyFailoverPingTimeoutSec;
 			// The engine value is left as is when neither policy nor preference sets it.
 			if ((groupPolicies.IpProtocolUsage ?? preference.IpProtocolUsage) != null)
 				client.IpProtocolUsage = groupPolicies.IpProtocolUsage ?? preference.IpProtocolUsage;

@@ -135,12 +135,12 @@ namespace Horizon.Client.Models.Services
 				bool protected_Myself = client.HznProtectMyselfProtected;
 				if (enabled == true)
 				{
-					if (serviceStatus == HorizonServiceStatus.Enabled)
+					if (serviceStatus == HorizonServiceStatus.Running)
 					{
 						// Enabled without own-process protection needs a restart.
 						state = protected_Myself == true ? KeyloggerBlockingState.On : KeyloggerBlockingState.TurningOffAndRestartNeeded;
 					}
-					else if (serviceStatus == HorizonServiceStatus.Enabling)
+					else if (serviceStatus == HorizonServiceStatus.StartPending)
 					{
 						state = KeyloggerBlockingState.TurningOn;
 					}
@@ -151,11 +151,11 @@ namespace Horizon.Client.Models.Services
 				}
 				else
 				{
-					if (serviceStatus == HorizonServiceStatus.Disabled)
+					if (serviceStatus == HorizonServiceStatus.Stopped)
 					{
 						state = KeyloggerBlockingState.Off;
 					}
-					else if (serviceStatus == HorizonServiceStatus.Disabling)
+					else if (serviceStatus == HorizonServiceStatus.StopPending)
 					{
 						state = KeyloggerBlockingState.TurningOff;
 					}

@@ -52,7 +52,7 @@ public class RtavService : IRtavService
             var option = client.RtavMicrophoneOption;
             // The option decides what is returned. The stored device is consulted only when the
             // option is neither None nor Default.
-            if (option == HorizonRtavDeviceOption.None)
+            if (option == HorizonRtavDeviceOption.All)
             {
                 return AllMicrophoneDevice;
             }
@@ -72,12 +72,12 @@ public class RtavService : IRtavService
                 client.RtavPreferredMicrophone = null;
                 // A null selection is stored as option None, so the getter then returns the "all
                 // devices" entry rather than null.
-                client.RtavMicrophoneOption = HorizonRtavDeviceOption.None;
+                client.RtavMicrophoneOption = HorizonRtavDeviceOption.All;
                 return;
             }
 
             client.RtavMicrophoneOption = value.Option;
-            if (value.Option != HorizonRtavDeviceOption.Specific)
+            if (value.Option != HorizonRtavDeviceOption.Preferred)
             {
                 client.RtavPreferredMicrophone = null;
             }
@@ -104,7 +104,7 @@ public class RtavService : IRtavService
         this.client = client;
 
         // These entries are identified by their Option; their Ids are never sent to the client.
-        allMicrophone = new HorizonRtavDeviceInfo("All", Resources.AudioOutDeviceAll_Text) { Option = HorizonRtavDeviceOption.None };
+        allMicrophone = new HorizonRtavDeviceInfo("All", Resources.AudioOutDeviceAll_Text) { Option = HorizonRtavDeviceOption.All };
         defaultMicrophone = new HorizonRtavDeviceInfo("default", Resources.AudioOutDeviceDefault_Text) { Option = HorizonRtavDeviceOption.Default };
 
         // Placeholder entries have a null Id, so passing one to PreferredMicrophone with option
