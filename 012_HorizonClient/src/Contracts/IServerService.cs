@@ -39,7 +39,7 @@ namespace Horizon.Client.Contracts
         /// Returns false when shutdown did not complete; forcibly asks it to proceed despite
         /// pending work.
         /// </summary>
-        bool Shutdown(bool forcibly);
+        bool Shutdown(bool catapultIssued);
 
         IServer CreateServer(Uri uri);
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Security;
-using Horizon.Client.Helpers;
 using Horizon.Client.SDK;
 
 /// <summary>

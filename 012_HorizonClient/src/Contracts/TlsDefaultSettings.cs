@@ -29,14 +29,14 @@ public class TlsDefaultSettings
   /// Allows TLS 1.2 through TLS 1.3.
   /// </summary>
   private static readonly HorizonTlsVerRange TlsVersionRange = new
-    (HorizonTlsVersion.HorizonTlsVer12, HorizonTlsVersion.HorizonTlsVer13);
+    (HorizonTlsVersion.TlsV12, HorizonTlsVersion.TlsV13);
 
   /// <summary>
   /// Both ends are 1.2, so in FIPS mode TLS 1.3 is never negotiated and the FIPS suite list above
   /// cannot take effect.
   /// </summary>
   private static readonly HorizonTlsVerRange TlsVersionRangeFips = new
-    (HorizonTlsVersion.HorizonTlsVer12, HorizonTlsVersion.HorizonTlsVer12);
+    (HorizonTlsVersion.TlsV12, HorizonTlsVersion.TlsV12);
 
   /// <summary>
   /// Pass the same fips flag to all three getters so that ciphers, suites and version range come

@@ -9,10 +9,4 @@ namespace Horizon.Client.Events
     public class RemoteResolutionChangedEvent : PubSubEvent<RemoteResolutionChangedEventArgs>
     {
     }
-
-    public class RemoteResolutionChangedEventArgs
-    {
-        public IHorizonEntitlement? Entitlement { get; set; }
-        public HorizonResolution Resolution { get; set; }
-    }
 }

@@ -33,7 +33,7 @@ public static class EntitlementExtensions
         {
             if (protocol is not null
                 && protocol is not HorizonProtocol.Unknown
-                && protocol is not HorizonProtocol.Auto
+                && protocol is not HorizonProtocol.Unknown
                 && supportedProtocols.Contains((HorizonProtocol)protocol))
             {
                 @this.PreferredProtocol = (HorizonProtocol)protocol;
@@ -42,7 +42,7 @@ public static class EntitlementExtensions
         }
 
         // An Auto or Unknown default is treated as Blast.
-        var defaultProtocol = @this.DefaultProtocol is HorizonProtocol.Auto or HorizonProtocol.Unknown
+        var defaultProtocol = @this.DefaultProtocol is HorizonProtocol.Unknown or HorizonProtocol.Unknown
             ? HorizonProtocol.Blast
             : @this.DefaultProtocol;
         if (supportedProtocols.Contains(defaultProtocol))
@@ -53,7 +53,7 @@ public static class EntitlementExtensions
 
         foreach (var protocol in supportedProtocols)
         {
-            if (protocol is not HorizonProtocol.Unknown and not HorizonProtocol.Auto)
+            if (protocol is not HorizonProtocol.Unknown and not HorizonProtocol.Unknown)
             {
                 @this.PreferredProtocol = protocol;
                 return;
@@ -62,12 +62,12 @@ public static class EntitlementExtensions
     }
 
     public static bool CanMultiLaunch(this IHorizonEntitlement @this) =>
-        @this.IsApplication && @this.AppMultiSessionMode != HorizonAppMultiSessionMode.Disable;
+        @this.IsApplication && @this.AppMultiSessionMode != HorizonAppMultiSessionMode.Disabled;
 
     public static bool IsMultiLaunchChangeAllowed(this IHorizonEntitlement @this) =>
-        @this.IsApplication && (@this.AppMultiSessionMode == HorizonAppMultiSessionMode.EnableWithUserConfig ||
+        @this.IsApplication && (@this.AppMultiSessionMode == HorizonAppMultiSessionMode.DefaultOff ||
                                 @this.AppMultiSessionMode ==
-                                HorizonAppMultiSessionMode.EnableWithUserConfigDefaultEnabled);
+                                HorizonAppMultiSessionMode.DefaultOn);
 
     public static bool IsAutoConnect(this IHorizonEntitlement @this, IServer server) =>
         server.IsAutoConnectTo(@this.Id);

@@ -12,17 +12,17 @@ public static class HorizonCertificateErrorCodeExtensions
     {
         switch (@this)
         {
-            case HorizonCertificateErrorCode.ServerCertEmpty:
+            case HorizonCertificateErrorCode.ServerCertError:
                 return Resources.ServerCertErrorMessage_Text;
-            case HorizonCertificateErrorCode.ServerCertWarning:
+            case HorizonCertificateErrorCode.WarnButProceed:
                 return string.Format(Resources.CertWarnButProceed_Text, Resources.ApplicationName);
             case HorizonCertificateErrorCode.ServerCertMismatch:
                 return string.Format(Resources.ServerCertMismatch_Text, Resources.ApplicationName);
             case HorizonCertificateErrorCode.TunnelCertMismatch:
                 return Resources.TunnelCertMismatch_Text;
-            case HorizonCertificateErrorCode.TunnelTpEmpty:
+            case HorizonCertificateErrorCode.TunnelThumbPrintIsEmpty:
                 return Resources.EmptyTunnelThumbPrintError_Text;
-            case HorizonCertificateErrorCode.TunnelTpEmptyAndConfirm:
+            case HorizonCertificateErrorCode.EmptyTunnelThumbPrintConfirm:
                 return string.Format(Resources.EmptyTunnelThumbPrintConfirm_Text, Resources.ApplicationName);
             default:
                 return "";

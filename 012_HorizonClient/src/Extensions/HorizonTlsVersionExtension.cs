@@ -9,9 +9,9 @@ public static class HorizonTlsVersionExtension
         // Versions other than these three give an empty string.
         return version switch
         {
-            HorizonTlsVersion.TLSv1_1 => "TLSv1.1",
-            HorizonTlsVersion.TLSv1_2 => "TLSv1.2",
-            HorizonTlsVersion.TLSv1_3 => "TLSv1.3",
+            HorizonTlsVersion.TlsV11 => "TLSv1.1",
+            HorizonTlsVersion.TlsV12 => "TLSv1.2",
+            HorizonTlsVersion.TlsV13 => "TLSv1.3",
             _ => ""
         };
     }
@@ -24,26 +24,26 @@ public static class HorizonTlsVersionExtension
         if (enableFipsMode)
         {
             if (isTls12Enabled)
-                range.MinVer = HorizonTlsVersion.TLSv1_2;
+                range.MinVer = HorizonTlsVersion.TlsV12;
             else if (!disableTls13)
-                range.MinVer = HorizonTlsVersion.TLSv1_3;
+                range.MinVer = HorizonTlsVersion.TlsV13;
             else
                 // If we are here, the FIPS property is ON, but TLS 12 and TLS 13 are OFF.
-                range.MinVer = HorizonTlsVersion.TLSv1_2;
+                range.MinVer = HorizonTlsVersion.TlsV12;
         }
         else
         {
             if (isTls11Enabled)
-                range.MinVer = HorizonTlsVersion.TLSv1_1;
+                range.MinVer = HorizonTlsVersion.TlsV11;
             else if (isTls12Enabled)
-                range.MinVer = HorizonTlsVersion.TLSv1_2;
+                range.MinVer = HorizonTlsVersion.TlsV12;
             else if (!disableTls13)
-                range.MinVer = HorizonTlsVersion.TLSv1_3;
+                range.MinVer = HorizonTlsVersion.TlsV13;
             else
                 // If we are here, the FIPS and TLS flags are OFF.
                 // Note: This is an invalid scenario from an administrator setting perspective
                 // (disabling TLS1.2 and TLS1.3 when not in FIPS mode), so TLS1.2 is used as a fallback.
-                range.MinVer = HorizonTlsVersion.TLSv1_2;
+                range.MinVer = HorizonTlsVersion.TlsV12;
         }
     }
 
@@ -56,28 +56,28 @@ public static class HorizonTlsVersionExtension
         if (enableFipsMode)
         {
             if (!disableTls13)
-                range.MaxVer = HorizonTlsVersion.TLSv1_3;
+                range.MaxVer = HorizonTlsVersion.TlsV13;
             else if (isTls12Enabled)
-                range.MaxVer = HorizonTlsVersion.TLSv1_2;
+                range.MaxVer = HorizonTlsVersion.TlsV12;
             else
                 // If we are here, the FIPS property is ON, but TLS 12 and TLS 13 are OFF.
-                range.MaxVer = HorizonTlsVersion.TLSv1_2;
+                range.MaxVer = HorizonTlsVersion.TlsV12;
         }
         else
         {
             if (!disableTls13)
-                range.MaxVer = HorizonTlsVersion.TLSv1_3;
+                range.MaxVer = HorizonTlsVersion.TlsV13;
             else if (isTls12Enabled)
-                range.MaxVer = HorizonTlsVersion.TLSv1_2;
+                range.MaxVer = HorizonTlsVersion.TlsV12;
             else if (isTls11Enabled)
-                range.MaxVer = HorizonTlsVersion.TLSv1_1;
+                range.MaxVer = HorizonTlsVersion.TlsV11;
             else
                 // If we are here, the FIPS and TLS flags are OFF. This is an invalid scenario
                 // from an administrator setting perspective (disabling TLS1.2 and TLS1.3 when
                 // not in FIPS mode); it is handled gracefully for backward compatibility.
                 range.MaxVer = disableTls13
-                    ? HorizonTlsVersion.TLSv1_2
-                    : HorizonTlsVersion.TLSv1_3;
+                    ? HorizonTlsVersion.TlsV12
+                    : HorizonTlsVersion.TlsV13;
         }
     }
 }

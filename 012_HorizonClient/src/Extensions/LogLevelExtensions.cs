@@ -12,12 +12,12 @@ public static class LogLevelExtensions
     /// </summary>
     public static LogLevel ToLogLevel(this HorizonLogLevel loglevel) => loglevel switch
     {
-        HorizonLogLevel.LOGLEVEL_ALL or HorizonLogLevel.LOGLEVEL_TRACE => LogLevel.Trace,
-        HorizonLogLevel.LOGLEVEL_DEBUG => LogLevel.Debug,
-        HorizonLogLevel.LOGLEVEL_INFO => LogLevel.Information,
-        HorizonLogLevel.LOGLEVEL_WARNING => LogLevel.Warning,
-        HorizonLogLevel.LOGLEVEL_ERROR => LogLevel.Error,
-        HorizonLogLevel.LOGLEVEL_CRITICAL => LogLevel.Critical,
+        HorizonLogLevel.Verb or HorizonLogLevel.Trace => LogLevel.Trace,
+        HorizonLogLevel.Debug => LogLevel.Debug,
+        HorizonLogLevel.Info => LogLevel.Information,
+        HorizonLogLevel.Warn => LogLevel.Warning,
+        HorizonLogLevel.Error => LogLevel.Error,
+        HorizonLogLevel.Fatal => LogLevel.Critical,
         _ => LogLevel.Information,
     };
 
@@ -27,12 +27,12 @@ public static class LogLevelExtensions
     /// </summary>
     public static HorizonLogLevel ToHorizonLogLevel(this LogLevel logLevel) => logLevel switch
     {
-        LogLevel.Trace => HorizonLogLevel.LOGLEVEL_TRACE,
-        LogLevel.Debug => HorizonLogLevel.LOGLEVEL_DEBUG,
-        LogLevel.Information => HorizonLogLevel.LOGLEVEL_INFO,
-        LogLevel.Warning => HorizonLogLevel.LOGLEVEL_WARNING,
-        LogLevel.Error => HorizonLogLevel.LOGLEVEL_ERROR,
-        LogLevel.Critical => HorizonLogLevel.LOGLEVEL_CRITICAL,
-        _ => HorizonLogLevel.LOGLEVEL_INFO,
+        LogLevel.Trace => HorizonLogLevel.Trace,
+        LogLevel.Debug => HorizonLogLevel.Debug,
+        LogLevel.Information => HorizonLogLevel.Info,
+        LogLevel.Warning => HorizonLogLevel.Warn,
+        LogLevel.Error => HorizonLogLevel.Error,
+        LogLevel.Critical => HorizonLogLevel.Fatal,
+        _ => HorizonLogLevel.Info,
     };
 }

@@ -19,12 +19,12 @@ public static class PreferenceExtensions
         => groupPolicies.ProtocolCertCheckMode.HasValue
             ? (HorizonProtocolCertificateMode)groupPolicies.ProtocolCertCheckMode
             : groupPolicies.AllowSSLProxy.HasValue
-                ? groupPolicies.AllowSSLProxy.Value ? HorizonProtocolCertificateMode.TLSDefault : HorizonProtocolCertificateMode.FullyValidate
+                ? groupPolicies.AllowSSLProxy.Value ? HorizonProtocolCertificateMode.Thumbprint_or_PKI : HorizonProtocolCertificateMode.Thumbprint
                 : preference.ProtocolCertCheckMode.HasValue
                     ? preference.ProtocolCertCheckMode.Value
                     : preference.SSLProxyAllowed
-                        ? HorizonProtocolCertificateMode.TLSDefault
-                        : HorizonProtocolCertificateMode.FullyValidate;
+                        ? HorizonProtocolCertificateMode.Thumbprint_or_PKI
+                        : HorizonProtocolCertificateMode.Thumbprint;
 
     public static bool IsRememberUsername(this IPreference preference, IGroupPolicies groupPolicies)
         => groupPolicies.DontDisplayLastUserName.HasValue

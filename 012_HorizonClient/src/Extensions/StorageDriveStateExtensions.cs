@@ -10,13 +10,13 @@ public static class StorageDriveStateExtensions
     /// </summary>
     public static string? GetDescription(this HorizonStorageDriveState state) => state switch
     {
-        HorizonStorageDriveState.REDIRECTION_STATE_SHARING => Resources.StorageDriveState_Sharing,
-        HorizonStorageDriveState.REDIRECTION_STATE_UNSHARING => Resources.StorageDriveState_Unsharing,
-        HorizonStorageDriveState.REDIRECTION_STATE_USED_BY_ANOTHER_SESSION => Resources.StorageDriveState_UsedByAnotherSession,
-        HorizonStorageDriveState.REDIRECTION_STATE_USED_BY_ANOTHER_PROCESS => Resources.StorageDriveState_UsedByAnotherProcess,
-        HorizonStorageDriveState.REDIRECTION_STATE_USED_BY_FOLDER_REDIRECTION => Resources.StorageDriveState_UsedByFolderRedirection,
-        HorizonStorageDriveState.REDIRECTION_STATE_UNSUPPORTED_REDIRECTION => Resources.StorageDriveState_Unsupported,
-        HorizonStorageDriveState.REDIRECTION_STATE_ACCESS_DENIED => Resources.StorageDriveState_AccessDenied,
+        HorizonStorageDriveState.Sharing => Resources.StorageDriveState_Sharing,
+        HorizonStorageDriveState.Unsharing => Resources.StorageDriveState_Unsharing,
+        HorizonStorageDriveState.UsedByAnotherSession => Resources.StorageDriveState_UsedByAnotherSession,
+        HorizonStorageDriveState.UsedByAnotherProcess => Resources.StorageDriveState_UsedByAnotherProcess,
+        HorizonStorageDriveState.UsedByFolderRedirection => Resources.StorageDriveState_UsedByFolderRedirection,
+        HorizonStorageDriveState.Unsupported => Resources.StorageDriveState_Unsupported,
+        HorizonStorageDriveState.AccessDenied => Resources.StorageDriveState_AccessDenied,
         _ => null
     };
 
@@ -25,31 +25,31 @@ public static class StorageDriveStateExtensions
     /// it settles.
     /// </summary>
     public static bool IsConnected(this HorizonStorageDriveState state) => state is
-        HorizonStorageDriveState.REDIRECTION_STATE_SHARED or
-        HorizonStorageDriveState.REDIRECTION_STATE_SHARING or
-        HorizonStorageDriveState.REDIRECTION_STATE_UNSHARING;
+        HorizonStorageDriveState.Shared or
+        HorizonStorageDriveState.Sharing or
+        HorizonStorageDriveState.Unsharing;
 
     /// <summary>
     /// Available adds AVAILABLE to the connected states.
     /// </summary>
     public static bool IsAvailable(this HorizonStorageDriveState state) => state is
-        HorizonStorageDriveState.REDIRECTION_STATE_SHARED or
-        HorizonStorageDriveState.REDIRECTION_STATE_AVAILABLE or
-        HorizonStorageDriveState.REDIRECTION_STATE_SHARING or
-        HorizonStorageDriveState.REDIRECTION_STATE_UNSHARING;
+        HorizonStorageDriveState.Shared or
+        HorizonStorageDriveState.Unshared or
+        HorizonStorageDriveState.Sharing or
+        HorizonStorageDriveState.Unsharing;
 
     /// <summary>
     /// Pending covers only the two transitional states, a subset of both checks above.
     /// </summary>
     public static bool IsPending(this HorizonStorageDriveState state) => state is
-        HorizonStorageDriveState.REDIRECTION_STATE_SHARING or
-        HorizonStorageDriveState.REDIRECTION_STATE_UNSHARING;
+        HorizonStorageDriveState.Sharing or
+        HorizonStorageDriveState.Unsharing;
 
     public static string? GetDescription(this HorizonStorageDriveRedirectionState state) => state switch
     {
-        HorizonStorageDriveRedirectionState.INITIALIZING => Resources.StorageDriveSessionState_Initializing,
-        HorizonStorageDriveRedirectionState.NOT_AVAILABLE => Resources.StorageDriveSessionState_NotAvailable,
-        HorizonStorageDriveRedirectionState.DISABLED => Resources.StorageDriveSessionState_Disabled,
+        HorizonStorageDriveRedirectionState.Initializing => Resources.StorageDriveSessionState_Initializing,
+        HorizonStorageDriveRedirectionState.NotAvailable => Resources.StorageDriveSessionState_NotAvailable,
+        HorizonStorageDriveRedirectionState.Disabled => Resources.StorageDriveSessionState_Disabled,
         _ => null
     };
 }

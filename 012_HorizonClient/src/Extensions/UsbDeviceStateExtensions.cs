@@ -17,12 +17,12 @@ namespace Horizon.Client.Extensions
         {
             return state switch
             {
-                HorizonUsbDeviceState.HUSB_STATE_SHARING => Resources.UsbDeviceState_Sharing,
-                HorizonUsbDeviceState.HUSB_STATE_UNSHARING => Resources.UsbDeviceState_Unsharing,
-                HorizonUsbDeviceState.HUSB_STATE_USED_BY_ANOTHER_SESSION => Resources.UsbDeviceState_UsedByAnotherSession,
-                HorizonUsbDeviceState.HUSB_STATE_USED_BY_ANOTHER_PROCESS => Resources.UsbDeviceState_UsedByAnotherProcess,
-                HorizonUsbDeviceState.HUSB_STATE_USED_BY_FOLDER_REDIRECTION => Resources.UsbDeviceState_UsedByFolderRedirection,
-                HorizonUsbDeviceState.HUSB_STATE_USED_BY_STORAGE_DRIVE_REDIRECTION => Resources.UsbDeviceState_UsedByStorageDriveRedirection,
+                HorizonUsbDeviceState.Sharing => Resources.UsbDeviceState_Sharing,
+                HorizonUsbDeviceState.Unsharing => Resources.UsbDeviceState_Unsharing,
+                HorizonUsbDeviceState.UsedByAnotherSession => Resources.UsbDeviceState_UsedByAnotherSession,
+                HorizonUsbDeviceState.UsedByAnotherProcess => Resources.UsbDeviceState_UsedByAnotherProcess,
+                HorizonUsbDeviceState.UsedByFolderRedirection => Resources.UsbDeviceState_UsedByFolderRedirection,
+                HorizonUsbDeviceState.UsedByStorageDriveRedirection => Resources.UsbDeviceState_UsedByStorageDriveRedirection,
                 _ => null,
             };
         }
@@ -34,9 +34,9 @@ namespace Horizon.Client.Extensions
         {
             return state switch
             {
-                HorizonUsbDeviceState.HUSB_STATE_CONNECTED
-                or HorizonUsbDeviceState.HUSB_STATE_SHARING
-                or HorizonUsbDeviceState.HUSB_STATE_UNSHARING => true,
+                HorizonUsbDeviceState.Shared
+                or HorizonUsbDeviceState.Sharing
+                or HorizonUsbDeviceState.Unsharing => true,
 
                 _ => false
             };
@@ -49,10 +49,10 @@ namespace Horizon.Client.Extensions
         {
             return state switch
             {
-                HorizonUsbDeviceState.HUSB_STATE_AVAILABLE
-                or HorizonUsbDeviceState.HUSB_STATE_CONNECTED
-                or HorizonUsbDeviceState.HUSB_STATE_SHARING
-                or HorizonUsbDeviceState.HUSB_STATE_UNSHARING => true,
+                HorizonUsbDeviceState.Unshared
+                or HorizonUsbDeviceState.Shared
+                or HorizonUsbDeviceState.Sharing
+                or HorizonUsbDeviceState.Unsharing => true,
 
                 _ => false
             };
@@ -65,8 +65,8 @@ namespace Horizon.Client.Extensions
         {
             return state switch
             {
-                HorizonUsbDeviceState.HUSB_STATE_SHARING
-                or HorizonUsbDeviceState.HUSB_STATE_UNSHARING => true,
+                HorizonUsbDeviceState.Sharing
+                or HorizonUsbDeviceState.Unsharing => true,
 
                 _ => false
             };
@@ -79,9 +79,9 @@ namespace Horizon.Client.Extensions
         {
             return state switch
             {
-                HorizonUsbRedirectionState.HORIZON_USB_REDIRECTION_STATE_INITIALIZING => Resources.UsbSessionState_Initializing,
-                HorizonUsbRedirectionState.HORIZON_USB_REDIRECTION_STATE_NOT_AVAILABLE => Resources.UsbSessionState_NotAvailable,
-                HorizonUsbRedirectionState.HORIZON_USB_REDIRECTION_STATE_DISABLED => Resources.UsbSessionState_Disabled,
+                HorizonUsbRedirectionState.Initializing => Resources.UsbSessionState_Initializing,
+                HorizonUsbRedirectionState.NotAvailable => Resources.UsbSessionState_NotAvailable,
+                HorizonUsbRedirectionState.Disabled => Resources.UsbSessionState_Disabled,
                 _ => null,
             };
         }

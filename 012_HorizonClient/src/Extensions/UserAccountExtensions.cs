@@ -77,7 +77,7 @@ namespace Horizon.Client.Extensions
         /// For a SAM account name, parse the domain and username parts into separate out parameters.
         /// If not SAM account name param values are not changed.
         /// </summary>
-        public static void NormalizeUser(string? user, string? domain, out string? userNorm, out string? domainNorm)
+        public static void NormalizeUser(this string? user, string? domain, out string? userNorm, out string? domainNorm)
         {
             if (string.IsNullOrEmpty(user))
             {

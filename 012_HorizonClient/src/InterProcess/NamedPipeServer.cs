@@ -114,7 +114,7 @@ namespace Horizon.Client.InterProcess
 
             logger.For().Info("Received request from other client instance.");
             // A trailing fragment without a newline is never added to the arguments.
-            await parametricLauncher.LaunchAsync(commandLineInput: args.ToArray(), shouldAuthenticate: false);
+            await parametricLauncher.LaunchAsync(args.ToArray(), isStartup: false);
         }
 
         private bool TryReadLine(ref ReadOnlySequence<byte> buffer,

@@ -32,26 +32,26 @@ namespace Horizon.Client.Parametrics
             int? height = default;
             // Width and height are filled only by the layout parser and are used below only for a
             // custom layout.
-            DesktopLayout = options.DesktopLayout?.ParseDesktopLayout(ref width, ref height);
+            DesktopLayout = options.DesktopLayout?.ParseDesktopLayout(out width, out height);
             // Order matters: full screen overrides the parsed layout, and all monitors overrides
             // both when both flags are set.
             if (options.IsFullScreen == true)
             {
-                DesktopLayout = HorizonDesktopLayout.FullScreen;
+                DesktopLayout = HorizonDesktopLayout.Fullscreen;
             }
             if (options.AllMonitors == true)
             {
-                DesktopLayout = HorizonDesktopLayout.AllMonitor;
+                DesktopLayout = HorizonDesktopLayout.MultiMonitor;
             }
             // A size is kept only for a custom layout that came with both dimensions; otherwise
             // HorizonSize stays null.
-            if (DesktopLayout == HorizonDesktopLayout.CusomMonitor && width.HasValue && height.HasValue)
+            if (DesktopLayout == HorizonDesktopLayout.Windowed && width.HasValue && height.HasValue)
             {
                 HorizonSize = new HorizonSize(width.Value, height.Value);
             }
             // BLAST is mapped to null, so it is treated the same as giving no protocol at all.
-            DesktopProtocol = options.DesktopProtocol.ParseProtocol() == HorizonProtocol.BLAST ? null : options.DesktopProtocol.ParseProtocol();
-            AppProtocol = options.AppProtocol.ParseProtocol() == HorizonProtocol.BLAST ? null : options.AppProtocol.ParseProtocol();
+            DesktopProtocol = options.DesktopProtocol.ParseProtocol() == HorizonProtocol.Blast ? null : options.DesktopProtocol.ParseProtocol();
+            AppProtocol = options.AppProtocol.ParseProtocol() == HorizonProtocol.Blast ? null : options.AppProtocol.ParseProtocol();
             DisplayName = options.DisplayName;
             DomainName = options.DomainName;
             CipherString = options.CipherString;
@@ -163,7 +163,7 @@ namespace Horizon.Client.Parametrics
                 return false;
             }
 
-            string searchingStr = HorizonTlsVersion.TLSv11.GetString().ToLower();
+            string searchingStr = HorizonTlsVersion.TlsV11.GetString().ToLower();
             return cipherStr.Contains(searchingStr);
         }
 
@@ -176,7 +176,7 @@ namespace Horizon.Client.Parametrics
                 return true;
             }
 
-            string searchingStr = HorizonTlsVersion.TLSv12.GetString().ToLower();
+            string searchingStr = HorizonTlsVersion.TlsV12.GetString().ToLower();
             return cipherStr.Contains(searchingStr);
         }
 
@@ -193,8 +193,8 @@ namespace Horizon.Client.Parametrics
                 // by a colon. An empty string is kept as given.
                 _sslStringProtocol = value == null
                     ? (IsFipsEnabled
-                        ? HorizonTlsVersion.TLSv12.GetString()
-                        : HorizonTlsVersion.TLSv11.GetString() + ":" + HorizonTlsVersion.TLSv12.GetString())
+                        ? HorizonTlsVersion.TlsV12.GetString()
+                        : HorizonTlsVersion.TlsV11.GetString() + ":" + HorizonTlsVersion.TlsV12.GetString())
                     : value;
             }
         }

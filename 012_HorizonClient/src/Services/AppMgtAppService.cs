@@ -115,8 +115,8 @@ internal class AppMgtAppService : BaseApplicationService
 
     public override void OnServerCertificateError(ServerCertificateErrorEventArgs args)
     {
-        if (args.ErrorCode == SDK.HorizonCertificateErrorCode.SsyTrustFailure ||
-            args.ErrorCode == SDK.HorizonCertificateErrorCode.BrokerCertificateSelfSigned)
+        if (args.ErrorCode == SDK.HorizonCertificateErrorCode.ServerCertError ||
+            args.ErrorCode == SDK.HorizonCertificateErrorCode.WarnButProceed)
         {
             logger?.For().Warn("Self-signed certificate detected in {Url}.", args.Url);
             args.Server?.ProceedToConnection(args.SecondaryConnection);

@@ -123,15 +123,15 @@ namespace Horizon.Client.Services
 
             switch (args.Authentication.AuthType)
             {
-                case SDK.HorizonAuthType.Legal:
+                case SDK.HorizonAuthType.Disclaimer:
                     // Automatically accept the trust, which is required in nonInteractive mode.
                     logger.For().Info("Auto accepting disclaimer in nonInteractive mode.");
                     server?.ContinueAuthentication();
 
                     return true;
 
-                case SDK.HorizonAuthType.Consent:
-                    if (server?.ServerTrustState == SDK.HorizonCertificateState.UntrustedRoot)
+                case SDK.HorizonAuthType.PeerCertificate:
+                    if (server?.ServerTrustState == SDK.HorizonCertificateState.Untrusted)
                     {
                         if (server?.ServerPreference.IsValidCertificate == true)
                         {
@@ -161,8 +161,8 @@ namespace Horizon.Client.Services
 
         protected bool TryAutoProceedCertificateWarning(ServerCertificateErrorEventArgs args)
         {
-            if (args.ErrorCode == SDK.HorizonCertificateErrorCode.UntrustedRoot ||
-                args.ErrorCode == SDK.HorizonCertificateErrorCode.HostnameMismatch)
+            if (args.ErrorCode == SDK.HorizonCertificateErrorCode.WarnButProceed ||
+                args.ErrorCode == SDK.HorizonCertificateErrorCode.ServerCertMismatch)
             {
                 logger.For().Warn("Self-signed certificate detected in '{ServerURL}'. Auto-proceeding in nonInteractive mode.", args.Url);
                 args.Server?.ProceedToConnection(args.SecondaryConnection);

@@ -274,7 +274,7 @@ internal class NonInteractiveAppService : BaseApplicationService
         if (TryAutoAcceptTrustPrompt(args)) return;
 
         // SmartCard login case
-        if (authentication.AuthType == HorizonAuthType.smartcard)
+        if (authentication.AuthType == HorizonAuthType.CertAuth)
         {
             // A smart card error already reported by the server ends in AuthFailure with no retry.
             if (!string.IsNullOrEmpty(authentication.Error))

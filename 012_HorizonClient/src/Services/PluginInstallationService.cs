@@ -75,7 +75,7 @@ public class PluginInstallationService : IPluginInstallationService
 
         // Setting the delay to the current time ends the delay, because IsDelayingFileInstallation
         // compares with strict less-than.
-        if (delayTo == DelayToMethod.Now)
+        if (delayTo == DelayToMethod.NoDelay)
         {
             preference.PluginUpdateDelayToTime = System.DateTime.UtcNow;
             return;

@@ -4,11 +4,8 @@ using System.Security.Cryptography;
 using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.Logging;
 using Horizon.Client.Contracts;
-using Horizon.Client.Enums;
 using Horizon.Client.Extensions;
-using Horizon.Client.Properties;
 using Horizon.Client.SDK;
-using Horizon.Client.Utility;
 
 #pragma warning disable CA1416
 

@@ -30,7 +30,7 @@ public class ServiceContainer : IServiceContainer
         return scopedContainer!.Resolve<T>();
     }
 
-    public T Resolve<T>(params (Type type, object instance)[] parameters)
+    public T Resolve<T>(params (Type Type, object Instance)[] parameters)
     {
         return scopedContainer!.Resolve<T>(parameters);
     }
@@ -40,7 +40,7 @@ public class ServiceContainer : IServiceContainer
         return scopedContainer!.Resolve<T>(name);
     }
 
-    public T Resolve<T>(string name, params (Type type, object instance)[] parameters)
+    public T Resolve<T>(string name, params (Type Type, object Instance)[] parameters)
     {
         return scopedContainer!.Resolve<T>(name, parameters);
     }

@@ -213,7 +213,7 @@ internal class DebugDumpOptionsHandler : IParametricHandler
                 continue;
             }
 
-            var viewKey = $"view.{mapping.Value.UriKey}";
+            var viewKey = $"view.{mapping.Value.Item1}";
             // Booleans print in upper case, e.g. true becomes "TRUE"; other values use ToString.
             var stringValue = value is bool b ? b ? "TRUE" : "FALSE" : value.ToString() ?? "";
             result[viewKey] = stringValue;

@@ -49,9 +49,9 @@ namespace Horizon.Client.Parametrics.Handlers
 
             // A policy desktop name, or any policy layout other than full screen, conflicts with
             // kiosk mode.
-            if (!string.IsNullOrEmpty(groupPolicies.DesktopName) || groupPolicies.DesktopLayout is not (null or HorizonDesktopLayout.FullScreen))
+            if (!string.IsNullOrEmpty(groupPolicies.DesktopName) || groupPolicies.DesktopLayout is not (null or HorizonDesktopLayout.Fullscreen))
             {
-                throw new ParametricException(request.ParametricType == ParametricType.URI ? ExitCode.ConnectFailedByServerRestricted : ExitCode.ConnectFailedByServerRestricted_OBSOLETED, "The desktop or desktopLayout configured in group policy conflicts with Kiosk mode.");
+                throw new ParametricException(request.ParametricType == ParametricType.URI ? ExitCode.URIGPOConflict : ExitCode.CLIGPOConflict, "The desktop or desktopLayout configured in group policy conflicts with Kiosk mode.");
             }
 
             var userName = groupPolicies.UserName ?? options.UserName;
@@ -89,7 +89,7 @@ namespace Horizon.Client.Parametrics.Handlers
             }
 
             // In Kiosk mode, always connect to the station in full screen and can't be changed.
-            options.DesktopLayout = HorizonDesktopLayout.FullScreen.ToString();
+            options.DesktopLayout = HorizonDesktopLayout.Fullscreen.ToString();
 
             // USB defaults apply only when no policy decides them and no option was given.
             if (groupPolicies.AutoConnectUsbOnStartup is null && options != null)

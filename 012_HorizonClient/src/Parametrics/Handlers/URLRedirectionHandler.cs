@@ -26,7 +26,7 @@ internal class UrlRedirectionHandler : IParametricHandler
             return false;
         }
 
-        logger.Info("URL redirection requested with URL: {URL}", options.URL);
+        logger.For().Info("URL redirection requested with URL: {URL}", options.URL);
 
         return false;
     }

@@ -1,4 +1,5 @@
 using System.CommandLine;
+using System.CommandLine.Parsing;
 using Horizon.Client.Contracts;
 using Horizon.Client.Essentials;
 using Horizon.Client.Extensions;
