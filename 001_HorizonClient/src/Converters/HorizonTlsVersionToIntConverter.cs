@@ -20,17 +20,17 @@ public class HorizonTlsVersionToIntConverter : IValueConverter
     {
         var intValue = (int)value;
 
-        // Values at or below Tls map to Tls, Tls11 maps to itself, and anything else maps to
-        // Tls12.
-        if (intValue <= (int)HorizonTlsVersion.Tls)
+        // Values at or below TlsV11 map to TlsV11, TlsV12 maps to itself, and anything else maps to
+        // TlsV13.
+        if (intValue <= (int)HorizonTlsVersion.TlsV11)
         {
-            return HorizonTlsVersion.Tls;
+            return HorizonTlsVersion.TlsV11;
         }
-        else if (intValue == (int)HorizonTlsVersion.Tls11)
+        else if (intValue == (int)HorizonTlsVersion.TlsV12)
         {
-            return HorizonTlsVersion.Tls11;
+            return HorizonTlsVersion.TlsV12;
         }
 
-        return HorizonTlsVersion.Tls12;
+        return HorizonTlsVersion.TlsV13;
     }
 }

@@ -3,12 +3,14 @@ using Avalonia;
 using Avalonia.Controls.Primitives;
 using Avalonia.Controls.Presenters;
 using Avalonia.Input;
+using Avalonia.Interactivity;
 using Avalonia.Media;
 using Avalonia.Xaml.Interactivity;
 using Avalonia.Controls;
 using Avalonia.Media.Transformation;
 using Horizon.Client.Contracts;
 using Prism.Ioc;
+using Action = System.Action;
 
 namespace Horizon.Client.Extensions;
 
