@@ -59,11 +59,11 @@ namespace Horizon.Client.Parametrics.Handlers
         private bool HandleInternal(ParametricRequest request, ParametricOption options)
         {
             // A PCoIP request is only logged here; the option value itself is left unchanged.
-            if (options.DesktopProtocol?.ParseProtocol().GetValueOrDefault() == HorizonProtocol.PCOIP)
+            if (options.DesktopProtocol?.ParseProtocol().GetValueOrDefault() == HorizonProtocol.PCoIP)
             {
                 logger.LogWarning("PCoIP protocol specified via {ParametricType} DesktopProtocol is not supported and will be discarded.", request.ParametricType);
             }
-            if (options.AppProtocol?.ParseProtocol().GetValueOrDefault() == HorizonProtocol.PCOIP)
+            if (options.AppProtocol?.ParseProtocol().GetValueOrDefault() == HorizonProtocol.PCoIP)
             {
                 logger.LogWarning("PCoIP protocol specified via {ParametricType} AppProtocol is not supported and will be discarded.", request.ParametricType);
             }

@@ -35,7 +35,7 @@ namespace Horizon.Client.Parametrics.Handlers
                 // Check if URI is required to a different server from the group policy
                 if (!string.IsNullOrEmpty(options.ServerURL) && Uri.Compare(policyServerUri, launchServerUri, UriComponents.Host | UriComponents.Port, UriFormat.SafeUnescaped, StringComparison.OrdinalIgnoreCase) != 0)
                 {
-                    throw new ParametricException(request.ParametricType == ParametricType.URI ? ExitCode.ConnectFailedByServerRestricted : ExitCode.ConnectFailedByServerRestricted_OBSOLETED,
+                    throw new ParametricException(request.ParametricType == ParametricType.URI ? ExitCode.URIGPOConflict : ExitCode.CLIGPOConflict,
                                                   $"Abort connection to server '{options.ServerURL}' due to conflicts of group policy setting '{groupPolicies.EnforcedServerURL}'.",
                                                   string.Format(Resources.ServerRestricted_Format, policyServerUri, launchServerUri));
                 }
