@@ -88,7 +88,7 @@ public partial class AuthenticationFailedViewModel : ViewModelBase, INavigationA
     /// <summary>
     /// With no server the screen shows NotTrusted.
     /// </summary>
-    public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.NotTrusted;
+    public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.Untrusted;
 
     public bool IsHideServerInfo => Server?.IsHideServerInfo ?? false;
 

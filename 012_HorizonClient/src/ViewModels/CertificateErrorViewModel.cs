@@ -66,8 +66,8 @@ public partial class CertificateErrorViewModel : ViewModelBase, INavigationAware
 
         // For date and name errors the passed Error text is dropped and only CertErrorText, the
         // description of the code, remains.
-        if (certErrorCode == HorizonCertificateErrorCode.SSL_ERROR_CERT_DATE_INVALID ||
-            certErrorCode == HorizonCertificateErrorCode.SSL_ERROR_CERT_NAME_INVALID)
+        if (certErrorCode == HorizonCertificateErrorCode.ServerCertError ||
+            certErrorCode == HorizonCertificateErrorCode.ServerCertMismatch)
         {
             Error = string.Empty;
         }
@@ -111,14 +111,14 @@ public partial class CertificateErrorViewModel : ViewModelBase, INavigationAware
         {
             // Only the self-signed and no-error codes count as continuable, and ServerTrustState
             // follows this flag rather than the server.
-            return certErrorCode == HorizonCertificateErrorCode.SSL_ERROR_SELF_SIGNED_CERT ||
-                   certErrorCode == HorizonCertificateErrorCode.SSL_ERROR_NO_CERT_ERROR;
+            return certErrorCode == HorizonCertificateErrorCode.WarnButProceed ||
+                   certErrorCode == HorizonCertificateErrorCode.None;
         }
     }
 
     public HorizonCertificateState ServerTrustState => CanContinue
         ? HorizonCertificateState.Trusted
-        : HorizonCertificateState.NotTrusted;
+        : HorizonCertificateState.Untrusted;
 
     #endregion
 

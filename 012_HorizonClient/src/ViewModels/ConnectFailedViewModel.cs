@@ -62,7 +62,7 @@ public partial class ConnectFailedViewModel : ViewModelBase, INavigationAware, I
     /// <summary>
     /// NotEvaluated when no server is set.
     /// </summary>
-    public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.NotEvaluated;
+    public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.Unknown;
 
     public bool IsNavigationTarget(NavigationContext navigationContext)
     {

@@ -106,7 +106,7 @@ internal class EntitlementsViewModel : BindableBase, INavigationAware
 
     public Uri? ServerUri => server?.Uri;
 
-    public HorizonCertificateState ServerTrustState => server?.ServerTrustState ?? HorizonCertificateState.None;
+    public HorizonCertificateState ServerTrustState => server?.ServerTrustState ?? HorizonCertificateState.Unknown;
 
     public string? SignedInUserName => server?.SignedInUserName;
 

@@ -44,7 +44,7 @@ namespace Horizon.Client.ViewModels
             // Pending entitlement actions are cancelled before the connect, with cleanup. With no
             // server, nothing happens.
             Server?.CancelEntitlementActions();
-            Server?.CancelLaunchItemConnect(cleanup: true);
+            Server?.CancelLaunchItemConnect(canExitClient: true);
         }
 
 

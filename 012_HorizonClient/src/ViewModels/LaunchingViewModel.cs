@@ -37,7 +37,7 @@ namespace Horizon.Client.ViewModels
         public DelegateCommand CancelCommand => cancelCommand ??= new DelegateCommand(() =>
         {
             server?.CancelEntitlementActions();
-            server!.CancelLaunchItemConnect(cleanup: true);
+            server!.CancelLaunchItemConnect(canExitClient: true);
         });
 
         public string? Title

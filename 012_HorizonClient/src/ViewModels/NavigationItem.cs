@@ -32,7 +32,7 @@ namespace Horizon.Client.ViewModels
         /// </summary>
         /// <param name="category">The category to be kind of</param>
         /// <param name="id">THe id to be kind of</param>
-        public bool IsKindOf(string category, string? id)
+        public bool IsKindOf(string category, string? id = null)
         {
             // A null Id matches any id in the category. For example, ("Pool", null) matches
             // ("Pool", "a") and ("Pool", null), while ("Pool", "a") matches only id "a".

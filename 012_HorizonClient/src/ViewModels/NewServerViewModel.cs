@@ -1,3 +1,9 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Horizon.Client.Contracts;
+using Horizon.Client.Events;
+using Horizon.Client.Extensions;
+
 namespace Horizon.Client.ViewModels;
 
 /// <summary>

@@ -1,3 +1,9 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Horizon.Client.Contracts;
+using Horizon.Client.Extensions;
+using Microsoft.Extensions.Logging;
+
 namespace Horizon.Client.ViewModels;
 
 public partial class NotInComplianceErrorViewModel(IServerService serverService, ILogger logger, IGroupPolicies groupPolicies) : NavigationViewModelBase, IErrorFooterViewModel

@@ -1,3 +1,11 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Horizon.Client.Contracts;
+using Horizon.Client.Extensions;
+using Horizon.Client.SDK;
+using Horizon.Client.UI;
+using Microsoft.Extensions.Logging;
+
 namespace Horizon.Client.ViewModels;
 
 public partial class PeerCertificateViewModel : ViewModelBase, INavigationAware
@@ -42,7 +50,7 @@ public partial class PeerCertificateViewModel : ViewModelBase, INavigationAware
         // Only show 'Continue' if the certificate is valid but not trusted, or self-signed
         get
         {
-            return certErrorCode == HorizonCertificateErrorCode.CertValidNotTrusted || certErrorCode == HorizonCertificateErrorCode.SelfSignedCert;
+            return certErrorCode == HorizonCertificateErrorCode.WarnButProceed;
         }
     }
 
@@ -122,18 +130,18 @@ public partial class PeerCertificateViewModel : ViewModelBase, INavigationAware
         // A Rejected trust state overrides the screen's code, including SelfSignedCert.
         // IsValidCertificate true maps to CertInvalid, which hides Continue, and false maps to
         // CertValidNotTrusted, which shows it.
-        if (Server.ServerTrustState == HorizonCertificateState.Rejected)
+        if (Server.ServerTrustState == HorizonCertificateState.Untrusted)
         {
             // If the server trust state is rejected it means that the certificate validity period was checked 
             // and the certificate is within the validity period.
             // The certificate is still invalid (likely not trusted only) if the server is marked as 'IsValidCertificate'
             var isValid = Server.ServerPreference.IsValidCertificate;
-            certErrorCode = isValid ? HorizonCertificateErrorCode.CertInvalid : HorizonCertificateErrorCode.CertValidNotTrusted;
+            certErrorCode = isValid ? HorizonCertificateErrorCode.ServerCertError : HorizonCertificateErrorCode.WarnButProceed;
         }
-        else if (certErrorCodeFromScreen == HorizonCertificateErrorCode.SelfSignedCert)
+        else if (certErrorCodeFromScreen == HorizonCertificateErrorCode.WarnButProceed)
         {
             // Keep the specific error code of SelfSignedCert.
-            certErrorCode = HorizonCertificateErrorCode.SelfSignedCert;
+            certErrorCode = HorizonCertificateErrorCode.WarnButProceed;
         }
         else
         {

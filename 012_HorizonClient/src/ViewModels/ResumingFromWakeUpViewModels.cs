@@ -1,3 +1,8 @@
+using Avalonia.Threading;
+using Horizon.Client.Contracts;
+using Horizon.Client.Extensions;
+using Microsoft.Extensions.Logging;
+
 namespace Horizon.Client.ViewModels;
 public class ResumingFromWakeUpProgressViewModel : BindableBase, INavigationAware, IRegionMemberLifetime
 {

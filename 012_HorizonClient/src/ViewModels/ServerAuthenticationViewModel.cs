@@ -1,3 +1,8 @@
+using Avalonia.Controls;
+using CommunityToolkit.Mvvm.ComponentModel;
+using Horizon.Client.Extensions;
+using Microsoft.Extensions.Logging;
+
 namespace Horizon.Client.ViewModels;
 
 /// <summary>

@@ -59,7 +59,7 @@ namespace Horizon.Client.ViewModels
 
         public bool IsInEntitlementFolderView => false;
 
-        public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.None;
+        public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.Unknown;
 
         public string? SignedInUserName => Server?.SignedInUserName;
 

@@ -105,12 +105,10 @@ public partial class ServerEntitlementsFavoriteViewModel : ViewModelBase, INavig
                 {
                     switch (args.DoneActionType)
                     {
-                        case EntitlementFolderDoneActions.CreateFolder:
-                        case EntitlementFolderDoneActions.CreateFolderFromFavorite:
-                        case EntitlementFolderDoneActions.CreateFolderFromActiveViewFavorite:
-                        case EntitlementFolderDoneActions.DeleteFolder:
-                        case EntitlementFolderDoneActions.RemoveFavoriteResource:
-                        case EntitlementFolderDoneActions.RemoveResource:
+                        case EntitlementFolderDoneActions.AddFolderDone:
+                        case EntitlementFolderDoneActions.DeleteFolderDone:
+                        case EntitlementFolderDoneActions.SetFavoriteDone:
+                        case EntitlementFolderDoneActions.EditFolderEntitlementsDone:
                             OnEntitlementFolderEventHandler();
                             break;
                     }

@@ -1,3 +1,15 @@
+using System.Collections.ObjectModel;
+using Avalonia.Controls;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Horizon.Client.Assets;
+using Horizon.Client.Contracts;
+using Horizon.Client.Events;
+using Horizon.Client.Extensions;
+using Horizon.Client.SDK;
+using Horizon.Client.UI;
+using Microsoft.Extensions.Logging;
+
 namespace Horizon.Client.ViewModels;
 
 public partial class ServerSettingsViewModel : SettingsViewModelBase, INavigationAware, IDialogAware
