@@ -1,13 +1,13 @@
-using EvteTo.Horizon.Client.Contracts;
-using EvteTo.Horizon.Client.Controls.Extensions;
-using EvteTo.Horizon.Client.Events;
-using EvteTo.Horizon.Client.Extensions;
-using EvteTo.Horizon.Client.Infra;
-using EvteTo.Horizon.Client.Models.Requests;
-using EvteTo.Horizon.Client.UI.Contracts;
-using EvteTo.Horizon.Client.UI.Properties;
-using EvteTo.Horizon.Client.UI.ViewModels;
-using EvteTo.Horizon.Client.UI.Views;
+using Horizon.Client.Contracts;
+using Horizon.Client.UI;
+using Horizon.Client.Events;
+using Horizon.Client.Extensions;
+using Horizon.Client.Assets;
+using Horizon.Client.Models.Requests;
+using Horizon.Client.ViewModels.OOBE;
+using Prism.Regions;
+using IDialogParameters = Prism.Services.Dialogs.IDialogParameters;
+using DialogParameters = Prism.Services.Dialogs.DialogParameters;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using Prism.Events;
@@ -15,26 +15,26 @@ using Prism.Ioc;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows;
-using System.Windows.Media;
+using Avalonia.Controls;
+using IDialogService = Horizon.Client.UI.IDialogService;
 
-namespace EvteTo.Horizon.Client.UI.Services;
+namespace Horizon.Client.Services;
 
 internal class MainAppService : BaseApplicationService
 {
     private readonly IEventAggregator eventAggregator;
     private readonly IRegionService regionService;
-    private readonly IContentDialogService contentDialogService;
-    private readonly IFileInstallationService fileInstallationService;
+    private readonly IDialogService contentDialogService;
+    private readonly IPluginInstallationService fileInstallationService;
     private readonly ILogger logger;
     private readonly IParametricLauncher parametricLauncher;
-    private readonly IJumpListService jumpListService;
-    private readonly IServerSettingsViewService serverSettingsViewService;
+    private readonly IRecentListService jumpListService;
+    private readonly IServerSettingsService serverSettingsViewService;
     private readonly IAboutViewService aboutViewService;
     private readonly ITimerService timerService;
-    private readonly IProcessManagerViewService processManagerViewService;
+    private readonly IApplication app;
     private IAutoUpdateService autoUpdateService;
-    private IDirectDownloadUpdateService directDownloadUpdateService;
+    private readonly IClientService clientService;
     private IHotKeyService hotKeyService;
     private IProcessIdentity processIdentity;
     private Prism.Commands.DelegateCommand aboutCommand;
@@ -42,12 +42,19 @@ internal class MainAppService : BaseApplicationService
     private Prism.Commands.DelegateCommand settingsCommand;
     private Prism.Commands.DelegateCommand showClientCommand;
     private Prism.Commands.DelegateCommand processManagerCommand;
-    private IDialogWindowEx aboutDialog;
-    private IDialogWindowEx settingsDialog;
+    private IDialog aboutDialog;
+    private IDialog settingsDialog;
     private bool isLaunchMinimized;
     private bool isProcessManagerAvailable;
 
-    protected override ILogger Logger => logger;
+    private readonly IServerService serverService;
+    private readonly IStringLocalizer localizer;
+    private INotificationService notificationService;
+    private readonly IGroupPolicies groupPolicies;
+    private readonly IPreference preference;
+    private readonly IViewsService viewsService;
+    private readonly IWindowManager windowManager;
+    private readonly DialogCloseToken oobeCloseToken = new();
 
     /// <summary>
     /// The main window can be shown only when no desktop name is forced by policy and the current
@@ -205,19 +212,19 @@ internal class MainAppService : BaseApplicationService
 
     public MainAppService(IApplication app, IAboutViewService aboutViewService,
                           IRegionService regionService, IEventAggregator eventAggregator,
-                          IFileInstallationService fileInstallationService,
+                          IPluginInstallationService fileInstallationService,
                           IStringLocalizer localizer,
                           IClientService clientService, IServerService serverService,
-                          IContentDialogService contentDialogService, INotificationService notificationService,
-                          IServerSettingsViewService serverSettingsViewService,
-                          IProcessManagerViewService processManagerViewService,
+                          IDialogService contentDialogService, INotificationService notificationService,
+                          IServerSettingsService serverSettingsViewService,
+                          IViewsService viewsService, IWindowManager windowManager, IPreference preference,
                           IProcessIdentity processIdentity, IParametricLauncher parametricLauncher,
                           IAutoUpdateService autoUpdateService,
-                          IJumpListService jumpListService, IHotKeyService hotKeyService,
-                          ITimerService timerService)
-        : base(app, clientService, serverService, localizer, notificationService)
+                          IRecentListService jumpListService, IHotKeyService hotKeyService,
+                          ITimerService timerService, ILoggerFactory loggerFactory, IGroupPolicies groupPolicies)
+        : base(loggerFactory, groupPolicies, notificationService)
     {
-        logger = app.GetLogger<MainAppService>();
+        logger = loggerFactory.GetLogger<MainAppService>();
         this.eventAggregator = eventAggregator;
         this.fileInstallationService = fileInstallationService;
         this.aboutViewService = aboutViewService;
@@ -228,7 +235,7 @@ internal class MainAppService : BaseApplicationService
         this.parametricLauncher = parametricLauncher;
         this.jumpListService = jumpListService;
         this.serverSettingsViewService = serverSettingsViewService;
-        this.processManagerViewService = processManagerViewService;
+        (this.app, this.clientService, this.serverService, this.localizer, this.notificationService, this.groupPolicies, this.preference, this.viewsService, this.windowManager) = (app, clientService, serverService, localizer, notificationService, groupPolicies, preference, viewsService, windowManager);
         this.hotKeyService = hotKeyService;
         this.timerService = timerService;
     }
@@ -321,31 +328,31 @@ internal class MainAppService : BaseApplicationService
         hotKeyService = null;
     }
 
-    public override void Startup()
+    public override bool Startup()
     {
         // While launched minimized, OnClientShow does not restore the window. The first state
         // change by the user clears the flag.
-        isLaunchMinimized = app.IsLaunchMinimized;
+        isLaunchMinimized = false;
         if (isLaunchMinimized)
         {
             MainWindow.WindowState = WindowState.Minimized;
             MainWindow.StateChanged += (s, e) => { isLaunchMinimized = false; };
         }
 
-        if (!MainWindow.IsVisible)
+        if (preference.OOBEAvailable)
         {
             try
             {
-                logger.For().Debug("Showing main window ...");
+                logger.For().Debug("Showing the first-run wizard ...");
                 // Show throws InvalidOperationException if the window was already closed, and the
                 // client then quits instead of starting.
-                MainWindow.Show();
+                app.DeferMainWindow(true); _ = contentDialogService.ShowContentAsync(null, viewsService.OOBEMainWindow, new DialogParameters(), null, null, null, DialogButton.None, null, closeToken: oobeCloseToken);
             }
             catch (InvalidOperationException ex)
             {
                 logger.For().Exception(ex, "The main window has been closed.");
                 OnClientQuit();
-                return;
+                return false;
             }
         }
 
@@ -353,26 +360,38 @@ internal class MainAppService : BaseApplicationService
 
         // The window handle is needed to initialize the client service; without a handle or a
         // successful Initialize the client quits.
-        var hWnd = MainWindow?.Handle() ?? IntPtr.Zero;
+        
 
-        clientService.MainWindowHandle = hWnd;
+        
 
-        if (hWnd == IntPtr.Zero || !clientService.Initialize())
+        if (!clientService.Startup())
         {
             OnClientQuit();
-            return;
+            return false;
         }
 
         // The server service starts before auto connect, because connecting needs the resolved
         // server.
         serverService.Startup();
-        if (app.ParametricType == ParametricType.ShowClient)
+        if (serverService.Current is null)
         {
             RequestAutoConnectToServer();
         }
 
         // Services start last, after the window handle and client service are ready.
         StartServices();
+        return true;
+    }
+
+    /// <summary>
+    /// The wizard closes and the main window, held back while it ran, is shown.
+    /// </summary>
+    public override void OnOOBEComplete()
+    {
+        base.OnOOBEComplete();
+        oobeCloseToken.Close();
+        app.DeferMainWindow(false);
+        app.Show();
     }
 
     public override void Shutdown()
