@@ -5,6 +5,8 @@ namespace Horizon.Client.SDK
     ///</summary>
     public enum HorizonCertificateState
     {
+        ///<summary>No server certificate checked yet.</summary>
+        Unknown = 0,
         ///<summary>Certificate check failed - untrusted chain depth.</summary>
         Untrusted = 1,
         ///<summary>Certificate check was valid but the chain depth is intermediate</summary>

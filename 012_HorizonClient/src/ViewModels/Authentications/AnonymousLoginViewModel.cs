@@ -44,7 +44,7 @@ public partial class AnonymousLoginViewModel(IEventAggregator eventAggregator, I
     /// Reports Success once authentication is cleared, so a binding refresh after leaving the view
     /// never dereferences the null Server.
     /// </summary>
-    public HorizonCertificateState ServerTrustState => authentication is null ? HorizonCertificateState.Success : Server!.ServerTrustState;
+    public HorizonCertificateState ServerTrustState => authentication is null ? HorizonCertificateState.Trusted : Server!.ServerTrustState;
     public string? ErrorFooterText => ErrorFooterHelper.GetText(groupPolicies);
 
     public string? Error

@@ -1,6 +1,5 @@
 using System;
 using Horizon.Client.Contracts;
-using Horizon.Client.Libs;
 using Horizon.Client.Remote.Services;
 using Horizon.Client.SDK;
 using Horizon.Client.UI;
@@ -36,7 +35,7 @@ namespace Horizon.Client.ViewModels.Authentications
 		/// </summary>
 		public Uri ServerUrl => server?.Uri;
 		public bool IsHideServerInfo => server?.IsHideServerInfo ?? false;
-		public HorizonCertificateState ServerTrustState => server?.ServerTrustState ?? HorizonCertificateState.NotVerified;
+		public HorizonCertificateState ServerTrustState => server?.ServerTrustState ?? HorizonCertificateState.Unknown;
 		public string DisclaimerText => authentication?.Disclaimer;
 
 		public DelegateCommand CancelCommand => cancelCommand ?? (

@@ -6,7 +6,6 @@ using Horizon.Client.Remote.Services;
 using Horizon.Client.SDK;
 using Horizon.Client.UI;
 using Prism.Services.Dialogs;
-using Horizon.Client.Support;
 using IDialogAware = Horizon.Client.UI.IDialogAware;
 using DialogResult = Horizon.Client.UI.DialogResult;
 

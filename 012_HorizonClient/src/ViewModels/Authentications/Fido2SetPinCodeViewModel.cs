@@ -3,7 +3,6 @@ using Horizon.Client.Assets;
 using Horizon.Client.Contracts;
 using Horizon.Client.Remote.Services;
 using Horizon.Client.SDK;
-using Horizon.Client.Types;
 using Horizon.Client.UI;
 using System;
 using System.Runtime.InteropServices;

@@ -38,7 +38,7 @@ namespace Horizon.Client.ViewModels.Authentications
         /// <summary>
         /// With no server, as after navigating away, the trust state reads as Processing.
         /// </summary>
-        public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.Processing;
+        public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.Unknown;
 
         [RelayCommand]
         public void Cancel()

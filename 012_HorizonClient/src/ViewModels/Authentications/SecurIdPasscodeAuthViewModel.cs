@@ -64,7 +64,7 @@ namespace Horizon.Client.ViewModels.Authentications
 
         public bool IsHideServerInfo => Server?.IsHideServerInfo ?? false;
 
-        public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.Processing;
+        public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.Unknown;
 
         public string ErrorFooterText => ErrorFooterHelper.GetText(groupPolicies);
 
@@ -181,7 +181,7 @@ namespace Horizon.Client.ViewModels.Authentications
                 }
             }
             Passcode = Server.ParametricPreference?.Passcode ?? null;
-            IsRsaLogoVisible = authentication.SecurIdPasscodeAuthType == HorizonPasscodeAuthType.Rsa;
+            IsRsaLogoVisible = authentication.SecurIdPasscodeAuthType == HorizonPasscodeAuthType.RSA;
             SetAuthHeadAndLabels();
             RaisePropertyChanged(nameof(IsHideServerInfo));
             RaisePropertyChanged(nameof(Error));

@@ -102,7 +102,7 @@ namespace Horizon.Client.ViewModels.Authentications
             ConfirmPin?.Clear();
             NewPin = null;
             ConfirmPin = null;
-            Server.Disconnect(disconnectFromViewModel: false);
+            Server.Disconnect(signOut: false);
         }
 
         public bool IsNavigationTarget(NavigationContext navigationContext)

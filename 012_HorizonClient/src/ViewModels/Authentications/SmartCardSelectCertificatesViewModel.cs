@@ -95,7 +95,7 @@ public partial class SmartCardSelectCertificatesViewModel : ViewModelBase, INavi
                         if (string.Equals(Server?.ParametricPreference?.CertSerialNumber, c.SerialNumber,
                                 StringComparison.OrdinalIgnoreCase))
                         {
-                            logger.Info("Use the certificate '{SerialNumber}' specified in CLI", c.SerialNumber);
+                            logger?.For().Info("Use the certificate '{SerialNumber}' specified in CLI", c.SerialNumber);
                             this.SelectedCertificate = vm;
                             autoContinue = true;
                         }
@@ -108,7 +108,7 @@ public partial class SmartCardSelectCertificatesViewModel : ViewModelBase, INavi
         {
             if (Server?.ParametricPreference?.CertSerialNumber != null)
             {
-                logger.Warn("Not found the certificate with specified serial number {SerialNumber}", Server.ParametricPreference.CertSerialNumber);
+                logger?.For().Warn("Not found the certificate with specified serial number {SerialNumber}", Server.ParametricPreference.CertSerialNumber);
             }
 
             if (this.Certificates.Count > 0)
@@ -129,7 +129,7 @@ public partial class SmartCardSelectCertificatesViewModel : ViewModelBase, INavi
         {
             if (Server?.ParametricPreference?.SmartCardPIN?.Length > 0)
             {
-                logger.Info("Login automatically as certificate and PIN are provided.");
+                logger?.For().Info("Login automatically as certificate and PIN are provided.");
                 Server?.SubmitSmartCardAuth(this.SelectedCertificate!.HzCertificate,
                     Server.ParametricPreference.SmartCardPIN, Server.ParametricPreference?.UsernameHint ?? string.Empty);
                 return;
@@ -182,7 +182,7 @@ public partial class SmartCardSelectCertificatesViewModel : ViewModelBase, INavi
         // goes to the PIN screen with the current selection.
         if ((this.SelectedCertificate?.IsPinRequired ?? false) || this.Certificates.Count == 0)
         {
-            logger.Debug("Navigating to {Screen}", "SmartCardAuth");
+            logger?.For().Debug("Navigating to {Screen}", "SmartCardAuth");
             this.regionManager.RequestNavigate("ServerAuthRegion", "SmartCardAuth", new NavigationParameters()
             {
                 { "Authentication", authentication },

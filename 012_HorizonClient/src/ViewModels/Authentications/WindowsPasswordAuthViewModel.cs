@@ -102,7 +102,7 @@ namespace Horizon.Client.ViewModels.Authentications
 
         public Uri ServerUrl => Server?.Uri;
 
-        public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.None;
+        public HorizonCertificateState ServerTrustState => Server?.ServerTrustState ?? HorizonCertificateState.Unknown;
 
         /// <summary>
         /// Never null: falls back to an empty list, so Any, Count and First checks need no null

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Horizon.Client.Contracts;
-using Horizon.Client.Platform;
 using Prism.Regions;
 using Prism.Common;
 using Horizon.Client.Extensions;
@@ -77,7 +76,7 @@ public partial class OOBEDriveSharingPageViewModel : ViewModelBase, INavigationA
         {
             // Keeps the flag and the list in step. With ["/data"] and value true the list becomes
             // ["/data", HomePath]. With false, every copy of HomePath is removed.
-            logger.Info("Share home folder ({homePath}): {value}.", HomePath, value);
+            logger?.For().Info("Share home folder ({homePath}): {value}.", HomePath, value);
             preference.SharingHomeDirectory = value;
             List<string> directories = preference.SharingDirectories.ToList();
             if (value)

@@ -1,9 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
 using Prism.Regions;
-using Horizon.Client.Avalonia.Views;
 using Horizon.Client.Assets;
 using Horizon.Client.Contracts;
-using Horizon.Client.Core.Services;
 using Horizon.Client.SDK;
 using Horizon.Client.UI;
 

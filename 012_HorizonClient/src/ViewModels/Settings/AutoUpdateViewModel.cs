@@ -258,7 +258,7 @@ namespace Horizon.Client.ViewModels.Settings
             // UI changes even before the first progress event arrives.
             OnAutoUpdateProgress(new AutoUpdateProgressEventArgs
             {
-                Action = HorizonAutoUpdateAction.DownloadHorizon,
+                Action = HorizonAutoUpdateAction.Downloading,
                 Percent = 0
             });
             autoUpdateService.Download();
@@ -273,7 +273,7 @@ namespace Horizon.Client.ViewModels.Settings
             // This is the same as in Download, but for the install stage.
             OnAutoUpdateProgress(new AutoUpdateProgressEventArgs
             {
-                Action = HorizonAutoUpdateAction.Install,
+                Action = HorizonAutoUpdateAction.Installing,
                 Percent = 0
             });
             autoUpdateService.Install();
@@ -342,9 +342,9 @@ namespace Horizon.Client.ViewModels.Settings
         {
             // 进度条需要分为下载、安装两个阶段
             // 下载阶段有子阶段
-            if (progress.Action == HorizonAutoUpdateAction.DownloadHorizon
-                || progress.Action == HorizonAutoUpdateAction.DownloadRemoteWeb
-                || progress.Action == HorizonAutoUpdateAction.GetPluginsInfo)
+            if (progress.Action == HorizonAutoUpdateAction.Downloading
+                || progress.Action == HorizonAutoUpdateAction.Verifying
+                || progress.Action == HorizonAutoUpdateAction.Extracting)
             {
                 // Only assigned on a change, because every assignment to AutoUpdateState raises
                 // eight property notifications.
@@ -357,16 +357,16 @@ namespace Horizon.Client.ViewModels.Settings
                 AutoUpdateProgress = progress.Percent * 0.33;
 
                 // 增加偏移量
-                if (progress.Action == HorizonAutoUpdateAction.DownloadRemoteWeb)
+                if (progress.Action == HorizonAutoUpdateAction.Verifying)
                 {
                     AutoUpdateProgress += 33;
                 }
-                else if (progress.Action == HorizonAutoUpdateAction.GetPluginsInfo)
+                else if (progress.Action == HorizonAutoUpdateAction.Extracting)
                 {
                     AutoUpdateProgress += 67;
                 }
             }
-            else if (progress.Action == HorizonAutoUpdateAction.Install)
+            else if (progress.Action == HorizonAutoUpdateAction.Installing)
             {
                 if (AutoUpdateState != AutoUpdateState.Installing)
                 {
@@ -565,7 +565,7 @@ namespace Horizon.Client.ViewModels.Settings
                 await dialogService.ShowAlertAsyncWithOwner(
                     title: Resources.PluginUpdateDialog_Title,
                     messageView: viewsService.InstallationErrorHelpView,
-                    dialogParameters: new(),
+                    dialogParameters: new DialogParameters(),
                     okActionTitle: Resources.Close_Text,
                     closeButton: DialogButton.Close,
                     closeTokenHolder: pluginDialogCloseToken);

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 
 using Horizon.Client.Contracts;
-using Horizon.Client.Contracts.Configuration;
 using Horizon.Client.Extensions;
 using Horizon.Client.SDK;
 
@@ -37,7 +36,7 @@ public class DesktopLayoutViewModel(HorizonDesktopLayout desktopLayout, IStringL
     {
         // Only the Resolution layout shows numbers, formatted from CustomWidth and CustomHeight.
         // Every other layout shows its localized display name.
-        var desktopLayout = DesktopLayout == HorizonDesktopLayout.Resolution
+        var desktopLayout = DesktopLayout == HorizonDesktopLayout.Windowed && CustomWidth > 0
             ? string.Format(localizer["Resolution.Format"], CustomWidth, CustomHeight)
             : localizer.GetDisplayName(DesktopLayout);
         return desktopLayout;

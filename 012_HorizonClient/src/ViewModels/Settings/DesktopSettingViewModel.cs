@@ -374,9 +374,9 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
         // Window and full-screen layouts hide resolution and scaling and reset both to the first
         // entries. The other layouts show them.
         if (SelectedDesktopLayout.DesktopLayout
-            is HorizonDesktopLayout.WINDOW
-            or HorizonDesktopLayout.FULLSCREEN_MULTIPLE_MONITORS
-            or HorizonDesktopLayout.FULLSCREEN_SINGLE_MONITOR)
+            is HorizonDesktopLayout.Windowed
+            or HorizonDesktopLayout.MultiMonitor
+            or HorizonDesktopLayout.FullscreenSingle)
         {
             IsResolutionAndScalingVisible = false;
             Resolution = Resolutions.FirstOrDefault();
@@ -497,7 +497,7 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
     // Horizon.Horizon Global Policy - LocalIMESupport is true
     // SessionProtocol is not EVTETO_BLAST
     public bool IsLocalIMEVisible =>
-        groupPolicies.LocalIMESupport == true && SelectedProtocol != null && SelectedProtocol.Protocol != HorizonProtocol.EVTETO_BLAST;
+        groupPolicies.LocalIMESupport == true && SelectedProtocol != null && SelectedProtocol.Protocol != HorizonProtocol.Blast;
 
     public bool IsAllowDisplayScalingEnabled => groupPolicies.AllowDisplayScaling is null;
 
@@ -510,12 +510,12 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
         {
             // Hidden for EVTETO_BLAST. Otherwise shown for window or full-screen layouts, or
             // when the resolution width is 0.
-            var visible = SelectedProtocol?.Protocol != HorizonProtocol.EVTETO_BLAST;
+            var visible = SelectedProtocol?.Protocol != HorizonProtocol.Blast;
             if (visible)
             {
-                visible = SelectedDesktopLayout?.DesktopLayout is HorizonDesktopLayout.WINDOW
-                    or HorizonDesktopLayout.FULLSCREEN_MULTIPLE_MONITORS
-                    or HorizonDesktopLayout.FULLSCREEN_SINGLE_MONITOR
+                visible = SelectedDesktopLayout?.DesktopLayout is HorizonDesktopLayout.Windowed
+                    or HorizonDesktopLayout.MultiMonitor
+                    or HorizonDesktopLayout.FullscreenSingle
                     || Resolution?.Width == 0;
             }
 
@@ -527,13 +527,13 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
     public bool AutoSyncToggleKeys
     {
         // Group policy wins. Otherwise the toggle is on only when the stored mode is CAPS_LOCK.
-        get => groupPolicies.AutoSyncToggleKeys ?? (DesktopPreference?.AutoSyncToggleKeysMode == (int)HorizonToggleKeysSyncMode.CAPS_LOCK);
+        get => groupPolicies.AutoSyncToggleKeys ?? (DesktopPreference?.AutoSyncToggleKeysMode == (int)HorizonToggleKeysSyncMode.CapsLock);
         set
         {
             // Ignored while group policy fixes the value.
             if (IsAutoSyncToggleKeysEnabled)
             {
-                var syncMode = value ? HorizonToggleKeysSyncMode.CAPS_LOCK : HorizonToggleKeysSyncMode.NONE;
+                var syncMode = value ? HorizonToggleKeysSyncMode.CapsLock : HorizonToggleKeysSyncMode.None;
                 DesktopPreference!.AutoSyncToggleKeysMode = (int)syncMode;
                 session?.RemoteContext?.SetAutoSyncToggleKeysMode(syncMode);
                 RaisePropertyChanged(nameof(AutoSyncToggleKeys));
@@ -546,7 +546,7 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
     {
         get
         {
-            if (SelectedProtocol is not null && SelectedProtocol.Protocol == HorizonProtocol.EVTETO_BLAST)
+            if (SelectedProtocol is not null && SelectedProtocol.Protocol == HorizonProtocol.Blast)
             {
                 return false;
             }
@@ -561,7 +561,7 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
     // SessionProtocol is not EVTETO_BLAST
     public bool IsSyncToggleKeyVisible => groupPolicies.SyncToggleKeysSupport == true
         && SelectedProtocol != null
-        && SelectedProtocol.Protocol != HorizonProtocol.EVTETO_BLAST;
+        && SelectedProtocol.Protocol != HorizonProtocol.Blast;
 
     // Horizon.Horizon Global Policy - AutoSyncToggleKeys is not set
     public bool IsAutoSyncToggleKeysEnabled => groupPolicies.AutoSyncToggleKeys == null;
@@ -572,7 +572,7 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
     {
         get
         {
-            if (SelectedProtocol is not null && SelectedProtocol.Protocol == HorizonProtocol.EVTETO_BLAST)
+            if (SelectedProtocol is not null && SelectedProtocol.Protocol == HorizonProtocol.Blast)
             {
                 return false;
             }
@@ -618,7 +618,7 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
         get
         {
             // EvteTo special protocol is not support.
-            if (SelectedProtocol is not null && SelectedProtocol.Protocol == HorizonProtocol.EVTETO_BLAST)
+            if (SelectedProtocol is not null && SelectedProtocol.Protocol == HorizonProtocol.Blast)
             {
                 return false;
             }
@@ -822,7 +822,7 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
         get
         {
             // The screen picker applies only to the multi-monitor full-screen layout.
-            return SelectedDesktopLayout?.DesktopLayout == HorizonDesktopLayout.FULLSCREEN_MULTIPLE_MONITORS &&
+            return SelectedDesktopLayout?.DesktopLayout == HorizonDesktopLayout.MultiMonitor &&
                    Monitors.Count >= 1;
         }
     }

@@ -6,7 +6,7 @@ using Horizon.Client.Assets;
 using Horizon.Client.Core.Models;
 using Horizon.Client.Extensions;
 using Horizon.Client.Models;
-using Horizon.Client.Models.KeyMappingDefs;
+using static Horizon.Client.Models.KeyMappingDefs;
 using Horizon.Client.SDK;
 using Horizon.Client.SDK.NativeApi;
 using Horizon.Client.UI;
@@ -43,8 +43,8 @@ public partial class EditKeyMappingViewModel : IDialogAware, INotifyPropertyChan
     {
         _keyMappingContext = keyMappingContext;
         _horizonKeyMapping = horizonKeyMapping;
-        _logger = logger.For("ctor");
-        _logger.Debug("Entering EditKeyMappingViewModel constructor in EditKeyMappingViewModel.cs");
+        _logger = logger;
+        _logger.For("ctor").Debug("Entering EditKeyMappingViewModel constructor in EditKeyMappingViewModel.cs");
     }
 
     public ObservableCollection<ModifierKey> HostModifierKeys { get; }

@@ -8,7 +8,6 @@ using Horizon.Client.Contracts;
 using Horizon.Client.Events;
 using Horizon.Client.Extensions;
 using Horizon.Client.Models;
-using Horizon.Client.Resources;
 using Horizon.Client.SDK;
 using Horizon.Client.SDK.NativeApi;
 using Horizon.Client.UI;
@@ -45,7 +44,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 		ILoggerService logger, IEventAggregator eventAggregator)
 	{
 		_logger = logger.GetLogger<KeyboardKeyMappingViewModel>();
-		_logger.Debug(
+		_logger?.For().Debug(
 			"Entering KeyboardKeyMappingViewModel constructor in KeyboardKeyMappingViewModel.cs");
 
 		_dialogService = dialogService;
@@ -56,20 +55,20 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 		// Subscribe to KeyMappingChangedEvent to refresh when mappings are changed externally
 		_eventAggregator.GetEvent<KeyMappingChangedEvent>().Subscribe(() =>
 		{
-			_logger.Debug("KeyMappingChangedEvent received, refreshing general key mappings");
+			_logger?.For().Debug("KeyMappingChangedEvent received, refreshing general key mappings");
 			RefreshKeyboardMappings();
 		}, ThreadOption.UIThread);
 		
 		// Subscribe to LanguageSpecificKeyMappingChangedEvent to refresh when language-specific mappings are changed
 		_eventAggregator.GetEvent<LanguageSpecificKeyMappingChangedEvent>().Subscribe(() =>
 		{
-			_logger.Debug("LanguageSpecificKeyMappingChangedEvent received, refreshing language-specific mappings");
+			_logger?.For().Debug("LanguageSpecificKeyMappingChangedEvent received, refreshing language-specific mappings");
 			RefreshLanguageSpecificKeyMappings();
 		}, ThreadOption.UIThread);
 		
 		_eventAggregator.GetEvent<CloseActiveDialogsEvent>().Subscribe(() =>
 		{
-			_logger.Debug("CloseActiveDialogsEvent received, closing any open dialogs");
+			_logger?.For().Debug("CloseActiveDialogsEvent received, closing any open dialogs");
 			CloseDialog();
 		}, ThreadOption.UIThread);
 	}
@@ -80,14 +79,14 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	[RelayCommand]
 	private async void AddNewKeyMapping()
 	{
-		_logger.Debug("Entering AddNewKeyMapping in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering AddNewKeyMapping in KeyboardKeyMappingViewModel.cs");
 
 		// Only one close token is kept. Disposing the previous one closes any dialog still tied to
 		// it before the new dialog opens.
 		_contentDialogCloseToken?.Dispose();
 		_contentDialogCloseToken = new DialogCloseToken();
 
-		new EditKeyMappingViewModel(this, new LoggerFactory(), new HorizonKeyMapping());
+		new EditKeyMappingViewModel(this, new HorizonKeyMapping(), new LoggerFactory().CreateLogger<EditKeyMappingViewModel>());
 		DialogResult result = await _dialogService.ShowContentAsync(
 			null,
 			_viewsService.EditKeyMappingView,
@@ -118,7 +117,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	[RelayCommand]
 	private void DeleteKeyMapping()
 	{
-		_logger.Debug("Entering DeleteKeyMapping in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering DeleteKeyMapping in KeyboardKeyMappingViewModel.cs");
 		_preference.DeleteKeyMapping(SelectedKeyboardMappingRow);
 		RefreshKeyboardMappings();
 	}
@@ -129,7 +128,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	[RelayCommand]
 	private void RestoreDefaults(KeyMappingDefs.MappingType mappingType)
 	{
-		_logger.Debug("Entering RestoreDefaults in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering RestoreDefaults in KeyboardKeyMappingViewModel.cs");
 		// Only Keyboard is handled; any other mapping type does nothing.
 		switch (mappingType)
 		{
@@ -151,7 +150,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 		_contentDialogCloseToken?.Dispose();
 		_contentDialogCloseToken = new DialogCloseToken();
 
-		_logger.Debug(
+		_logger?.For().Debug(
 			$@"Entering {nameof(EditKeyMappingAsync)} in {nameof(KeyboardKeyMappingViewModel)}.cs for row: {row.HostKeyCombinationString} -> {row.GuestDisplayString}");
 
 		var dialogParams = new DialogParameters();
@@ -189,13 +188,13 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	/// <param name="guestDisplayString">Guest key combination display string.</param>
 	public void AddKeyboardKeyMapping(string hostDisplayString, string guestDisplayString)
 	{
-		_logger.Debug("Entering AddKeyboardKeyMapping in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering AddKeyboardKeyMapping in KeyboardKeyMappingViewModel.cs");
 
 		// New mappings always start enabled. The row goes only to the store, so
 		// KeyboardMappingRows catches up on the next refresh.
 		KeyMapping newKeyMapping = new KeyMapping(true, hostDisplayString, guestDisplayString);
 		_preference.AddKeyboardKeyMapping(newKeyMapping);
-		_logger.Debug($"Added new KeyMapping: Host = {hostDisplayString}, Guest = {guestDisplayString}");
+		_logger?.For().Debug($"Added new KeyMapping: Host = {hostDisplayString}, Guest = {guestDisplayString}");
 	}
 
 	/// <summary>
@@ -209,7 +208,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	public void UpdateKeyboardKeyMapping(string originalHostDisplayString, string originalGuestDisplayString,
 		string newHostDisplayString, string newGuestDisplayString)
 	{
-		_logger.Debug("Entering UpdateKeyboardKeyMapping in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering UpdateKeyboardKeyMapping in KeyboardKeyMappingViewModel.cs");
 
 		// Matches on both host and guest strings and takes the first hit, so when rows are
 		// duplicated only the first one is replaced. The index is nullable so that "not found"
@@ -221,7 +220,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 
 		if (!existingKeyMapping.HasValue)
 		{
-			_logger.Warn(
+			_logger?.For().Warn(
 				$@"{nameof(UpdateKeyboardKeyMapping)}: No mapping found for Host='{originalHostDisplayString}', Guest='{originalGuestDisplayString}'.");
 			return;
 		}
@@ -242,7 +241,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 
 		RefreshKeyboardMappings();
 
-		_logger.Debug(
+		_logger?.For().Debug(
 			$"Replaced KeyMapping at index {existingKeyMapping.Value}: Host = {newHostDisplayString}, Guest = {newGuestDisplayString}");
 	}
 
@@ -253,7 +252,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	private ObservableCollection<KeyMapping> InitializeKeyMappings(KeyMappingDefs.MappingType keyMapType,
 		IEnumerable<KeyMapping> sourceMappings)
 	{
-		_logger.Debug("Entering InitializeKeyMappings in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering InitializeKeyMappings in KeyboardKeyMappingViewModel.cs");
 
 		var newCollection = new ObservableCollection<KeyMapping>(
 			sourceMappings.Select(mapping =>
@@ -276,7 +275,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	/// </summary>
 	public void RefreshKeyboardMappings()
 	{
-		_logger.Debug("Entering RefreshKeyboardMappings in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering RefreshKeyboardMappings in KeyboardKeyMappingViewModel.cs");
 
 		// Fetch latest mappings from preference
 		FetchLatestKeyMappings(KeyMappingDefs.MappingType.Keyboard);
@@ -290,7 +289,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	/// </summary>
 	public void RefreshLanguageSpecificKeyMappings()
 	{
-		_logger.Debug("Entering RefreshLanguageSpecificKeyMappings in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering RefreshLanguageSpecificKeyMappings in KeyboardKeyMappingViewModel.cs");
 
 		OnPropertyChanged(nameof(LanguageSpecificKeyMappingRows));
 		OnPropertyChanged(nameof(ActiveInputSource));
@@ -303,7 +302,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	/// <param name="keyMapType">The mapping type to fetch and refresh (Keyboard, Mouse, Gamepad).</param>
 	private void FetchLatestKeyMappings(KeyMappingDefs.MappingType keyMapType)
 	{
-		_logger.Debug("Entering FetchLatestKeyMappings in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering FetchLatestKeyMappings in KeyboardKeyMappingViewModel.cs");
 
 		var newCollection = FetchKeyMappingsByType(keyMapType);
 		MarkDuplicates(newCollection); // Mark duplicates in the new collection
@@ -321,7 +320,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	/// <returns>An observable collection of key mappings.</returns>
 	private ObservableCollection<KeyMapping> FetchKeyMappingsByType(KeyMappingDefs.MappingType keyMapType)
 	{
-		_logger.Debug("Entering FetchKeyMappingsByType in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering FetchKeyMappingsByType in KeyboardKeyMappingViewModel.cs");
 
 		ObservableCollection<KeyMapping> newCollection;
 
@@ -347,7 +346,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	/// <param name="keyMappings">The collection of key mappings to check for duplicates.</param>
 	private void MarkDuplicates(ObservableCollection<KeyMapping> keyMappings)
 	{
-		_logger.Debug("Entering MarkDuplicates in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering MarkDuplicates in KeyboardKeyMappingViewModel.cs");
 
 		// GroupBy relies on KeyMapping's own equality, and only g.Key, the first row of each
 		// group, gets flagged. With three equal rows, the first is marked and the other two are
@@ -363,7 +362,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	/// <param name="keyMapType">The mapping type (Keyboard, Mouse, Gamepad).</param>
 	private void AttachEventHandlers(ObservableCollection<KeyMapping> keyMappings, KeyMappingDefs.MappingType keyMapType)
 	{
-		_logger.Debug("Entering AttachEventHandlers in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering AttachEventHandlers in KeyboardKeyMappingViewModel.cs");
 
 		foreach (var keyMapping in keyMappings)
 		{
@@ -387,7 +386,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	/// <param name="keyMappings">The collection of key mappings to assign.</param>
 	private void AssignKeyMappingsToProperty(KeyMappingDefs.MappingType keyMapType, ObservableCollection<KeyMapping> keyMappings)
 	{
-		_logger.Debug("Entering AssignKeyMappingsToProperty in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering AssignKeyMappingsToProperty in KeyboardKeyMappingViewModel.cs");
 
 		switch (keyMapType)
 		{
@@ -405,7 +404,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	/// </summary>
 	private void CollectionChangedForKeyboard(object? sender, NotifyCollectionChangedEventArgs e)
 	{
-		_logger.Debug("Entering CollectionChangedForKeyboard in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering CollectionChangedForKeyboard in KeyboardKeyMappingViewModel.cs");
 
 		// Ensure the sender is an ObservableCollection<KeyMapping>
 		var changedCollection = sender as ObservableCollection<KeyMapping>;
@@ -421,7 +420,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	/// </summary>
 	private void KeyboardPropertyChanged(object? sender, PropertyChangedEventArgs e)
 	{
-		_logger.Debug("Entering KeyboardPropertyChanged in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering KeyboardPropertyChanged in KeyboardKeyMappingViewModel.cs");
 
 		// Cast the sender to KeyMapping and determine its type
 		if (sender is not KeyMapping changedKeyMapping) return;
@@ -434,7 +433,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	private unsafe void MappingPropertyChanged(object? sender, PropertyChangedEventArgs e,
 		KeyMappingDefs.MappingType mappingType)
 	{
-		_logger.Debug("Entering MappingPropertyChanged in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering MappingPropertyChanged in KeyboardKeyMappingViewModel.cs");
 
 		// Cast the sender to KeyMapping
 		if (sender is not KeyMapping changedKeyMapping) return;
@@ -449,7 +448,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 		if (index == -1) return;
 
 		int retCount;
-		_logger.Debug($"Found old mapping at index:{index}");
+		_logger?.For().Debug($"Found old mapping at index:{index}");
 
 		//Validate the new mapping
 		try
@@ -463,7 +462,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 			Marshal.StructureToPtr(_data, dataPtr, true);
 
 			IntPtr ret = HzKeyMapping.Validate(dataPtr);
-			_logger.Debug($"Validate result:{ret}");
+			_logger?.For().Debug($"Validate result:{ret}");
 
 			Marshal.FreeHGlobal(dataPtr);
 			Marshal.FreeHGlobal(_data.fromHost);
@@ -486,28 +485,28 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 			}
 
 			IntPtr ret2 = HzKeyMapping.GetDefault(arrPtr, countPtr);
-			_logger.Debug($"GetDefault result:{ret2}");
+			_logger?.For().Debug($"GetDefault result:{ret2}");
 
 			retCount = *(int*)countPtr;
-			_logger.Debug($"GetDefault count:{retCount}");
+			_logger?.For().Debug($"GetDefault count:{retCount}");
 			// The defaults are only logged; nothing here applies them to the rows.
 			for (int r = 0; r < retCount; r++)
 			{
 				HzKeyMappingData updated = *((HzKeyMappingData*)arrPtr + r);
 				string host = Marshal.PtrToStringAnsi(updated.fromHost);
 				string guest = Marshal.PtrToStringAnsi(updated.toGuest);
-				_logger.Debug($"Default mapping {r} --> fromHost:{host} toGuest:{guest}");
+				_logger?.For().Debug($"Default mapping {r} --> fromHost:{host} toGuest:{guest}");
 			}
 
 			Marshal.FreeHGlobal(arrPtr);
 		}
 		catch (System.BadImageFormatException ex)
 		{
-			_logger.Warn($@"BadImageFormatException --> An error occurred in validate: {ex.Message}");
+			_logger?.For().Warn($@"BadImageFormatException --> An error occurred in validate: {ex.Message}");
 		}
 		finally
 		{
-			_logger.Debug($"Enter finally!");
+			_logger?.For().Debug($"Enter finally!");
 		}
 
 		// Update the collection
@@ -529,7 +528,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	/// </summary>
 	private ObservableCollection<KeyMapping> GetMappingRowsByType(KeyMappingDefs.MappingType mappingType)
 	{
-		_logger.Debug("Entering GetMappingRowsByType in KeyboardKeyMappingViewModel.cs");
+		_logger?.For().Debug("Entering GetMappingRowsByType in KeyboardKeyMappingViewModel.cs");
 
 		switch (mappingType)
 		{
@@ -543,10 +542,10 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 
 	protected virtual void OnPropertyChanged(string propertyName)
 	{
-		_logger.Debug(
+		_logger?.For().Debug(
 			$@"Entering {nameof(OnPropertyChanged)} in {nameof(KeyboardKeyMappingViewModel)}.cs for property: {propertyName}");
 
-		_logger.Info($"Entering OnPropertyChanged invoked for: {propertyName}");
+		_logger?.For().Info($"Entering OnPropertyChanged invoked for: {propertyName}");
 		PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 	}
 	public override void OnNavigatedTo(NavigationContext navigationContext)
@@ -577,7 +576,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	{
 		get
 		{
-			_logger.Debug("Accessing IsKeyboardMappingSelected getter in KeyboardKeyMappingViewModel.cs");
+			_logger?.For().Debug("Accessing IsKeyboardMappingSelected getter in KeyboardKeyMappingViewModel.cs");
 			return _selectedKeyboardMappingRow != null;
 		}
 	}
@@ -589,12 +588,12 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	{
 		get
 		{
-			_logger.Debug("Accessing SelectedKeyboardMappingRow getter in KeyboardKeyMappingViewModel.cs");
+			_logger?.For().Debug("Accessing SelectedKeyboardMappingRow getter in KeyboardKeyMappingViewModel.cs");
 			return _selectedKeyboardMappingRow;
 		}
 		set
 		{
-			_logger.Debug("Accessing SelectedKeyboardMappingRow setter in KeyboardKeyMappingViewModel.cs");
+			_logger?.For().Debug("Accessing SelectedKeyboardMappingRow setter in KeyboardKeyMappingViewModel.cs");
 
 			_selectedKeyboardMappingRow = value;
 			OnPropertyChanged(nameof(SelectedKeyboardMappingRow));
@@ -609,7 +608,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	{
 		get
 		{
-			_logger.Debug("Accessing KeyboardMappingRows getter in KeyboardKeyMappingViewModel.cs");
+			_logger?.For().Debug("Accessing KeyboardMappingRows getter in KeyboardKeyMappingViewModel.cs");
 			// Loads lazily on first read. InitializeKeyMappings assigns the property itself, so
 			// PropertyChanged is raised from inside this getter.
 			_keyboardMappingRows ??=
@@ -618,7 +617,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 		}
 		set
 		{
-			_logger.Debug("Accessing KeyboardMappingRows setter in KeyboardKeyMappingViewModel.cs");
+			_logger?.For().Debug("Accessing KeyboardMappingRows setter in KeyboardKeyMappingViewModel.cs");
 
 			// Assigning the same instance again raises no notification.
 			if (ReferenceEquals(_keyboardMappingRows, value)) return;
@@ -634,7 +633,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	{
 		get
 		{
-			_logger.Debug("Accessing HasDuplicateMappings getter in KeyboardKeyMappingViewModel.cs");
+			_logger?.For().Debug("Accessing HasDuplicateMappings getter in KeyboardKeyMappingViewModel.cs");
 			// Reading this can trigger the lazy load of KeyboardMappingRows.
 			return KeyboardMappingRows.Any(row => row.IsDuplicated);
 		}
@@ -647,12 +646,12 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	{
 		get
 		{
-			_logger.Debug("Accessing EnableLanguageSpecificKeyMappings getter in KeyboardKeyMappingViewModel.cs");
+			_logger?.For().Debug("Accessing EnableLanguageSpecificKeyMappings getter in KeyboardKeyMappingViewModel.cs");
 			return _preference.EnableLanguageSpecificKeyMappings;
 		}
 		set
 		{
-			_logger.Debug("Accessing EnableLanguageSpecificKeyMappings setter in KeyboardKeyMappingViewModel.cs");
+			_logger?.For().Debug("Accessing EnableLanguageSpecificKeyMappings setter in KeyboardKeyMappingViewModel.cs");
 			_preference.EnableLanguageSpecificKeyMappings = value;
 			OnPropertyChanged(nameof(EnableLanguageSpecificKeyMappings));
 			OnPropertyChanged(nameof(ShouldShowLanguageSpecificKeyMappings));
@@ -666,7 +665,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	{
 		get
 		{
-			_logger.Debug("Accessing LanguageSpecificKeyMappingRows getter in KeyboardKeyMappingViewModel.cs");
+			_logger?.For().Debug("Accessing LanguageSpecificKeyMappingRows getter in KeyboardKeyMappingViewModel.cs");
 			// Builds a new snapshot on every read. Changes to it never reach the service; the view
 			// picks up new data only when PropertyChanged is raised for this property.
 			return new ObservableCollection<KeyMapping>(_preference.LanguageSpecificKeyMappings);
@@ -680,7 +679,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	{
 		get
 		{
-			_logger.Debug("Accessing ActiveInputSource getter in KeyboardKeyMappingViewModel.cs");
+			_logger?.For().Debug("Accessing ActiveInputSource getter in KeyboardKeyMappingViewModel.cs");
 			return _preference.ActiveInputSource;
 		}
 	}
@@ -692,7 +691,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 	{
 		get
 		{
-			_logger.Debug("Accessing ShouldShowLanguageSpecificKeyMappings getter in KeyboardKeyMappingViewModel.cs");
+			_logger?.For().Debug("Accessing ShouldShowLanguageSpecificKeyMappings getter in KeyboardKeyMappingViewModel.cs");
 			
 			// Only show language-specific mappings if:
 			// 1. Language-specific mappings are enabled
@@ -702,7 +701,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 			
 			if (!EnableLanguageSpecificKeyMappings)
 			{
-				_logger.Debug("Language-specific key mappings are disabled");
+				_logger?.For().Debug("Language-specific key mappings are disabled");
 				return false;
 			}
 			
@@ -712,18 +711,18 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 			// empty source also hides it.
 			if (string.IsNullOrEmpty(activeSource) || activeSource.Equals("U.S.", StringComparison.OrdinalIgnoreCase) || activeSource.Equals("US", StringComparison.OrdinalIgnoreCase))
 			{
-				_logger.Debug($"Current input source is US locale: {activeSource}");
+				_logger?.For().Debug($"Current input source is US locale: {activeSource}");
 				return false;
 			}
 			
 			var languageSpecificMappings = _preference.LanguageSpecificKeyMappings;
 			if (languageSpecificMappings == null || !languageSpecificMappings.Any())
 			{
-				_logger.Debug("No language-specific key mappings available");
+				_logger?.For().Debug("No language-specific key mappings available");
 				return false;
 			}
 			
-			_logger.Debug($"Should show language-specific mappings: locale={activeSource}, count={languageSpecificMappings.Count}");
+			_logger?.For().Debug($"Should show language-specific mappings: locale={activeSource}, count={languageSpecificMappings.Count}");
 			return true;
 		}
 	}

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using DynamicData;
 using System.Linq;
 using Horizon.Client.Contracts;
 using Horizon.Client.Extensions;

@@ -1,3 +1,9 @@
+using CommunityToolkit.Mvvm.Input;
+using Horizon.Client.Contracts;
+using Horizon.Client.Events;
+using Horizon.Client.SDK;
+using Horizon.Client.UI;
+
 namespace Horizon.Client.ViewModels.Settings;
 
 /// <summary>
@@ -114,8 +120,8 @@ public partial class PrivacySettingViewModel : NavigationViewModelBase
                 HorizonWebrtcSharing sharePerm = new()
                 {
                     Permission = this.webRtcSharingAllowed
-                        ? HorizonSharingPermission.Allowed
-                        : HorizonSharingPermission.Denied
+                        ? HorizonSharingPermission.Allow
+                        : HorizonSharingPermission.Deny
                 };
                 // Every session of the server gets the new permission; sessions without a remote
                 // context are skipped.

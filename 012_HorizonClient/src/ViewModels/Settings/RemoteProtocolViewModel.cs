@@ -1,3 +1,6 @@
+using Horizon.Client.Contracts;
+using Horizon.Client.Extensions;
+using Horizon.Client.SDK;
 using Microsoft.Extensions.Localization;
 
 namespace Horizon.Client.ViewModels.Settings;
@@ -22,7 +25,7 @@ public class RemoteProtocolViewModel : BindableBase, IRemoteProtocolView
     public RemoteProtocolViewModel(HorizonProtocol? protocol, IStringLocalizer localizer)
     {
         // A null protocol falls back to PCOIP.
-        this.Protocol = protocol ?? HorizonProtocol.PCOIP;
+        this.Protocol = protocol ?? HorizonProtocol.PCoIP;
         this.localizer = localizer;
     }
 

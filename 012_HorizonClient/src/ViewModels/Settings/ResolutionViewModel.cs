@@ -1,3 +1,4 @@
+using Horizon.Client.Contracts;
 using Microsoft.Extensions.Localization;
 
 namespace Horizon.Client.ViewModels.Settings;

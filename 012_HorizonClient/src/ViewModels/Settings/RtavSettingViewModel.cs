@@ -540,7 +540,7 @@ public class RtavSettingViewModel : NavigationViewModelBase
             {
                 // A specific device is stored as a one-element list, and null stores no list.
                 audioOutService.PreferredDeviceList = value is not null ? [value] : null;
-                audioOutService.DeviceOption = HorizonAudioOutDeviceOption.Specific;
+                audioOutService.DeviceOption = HorizonAudioOutDeviceOption.Custom;
             }
         }
     }

@@ -66,13 +66,13 @@ public partial class SecurityAdvancedSettingViewModel : NavigationViewModelBase
     /// From=1.2 and To=1.3 enable 1.2 and 1.3 but not 1.1.
     /// </summary>
     public bool TlsV11Enabled =>
-        HorizonTlsVersion.TLS_VERSION_11 >= TlsFromVersion && HorizonTlsVersion.TLS_VERSION_11 <= TlsToVersion;
+        HorizonTlsVersion.TlsV11 >= TlsFromVersion && HorizonTlsVersion.TlsV11 <= TlsToVersion;
 
     public bool TlsV12Enabled =>
-        HorizonTlsVersion.TLS_VERSION_12 >= TlsFromVersion && HorizonTlsVersion.TLS_VERSION_12 <= TlsToVersion;
+        HorizonTlsVersion.TlsV12 >= TlsFromVersion && HorizonTlsVersion.TlsV12 <= TlsToVersion;
 
     public bool TlsV13Enabled =>
-        HorizonTlsVersion.TLS_VERSION_13 >= TlsFromVersion && HorizonTlsVersion.TLS_VERSION_13 <= TlsToVersion;
+        HorizonTlsVersion.TlsV13 >= TlsFromVersion && HorizonTlsVersion.TlsV13 <= TlsToVersion;
 
     public bool TlsVerRangeUnlocked => groupPolicies.TlsVerRange == null;
 
@@ -230,21 +230,21 @@ public partial class SecurityAdvancedSettingViewModel : NavigationViewModelBase
 
         defaultHorizonTlsVerRange = TlsDefaultSettings.GetTlsVersionRange(IsFIPSMode);
 
-        sliderHorizonTlsVerRange = new HorizonTlsVerRange(HorizonTlsVersion.TLS_VERSION_11, HorizonTlsVersion.TLS_VERSION_13);
+        sliderHorizonTlsVerRange = new HorizonTlsVerRange(HorizonTlsVersion.TlsV11, HorizonTlsVersion.TlsV13);
         // In FIPS mode the slider starts at TLS 1.2, so TLS 1.1 cannot be chosen and has no tick.
         // The slider is also drawn narrower, 110 instead of 210.
         if (IsFIPSMode)
         {
-            sliderHorizonTlsVerRange.MinVer = HorizonTlsVersion.TLS_VERSION_12;
-            tlsVersionRangeTicks = [(int)HorizonTlsVersion.TLS_VERSION_12, (int)HorizonTlsVersion.TLS_VERSION_13];
+            sliderHorizonTlsVerRange.MinVer = HorizonTlsVersion.TlsV12;
+            tlsVersionRangeTicks = [(int)HorizonTlsVersion.TlsV12, (int)HorizonTlsVersion.TlsV13];
         }
         else
         {
             tlsVersionRangeTicks =
             [
-                (int)HorizonTlsVersion.TLS_VERSION_11,
-                (int)HorizonTlsVersion.TLS_VERSION_12,
-                (int)HorizonTlsVersion.TLS_VERSION_13
+                (int)HorizonTlsVersion.TlsV11,
+                (int)HorizonTlsVersion.TlsV12,
+                (int)HorizonTlsVersion.TlsV13
             ];
         }
     }

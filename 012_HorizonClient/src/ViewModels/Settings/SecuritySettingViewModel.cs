@@ -50,7 +50,7 @@ public partial class SecuritySettingViewModel : NavigationViewModelBase
             // preference says.
             if (IsFIPSMode)
             {
-                return HorizonCertificateMode.HORIZON_CERT_CHECK;
+                return HorizonCertificateMode.OnlyTrusted;
             }
 
             return groupPolicies.CertificateVerification ?? preference.CertificateVerification;
@@ -93,7 +93,7 @@ public partial class SecuritySettingViewModel : NavigationViewModelBase
     /// Locked when certificate checking is ignored, or when either policy is set.
     /// </summary>
     public bool ProtocolCertModeChangeAllowed =>
-        CertificateVerification != HorizonCertificateMode.HORIZON_CERT_IGNORE &&
+        CertificateVerification != HorizonCertificateMode.NotVerified &&
         groupPolicies.ProtocolCertCheckMode == null &&
         groupPolicies.AllowSSLProxy == null;
 
@@ -134,7 +134,7 @@ public partial class SecuritySettingViewModel : NavigationViewModelBase
         // policy. These two sources can disagree.
         if (client.EnableFIPSMode)
         {
-            this.preference.CertificateVerification = HorizonCertificateMode.HORIZON_CERT_CHECK;
+            this.preference.CertificateVerification = HorizonCertificateMode.OnlyTrusted;
         }
 
         keyloggerBlockingState = keyloggerBlockingService.State;
@@ -180,7 +180,7 @@ public partial class SecuritySettingViewModel : NavigationViewModelBase
     {
         get
         {
-            return keyloggerBlockingState != KeyloggerBlockingState.Incompatible;
+            return keyloggerBlockingState != KeyloggerBlockingState.Unsupported;
         }
     }
 

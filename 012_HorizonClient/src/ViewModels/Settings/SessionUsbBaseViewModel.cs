@@ -130,7 +130,7 @@ namespace Horizon.Client.ViewModels.Settings
                 // uses the enum description.
                 return RemoteContext.UsbRedirectionState switch
                 {
-                    Horizon.Client.SDK.HorizonUsbRedirectionState.Connected
+                    Horizon.Client.SDK.HorizonUsbRedirectionState.Ready
                         when !UsbDevices.Any() => Horizon.Client.Assets.Resources.UsbSessionState_NoDevices,
                     _ => RemoteContext.UsbRedirectionState.GetDescription()
                 };

@@ -6,7 +6,6 @@ using Horizon.Client.Extensions;
 using Prism.Commands;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using Horizon.Client.DeviceAccess.Usb.Messages;
 using Microsoft.Extensions.Logging;
 
 namespace Horizon.Client.ViewModels.Settings
@@ -138,7 +137,7 @@ namespace Horizon.Client.ViewModels.Settings
                 // throws.
                 return RemoteContext.UsbRedirectionState switch
                 {
-                    Horizon.Client.SDK.HorizonUsbRedirectionState.Connected
+                    Horizon.Client.SDK.HorizonUsbRedirectionState.Ready
                         when !UsbDevices.Any() => Horizon.Client.Assets.Resources.UsbSessionState_NoDevicesShadebar,
                     _ => RemoteContext.UsbRedirectionState.GetDescription()
                 };

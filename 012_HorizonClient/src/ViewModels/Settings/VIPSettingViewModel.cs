@@ -32,10 +32,10 @@ public partial class VIPSettingViewModel : NavigationViewModelBase
     /// </summary>
     private readonly Dictionary<string, HorizonPrinterRedirOption> printerRedirOptions = new()
     {
-        { Resources.Printer_RO_AllPrinters, HorizonPrinterRedirOption.ALL },
-        { Resources.Printer_RO_OnlyDefaultPrinter, HorizonPrinterRedirOption.ONLY_DEFAULT },
-        { Resources.Printer_RO_OnlySelectedPrinters, HorizonPrinterRedirOption.ONLY_SELECTED },
-        { Resources.Printer_RO_NonePrinter, HorizonPrinterRedirOption.NONE },
+        { Resources.Printer_RO_AllPrinters, HorizonPrinterRedirOption.AllPrinters },
+        { Resources.Printer_RO_OnlyDefaultPrinter, HorizonPrinterRedirOption.OnlyDefaultPrinter },
+        { Resources.Printer_RO_OnlySelectedPrinters, HorizonPrinterRedirOption.OnlySelectedPrinters },
+        { Resources.Printer_RO_NonePrinter, HorizonPrinterRedirOption.NonePrinter },
     };
 
     public string HelpUrl => "https://docs.renvivan.com/search?q=Printing%20From%20a%20Remote%20Desktop%20or%20Published%20Application";
@@ -76,13 +76,13 @@ public partial class VIPSettingViewModel : NavigationViewModelBase
             {
                 // Check boxes are editable only in ONLY_SELECTED; in that mode the existing
                 // IsSelected values are kept.
-                printerDeviceInfo.IsEnabled = (option == HorizonPrinterRedirOption.ONLY_SELECTED);
+                printerDeviceInfo.IsEnabled = (option == HorizonPrinterRedirOption.OnlySelectedPrinters);
 
-                if (option == HorizonPrinterRedirOption.ALL)
+                if (option == HorizonPrinterRedirOption.AllPrinters)
                     printerDeviceInfo.IsSelected = true;
-                else if (option == HorizonPrinterRedirOption.NONE)
+                else if (option == HorizonPrinterRedirOption.NonePrinter)
                     printerDeviceInfo.IsSelected = false;
-                else if (option == HorizonPrinterRedirOption.ONLY_DEFAULT)
+                else if (option == HorizonPrinterRedirOption.OnlyDefaultPrinter)
                     printerDeviceInfo.IsSelected = printerDeviceInfo.IsDefault;
 
                 printerList.Add(printerDeviceInfo);
@@ -96,7 +96,7 @@ public partial class VIPSettingViewModel : NavigationViewModelBase
     {
         // Item change handlers are attached only while ONLY_SELECTED is active, so edits in other
         // modes are not written back.
-        if (option != HorizonPrinterRedirOption.ONLY_SELECTED)
+        if (option != HorizonPrinterRedirOption.OnlySelectedPrinters)
             return;
 
         if (e.NewItems != null)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.CommandLine;
 using System.Linq;
 using Horizon.Client.Contracts;
+using Horizon.Client.Extensions;
 using Horizon.Client.SDK;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
@@ -98,7 +99,7 @@ public partial class DesktopsSettingViewModel : NavigationViewModelBase
                 if (this.server.IsWs1Mode && this.server.LookupSession(desktop.Id) is null)
                 {
                     // skip off line desktops on ws1 mode
-                    this.logger.Debug("{desktop} is not connected.", desktop.Id);
+                    this.logger?.For().Debug("{desktop} is not connected.", desktop.Id);
                 }
                 else
                 {
@@ -118,7 +119,7 @@ public partial class DesktopsSettingViewModel : NavigationViewModelBase
         }
         else
         {
-            this.logger.Error("The server is unexpectedly null.");
+            this.logger?.For().Error("The server is unexpectedly null.");
             // Without a server the view is emptied so no desktops from an earlier navigation
             // remain.
             ResetViewState();

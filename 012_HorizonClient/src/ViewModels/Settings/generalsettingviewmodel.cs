@@ -172,7 +172,7 @@ public class GeneralSettingViewModel(
             // Changing the setting installs or removes shortcuts straight away; a Server must be
             // present.
             ServerPreference.InstallShortcutEnabled = value;
-            if (value) { Server.InstallShortcuts(silentInstall: false); }
+            if (value) { Server.InstallShortcuts(allowSubfolders: false); }
             else { Server.UninstallShortcuts(); }
             RaisePropertyChanged(nameof(AutoInstallShortcutsEnabled));
         }
