@@ -358,7 +358,7 @@ namespace Horizon.Client.Preferences
         }
 
         // Gets the value of the specified key, or a default value if the key is not found
-        public virtual string GetString(string key, string defValue)
+        public virtual string GetString(string key, string defValue = null)
         {
             // Takes the first entry for a duplicated key; a missing key gives a default pair whose
             // null Value falls back to defValue.
@@ -366,7 +366,7 @@ namespace Horizon.Client.Preferences
         }
 
         // Gets the value of the specified key, or a default value if the key is not found
-        public virtual T GetValue<T>(string key, T defValue)
+        public virtual T GetValue<T>(string key, T defValue = default)
         {
             return Preferences.FirstOrDefault(x => x.Key == key).Value is string value && value.TryCastValue(out T result)
                 ? result ?? defValue : defValue;

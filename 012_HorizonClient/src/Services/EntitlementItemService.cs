@@ -39,82 +39,82 @@ public class EntitlementItemService : IEntitlementItemService
         // and height, so a saved custom size not listed here falls back to that first entry.
         get => desktopLayouts ??=
         [
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer),
+            new DesktopLayoutViewModel(HorizonDesktopLayout.WindowSmall, localizer),
             new DesktopLayoutViewModel(HorizonDesktopLayout.Maximized, localizer),
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Multimedia, localizer),
-            new DesktopLayoutViewModel(HorizonDesktopLayout.FullScreenAll, localizer),
-            new DesktopLayoutViewModel(HorizonDesktopLayout.FullScreenSingle, localizer),
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Fullscreen, localizer),
+            new DesktopLayoutViewModel(HorizonDesktopLayout.MultiMonitor, localizer),
+            new DesktopLayoutViewModel(HorizonDesktopLayout.FullscreenSingle, localizer),
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 640,
                 CustomHeight = 480
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 800,
                 CustomHeight = 600
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 1024,
                 CustomHeight = 768
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 1280,
                 CustomHeight = 720
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 1280,
                 CustomHeight = 800
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 1280,
                 CustomHeight = 1024
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 1600,
                 CustomHeight = 900
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 1600,
                 CustomHeight = 1200
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 1920,
                 CustomHeight = 1080
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 1920,
                 CustomHeight = 1200
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 2048,
                 CustomHeight = 1536
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 2560,
                 CustomHeight = 1080
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 2560,
                 CustomHeight = 1440
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 3840,
                 CustomHeight = 2160
             },
-            new DesktopLayoutViewModel(HorizonDesktopLayout.Custom, localizer)
+            new DesktopLayoutViewModel(HorizonDesktopLayout.Windowed, localizer)
             {
                 CustomWidth = 7680,
                 CustomHeight = 4320
@@ -126,7 +126,7 @@ public class EntitlementItemService : IEntitlementItemService
     /// Builds a new list on each access, but the items are the same instances held in
     /// FullDesktopLayouts.
     /// </summary>
-    public IList<IDesktopLayoutView> CustomDesktopLayouts => FullDesktopLayouts.Where(d => d.DesktopLayout == HorizonDesktopLayout.Custom).ToList();
+    public IList<IDesktopLayoutView> CustomDesktopLayouts => FullDesktopLayouts.Where(d => d.DesktopLayout == HorizonDesktopLayout.Windowed).ToList();
     /// <summary>
     /// The 0 by 0 entry comes first and is kept apart from the real sizes.
     /// </summary>
@@ -211,7 +211,7 @@ public class EntitlementItemService : IEntitlementItemService
     {
         // A group policy layout overrides the user preference, and the default applies when both
         // are absent. A null preference is allowed here.
-        var layout = groupPolicies.DesktopLayout ?? preference?.DesktopLayout ?? HorizonDesktopLayout.Default;
+        var layout = groupPolicies.DesktopLayout ?? preference?.DesktopLayout ?? HorizonDesktopLayout.MultiMonitor;
         // Under a policy the saved custom size is ignored and 0 is used, so only a non-custom
         // entry with zero size can match. For example, a policy of Maximized matches the Maximized
         // entry even if the preference holds 1920 by 1080.
@@ -235,7 +235,7 @@ public class EntitlementItemService : IEntitlementItemService
 
             // Picking a custom size clears the remembered windowed size, so the custom width and
             // height are the ones that take effect.
-            if (desktopLayout.DesktopLayout == HorizonDesktopLayout.Custom)
+            if (desktopLayout.DesktopLayout == HorizonDesktopLayout.Windowed)
             {
                 preference.LastWindowedWidth = 0;
                 preference.LastWindowedHeight = 0;

@@ -114,7 +114,7 @@ namespace Horizon.Client.Platforms.Linux.Preferences
         {
             // DesktopLayout lives under LastDisplaySize, while LastDesktopLayout lives under
             // RememberedDisplaySize; the two are stored separately.
-            get { return LastDisplaySize.GetAttributeValue("displaySize", HorizonDesktopLayout.FullScreenAllMonitors); }
+            get { return LastDisplaySize.GetAttributeValue("displaySize", HorizonDesktopLayout.MultiMonitor); }
             set { LastDisplaySize.SetAttributeValue("displaySize", value); }
         }
         public int CustomWidth
@@ -137,7 +137,7 @@ namespace Horizon.Client.Platforms.Linux.Preferences
         }
         public HorizonDesktopLayout LastDesktopLayout
         {
-            get { return RememberedDisplaySize.GetAttributeValue("lastDisplaySize", HorizonDesktopLayout.FullScreenAllMonitors); }
+            get { return RememberedDisplaySize.GetAttributeValue("lastDisplaySize", HorizonDesktopLayout.MultiMonitor); }
             set { RememberedDisplaySize.SetAttributeValue("lastDisplaySize", value); }
         }
         public int LastWindowedWidth

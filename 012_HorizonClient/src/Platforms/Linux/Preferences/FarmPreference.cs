@@ -59,7 +59,7 @@ namespace Horizon.Client.Platforms.Linux.Preferences
         /// <summary>
         /// Always reports full screen on all monitors; nothing is stored for a farm.
         /// </summary>
-        public HorizonDesktopLayout DesktopLayout { get => HorizonDesktopLayout.FullScreenAllMonitors; set => throw new NotImplementedException(); }
+        public HorizonDesktopLayout DesktopLayout { get => HorizonDesktopLayout.MultiMonitor; set => throw new NotImplementedException(); }
         public int CustomWidth { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
         public int CustomHeight { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
 

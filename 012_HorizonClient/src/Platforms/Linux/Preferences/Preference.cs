@@ -201,7 +201,7 @@ namespace Horizon.Client.Platforms.Linux.Preferences
         }
         public HorizonCertificateMode CertificateVerification
         {
-            get => globalPrefs.GetValue("view.sslVerificationMode", HorizonCertificateMode.HORIZON_CERTIFICATE_MODE_ALLOW_ALL);
+            get => globalPrefs.GetValue("view.sslVerificationMode", HorizonCertificateMode.NotVerified);
             set
             {
                 globalPrefs.SaveAsync(() => {
@@ -220,7 +220,7 @@ namespace Horizon.Client.Platforms.Linux.Preferences
 
         public HorizonProtocolCertificateMode? ProtocolCertCheckMode
         {
-            get => globalPrefs.GetValue("view.protocolConnectionCertCheckMode", HorizonProtocolCertificateMode.HORIZON_PROTOCOL_CERTIFICATE_MODE_ALLOW_ALL_CERTS);
+            get => globalPrefs.GetValue("view.protocolConnectionCertCheckMode", HorizonProtocolCertificateMode.Thumbprint_or_PKI);
             set
             {
                 if (value != null) {
@@ -389,7 +389,7 @@ namespace Horizon.Client.Platforms.Linux.Preferences
                 string protocols = string.Empty;
                 bool disableTLSv13 = false;
                 if (value != null) {
-                    if (value.Value.MinVer == HorizonTlsVersion.HORIZON_TLS_VERSION_3) {
+                    if (value.Value.MinVer == HorizonTlsVersion.TlsV13) {
                         disableTLSv13 = false;
                         protocols = string.Empty;
                     } else if (value.Value.MinVer == value.Value.MaxVer) {
@@ -402,13 +402,13 @@ namespace Horizon.Client.Platforms.Linux.Preferences
                             protocols = "TLSv1.2";
                         } else {
                             /* non-FIPS */
-                            if (value.Value.MinVer == HorizonTlsVersion.HORIZON_TLS_VERSION_2) {
+                            if (value.Value.MinVer == HorizonTlsVersion.TlsV12) {
                                 protocols = "TLSv1.2";
                             } else {
                                 protocols = "TLSv1.1:TLSv1.2";
                             }
                         }
-                        disableTLSv13 = (value.Value.MaxVer != HorizonTlsVersion.HORIZON_TLS_VERSION_3);
+                        disableTLSv13 = (value.Value.MaxVer != HorizonTlsVersion.TlsV13);
                     }
                     SslProtocolString = protocols;
                     DisableTLSv13 = disableTLSv13;

@@ -118,7 +118,7 @@ namespace Horizon.Client.Platforms.Linux.Preferences
             {
                 // Setting BLAST leaves whatever was stored before. Setting null removes the
                 // attribute.
-                if (value == HorizonProtocol.BLAST) return;
+                if (value == HorizonProtocol.Blast) return;
                 else Preference.SetAttributeValue("appPreferredProtocol", value);
             }
         }

@@ -98,7 +98,7 @@ public class JumpListService : IRecentListService
 				var desktopLayout = entitlement.DesktopLayout.ToString();
 				// A custom layout is saved as its width and height, for example 1920x1080, in
 				// place of the enum name.
-				if (entitlement.DesktopLayout == HorizonDesktopLayout.Custom)
+				if (entitlement.DesktopLayout == HorizonDesktopLayout.Windowed)
 				{
 					desktopLayout = $"{entitlement.ViewSize.Width}x{entitlement.ViewSize.Height}";
 				}
