@@ -1,72 +1,64 @@
-using ModernWpf.Controls;
-using Prism.Commands;
+using Avalonia.Controls;
+using CommunityToolkit.Mvvm.Input;
+using DelegateCommand = CommunityToolkit.Mvvm.Input.RelayCommand;
 using Prism.Events;
 using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Drawing;
-using System.Drawing.Imaging;
+using Avalonia;
+using Avalonia.Media.Imaging;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows;
+using Avalonia.Threading;
 using System.Windows.Input;
-using System.Windows.Media.Imaging;
-using System.Windows.Threading;
-using EvteTo.Horizon.Client.Contracts;
-using EvteTo.Horizon.Client.Contracts.Preferences;
-using EvteTo.Horizon.Client.Controls;
-using EvteTo.Horizon.Client.Controls.Extensions;
-using EvteTo.Horizon.Client.Controls.Mvvm;
-using EvteTo.Horizon.Client.Events;
-using EvteTo.Horizon.Client.Extensions;
-using EvteTo.Horizon.Client.Infra;
-using EvteTo.Horizon.Client.Models.Contracts;
-using EvteTo.Horizon.Client.Remote.Services;
-using EvteTo.Horizon.Client.Remote.Views;
-using EvteTo.Horizon.Client.SDK;
-using EvteTo.Horizon.Client.UI.Contracts;
+using Horizon.Client.UI;
+using Horizon.Client.Contracts;
+using Horizon.Client.Assets;
+using CommunityToolkit.Mvvm.ComponentModel;
+using Horizon.Client.Essentials;
+using Horizon.Client.Events;
+using Horizon.Client.Extensions;
+using Horizon.Client.Models.Contracts;
+using Horizon.Client.Remote.Services;
+using Horizon.Client.SDK;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
-using Microsoft.Xaml.Behaviors;
-using Size = System.Windows.Size;
-using System.Windows.Controls;
-using System.Windows.Media;
+using Size = Avalonia.Size;
+using Rect = Avalonia.Rect;
+using ILogger = Microsoft.Extensions.Logging.ILogger;
 
-namespace EvteTo.Horizon.Client.Remote.ViewModels
+namespace Horizon.Client.ViewModels.Remote
 {
-    public class RemoteWindowViewModel : BindableBase, IServiceClient, ISessionConnection, 
-                                         IDriveSharingService, IFileCopyService, IGeolocationSharingService, 
-                                         IScreenCaptureService, IWebrtcSharingService
+    public class RemoteWindowViewModel : BindableBase, ISessionConnection,
+                                         IFileCopyService
+                                         
 
     {
-        private readonly IApplication app;
         private readonly ILogger logger;
         private readonly IPreference preference;
         private readonly IGroupPolicies groupPolicies;
-        private readonly IServerService serverService;
+        private IServerService serverService => this.Container.Resolve<IServerService>();
         private readonly IMonitorService monitorService;
-        private readonly ILauncherService launcherService;
-        private readonly IStringLocalizer localizer;
-        private readonly IKeyboardService keyboardService;
-        private readonly IInfoBarService infobarService;
-        private readonly IApplicationService applicationService;
+        private ILauncherService launcherService => this.Container.Resolve<ILauncherService>();
+        private IInfoBarService infobarService => this.Container.Resolve<IInfoBarService>();
+        private IApplicationService applicationService => this.Container.Resolve<IApplicationService>();
         private readonly IEventAggregator eventAggregator;
-        private readonly ISessionViewFactory sessionViewFactory;
-        private readonly IAboutViewService aboutViewService;
-        private readonly IServerSettingsViewService serverSettingsViewService;
-        private readonly IApplicationCommands applicationCommands;
+        private ISessionViewFactory sessionViewFactory => this.Container.Resolve<ISessionViewFactory>();
+        private IAboutViewService aboutViewService => this.Container.Resolve<IAboutViewService>();
+        private IViewsService serverSettingsViewService => this.Container.Resolve<IViewsService>();
+        private IDialogService dialogService => this.Container.Resolve<IDialogService>();
 
         private ISession session;
         private IRemoteWindowService remoteWindowService;
         private DelegateCommand remoteWindowAttachedCommand;
 
         // Fullscreen
-        private DesktopLayout originLayout;
+        private HorizonDesktopLayout originLayout;
         private ObservableCollection<IMonitor> selectedScreens;
         private IList<IMonitor> initialScreens;
         private IEnumerable<IMonitor> appliedMonitors;
@@ -83,7 +75,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             }
         }
 
-        public IServiceContainer Container { get; init; }
+        public IContainerExtension Container { get; init; }
 
         /// <summary>
         /// A window with no session still has an Id, taken from its hash code.
@@ -107,52 +99,33 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         public IRemoteWindowService RemoteWindow => this.remoteWindowService ??= this.Container.Resolve<IRemoteWindowService>();
         public bool TabletMode => this.groupPolicies.TabletMode;
 
-        public IApplicationCommands AppCommands => this.applicationCommands;
 
         public DelegateCommand RemoteWindowAttachedCommand => this.remoteWindowAttachedCommand ??= new DelegateCommand(this.OnRemoteWindowAttached);
 
-        public RemoteWindowViewModel(IApplication app, IServiceContainer serviceContainer, 
+        public RemoteWindowViewModel(ISession session, IContainerExtension serviceContainer,
                                      IEventAggregator eventAggregator,
-                                     IStringLocalizer localizer, IApplicationCommands applicationCommands,
-                                     IApplicationService applicationService, IMonitorService monitorService,
-                                     IServerService serverService, IKeyboardService keyboardService,
-                                     ILauncherService launcherService, IInfoBarService infobarService,
-                                     ISessionViewFactory sessionViewFactory, IAboutViewService aboutViewService,
-                                     IServerSettingsViewService serverSettingsViewService)
+                                     ILoggerFactory loggerFactory, IGroupPolicies groupPolicies,
+                                     IPreference preference, IMonitorService monitorService)
         {
-            this.app = app;
             // The hash code is added to the logger name to tell apart log lines from several
             // remote windows of the same type.
-            this.logger = app.GetLogger($"{this.GetType().Name}:{this.GetHashCode()}");
-            this.groupPolicies = app.Policies;
-            this.preference = app.Preference;
+            this.logger = loggerFactory.CreateLogger($"{this.GetType().Name}:{this.GetHashCode()}");
+            this.groupPolicies = groupPolicies;
+            this.preference = preference;
             this.Container = serviceContainer;
+            this.Session = session;
 
             // This instance is registered as the handler for the sharing, copy and capture service
             // interfaces, so consumers that resolve them reach this window.
             this.RegisterServices(serviceContainer);
 
             this.eventAggregator = eventAggregator;
-            this.localizer = localizer;
-            this.applicationCommands = applicationCommands;
-            this.applicationService = applicationService;
             this.monitorService = monitorService;
-            this.serverService = serverService;
-            this.keyboardService = keyboardService;
-            this.launcherService = launcherService;
-            this.infobarService = infobarService;
-            this.sessionViewFactory = sessionViewFactory;
-            this.aboutViewService = aboutViewService;
-            this.serverSettingsViewService = serverSettingsViewService;
         }
 
-        private void RegisterServices(IServiceContainer container)
+        private void RegisterServices(IContainerExtension container)
         {
-            container.Register<IDriveSharingService>(this);
-            container.Register<IFileCopyService>(this);
-            container.Register<IGeolocationSharingService>(this);
-            container.Register<IScreenCaptureService>(this);
-            container.Register<IWebrtcSharingService>(this);
+            container.RegisterInstance<IFileCopyService>(this);
         }
 
         public void OnRemoteWindowAttached()
@@ -198,11 +171,11 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             // to pinned.
             this.RemoteWindow.InitialPinState = this.IsApplication || (this.groupPolicies.PinTheShade ?? true);
 
-            var layout = this.Session.DesktopLayout;
+            var layout = this.Session.HorizonDesktopLayout;
             Rect windowBounds;
             // Custom layouts start on the last used monitor. InitialViewSize is already in device
             // pixels, so it is not converted again.
-            if (layout == DesktopLayout.Custom || layout == DesktopLayout.CustomMultimon)
+            if (layout == HorizonDesktopLayout.Windowed || layout == HorizonDesktopLayout.WindowSmall)
             {
                 // Stateful - show with the last used monitor.
                 windowBounds = this.CalcWindowedBounds(this.Session.InitialViewSize.ToSize(),
@@ -260,14 +233,13 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             }
         }
 
-        public bool OnSwitchTo()
+        public void OnSwitchTo()
         {
             var remoteWindow = this.RemoteWindow;
-            // A hidden window, or one that cannot be resolved, is not brought forward, and the
-            // caller is told it failed.
-            if (remoteWindow?.Visibility != Visibility.Visible)
+            // A hidden window, or one that cannot be resolved, is not brought forward.
+            if (remoteWindow?.IsVisible != true)
             {
-                return false;
+                return;
             }
 
             if (this.RemoteWindow.WindowState == WindowState.Minimized)
@@ -277,8 +249,6 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             // Bringing the window to the foreground is deferred until after the restore has been
             // processed.
             this.RemoteWindow.Async(() => this.RemoteWindow.SetForeground());
-
-            return true;
         }
 
         public void OnMinimize()
@@ -286,7 +256,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             this.MinimizeCommand.Execute();
         }
 
-        public void OnDisplayLayoutChanged(DesktopLayout layout, double width, double height, IList<int> monitors)
+        public void OnDisplayLayoutChanged(HorizonDesktopLayout layout, int width, int height, IList<int>? monitors)
         {
             IMonitor monitor;
             // In multi-monitor mode the window's current monitor has no single meaning, so the
@@ -307,13 +277,13 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             Size logicalMinimalClientAreaSize = Size.Empty;
             switch (layout)
             {
-                case DesktopLayout.Custom:
+                case HorizonDesktopLayout.Windowed:
                     // Custom uses the smallest desktop size as its minimum instead of the size the
                     // server sent.
                     logicalMinimalClientAreaSize = new(DesktopSize.Smallest.Width, DesktopSize.Smallest.Height);
                     break;
 
-                case DesktopLayout.CustomMultimon:
+                case HorizonDesktopLayout.WindowSmall:
                     logicalMinimalClientAreaSize = new(width, height);
                     break;
             }
@@ -421,7 +391,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             return (Size) remoteSize;
         }
 
-        public void OnShowAppSignInWindow(HorizonAppSignInWindowRequest request, int timeoutInSeconds)
+        public void OnShowAppSignInWindow(HorizonAppSignInRequest request, int timeoutInSeconds)
         {
             this.logger.For().Info("Receive {isShow} app sign-in window[W,H] = ({width},{height}).",
                 request.isShow ? "show" : "hide", request.width, request.height);
@@ -459,7 +429,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             }
         }
 
-        private void ShowAppSignInWindow(HorizonAppSignInWindowRequest req, int timeoutInSeconds)
+        private void ShowAppSignInWindow(HorizonAppSignInRequest req, int timeoutInSeconds)
         {
             this.logger.For().Info("Start to {isShow} app sign-in window[W,H] = ({width},{height}).",
                 req.isShow ? "show" : "hide", req.width, req.height);
@@ -483,7 +453,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                 this.logger.For().Debug("The app sign-in window size: {Size}, scale: {Scale}.", windowSize, monitor.Scale);
 
                 var bounds = this.CalcWindowedBounds(windowSize, monitor, false, true, true, false);
-                this.UpdateDesktopLayout(DesktopLayout.CustomMultimon, bounds);
+                this.UpdateDesktopLayout(HorizonDesktopLayout.WindowSmall, bounds);
 
                 this.RemoteWindow.Visibility = Visibility.Visible;
 
@@ -513,7 +483,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                 this.RemoteWindow.Visibility = Visibility.Hidden;
                 this.RemoteWindow.CanResize = true;
 
-                this.UpdateDesktopLayout(DesktopLayout.Unset, Rect.Empty);
+                this.UpdateDesktopLayout(default(HorizonDesktopLayout), Rect.Empty);
             }
         }
 
@@ -523,7 +493,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             set
             {
                 this.SetProperty(ref this.monitorSelectionErrorMessage, value);
-                this.FullscreenApplyCommand.RaiseCanExecuteChanged();
+                this.FullscreenApplyCommand.NotifyCanExecuteChanged();
             }
         }
 
@@ -609,10 +579,10 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
             // A single-monitor fullscreen is used only when no layout came from the session
             // (Unset) and either one screen is selected or only one monitor exists.
-            bool singleMonitor = this.originLayout == DesktopLayout.Unset && (this.SelectedScreens.Count == 1 || this.monitorService.AllMonitors.Count() == 1);
+            bool singleMonitor = this.originLayout == default(HorizonDesktopLayout) && (this.SelectedScreens.Count == 1 || this.monitorService.AllMonitors.Count() == 1);
             // A session layout other than Unset stays single-monitor unless the user picked more
             // than one screen.
-            this.IsMultimon = !singleMonitor && (this.SelectedScreens.Count > 1 || this.originLayout == DesktopLayout.Unset);
+            this.IsMultimon = !singleMonitor && (this.SelectedScreens.Count > 1 || this.originLayout == default(HorizonDesktopLayout));
             this.IsFullscreen = true;
             // AppliedMonitors stays null for single-monitor fullscreen with no selection, which
             // lets the window choose its own monitor.
@@ -667,9 +637,9 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             }
         }
 
-        private void UpdateDesktopLayout(DesktopLayout layout, Rect windowBounds, IList<int> monitors = null)
+        private void UpdateDesktopLayout(HorizonDesktopLayout layout, Rect windowBounds, IList<int> monitors = null)
         {
-            this.logger.For().Info("The desktop layout is changing to {DesktopLayout}: {Bounds}, ({Monitors}).",
+            this.logger.For().Info("The desktop layout is changing to {HorizonDesktopLayout}: {Bounds}, ({Monitors}).",
                 layout, windowBounds, string.Join(",", monitors.OrEmpty()));
 
             // originLayout is recorded even when the window is gone, because EnterFullscreen reads
@@ -694,7 +664,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                 this.RemoteWindow.Restore();
             }
 
-            if (layout == DesktopLayout.Custom || layout == DesktopLayout.CustomMultimon)
+            if (layout == HorizonDesktopLayout.Windowed || layout == HorizonDesktopLayout.WindowSmall)
             {
                 // While in fullscreen, the bounds are stored as the windowed bounds and take
                 // effect when fullscreen is exited.
@@ -716,7 +686,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                     this.RemoteWindow.SetWindowPos(windowBounds);
                 }
             }
-            else if (layout == DesktopLayout.Maximized)
+            else if (layout == HorizonDesktopLayout.Maximized)
             {
                 if (this.IsFullscreen)
                 {
@@ -728,7 +698,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                     this.RemoteWindow.WindowState = WindowState.Maximized;
                 }
             }
-            else if (layout == DesktopLayout.Fullscreen)
+            else if (layout == HorizonDesktopLayout.Fullscreen)
             {
                 this.IsMultimon = false;
                 this.EnterFullscreen();
@@ -850,7 +820,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             }
 
             this.MonitorSelectionErrorMessage = string.Empty;
-            this.FullscreenResetCommand.RaiseCanExecuteChanged();
+            this.FullscreenResetCommand.NotifyCanExecuteChanged();
             this.RaisePropertyChanged(nameof(this.Screens));
             this.RaisePropertyChanged(nameof(this.IsFullscreenVisible));
             this.RaisePropertyChanged(nameof(this.IsSelectiveMonitorVisible));
@@ -932,7 +902,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                 : (string)this.localizer["DisconnectFromSession.Format", this.localizer["ApplicationSession.Text"]];
 
             if (await this.ShowContentDialogAsync(dialogTitle, dialogContent, this.localizer.GetString("OK.Text"),
-                this.localizer.GetString("Cancel.Text"), ContentDialogButton.Primary).ConfigureAwait(true) == ContentDialogResult.Primary)
+                this.localizer.GetString("Cancel.Text"), DialogButton.Primary).ConfigureAwait(true) == DialogResult.Primary)
             {
                 this.logger.For().Info("The user has conformed closing remote window.");
                 if (this.RemoteWindow != null)
@@ -955,8 +925,8 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         ///////////////////////////////////////////////////////////////////////
         private DelegateCommand minimizeCommand;
         private DelegateCommand fullscreenCommand;
-        private DelegateCommand<SplitButton> fullscreenApplyCommand;
-        private DelegateCommand<SplitButton> fullscreenResetCommand;
+        private RelayCommand<SplitButton> fullscreenApplyCommand;
+        private RelayCommand<SplitButton> fullscreenResetCommand;
         private DelegateCommand selectiveMonitorsChangedCommand;
         private DelegateCommand disconnectCommand;
         private DelegateCommand logoffCommand;
@@ -969,18 +939,18 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         private DelegateCommand switchToOtherDesktopCommand;
         private ISessionView usbSettings;
         private DelegateCommand bluetoothCommand;
-        private FileCopyProgressWindowViewModel fileCopyProgress;
+        private FileCopyViewModel fileCopyProgress;
         private DateTime lastInfoBarTime;
         private bool displayedInfoBar;
         private TimeSpan remainingTime;
         private DispatcherTimer reconnectingTimer;
         private bool screenCaptureReady;
         private DelegateCommand sendScreenCaptureCommand;
-        private IDialogWindowEx aboutDialog;
-        private IDialogWindowEx settingsDialog;
-        private DisplayInstance selectedDisplay;
-        private AppBarButton printScreenButtonRef;
-        private DelegateCommand<AppBarButton> commandToStoreButtonRef;
+        private IDialog aboutDialog;
+        private IDialog settingsDialog;
+        private MonitorDisplayItem selectedDisplay;
+        private Button printScreenButtonRef;
+        private RelayCommand<Button> commandToStoreButtonRef;
         private ICommand loadingMonitorsCommand;
 
         public DelegateCommand FullscreenCommand => this.fullscreenCommand
@@ -996,15 +966,15 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                 }
             });
 
-        public DelegateCommand<SplitButton> FullscreenApplyCommand => this.fullscreenApplyCommand
-            ??= new DelegateCommand<SplitButton>(fullscreenButton =>
+        public RelayCommand<SplitButton> FullscreenApplyCommand => this.fullscreenApplyCommand
+            ??= new RelayCommand<SplitButton>(fullscreenButton =>
             {
                 fullscreenButton?.Flyout?.Hide();
                 this.EnterFullscreen();
             }, _ => string.IsNullOrEmpty(this.MonitorSelectionErrorMessage));
 
-        public DelegateCommand<SplitButton> FullscreenResetCommand => this.fullscreenResetCommand
-            ??= new DelegateCommand<SplitButton>(fullscreenButton =>
+        public RelayCommand<SplitButton> FullscreenResetCommand => this.fullscreenResetCommand
+            ??= new RelayCommand<SplitButton>(fullscreenButton =>
             {
                 fullscreenButton?.Flyout?.Hide();
                 this.SelectedScreens.Clear();
@@ -1012,7 +982,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                 {
                     this.EnterFullscreen();
                 }
-                this.FullscreenResetCommand.RaiseCanExecuteChanged();
+                this.FullscreenResetCommand.NotifyCanExecuteChanged();
             }, _ => this.SelectedScreens?.Any() ?? false);
 
         public DelegateCommand SelectiveMonitorsChangedCommand => this.selectiveMonitorsChangedCommand
@@ -1022,7 +992,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
                 this.logger.For().Debug("Selected screens is changed to ({SelectedScreen}): {Error}",
                     string.Join(",", this.SelectedScreens.Select(s => s.Index)), error);
                 this.MonitorSelectionErrorMessage = error;
-                this.FullscreenResetCommand.RaiseCanExecuteChanged();
+                this.FullscreenResetCommand.NotifyCanExecuteChanged();
             });
 
         public DelegateCommand MinimizeCommand => this.minimizeCommand
@@ -1059,7 +1029,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         }
 
         public bool RemoteCommandBarVisible => !this.IsFullscreen && !this.SignInWindowMode;
-        public CommandBarOverflowButtonVisibility OverflowButtonVisibility => this.IsApplication ? CommandBarOverflowButtonVisibility.Collapsed : CommandBarOverflowButtonVisibility.Auto;
+        public bool OverflowButtonVisibility => !this.IsApplication;
 
         /// <summary>
         /// Only one of the plain fullscreen button and the monitor picker is shown, based on the
@@ -1104,7 +1074,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             {
                 if (await this.ShowContentDialogAsync(this.localizer.GetString("LogoffFromDesktop.Title"),
                     this.localizer.GetString("LogoffFromDesktop.Text"), this.localizer.GetString("OK.Text"),
-                    this.localizer.GetString("Cancel.Text")).ConfigureAwait(true) == ContentDialogResult.Primary)
+                    this.localizer.GetString("Cancel.Text")).ConfigureAwait(true) == DialogResult.Primary)
                 {
                     this.Session.Logoff();
                 }
@@ -1115,7 +1085,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             {
                 if (await this.ShowContentDialogAsync(this.localizer.GetString("ResetDesktopConfirm.Text"),
                     this.localizer.GetString("ResetDesktopDescription.Text"), this.localizer.GetString("OK.Text"),
-                    this.localizer.GetString("Cancel.Text")).ConfigureAwait(true) == ContentDialogResult.Primary)
+                    this.localizer.GetString("Cancel.Text")).ConfigureAwait(true) == DialogResult.Primary)
                 {
                     this.Session.Reset();
                 }
@@ -1127,7 +1097,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             {
                 if (await this.ShowContentDialogAsync(this.localizer.GetString("RestartDesktopConfirm.Text"),
                     this.localizer.GetString("RestartDesktopDescription.Text"), this.localizer.GetString("OK.Text"),
-                    this.localizer.GetString("Cancel.Text")).ConfigureAwait(true) == ContentDialogResult.Primary)
+                    this.localizer.GetString("Cancel.Text")).ConfigureAwait(true) == DialogResult.Primary)
                 {
                     this.session?.Restart();
                 }
@@ -1144,9 +1114,9 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         public bool RestartVisibility => !this.groupPolicies.HideRestartDesktopInDesktopToolbarMenu.GetValueOrDefault() && this.CanRestart;
         public bool HelpCommandVisibility => !this.groupPolicies.HideHelpInDesktopToolbarMenu.GetValueOrDefault();
 
-        private async Task<ContentDialogResult> ShowContentDialogAsync(string title, string content,
+        private async Task<DialogResult> ShowContentDialogAsync(string title, string content,
             string primaryButton, string secondaryButton,
-            ContentDialogButton defaultButton = ContentDialogButton.Primary)
+            DialogButton defaultButton = DialogButton.Primary)
         {
             // Close informational dialogs so that it does not overlaid.
             if (this.aboutDialog?.IsWindow ?? false)
@@ -1211,62 +1181,48 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         ///////////////////////////////////////////////////////////////////////
         // IFileCopyService
         ///////////////////////////////////////////////////////////////////////
+        public event Action<HorizonOperationState> FileCopyStateChanged;
+
         public void CloseFileCopyProgressDialog()
         {
-            this.fileCopyProgress?.CancelCommand.Execute();
+            this.fileCopyProgress?.CancelCommand.Execute(null);
         }
 
         /// <summary>
-        /// A negative progress value means failure and closes the dialog. Values from 0 to 99 mean
-        /// in progress, and 100 or more means done.
+        /// The first state of a copy opens the progress dialog; the dialog follows later states
+        /// through FileCopyStateChanged and closes itself when done or cancelled.
         /// </summary>
-        public void OnFileCopyProgress(FileCopyType type, int progress)
+        public void OnFileCopyProgress(FileCopyType type, HorizonOperationState state)
         {
-            if (progress < 0)
+            this.logger.For().Debug("File copy for {FileCopyType}: {State} {Progress}.", type, state.State, state.Progress);
+            if (this.fileCopyProgress == null)
             {
-                this.logger.For().Warn("File copy for {FileCopyType} failed: {progress}.", type, progress);
-                this.fileCopyProgress?.CancelCommand.Execute();
-                return;
-            }
-            else if (progress < 100)
-            {
-                // Begin of the file copy
-                if (this.fileCopyProgress == null)
+                this.fileCopyProgress = this.Container.Resolve<FileCopyViewModel>();
+                var parameters = new DialogParameters
                 {
-                    // The copy type is passed as a named constructor argument so the dialog shows
-                    // the right operation.
-                    this.fileCopyProgress = this.Container.Resolve<FileCopyProgressWindowViewModel>((typeof(FileCopyType), type));
-                    this.RemoteWindow.ShowDialog<FileCopyProgressWindow>(this.fileCopyProgress, false, true, () =>
-                    {
-                        this.logger.For().Debug("Progress window for {FileCopyType} is closed.", type);
-                        this.fileCopyProgress = null;
-                    });
-                }
+                    { "FileCopyService", this },
+                    { "FileCopyType", type },
+                    { "FileCopyState", state },
+                };
+                this.RemoteWindow.ShowDialog(this.fileCopyProgress, parameters);
             }
             else
             {
-                this.logger.For().Info("File copy for {FileCopyType} completed.", type);
+                this.FileCopyStateChanged?.Invoke(state);
             }
-            // The final 100 still reaches an open dialog. After a failure the method has already
-            // returned.
-            this.fileCopyProgress?.UpdateProgress(progress);
         }
 
-        public void OnFileCopyError(FileCopyType type)
+        public void FinishOperation()
         {
-            this.logger.For().Warn("File copy for {FileCopyType} failed.", type);
-
-            this.CloseFileCopyProgressDialog();
-
-            var vm = this.Container.Resolve<FileCopyErrorWindowViewModel>((typeof(FileCopyType), type));
-            this.RemoteWindow.ShowDialog<FileCopyErrorWindow>(vm, false, true);
+            this.logger.For().Debug("Progress window for the file copy is closed.");
+            this.fileCopyProgress = null;
         }
 
         public void CancelFileCopy(FileCopyType type)
         {
             this.logger.For().Info("File copy for {FileCopyType} is canceled.", type);
 
-            if (type == FileCopyType.CopyPaste)
+            if (type == FileCopyType.File)
             {
                 this.Session.CancelFileCopyPaste();
             }
@@ -1460,9 +1416,9 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         ///////////////////////////////////////////////////////////////////////
         // IScreenCaptureService
         ///////////////////////////////////////////////////////////////////////
-        private System.Windows.Point _shiftPoint = new System.Windows.Point(0, 0);
+        private Point _shiftPoint = new Point(0, 0);
 
-        public ObservableCollection<DisplayInstance> Displays { get; set; } = new ObservableCollection<DisplayInstance>();
+        public ObservableCollection<MonitorDisplayItem> Displays { get; set; } = new ObservableCollection<MonitorDisplayItem>();
 
         /// <summary>
         /// ScreenCaptureVisibility and ScreenCaptureMonitorSelectionVisibility are mutually
@@ -1533,7 +1489,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
         public bool ScreenCaptureMonitorSelectionVisibility => !this.IsApplication && this.session.ScreenCaptureEnabled && this.IsMultimon;
 
-        public DisplayInstance SelectedDisplay
+        public MonitorDisplayItem SelectedDisplay
         {
             get => this.selectedDisplay;
             set
@@ -1551,8 +1507,8 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             }
         }
 
-        public DelegateCommand<AppBarButton> CommandToStoreButtonRef => this.commandToStoreButtonRef
-            ??= new DelegateCommand<AppBarButton>(printScreenButton => this.printScreenButtonRef = printScreenButton);
+        public RelayCommand<Button> CommandToStoreButtonRef => this.commandToStoreButtonRef
+            ??= new RelayCommand<Button>(printScreenButton => this.printScreenButtonRef = printScreenButton);
 
         public System.Windows.Input.ICommand LoadingMonitorsCommand => this.loadingMonitorsCommand ??= new DelegateCommand(() =>
         {
@@ -1562,7 +1518,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             this._shiftPoint = this.GetCoordinatesForShift(this.monitorService.VirtualScreen);
             foreach (var monitor in this.monitorService.AllMonitors)
             {
-                var display = new DisplayInstance();
+                var display = new MonitorDisplayItem();
                 display.Monitor = monitor;
 
                 // before we transform this bitmap to a WPF catered image format, we scale it down to 30%
@@ -1576,7 +1532,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             }
         });
 
-        public void HandleScreenCaptureRequest(System.Windows.Rect selectedDisplayBounds)
+        public void HandleScreenCaptureRequest(Rect selectedDisplayBounds)
         {
             bool suppressed = this.preference.ScreenCapturePromptSuppressed;
             this.logger.For().Info("User is requesting to capture a screenshot. The prompt is {suppressed}.",
@@ -1603,7 +1559,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             }
         }
 
-        public void SendScreenCapture(System.Windows.Rect selectedDisplayBounds)
+        public void SendScreenCapture(Rect selectedDisplayBounds)
         {
             this.logger.For().Debug("Sending request to capture a screenshot.");
             // The bounds are truncated to integers, so fractional DPI-scaled edges round toward
@@ -1642,7 +1598,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
         }
 
-        public bool ConvertBitmapToBitmapImage(Bitmap bitmap, out System.Windows.Media.Imaging.BitmapImage? bitmapImage)
+        public bool ConvertBitmapToBitmapImage(Bitmap bitmap, out Bitmap? bitmapImage)
         {
             bitmapImage = null;
             if (bitmap is null)
@@ -1659,7 +1615,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
 
                     // stream setup after the bitmap saving
                     memoryStream.Seek(0, SeekOrigin.Begin);
-                    bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
+                    bitmapImage = new Bitmap();
                     bitmapImage.BeginInit();
                     bitmapImage.StreamSource = memoryStream;
                     // OnLoad reads the whole stream during EndInit, so the image stays usable
@@ -1677,33 +1633,33 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             }
         }
 
-        public Rect GetShiftedBounds(Rect screenRect, System.Windows.Point shift)
+        public Rect GetShiftedBounds(Rect screenRect, Point shift)
         {
             // The shift is truncated to whole pixels before it is added, so the bounds sent to the
             // session are in the same origin-shifted space.
-            var shiftedRect = new System.Windows.Rect(screenRect.X + (int)shift.X, screenRect.Y + (int)shift.Y, screenRect.Width, screenRect.Height);
+            var shiftedRect = new Rect(screenRect.X + (int)shift.X, screenRect.Y + (int)shift.Y, screenRect.Width, screenRect.Height);
 
             return shiftedRect;
         }
 
         // this function is used to handle negative values which could be if monitor's position on Y axis is upside over the primary monitor
         
-        public System.Windows.Point GetCoordinatesForShift(Rect screenRect)
+        public Point GetCoordinatesForShift(Rect screenRect)
         {
 
             // return 0, absolute value of Y coordinate
             if (screenRect.Y < 0)
             {
-                return new System.Windows.Point(0, (int)Math.Abs(screenRect.Y));
+                return new Point(0, (int)Math.Abs(screenRect.Y));
             }
 
             // return  absolute value of X coordinate, 0
             if (screenRect.X < 0)
             {
-                return new System.Windows.Point((int)Math.Abs(screenRect.X), 0);
+                return new Point((int)Math.Abs(screenRect.X), 0);
             }
 
-            return new System.Windows.Point(0, 0);
+            return new Point(0, 0);
 
         }
 
@@ -1711,7 +1667,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
         // IWebrtcSharingService
         ///////////////////////////////////////////////////////////////////////
         
-        public void PermitWebrtcSharing(WebrtcSharingResponse response)
+        public void PermitWebrtcSharing(IHorizonWebrtcSharing response)
         {
             // A silent request can only reuse a stored answer when the prompt is suppressed.
             // Otherwise it gets Invalid rather than Allow or Block.
@@ -1737,7 +1693,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             
         }
 
-        public void OnWebrtcSharingPermRequested(WebrtcSharingResponse response)
+        public void OnWebrtcSharingPermRequested(IHorizonWebrtcSharing response)
         {
             this.logger.For().Info("Requesting to access to webrtc sharing: Silent: {Silent}.", response.Silent);
             
@@ -1749,7 +1705,7 @@ namespace EvteTo.Horizon.Client.Remote.ViewModels
             }
             else
             {
-                var vm = this.Container.Resolve<WebrtcSharingConsentDialogViewModel>((typeof(WebrtcSharingResponse), response));
+                var vm = this.Container.Resolve<WebrtcSharingConsentDialogViewModel>((typeof(IHorizonWebrtcSharing), response));
                 this.RemoteWindow.ShowDialog<WebrtcSharingConsentDialog>(vm, false, true);
             }
         }

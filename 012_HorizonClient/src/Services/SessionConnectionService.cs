@@ -104,7 +104,7 @@ public class SessionConnectionService : ISessionConnectionService
             // policy forces CapsNumScroll and false forces None.
             session.RemoteContext.SetAutoSyncToggleKeysMode(
                 groupPolicies.AutoSyncToggleKeys is null ? (HorizonToggleKeysSyncMode)session.Preference.AutoSyncToggleKeysMode :
-                groupPolicies.AutoSyncToggleKeys.Value ? HorizonToggleKeysSyncMode.CapsNumScroll : HorizonToggleKeysSyncMode.None);
+                groupPolicies.AutoSyncToggleKeys.Value ? HorizonToggleKeysSyncMode.All : HorizonToggleKeysSyncMode.None);
         }
     }
 

@@ -65,24 +65,23 @@ public partial class FileCopyViewModel : ViewModelBase, IDialogAware
     {
         switch (state.State)
         {
-            case HorizonOperationState.States.InProcess:
+            case HorizonOperationState.States.InProgress:
                 UpdateProgress(state.Progress);
                 break;
 
             // Ok goes through the same progress path, so it closes the dialog only when its
             // progress is at least Max.
-            case HorizonOperationState.States.Ok:
+            case HorizonOperationState.States.Completed:
                 UpdateProgress(state.Progress);
                 break;
 
             // An error keeps the dialog open to show the message, and makes Cancel skip
             // cancellation.
-            case HorizonOperationState.States.Error:
+            case HorizonOperationState.States.Failed:
                 UpdateError();
                 break;
             // These states leave progress and error as they were.
             case HorizonOperationState.States.Cancelled:
-            case HorizonOperationState.States.None:
             default:
                 break;
         }
