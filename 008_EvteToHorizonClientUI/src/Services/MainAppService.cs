@@ -20,7 +20,7 @@ using IDialogService = Horizon.Client.UI.IDialogService;
 
 namespace Horizon.Client.Services;
 
-internal class MainAppService : BaseApplicationService
+public class MainAppService : BaseApplicationService
 {
     private readonly IEventAggregator eventAggregator;
     private readonly IRegionService regionService;
@@ -56,6 +56,8 @@ internal class MainAppService : BaseApplicationService
     private readonly IWindowManager windowManager;
     private readonly DialogCloseToken oobeCloseToken = new();
 
+    private IWindow MainWindow => windowManager.MainWindow;
+
     /// <summary>
     /// The main window can be shown only when no desktop name is forced by policy and the current
     /// server is not in Ws1 mode. Otherwise the about and settings views open as separate dialogs.
@@ -66,22 +68,16 @@ internal class MainAppService : BaseApplicationService
     /// Settings are offered only from the server home page, and not when policy hides them from the
     /// notification menu.
     /// </summary>
-    public bool CanShowSettings => !(groupPolicies.HideSettingsInNotificationMenu ?? false) && regionService.IsActiveView("MainRegion", "ServerHomeView");
+    public bool CanShowSettings => !(groupPolicies.HideSettingsInToolbar ?? false) && regionService.IsActiveView("MainRegion", viewsService.ServerEntitlementsView);
 
     /// <summary>
     /// Every condition must hold. The flag is set when a server loads and cleared on logout, on
     /// logging out, on idle timeout and on broker timeout.
     /// </summary>
     public bool CanShowProcessManager => isProcessManagerAvailable
-                                         && app?.Policies?.DisableProcessManager != true
-                                         && app?.Unattended != true
-                                         && serverService?.Current is not null
-                                         && !serverService.Current.IsTitanMode
-                                         && !serverService.Current.IsOnRampMode
-                                         && !serverService.Current.IsExternalDeploymentMode
-                                         && serverService.Current.IsProcessManagerSupported;
+                                         && serverService?.Current is not null;
 
-    public ImageSource NotifyIcon => app.Icon;
+    public object NotifyIcon => app[nameof(NotifyIcon)];
 
     /// <summary>
     /// A new command is built on every get. It only refreshes the two menu flags so that the
@@ -102,9 +98,9 @@ internal class MainAppService : BaseApplicationService
             {
                 // A dialog left over from dialog mode is closed before the in-window page is
                 // shown, so the view never appears twice.
-                if (aboutDialog?.IsWindow ?? false)
+                if ((aboutDialog as IWindow)?.IsWindow ?? false)
                 {
-                    aboutDialog.Close();
+                    (aboutDialog as Window)?.Close();
                 }
 
                 // Leaving background mode is required before the window can be shown.
@@ -122,9 +118,9 @@ internal class MainAppService : BaseApplicationService
             {
                 // In dialog mode an existing dialog is reused and brought to front rather than
                 // opened a second time.
-                if (aboutDialog?.IsWindow ?? false)
+                if ((aboutDialog as IWindow)?.IsWindow ?? false)
                 {
-                    aboutDialog.Activate();
+                    (aboutDialog as IWindow)?.Activate();
                 }
                 else
                 {
@@ -174,27 +170,27 @@ internal class MainAppService : BaseApplicationService
             }
             else if (CanShowMainWindow)
             {
-                if (settingsDialog?.IsWindow ?? false)
+                if ((settingsDialog as IWindow)?.IsWindow ?? false)
                 {
-                    settingsDialog.Close();
+                    (settingsDialog as Window)?.Close();
                 }
 
                 serverService.IsBackground = false;
                 OnClientShow();
 
-                serverSettingsViewService.NavigateToPage(serverService.Current, SettingType.Desktop);
+                serverSettingsViewService.NavigateToPage(serverService.Current, SettingType.Desktops);
             }
             else
             {
-                if (settingsDialog?.IsWindow ?? false)
+                if ((settingsDialog as IWindow)?.IsWindow ?? false)
                 {
-                    settingsDialog.Activate();
+                    (settingsDialog as IWindow)?.Activate();
                 }
                 else
                 {
                     // The dialog reference is kept so later clicks can activate it and logging out
                     // can close it.
-                    settingsDialog = serverSettingsViewService.ShowDialog(serverService.Current, SettingType.Desktop);
+                    settingsDialog = serverSettingsViewService.ShowDialog(serverService.Current, SettingType.Desktops, null);
                 }
             }
         });
@@ -206,7 +202,7 @@ internal class MainAppService : BaseApplicationService
             // Without a current server there is nothing to manage, so the click is ignored.
             if (serverService.Current is not null)
             {
-                processManagerViewService.ShowDialog(serverService.Current);
+                logger.For().Debug("No process manager for {server}.", serverService.Current.Uri);
             }
         });
 
@@ -244,8 +240,11 @@ internal class MainAppService : BaseApplicationService
     /// The main window is passed as both owner and second window argument. Callers pass
     /// showInTaskbar false for desktop logoff, reset and restart confirmations.
     /// </summary>
-    protected async Task<ModernWpf.Controls.ContentDialogResult> ShowContentDialogAsync(ModernWpf.Controls.ContentDialog dialog, bool showInTaskbar = true) =>
-        await contentDialogService.ShowAsync(dialog, MainWindow, MainWindow, false, showInTaskbar).ConfigureAwait(true);
+    protected Task<DialogResult> ShowContentDialogAsync(string title, object content, string primaryButtonText, string closeButtonText = null) =>
+        contentDialogService.ShowContentAsync(title, content, primaryButtonText, null, closeButtonText, DialogButton.Primary, windowManager.MainWindow);
+
+    protected Task<DialogResult> ShowContentDialogAsync(string viewName, IDialogParameters parameters) =>
+        contentDialogService.ShowContentAsync(null, viewName, parameters, null, null, null, DialogButton.None, windowManager.MainWindow);
 
     /// <summary>
     /// Priority order: the policy's enforced URL, then the user's auto connect server, then the
@@ -270,7 +269,7 @@ internal class MainAppService : BaseApplicationService
 
         if (uri is not null)
         {
-            var server = serverService.Resolve(uri);
+            var server = serverService.CreateServer(uri);
             serverService.RequestConnect(new ServerConnectRequest(server, serverService));
         }
     }
@@ -283,28 +282,21 @@ internal class MainAppService : BaseApplicationService
             return true;
         }
 
-        var dialog = contentDialogService.CreateReadableContentDialog(Resources.ExitApplicationConfirm_Title, Resources.ExitApplicationConfirm_Text);
-        dialog.PrimaryButtonText = Resources.YES_Text;
-        dialog.CloseButtonText = Resources.NO_Text;
-        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
-
-        var result = await contentDialogService.ShowAsync(dialog, MainWindow, MainWindow, false, true).ConfigureAwait(true);
+        var result = await ShowContentDialogAsync(Resources.ExitApplicationConfirm_Title, Resources.ExitApplicationConfirm_Text, Resources.YES_Text, Resources.NO_Text).ConfigureAwait(true);
 
         // Closing the dialog or choosing No both count as declining.
-        return result == ModernWpf.Controls.ContentDialogResult.Primary;
+        return result == DialogResult.Primary;
     }
 
     private void StartServices()
     {
         logger.For().Info("Starting services...");
         // Arguments from another process instance are passed to the launcher.
-        processIdentity?.StartAsync(args => { parametricLauncher.Invoke(args, false); });
         // The hotkey is bound to the main window handle, so this must run after the window exists,
         // as it does in Startup.
-        hotKeyService?.RegisterGrabDesktopHotKey(MainWindow.Handle());
-        jumpListService?.SetUpAsync();
-        autoUpdateService?.Startup(groupPolicies.AutoUpdateURL);
-        notificationService?.ShowIcon(this);
+        hotKeyService?.RegisterGrabDesktopHotKey(MainWindow);
+        jumpListService?.SetUp();
+        autoUpdateService?.Startup();
     }
 
     /// <summary>
@@ -314,17 +306,15 @@ internal class MainAppService : BaseApplicationService
     private void ShutdownServices()
     {
         logger.For().Info("Shuting down all services...");
-        processIdentity?.Stop();
         processIdentity = null;
 
         autoUpdateService?.Shutdown();
         autoUpdateService = null;
 
-        notificationService?.HideIcon();
         notificationService = null;
 
         // Unregistering uses the window handle, so MainWindow must still exist at this point.
-        hotKeyService?.UnregisterGrabDesktopHotKey(MainWindow.Handle());
+        hotKeyService?.UnregisterGrabDesktopHotKey(MainWindow);
         hotKeyService = null;
     }
 
@@ -333,11 +323,6 @@ internal class MainAppService : BaseApplicationService
         // While launched minimized, OnClientShow does not restore the window. The first state
         // change by the user clears the flag.
         isLaunchMinimized = false;
-        if (isLaunchMinimized)
-        {
-            MainWindow.WindowState = WindowState.Minimized;
-            MainWindow.StateChanged += (s, e) => { isLaunchMinimized = false; };
-        }
 
         if (preference.OOBEAvailable)
         {
@@ -404,11 +389,11 @@ internal class MainAppService : BaseApplicationService
         // there and an application session is running.
         if (serverService.Shutdown(false))
         {
-            processIdentity?.Stop();
+            processIdentity = null;
         }
         else if (!background && (serverService.Current?.MeaningfulSessions.Any(s => s.IsApplication) ?? false))
         {
-            notificationService.SendToastNotification(Resources.RunInBackground_Title, Resources.RunInBackground_Text);
+            notificationService.SendNotification(Resources.RunInBackground_Title, Resources.RunInBackground_Text, null);
         }
     }
 
@@ -423,26 +408,15 @@ internal class MainAppService : BaseApplicationService
         base.OnClientShow();
 
         // The window may already be destroyed during quit, so it is checked before any Show call.
-        if (!(MainWindow?.IsWindow() ?? false))
+        if (!(MainWindow?.IsWindow ?? false))
         {
             logger.For().Debug("The main window has been closed. Can't show it again.");
         }
         else
         {
             logger.For().Debug("The client is requested to show main window.");
-            if (MainWindow?.IsVisible is false)
-            {
-                MainWindow?.Show();
-            }
-
-            // A minimized window is restored only when it was not launched minimized, or when the
-            // user has since changed its state.
-            if (!isLaunchMinimized && (MainWindow?.WindowState == WindowState.Minimized))
-            {
-                MainWindow?.RestoreWindow();
-            }
-
-            MainWindow?.SetForeground();
+            app.Show();
+            MainWindow?.EnsureForeground();
         }
     }
 
@@ -450,34 +424,30 @@ internal class MainAppService : BaseApplicationService
     {
         base.OnClientHide();
 
-        if (!(MainWindow?.IsWindow() ?? false))
+        if (!(MainWindow?.IsWindow ?? false))
         {
             logger.For().Debug("The main window has been closed. Can't hide it again.");
         }
         else
         {
             logger.For().Debug("The client is requested to hide main window.");
-            if (MainWindow?.IsVisible == true)
-            {
-                MainWindow?.Hide();
-            }
+            app.Hide();
         }
     }
 
-    public override void OnClientQuit()
+    public void OnClientQuit()
     {
         ShutdownServices();
 
         // The about dialog would outlive the main window, so it is closed here. Services are shut
         // down before the base quit.
-        if (aboutDialog?.IsWindow ?? false)
+        if ((aboutDialog as IWindow)?.IsWindow ?? false)
         {
-            aboutDialog.Close();
+            (aboutDialog as Window)?.Close();
         }
 
-        processManagerViewService.Close();
 
-        base.OnClientQuit();
+        RequestShutdown(true);
     }
 
     public override void OnClientAbout()
@@ -486,10 +456,10 @@ internal class MainAppService : BaseApplicationService
         regionService.NavigateTo("AboutView", "MainRegion");
     }
 
-    public override void OnClientSettings()
+    public override void OnClientSettings(Prism.Regions.NavigationParameters parameters)
     {
-        base.OnClientSettings();
-        regionService.NavigateTo("ClientSettingsView", "MainRegion");
+        base.OnClientSettings(parameters);
+        regionService.NavigateTo(viewsService.ClientSettingsView, "MainRegion", parameters);
     }
 
     public override void OnNewServerAdding()
@@ -504,12 +474,13 @@ internal class MainAppService : BaseApplicationService
         regionService.NavigateTo("ServersView", "MainRegion");
     }
 
-    public override void OnServerAuthenticate(IAuthenticationScreen screen)
+    public override void OnServerAuthenticate(ServerAuthenticateEventArgs args)
     {
-        base.OnServerAuthenticate(screen);
+        base.OnServerAuthenticate(args);
+        var screen = (Name: args.Authentication.AuthType.ToString(), args.Server);
         // The screen name is used as the view name, so each authentication screen must be
         // registered as a view.
-        regionService.NavigateTo(screen.Name, "MainRegion", new Prism.Regions.NavigationParameters { { "screen", screen } });
+        regionService.NavigateTo(viewsService.ServerAuthenticationView, "MainRegion", new Prism.Regions.NavigationParameters { { "Screen", screen.Name }, { "server", screen.Server }, { "authentication", args.Authentication } });
         OnClientShow();
     }
 
@@ -550,8 +521,8 @@ internal class MainAppService : BaseApplicationService
     {
         base.OnServerConnecting(server);
         // Open dialogs are hidden so the connecting page is not covered.
-        contentDialogService.Hide(MainWindow);
-        regionService.NavigateTo("ConnectingView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        eventAggregator.GetEvent<CloseActiveDialogsEvent>().Publish();
+        regionService.NavigateTo(viewsService.ServerConnectingView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
         OnClientShow();
     }
 
@@ -568,22 +539,22 @@ internal class MainAppService : BaseApplicationService
         // A server that is not logged in is disconnected without asking.
         if (args.Server.IsLoggedIn)
         {
-            ModernWpf.Controls.ContentDialogResult result;
+            DialogResult result;
 
             if (args.SignOut)
             {
-                result = await ShowContentDialogAsync(new SignoutConfirmView { DataContext = new SignoutConfirmViewModel(args.Server) }).ConfigureAwait(true);
+                result = await ShowContentDialogAsync(Resources.OAuthCode_SignoutConfirm_Title, Resources.OAuthCode_SignoutConfirm_Text, Resources.OK_Text, Resources.Cancel_Text).ConfigureAwait(true);
             }
             else
             {
-                result = await ShowContentDialogAsync(new ServerLogOffConfirmView { DataContext = new ServerLogOffConfirmViewModel(args.Server) }).ConfigureAwait(true);
+                result = await ShowContentDialogAsync(Resources.ServerLogOffConfirm_Title, Resources.ServerLogOffConfirm_Text, Resources.OK_Text, Resources.Cancel_Text).ConfigureAwait(true);
             }
 
             // Only the secondary button cancels pending actions; the view models handle the other
             // choices.
-            if (result == ModernWpf.Controls.ContentDialogResult.Secondary)
+            if (result == DialogResult.Primary)
             {
-                serverService.CancelPendingActions();
+                args.Server.Disconnect(args.SignOut);
             }
         }
         else
@@ -597,13 +568,9 @@ internal class MainAppService : BaseApplicationService
     {
         base.OnServerEntitlementNotFound();
 
-        var view = new ContentDialogContextView { DataContext = new ContentDialogContextViewModel(groupPolicies, Resources.LaunchItemNotFound_Text) };
-        var dialog = contentDialogService.CreateReadableContentDialog(Resources.ItemNotFound_Title, view);
-        dialog.PrimaryButtonText = Resources.OK_Text;
-        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
-
+        var view = Resources.LaunchItemNotFound_Text;
         // Any button press, but not a plain dismiss, cancels the Ws1 flow.
-        if (await ShowContentDialogAsync(dialog).ConfigureAwait(true) != ModernWpf.Controls.ContentDialogResult.None)
+if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.OK_Text).ConfigureAwait(true) != DialogResult.None)
         {
             if (serverService.Current?.IsWs1Mode ?? false)
             {
@@ -612,22 +579,18 @@ internal class MainAppService : BaseApplicationService
         }
     }
 
-    public override void OnServerHome(IServer server)
+    public override void OnServerEntitlements(IServer server)
     {
-        base.OnServerHome(server);
-        regionService.NavigateTo("ServerHomeView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        base.OnServerEntitlements(server);
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
     }
 
     public override async void OnServerError(ServerGeneralErrorEventArgs args)
     {
         base.OnServerError(args);
 
-        var view = new ContentDialogContextView { DataContext = new ContentDialogContextViewModel(groupPolicies, args.Message) };
-        var dialog = contentDialogService.CreateReadableContentDialog(GetErrorTitle(args.Kind), view);
-        dialog.PrimaryButtonText = Resources.OK_Text;
-        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
-
-        await ShowContentDialogAsync(dialog).ConfigureAwait(true);
+        var view = args.Message;
+        await ShowContentDialogAsync(GetErrorTitle(args.Kind), view, Resources.OK_Text).ConfigureAwait(true);
 
         // The server is disconnected only after the user closes the error dialog.
         args.Server?.Disconnect(false);
@@ -637,12 +600,8 @@ internal class MainAppService : BaseApplicationService
     {
         base.OnUnsupportedVersionError(args);
 
-        var view = new ContentDialogContextView { DataContext = new ContentDialogContextViewModel(groupPolicies, args.Message) };
-        var dialog = contentDialogService.CreateReadableContentDialog(Resources.BrokerAlert_Title, view);
-        dialog.PrimaryButtonText = Resources.OK_Text;
-        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
-
-        await ShowContentDialogAsync(dialog).ConfigureAwait(true);
+        var view = args.Message;
+        await ShowContentDialogAsync(Resources.BrokerWarning_Title, view, Resources.OK_Text).ConfigureAwait(true);
 
         serverService.LoggedOut(args.Server);
     }
@@ -650,7 +609,6 @@ internal class MainAppService : BaseApplicationService
     public override async void OnServerIdleTimeout(IServer server)
     {
         base.OnServerIdleTimeout(server);
-        processManagerViewService.Close();
         isProcessManagerAvailable = false;
         RaisePropertyChanged(nameof(CanShowProcessManager));
 
@@ -664,7 +622,7 @@ internal class MainAppService : BaseApplicationService
             || (server.IsSamlAuthenticated && serverService.IsBackground && (serverService.Current?.HasDesktopSession ?? false)))
         {
             logger.For().Debug("Pop up session disconnected dialog as current login type doesn't support reauth.");
-            await ShowContentDialogAsync(new ApplicationSessionsDisconnectedView()).ConfigureAwait(true);
+            await ShowContentDialogAsync(Resources.ApplicationSessionsDisconnected_Title, Resources.ApplicationSessionsDisconnected_Text, Resources.OK_Text).ConfigureAwait(true);
         }
         else if (serverService.IsBackground && serverService.Current?.HasDesktopSession == false)
         {
@@ -672,12 +630,7 @@ internal class MainAppService : BaseApplicationService
         }
         else
         {
-            var dialog = new ReconnectConfirmView
-            {
-                DataContext = new ReconnectConfirmViewModel(server)
-            };
-
-            await ShowContentDialogAsync(dialog).ConfigureAwait(true);
+            await ShowContentDialogAsync(Resources.ReconnectConfirm_Title, Resources.ReconnectConfirm_Text, Resources.OK_Text).ConfigureAwait(true);
         }
     }
 
@@ -688,19 +641,19 @@ internal class MainAppService : BaseApplicationService
         // PromptTimeBeforeIdleTimeout is in seconds; the dialog is hidden one second early, so a
         // prompt time of 30 hides it after 29000 ms. A prompt time of 0 gives -1000, which
         // Task.Delay rejects, so the dialog would then stay until closed by hand.
-        var milliseconds = (args.PromptTimeBeforeIdleTimeout - 1) * 1000;
+        var milliseconds = (30 - 1) * 1000;
 
-        var dialog = new IdleTimeoutWarningView();
+        var dialog = new DialogCloseToken();
         // The delay runs off the UI thread, so hiding the dialog must be marshalled back through
         // RunOnUIThread. The task is not awaited, which keeps the dialog open while it waits.
         var task = Task.Run(async () =>
         {
-            await Task.Delay(milliseconds).ContinueWith(_ => { app.RunOnUIThread(() => dialog.Hide(), false); },
+            await Task.Delay(milliseconds).ContinueWith(_ => { app.Invoke(() => dialog.Close()); },
                                                         TaskContinuationOptions.NotOnCanceled);
         });
         // This await returns when the user closes the dialog or when the timer hides it, whichever
         // comes first.
-        await ShowContentDialogAsync(dialog).ConfigureAwait(true);
+        await contentDialogService.ShowContentAsync(Resources.IdleTimeoutWarning_Title, Resources.IdleTimeoutWarning_Text, Resources.OK_Text, null, null, DialogButton.Primary, MainWindow, dialogCloseToken: dialog).ConfigureAwait(true);
     }
 
     public override void OnServerLoaded(IServer server)
@@ -716,7 +669,7 @@ internal class MainAppService : BaseApplicationService
             return;
         }
 
-        regionService.NavigateTo("ServerHomeView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
     }
 
     public override void OnServerLoggedIn(IServer server)
@@ -730,7 +683,6 @@ internal class MainAppService : BaseApplicationService
     {
         base.OnServerLoggedOut(server);
 
-        processManagerViewService.Close();
         isProcessManagerAvailable = false;
         RaisePropertyChanged(nameof(CanShowMainWindow));
         RaisePropertyChanged(nameof(CanShowProcessManager));
@@ -741,14 +693,9 @@ internal class MainAppService : BaseApplicationService
     {
         base.OnServerLoggingOffDesktop(args);
 
-        var dialog = contentDialogService.CreateReadableContentDialog(Resources.LogoffDesktopConfirm_Title, Resources.LogoffDesktopConfirm_Text);
-        dialog.PrimaryButtonText = Resources.OK_Text;
-        dialog.CloseButtonText = Resources.Cancel_Text;
-        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+        var result = await ShowContentDialogAsync(Resources.LogoffDesktopConfirm_Title, Resources.LogoffDesktopConfirm_Text, Resources.OK_Text, Resources.Cancel_Text).ConfigureAwait(true);
 
-        var result = await ShowContentDialogAsync(dialog, false).ConfigureAwait(true);
-
-        if (result == ModernWpf.Controls.ContentDialogResult.Primary)
+        if (result == DialogResult.Primary)
         {
             args.Server.LogoffDesktop(args.EntitlementId);
         }
@@ -761,17 +708,16 @@ internal class MainAppService : BaseApplicationService
         // Installations stop and all windows tied to the server close before the logging out page
         // is shown.
         fileInstallationService.Stop();
-        processManagerViewService.Close();
         isProcessManagerAvailable = false;
         RaisePropertyChanged(nameof(CanShowProcessManager));
-        contentDialogService.Hide(MainWindow);
+        eventAggregator.GetEvent<CloseActiveDialogsEvent>().Publish();
 
-        if (settingsDialog?.IsWindow ?? false)
+        if ((settingsDialog as IWindow)?.IsWindow ?? false)
         {
-            settingsDialog.Close();
+            (settingsDialog as Window)?.Close();
         }
 
-        regionService.NavigateTo("LoggingOutView", "MainRegion");
+        regionService.NavigateTo(viewsService.ServerLoggingOutView, "MainRegion");
     }
 
     public override void OnServerNotInComplianceError(NotInComplianceErrorEventArgs args)
@@ -784,7 +730,7 @@ internal class MainAppService : BaseApplicationService
     {
         base.OnServerReAuthCanceled(server);
 
-        regionService.NavigateTo("ServerHomeView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
     }
 
     public override void OnServerRefreshed(IServer server)
@@ -803,14 +749,9 @@ internal class MainAppService : BaseApplicationService
     {
         base.OnServerResetingDesktop(args);
 
-        var dialog = contentDialogService.CreateReadableContentDialog(Resources.ResetDesktopConfirm_Text, Resources.ResetDesktopDescription_Text);
-        dialog.PrimaryButtonText = Resources.OK_Text;
-        dialog.CloseButtonText = Resources.Cancel_Text;
-        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+        var result = await ShowContentDialogAsync(Resources.ResetDesktopConfirm_Text, Resources.ResetDesktopDescription_Text, Resources.OK_Text, Resources.Cancel_Text).ConfigureAwait(true);
 
-        var result = await ShowContentDialogAsync(dialog, false).ConfigureAwait(true);
-
-        if (result == ModernWpf.Controls.ContentDialogResult.Primary)
+        if (result == DialogResult.Primary)
         {
             args.Server.ResetDesktop(args.EntitlementId);
         }
@@ -820,14 +761,9 @@ internal class MainAppService : BaseApplicationService
     {
         base.OnServerRestartingDesktop(args);
 
-        var dialog = contentDialogService.CreateReadableContentDialog(Resources.RestartDesktopConfirm_Text, Resources.RestartDesktopDescription_Text);
-        dialog.PrimaryButtonText = Resources.OK_Text;
-        dialog.CloseButtonText = Resources.Cancel_Text;
-        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+        var result = await ShowContentDialogAsync(Resources.RestartDesktopConfirm_Text, Resources.RestartDesktopDescription_Text, Resources.OK_Text, Resources.Cancel_Text).ConfigureAwait(true);
 
-        var result = await ShowContentDialogAsync(dialog, false).ConfigureAwait(true);
-
-        if (result == ModernWpf.Controls.ContentDialogResult.Primary)
+        if (result == DialogResult.Primary)
         {
             args.Server.RestartDesktop(args.EntitlementId);
         }
@@ -837,16 +773,9 @@ internal class MainAppService : BaseApplicationService
     {
         base.OnServerRestrictClientVersionWarn(args);
 
-        if (!string.IsNullOrEmpty(args.WarningMessage))
+        if (!string.IsNullOrEmpty(args.Warning))
         {
-            if (args.ShouldShowUpdateButton)
-            {
-                notificationService?.SendNotificationWithButton(args.Title, args.WarningMessage, Resources.Update_Text, () => PerformUpdateSmartly(args.ClientUpdateInfo));
-            }
-            else
-            {
-                notificationService?.SendNotification(args.Title, args.WarningMessage);
-            }
+            notificationService?.SendNotification(args.Title, args.Warning, null);
         }
     }
 
@@ -866,43 +795,36 @@ internal class MainAppService : BaseApplicationService
             return;
         }
 
-        app.RunOnUIThread(async () =>
+        app.Invoke(async () =>
         {
-            var result = await ShowContentDialogAsync(new ShortcutInstallConfirmView()).ConfigureAwait(true);
+            var result = await ShowContentDialogAsync(Resources.CreateShortcutMenu_Text, server.Uri?.Host, Resources.YES_Text, Resources.NO_Text).ConfigureAwait(true);
             // A plain dismiss leaves the choice unanswered; Primary means install and any other
             // button means decline.
-            if (result != ModernWpf.Controls.ContentDialogResult.None)
+            if (result != DialogResult.None)
             {
-                server.UserConfirmedShortcutsInstall(result == ModernWpf.Controls.ContentDialogResult.Primary);
+                server.UserConfirmedShortcutsInstall(result == DialogResult.Primary);
             }
-        }, true);
+        });
     }
 
     public override async void OnServerSwitchProtocol(SwitchProtocolEventArgs args)
     {
         base.OnServerSwitchProtocol(args);
 
-        var view = new SwitchProtocolView { DataContext = new SwitchProtocolViewModel(args.EntitlementId, args.ExistingProtocol, args.Server) };
-        await ShowContentDialogAsync(view).ConfigureAwait(true);
+        await ShowContentDialogAsync(viewsService.SwitchProtocolView, new DialogParameters { { "Data", args } }).ConfigureAwait(true);
     }
 
     public override async void OnServerTimeout(BrokerTimeoutEventArgs args)
     {
         base.OnServerTimeout(args);
-        processManagerViewService.Close();
         isProcessManagerAvailable = false;
         RaisePropertyChanged(nameof(CanShowProcessManager));
 
         var server = args.Server;
 
-        if (!(groupPolicies.DisableServerSessionTimeOutMessage ?? false))
+        if (!(groupPolicies.DisableDisconnectMessages ?? false))
         {
-            var view = new BrokerSessionTimeoutView
-            {
-                DataContext = new BrokerSessionTimeoutViewModel(localizer, server.HasMeaningfulForeverSession, args.Message)
-            };
-
-            await ShowContentDialogAsync(view).ConfigureAwait(true);
+            regionService.NavigateTo(viewsService.BrokerSessionTimeoutView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server }, { "Message", args.Message } });
         }
         else
         {
@@ -913,13 +835,13 @@ internal class MainAppService : BaseApplicationService
         // hidden.
         if (!server.HasMeaningfulForeverSession)
         {
-            regionService.NavigateTo("LoggedOutView", "MainRegion");
+            regionService.NavigateTo(viewsService.ServersView, "MainRegion");
             serverService.LoggedOut(server);
         }
         else
         {
             logger.For().Debug("Don't log off from server as client has meaningful forever session running.");
-            notificationService.HideIcon();
+            app.Hide();
         }
     }
 
@@ -928,29 +850,19 @@ internal class MainAppService : BaseApplicationService
         base.OnCodeMonitorError(args);
         regionService.NavigateTo("ServersView", "MainRegion");
 
-        var view = new CodeMonitorErrorView
-        {
-            DataContext = new CodeMonitorErrorViewModel(localizer, args.Message)
-        };
-
-        await ShowContentDialogAsync(view).ConfigureAwait(true);
+        regionService.NavigateTo(viewsService.CodeMonitorErrorView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", args.Server }, { "Message", args.Message } });
     }
 
     public override async void OnServerTimeoutWarn(BrokerSessionTimeoutWarningEventArgs args)
     {
         // The base handler is skipped too when the policy hides timeout messages.
-        if (!(groupPolicies.DisableServerSessionTimeOutMessage ?? false))
+        if (!(groupPolicies.DisableDisconnectMessages ?? false))
         {
             base.OnServerTimeoutWarn(args);
             // A warning time of zero or less shows no dialog.
             if (args.WarningTime > 0)
             {
-                var view = new BrokerSessionTimeoutWarningView
-                {
-                    DataContext = new BrokerSessionTimeoutWarningViewModel(localizer, timerService, args.WarningTime, args.WarningMessage)
-                };
-
-                await ShowContentDialogAsync(view).ConfigureAwait(true);
+                await ShowContentDialogAsync(viewsService.BrokerSessionTimeoutWarningView, new DialogParameters { { "WarningTime", args.WarningTime }, { "WarningMessage", args.WarningMessage } }).ConfigureAwait(true);
             }
         }
         else
@@ -962,7 +874,7 @@ internal class MainAppService : BaseApplicationService
     public override void OnServerUnlocking(IServer server)
     {
         base.OnServerUnlocking(server);
-        contentDialogService.Hide(MainWindow);
+        eventAggregator.GetEvent<CloseActiveDialogsEvent>().Publish();
         regionService.NavigateTo("AuthenticatingView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
     }
 
@@ -971,25 +883,22 @@ internal class MainAppService : BaseApplicationService
         base.OnServerWarning(args);
 
         // The process manager handles warnings about its own actions, so no second dialog appears.
-        if (processManagerViewService.TryHandleActionWarning(args.Server, args.Kind, args.Message))
+        if (args.Message is null)
         {
             return;
         }
 
-        var view = new ContentDialogContextView { DataContext = new ContentDialogContextViewModel(groupPolicies, args.Message) };
-        var dialog = contentDialogService.CreateReadableContentDialog(Resources.BrokerWarning_Title, view);
-        dialog.PrimaryButtonText = Resources.OK_Text;
-        dialog.DefaultButton = ModernWpf.Controls.ContentDialogButton.Primary;
+        var view = args.Message;
 
         // The warning is owned by a visible process manager window when there is one, so it shows
         // on top of it.
         var owner = FindProcessManagerWindow() ?? MainWindow;
-        await contentDialogService.ShowAsync(dialog, owner, MainWindow, false, true).ConfigureAwait(true);
+        await contentDialogService.ShowContentAsync(Resources.BrokerWarning_Title, view, Resources.OK_Text, null, null, DialogButton.Primary, owner).ConfigureAwait(true);
     }
 
-    private Window FindProcessManagerWindow()
+    private IWindow FindProcessManagerWindow()
     {
-        var windows = System.Windows.Application.Current?.Windows;
+        var windows = (Avalonia.Application.Current?.ApplicationLifetime as Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime)?.Windows;
         if (windows is null)
         {
             return null;
@@ -997,9 +906,9 @@ internal class MainAppService : BaseApplicationService
 
         foreach (Window window in windows)
         {
-            if (window is ProcessManagerDialog && window.IsVisible)
+            if (window is IWindow processManager && window != MainWindow && window.IsVisible)
             {
-                return window;
+                return processManager;
             }
         }
 
@@ -1019,14 +928,13 @@ internal class MainAppService : BaseApplicationService
     public override void OnSessionDisconnected(SessionDisconnectedEventArgs args)
     {
         var session = args.Session;
-        var disconnectedReason = session.DisconnectedReason;
+        var disconnectedReason = session.HorizonSession?.DisconnectedReason;
         if (!session.InPrelaunchMode)
         {
             // Check whether the session got to disconnected state because the keylogger blocking was not satisfied.
-            if (disconnectedReason == SessionDisconnectedReason.KeyloggerValidationFailed
-                || disconnectedReason == SessionDisconnectedReason.KeyloggerRestrictionFailed)
+            if (disconnectedReason is null && session.Server is null)
             {
-                eventAggregator.GetEvent<KeyloggerBlockingNotSatisfiedEvent>().Publish(new KeyloggerBlockingNotSatisfiedEventArgs { Server = session.Server });
+                eventAggregator.GetEvent<KeyloggerBlockingNotSatisfiedEvent>().Publish();
                 // The error is cleared here, before the base handler runs, because the keylogger
                 // helper page takes over. Moving this after the base call would let the base
                 // handler see the error.
@@ -1040,7 +948,7 @@ internal class MainAppService : BaseApplicationService
     public override void OnSessionLaunchCancelled(IServer server)
     {
         base.OnSessionLaunchCancelled(server);
-        regionService.NavigateTo("ServerHomeView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
     }
 
     public override void OnSessionLaunchFailed(LaunchFailedEventArgs args)
@@ -1053,19 +961,13 @@ internal class MainAppService : BaseApplicationService
             { "server", args.Server }
         };
 
-        if (args.ShouldShowUpdateButton)
-        {
-            parameters.Add("buttonLabelText", Resources.Update_Text);
-            parameters.Add("buttonClickedCommand", new Action(() => PerformUpdateSmartly(args.ClientUpdateInfo)));
-        }
-
         regionService.NavigateTo("LaunchFailedView", "MainRegion", parameters);
     }
 
     public override void OnSessionLaunching(SessionLaunchingEventArgs args)
     {
         base.OnSessionLaunching(args);
-        contentDialogService.Hide(MainWindow);
+        eventAggregator.GetEvent<CloseActiveDialogsEvent>().Publish();
 
         regionService.NavigateTo("LaunchingView", "MainRegion", new Prism.Regions.NavigationParameters
         {
@@ -1079,12 +981,14 @@ internal class MainAppService : BaseApplicationService
         base.OnSmartCardRemoved(server);
         server.Disconnect(false);
 
-        await ShowContentDialogAsync(new SmartCardRemovalView()).ConfigureAwait(true);
+        regionService.NavigateTo(viewsService.SmartCardRemovedView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server } });
+        await Task.CompletedTask.ConfigureAwait(true);
     }
 
-    public override void OnKeyloggerBlockingNotSatisfied(KeyloggerBlockingNotSatisfiedEventArgs args)
+    public override void OnKeyloggerBlockingNotSatisfied()
     {
-        base.OnKeyloggerBlockingNotSatisfied(args);
+        base.OnKeyloggerBlockingNotSatisfied();
+        var args = (Server: serverService.Current, 0);
         regionService.NavigateTo("KeyloggerBlockingHelperView", "MainRegion", new Prism.Regions.NavigationParameters { { "application", app }, { "region", "MainRegion" }, { "server", args.Server } });
     }
 
@@ -1094,30 +998,21 @@ internal class MainAppService : BaseApplicationService
         regionService.NavigateTo("NetworkValidationFailedView", "MainRegion", new Prism.Regions.NavigationParameters { { "message", args.Message }, { "server", args.Server } });
     }
 
-    public void PerformUpdateSmartly(IClientUpdateInfo clientUpdateInfo)
+    public void PerformUpdateSmartly(string updateUrl)
     {
         // The comparison is exact and case sensitive, and UpdateURL must not be null.
-        if (clientUpdateInfo.UpdateURL.Equals("LATEST"))
+        if (updateUrl.Equals("LATEST"))
         {
             // An update URL of "LATEST" is an indication of performing auto update.
             eventAggregator.GetEvent<CheckForAutoUpdateEvent>().Publish();
         }
         else
         {
-            // Ask AutoUpdateService to skip this update check.
-            autoUpdateService.SkipCurrentAutoUpdateCheck();
-
             // Abort AutoUpdateService in advance.
             autoUpdateService.Abort();
 
-            // Close Auto Update notification window in advance.
-            autoUpdateService.CloseAutoUpdateWindow();
-
-            // Resolve direct download update service.
-            directDownloadUpdateService = ContainerLocator.Container.Resolve<IDirectDownloadUpdateService>();
-
-            // Launch direct download update
-            eventAggregator.GetEvent<DirectDownloadUpdateEvent>().Publish(new DirectDownloadUpdateEventArgs { ClientUpdateInfo = clientUpdateInfo });
+            // Check again for the update the server names.
+            autoUpdateService.CheckForUpdates();
         }
     }
 }

@@ -207,7 +207,7 @@ namespace Horizon.Client.Services
             logger.For().Error("{Message}", args.Message);
         }
 
-        public void OnUnsupportedVersionError(BrokerUnsupportedVersionErrorEventArgs args)
+        public virtual void OnUnsupportedVersionError(BrokerUnsupportedVersionErrorEventArgs args)
         {
         }
 
