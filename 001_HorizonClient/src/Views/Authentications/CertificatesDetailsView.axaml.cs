@@ -16,7 +16,7 @@ namespace Horizon.Client.Views.Authentications;
 /// using a <see cref="SelectorBar"/> for section navigation and a
 /// <see cref="ScrollViewer"/> with grouped property cards for each section.
 /// </summary>
-public class CertificatesDetailsView : UserControl
+public partial class CertificatesDetailsView : UserControl
 {
     /// <summary>
     /// Initializes a new instance of the <see cref="CertificatesDetailsView"/> class.
@@ -26,17 +26,5 @@ public class CertificatesDetailsView : UserControl
         // Loads the paired markup; without this call the view stays empty and none of its bindings
         // to the view model exist.
         InitializeComponent(true);
-    }
-
-    /// <summary>
-    /// Passing false skips loading the markup, leaving the control without its title, section bar
-    /// and group list.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
     }
 }
