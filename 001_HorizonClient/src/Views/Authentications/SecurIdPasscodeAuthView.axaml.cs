@@ -12,24 +12,11 @@ namespace Horizon.Client.Views.Authentications
     /// <summary>
     /// The markup's compiled bindings expect a SecurIdPasscodeAuthViewModel as DataContext.
     /// </summary>
-    public class SecurIdPasscodeAuthView : UserControl
+    public partial class SecurIdPasscodeAuthView : UserControl
     {
         public SecurIdPasscodeAuthView()
         {
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// Passing false skips loading the markup, leaving the control without its children and
-        /// bindings.
-        /// </summary>
-        [ExcludeFromCodeCoverage]
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-            }
         }
     }
 }
