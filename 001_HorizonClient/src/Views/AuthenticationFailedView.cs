@@ -16,21 +16,11 @@ namespace Horizon.Client.Views;
 /// <summary>
 /// Pairs with the AXAML through x:Class, so name and namespace must stay in step.
 /// </summary>
-public class AuthenticationFailedView : UserControl
+public partial class AuthenticationFailedView : UserControl
 {
 	public AuthenticationFailedView()
 	{
 		// Without loading the AXAML the control shows nothing.
 		InitializeComponent(true);
-	}
-
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.1.0")]
-	[global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverageAttribute]
-	public void InitializeComponent(bool loadXaml = true)
-	{
-		if (loadXaml)
-		{
-			AvaloniaXamlLoader.Load(this);
-		}
 	}
 }

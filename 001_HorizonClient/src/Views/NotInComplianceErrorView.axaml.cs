@@ -5,18 +5,11 @@ using Avalonia.Markup.Xaml;
 
 namespace Horizon.Client.Views;
 
-public class NotInComplianceErrorView : UserControl
+public partial class NotInComplianceErrorView : UserControl
 {
     public NotInComplianceErrorView()
     {
         InitializeComponent();
-    }
-
-    [ExcludeFromCodeCoverage]
-    [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.1.0")]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml) AvaloniaXamlLoader.Load(this);
     }
 
 }

@@ -25,17 +25,7 @@ using Prism.Regions;
 
 using ThemeControl = Horizon.Client.Themes.Controls;
 
-public class ServerEntitlementsView : UserControl
+public partial class ServerEntitlementsView : UserControl
 {
     public ServerEntitlementsView() => this.InitializeComponent(true);
-
-    [GeneratedCodeAttribute("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.1.0")]
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-        }
-    }
 }

@@ -1,6 +1,5 @@
 #pragma warning disable CS0105
 using Avalonia;
-using Avalonia.Axaml.Interactions.Custom;
 using Avalonia.Controls;
 using Avalonia.Controls.Presenters;
 using Avalonia.Controls.Primitives;
@@ -15,7 +14,6 @@ using Avalonia.Styling;
 using Horizon.Client.Assets;
 using Horizon.Client.Controls;
 using Horizon.Client.Markups;
-using Horizon.Client.Sdk.Models;
 using Horizon.Client.ViewModels;
 using Microsoft.Extensions.Localization;
 #pragma warning restore CS0105
