@@ -15,29 +15,16 @@ using Avalonia.Threading;
 using Horizon.Client.Assets;
 using Horizon.Client.Controls;
 using Horizon.Client.Markups;
-using Horizon.Client.Utilities;
-using Horizon.Client.Utilities.Extensions;
 
 namespace Horizon.Client.Views.Settings;
 
 /// <summary>
 /// The layout and compiled bindings, typed against BlastSettingViewModel, live in the paired XAML.
 /// </summary>
-public class BlastSettingView : UserControl
+public partial class BlastSettingView : UserControl
 {
     public BlastSettingView()
     {
         InitializeComponent();
-    }
-
-    /// <summary>
-    /// Passing false skips loading the markup, so the control gets no children or bindings.
-    /// </summary>
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
     }
 }
