@@ -1,0 +1,101 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.LogicalTree;
+using Avalonia.Media;
+using Avalonia.Threading;
+using Horizon.Client.Assets;
+using Horizon.Client.Contracts;
+using Horizon.Client.Models.Services;
+using Horizon.Client.SDK;
+using Horizon.Client.ViewModels.Settings;
+using Horizon.Client.Views.Settings;
+using Microsoft.Extensions.Logging.Abstractions;
+using Xunit;
+
+namespace Horizon.Client.Tests.Views;
+
+public class SettingsViewsTests
+{
+    [AvaloniaFact]
+    public void AboutViewShowsSupportTextAndOpensLegalCenter()
+    {
+        AddThemeKeys();
+        var file = Path.GetTempFileName();
+        File.WriteAllText(file, "Call the help desk on 1234");
+        var launcher = new RecordingUriLauncher();
+        var viewModel = new AboutViewModel(RtavServiceTests.PropertyStore.Create<ISupportDataService>(), launcher,
+            RtavServiceTests.PropertyStore.Create<IHelpService>(), new SupportInformation(NullLogger.Instance) { SupportTextFile = file });
+
+        var view = Show(new AboutView { DataContext = viewModel });
+
+        Assert.Contains(view.GetLogicalDescendants().OfType<TextBox>(), box => box.Text == "Call the help desk on 1234");
+        var legalCenter = view.GetLogicalDescendants().OfType<HyperlinkButton>().Single(button => Equals(button.Content, Resources.LegalCenterButton_Text));
+        legalCenter.Command!.Execute(legalCenter.CommandParameter);
+        Assert.Equal(new Uri(Resources.CopyrightPart3_LegalCenterUrl), launcher.Launched.Single());
+        File.Delete(file);
+    }
+
+    [AvaloniaFact]
+    public void VipSettingViewListsPrintersAndWritesBackASelection()
+    {
+        var client = RtavServiceTests.PropertyStore.Create<IHorizonClient>();
+        client.PrinterRedirOption = HorizonPrinterRedirOption.OnlySelectedPrinters;
+        client.PrinterDeviceList = [new HorizonPrinterDeviceInfo { Name = "Office", IsDefault = true }, new HorizonPrinterDeviceInfo { Name = "Lab" }];
+        var viewModel = new VIPSettingViewModel(new PrinterService(client), NullLoggerFactory.Instance);
+
+        var view = Show(new VIPSettingView { DataContext = viewModel });
+        viewModel.OnNavigatedTo(null!);
+        Dispatcher.UIThread.RunJobs();
+
+        Assert.Equal(Resources.Printer_RO_OnlySelectedPrinters, view.GetLogicalDescendants().OfType<ComboBox>().Single().SelectedItem);
+        var lab = view.GetLogicalDescendants().OfType<CheckBox>().Single(box => box.FindLogicalAncestorOfType<Grid>()!
+            .GetLogicalDescendants().OfType<TextBlock>().Any(text => text.Text == "Lab"));
+        Assert.True(lab.IsEnabled);
+        lab.IsChecked = true;
+        Assert.True(client.PrinterDeviceList.Single(printer => printer.Name == "Lab").IsSelected);
+    }
+
+    [AvaloniaFact]
+    public void BlastSettingViewTurnsOffH264ThroughItsToggle()
+    {
+        AddThemeKeys();
+        var client = RtavServiceTests.PropertyStore.Create<IHorizonClient>();
+        var preference = RtavServiceTests.PropertyStore.Create<IPreference>();
+        preference.BlastAllowBlastCodec = true;
+        preference.BlastAllowH264 = true;
+        var viewModel = new BlastSettingViewModel(preference, RtavServiceTests.PropertyStore.Create<IGroupPolicies>(), client,
+            RtavServiceTests.PropertyStore.Create<IArmOsDisabledFeatures>());
+
+        var view = Show(new BlastSettingView { DataContext = viewModel });
+
+        var h264 = view.GetLogicalDescendants().OfType<ToggleSwitch>()
+            .Single(toggle => Markups.AutomationHelper.GetCardHeader(toggle) == Resources.BlastAllowH264_Text);
+        Assert.True(h264.IsChecked);
+        h264.IsChecked = false;
+        Assert.False(preference.BlastAllowH264);
+    }
+
+    private static T Show<T>(T view) where T : Control
+    {
+        new Window { Content = view }.Show();
+        return view;
+    }
+
+    /// <summary>
+    /// Keys the theme supplies to the running program.
+    /// </summary>
+    private static void AddThemeKeys()
+    {
+        var resources = Application.Current!.Resources;
+        resources["SettingContentMargin"] = new Thickness(24);
+        resources["OpenInIcon/2px"] = Geometry.Parse("M0,0 L8,8");
+    }
+
+    private class RecordingUriLauncher : IUriLauncherService
+    {
+        public List<Uri> Launched { get; } = [];
+
+        public void Launch(Uri uri, bool unescape = true) => Launched.Add(uri);
+    }
+}
