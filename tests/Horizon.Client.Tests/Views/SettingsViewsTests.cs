@@ -2,7 +2,8 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
-using Avalonia.Media;
+using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Themes.Fluent;
 using Avalonia.Threading;
 using Horizon.Client.Assets;
 using Horizon.Client.Contracts;
@@ -20,7 +21,7 @@ public class SettingsViewsTests
     [AvaloniaFact]
     public void AboutViewShowsSupportTextAndOpensLegalCenter()
     {
-        AddThemeKeys();
+        AddTheme();
         var file = Path.GetTempFileName();
         File.WriteAllText(file, "Call the help desk on 1234");
         var launcher = new RecordingUriLauncher();
@@ -39,6 +40,7 @@ public class SettingsViewsTests
     [AvaloniaFact]
     public void VipSettingViewListsPrintersAndWritesBackASelection()
     {
+        AddTheme();
         var client = RtavServiceTests.PropertyStore.Create<IHorizonClient>();
         client.PrinterRedirOption = HorizonPrinterRedirOption.OnlySelectedPrinters;
         client.PrinterDeviceList = [new HorizonPrinterDeviceInfo { Name = "Office", IsDefault = true }, new HorizonPrinterDeviceInfo { Name = "Lab" }];
@@ -59,7 +61,7 @@ public class SettingsViewsTests
     [AvaloniaFact]
     public void BlastSettingViewTurnsOffH264ThroughItsToggle()
     {
-        AddThemeKeys();
+        AddTheme();
         var client = RtavServiceTests.PropertyStore.Create<IHorizonClient>();
         var preference = RtavServiceTests.PropertyStore.Create<IPreference>();
         preference.BlastAllowBlastCodec = true;
@@ -83,13 +85,17 @@ public class SettingsViewsTests
     }
 
     /// <summary>
-    /// Keys the theme supplies to the running program.
+    /// Avalonia's control templates and the program's theme, whose keys the views look up.
     /// </summary>
-    private static void AddThemeKeys()
+    private static void AddTheme()
     {
         var resources = Application.Current!.Resources;
-        resources["SettingContentMargin"] = new Thickness(24);
-        resources["OpenInIcon/2px"] = Geometry.Parse("M0,0 L8,8");
+        if (!resources.ContainsKey("SettingContentMargin"))
+        {
+            Application.Current.Styles.Add(new FluentTheme());
+            resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://Horizon.Client.AvaloniaUI/"))
+                { Source = new Uri("avares://Horizon.Client.AvaloniaUI/src/Themes/Theme.axaml") });
+        }
     }
 
     private class RecordingUriLauncher : IUriLauncherService

@@ -1,6 +1,5 @@
 using Avalonia;
 using Avalonia.Headless;
-using Avalonia.Themes.Fluent;
 
 [assembly: AvaloniaTestApplication(typeof(Horizon.Client.Tests.Views.TestAppBuilder))]
 
@@ -9,7 +8,5 @@ namespace Horizon.Client.Tests.Views;
 public class TestAppBuilder
 {
     public static AppBuilder BuildAvaloniaApp() =>
-        AppBuilder.Configure<Application>()
-            .AfterSetup(builder => builder.Instance!.Styles.Add(new FluentTheme()))
-            .UseHeadless(new AvaloniaHeadlessPlatformOptions());
+        AppBuilder.Configure<Application>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
 }
