@@ -26,7 +26,7 @@ class Program
     }
 
     // Avalonia configuration, don't remove; also used by visual designer.
-    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<App>()
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<Platforms.Linux.App>()
         .UsePlatformDetect()
         .UseSkia();
 }
