@@ -52,8 +52,11 @@ namespace Horizon.Client.ViewModels.Remote
         private IAboutViewService aboutViewService => this.Container.Resolve<IAboutViewService>();
         private IViewsService serverSettingsViewService => this.Container.Resolve<IViewsService>();
         private IDialogService dialogService => this.Container.Resolve<IDialogService>();
+        private IClientApplicationStartupMode app => this.Container.Resolve<IClientApplicationStartupMode>();
 
         private ISession session;
+        // The smallest display size the main line offers (ISystemParameters.GetWindowSmallDisplaySize).
+        private static readonly Size SmallestDesktopSize = new(640, 480);
         private IRemoteWindowService remoteWindowService;
         private DelegateCommand remoteWindowAttachedCommand;
 
@@ -97,7 +100,9 @@ namespace Horizon.Client.ViewModels.Remote
         /// The window service is resolved on first use, once the container holds it.
         /// </summary>
         public IRemoteWindowService RemoteWindow => this.remoteWindowService ??= this.Container.Resolve<IRemoteWindowService>();
+#if EVTETO_REMOTE
         public bool TabletMode => this.groupPolicies.TabletMode;
+#endif
 
 
         public DelegateCommand RemoteWindowAttachedCommand => this.remoteWindowAttachedCommand ??= new DelegateCommand(this.OnRemoteWindowAttached);
@@ -121,6 +126,29 @@ namespace Horizon.Client.ViewModels.Remote
 
             this.eventAggregator = eventAggregator;
             this.monitorService = monitorService;
+        }
+
+        /// <summary>
+        /// Opens the remote window, follows the remote context's events and starts its connect;
+        /// false when the connect could not be started. The session reports the outcome later.
+        /// </summary>
+        public bool Connect()
+        {
+            var remoteContext = this.Session.RemoteContext;
+            remoteContext.VisibilityChanged += this.OnVisibilityChanged;
+            remoteContext.GrabStateChanged += this.OnGrabStateChanged;
+            remoteContext.ScreenCaptureReady += _ => this.OnScreenCaptureReady();
+            remoteContext.FileCopyPaste += state => this.OnFileCopyProgress(FileCopyType.File, state);
+            remoteContext.FileDragDrop += state => this.OnFileCopyProgress(FileCopyType.DragAndDrop, state);
+            remoteContext.FolderRedirectionReady += this.OnFolderRedirectionReady;
+            remoteContext.GeolocationRedirectionRequested += this.OnGeolocationRedirectionRequested;
+            remoteContext.NetworkQualityUpdated += this.OnNetworkQualityUpdated;
+            remoteContext.Reconnecting += this.OnReconnecting;
+            remoteContext.Reconnected += this.OnReconnected;
+            remoteContext.ShowAppSignInWindow += request => this.OnShowAppSignInWindow(request, remoteContext.AppSignInWindowTimeout);
+            this.OnRemoteWindowAttached();
+            this.RemoteWindow.Open(this, remoteContext);
+            return remoteContext.Connect();
         }
 
         private void RegisterServices(IContainerExtension container)
@@ -153,11 +181,11 @@ namespace Horizon.Client.ViewModels.Remote
                 if (this.groupPolicies.AutomaticInputFocus ?? false)
                 {
                     this.logger.For().Trace("Requesting grab with 300ms delay.");
-                    this.session?.RequestGrab(300);
+                    this.session?.RemoteContext.RequestGrab(300);
                 }
             };
             this.RemoteWindow.Deactivated += (_, _) => { this.logger.For().Trace("The remote window is deactivated."); this.session?.SetActivated(false); };
-            this.RemoteWindow.DpiChanged += (_, _) => { this.logger.For().Debug("The Dpi has been changed."); this.session?.DisplayChanged(); };
+            this.RemoteWindow.DpiChanged += (_, _) => { this.logger.For().Debug("The Dpi has been changed."); this.session?.RemoteContext.DisplayChanged(); };
             this.RemoteWindow.WorkareaChanged += (_, _) => this.OnWorkareaChanged();
         }
 
@@ -171,14 +199,14 @@ namespace Horizon.Client.ViewModels.Remote
             // to pinned.
             this.RemoteWindow.InitialPinState = this.IsApplication || (this.groupPolicies.PinTheShade ?? true);
 
-            var layout = this.Session.HorizonDesktopLayout;
+            var layout = this.Session.RemoteContext.DesktopLayout;
             Rect windowBounds;
             // Custom layouts start on the last used monitor. InitialViewSize is already in device
             // pixels, so it is not converted again.
             if (layout == HorizonDesktopLayout.Windowed || layout == HorizonDesktopLayout.WindowSmall)
             {
                 // Stateful - show with the last used monitor.
-                windowBounds = this.CalcWindowedBounds(this.Session.InitialViewSize.ToSize(),
+                windowBounds = this.CalcWindowedBounds(this.Session.RemoteContext.InitialViewSize.ToSize(),
                                                        this.GetLastMonitor(), false);
             }
             else
@@ -202,7 +230,7 @@ namespace Horizon.Client.ViewModels.Remote
                     return;
                 }
 
-                this.UpdateDesktopLayout(layout, windowBounds, this.Session.Monitors);
+                this.UpdateDesktopLayout(layout, windowBounds, this.Session.RemoteContext.Monitors);
                 this.RemoteWindow.SetRemoteHostReady();
             });
         }
@@ -213,8 +241,8 @@ namespace Horizon.Client.ViewModels.Remote
 
             if (!this.IsApplication)
             {
-                this.RemoteWindow.MinWidth = DesktopSize.Smallest.Width;
-                this.RemoteWindow.MinHeight = DesktopSize.Smallest.Height;
+                this.RemoteWindow.MinWidth = SmallestDesktopSize.Width;
+                this.RemoteWindow.MinHeight = SmallestDesktopSize.Height;
             }
         }
 
@@ -253,7 +281,7 @@ namespace Horizon.Client.ViewModels.Remote
 
         public void OnMinimize()
         {
-            this.MinimizeCommand.Execute();
+            this.MinimizeCommand.Execute(null);
         }
 
         public void OnDisplayLayoutChanged(HorizonDesktopLayout layout, int width, int height, IList<int>? monitors)
@@ -273,14 +301,14 @@ namespace Horizon.Client.ViewModels.Remote
             }
 
             // Only the Custom layouts get windowed bounds. For the others the size stays empty and
-            // Rect.Empty is passed on.
-            Size logicalMinimalClientAreaSize = Size.Empty;
+            // default(Rect) is passed on.
+            Size logicalMinimalClientAreaSize = default(Size);
             switch (layout)
             {
                 case HorizonDesktopLayout.Windowed:
                     // Custom uses the smallest desktop size as its minimum instead of the size the
                     // server sent.
-                    logicalMinimalClientAreaSize = new(DesktopSize.Smallest.Width, DesktopSize.Smallest.Height);
+                    logicalMinimalClientAreaSize = new(SmallestDesktopSize.Width, SmallestDesktopSize.Height);
                     break;
 
                 case HorizonDesktopLayout.WindowSmall:
@@ -288,8 +316,8 @@ namespace Horizon.Client.ViewModels.Remote
                     break;
             }
 
-            Rect windowBounds = Rect.Empty;
-            if (!logicalMinimalClientAreaSize.IsEmpty)
+            Rect windowBounds = default(Rect);
+            if (logicalMinimalClientAreaSize != default)
             {
                 windowBounds = this.CalcWindowedBounds(logicalMinimalClientAreaSize, monitor);
             }
@@ -303,10 +331,10 @@ namespace Horizon.Client.ViewModels.Remote
             this.appSignInToken.Cancel();
             if (!this.IsApplication)
             {
-                this.RemoteWindow.Visibility = Visibility.Visible;
+                this.RemoteWindow.IsVisible = true;
                 if (this.groupPolicies.EnableRelativeMouse ?? false)
                 {
-                    this.Session.RelativeMouseEnabled = true;
+                    this.Session.RemoteContext.RelativeMouseEnabled = true;
                 }
             }
         }
@@ -338,7 +366,7 @@ namespace Horizon.Client.ViewModels.Remote
             this.RemoteWindow.Async(() =>
             {
                 this.logger.For().Debug("The visibility of the remote session is changing to {Visible}.", visible);
-                this.RemoteWindow.Visibility = visible ? Visibility.Visible : Visibility.Hidden;
+                this.RemoteWindow.IsVisible = visible;
             });
         }
 
@@ -371,32 +399,30 @@ namespace Horizon.Client.ViewModels.Remote
             // The frame here counts the title bar and resize border but not the toolbar, matching
             // the bounds computed in ShowAppSignInWindow.
             var frameSize = this.CalcWindowFrameSize(monitor, true, true, false);
-            var remoteSize = new Vector(width, height).LogicalToDeviceUnits(monitor.DpiScale);
-            var windowSize = Vector.Add(remoteSize, (Vector) frameSize);
-            var workarea = (Vector) monitor.WorkingArea.Size;
+            var remoteSize = new Vector(width, height) * monitor.Scaling;
+            var windowSize = Vector.Add(remoteSize, new Vector(frameSize.Width, frameSize.Height));
+            var workarea = new Vector(monitor.WorkingArea.Width, monitor.WorkingArea.Height);
             // If the window would not fit the work area, the remote size is scaled down evenly.
             // For example, 800x600 at scale 1.5 gives 1200x900. With a 16x40 frame in a 1280x720
             // work area, the room left is 1264x680, the scale is min(1.053, 0.756) = 0.756, and
             // the result is about 907x680.
             if (windowSize.X > workarea.X || windowSize.Y > workarea.Y)
             {
-                var maxSize = Vector.Subtract(workarea, (Vector) frameSize);
+                var maxSize = Vector.Subtract(workarea, new Vector(frameSize.Width, frameSize.Height));
                 var scale = Math.Min(maxSize.X / remoteSize.X, maxSize.Y / remoteSize.Y);
-                remoteSize = Vector.Multiply(scale, remoteSize);
+                remoteSize = Vector.Multiply(remoteSize, scale);
             }
             // The result is rounded to whole device pixels, because the remote host is resized
             // with integer sizes.
-            remoteSize.X = Math.Round(remoteSize.X);
-            remoteSize.Y = Math.Round(remoteSize.Y);
-            return (Size) remoteSize;
+            return new Size(Math.Round(remoteSize.X), Math.Round(remoteSize.Y));
         }
 
         public void OnShowAppSignInWindow(HorizonAppSignInRequest request, int timeoutInSeconds)
         {
             this.logger.For().Info("Receive {isShow} app sign-in window[W,H] = ({width},{height}).",
-                request.isShow ? "show" : "hide", request.width, request.height);
-            this.SignInWindowMode = request.isShow;
-            if (request.isShow)
+                request.Show ? "show" : "hide", request.Width, request.Height);
+            this.SignInWindowMode = request.Show;
+            if (request.Show)
             {
                 // Showing is put off by one second on a background-priority timer. If a hide
                 // request arrives within that second, the timer is just stopped and the window
@@ -432,7 +458,7 @@ namespace Horizon.Client.ViewModels.Remote
         private void ShowAppSignInWindow(HorizonAppSignInRequest req, int timeoutInSeconds)
         {
             this.logger.For().Info("Start to {isShow} app sign-in window[W,H] = ({width},{height}).",
-                req.isShow ? "show" : "hide", req.width, req.height);
+                req.Show ? "show" : "hide", req.Width, req.Height);
             // The request may arrive after the window has closed, for example when the delayed
             // timer fires.
             if (!this.RemoteWindow.IsWindow)
@@ -441,21 +467,21 @@ namespace Horizon.Client.ViewModels.Remote
                 return;
             }
 
-            if (req.isShow)
+            if (req.Show)
             {
-                this.Title = (string)this.localizer["AppSignInWindow.Title"];
+                this.Title = Resources.AppSignInWindow_Title;
                 this.RemoteWindow.CanResize = false;
 
                 var monitor = this.GetLastMonitor();
 
-                var windowSize = this.CalculateAppSignInRemoteSize(req.width, req.height, monitor);
+                var windowSize = this.CalculateAppSignInRemoteSize(req.Width, req.Height, monitor);
                 this.RemoteWindow.ResizeRemoteHost(windowSize.Width.ToInt32(), windowSize.Height.ToInt32());
-                this.logger.For().Debug("The app sign-in window size: {Size}, scale: {Scale}.", windowSize, monitor.Scale);
+                this.logger.For().Debug("The app sign-in window size: {Size}, scale: {Scale}.", windowSize, monitor.Scaling);
 
                 var bounds = this.CalcWindowedBounds(windowSize, monitor, false, true, true, false);
                 this.UpdateDesktopLayout(HorizonDesktopLayout.WindowSmall, bounds);
 
-                this.RemoteWindow.Visibility = Visibility.Visible;
+                this.RemoteWindow.IsVisible = true;
 
                 // The timeout is given in seconds. For example, 90 seconds becomes a 90000 ms wait
                 // before the session is dropped.
@@ -480,10 +506,10 @@ namespace Horizon.Client.ViewModels.Remote
                 // The hide branch puts back the session name and resizing, and lets
                 // UpdateDesktopLayout choose the layout again from Unset.
                 this.Title = this.session.Name;
-                this.RemoteWindow.Visibility = Visibility.Hidden;
+                this.RemoteWindow.IsVisible = false;
                 this.RemoteWindow.CanResize = true;
 
-                this.UpdateDesktopLayout(default(HorizonDesktopLayout), Rect.Empty);
+                this.UpdateDesktopLayout(default(HorizonDesktopLayout), default(Rect));
             }
         }
 
@@ -509,7 +535,7 @@ namespace Horizon.Client.ViewModels.Remote
                     server.ServerPreference.ShadowSessionFitToViewer = value;
                 }
 
-                this.Session.SetFitToViewer(value);
+                this.Session.RemoteContext.SetFitToViewer(value);
                 this.RaisePropertyChanged();
             }
         }
@@ -518,11 +544,11 @@ namespace Horizon.Client.ViewModels.Remote
 
         public bool IsFullscreen
         {
-            get => this.session?.IsFullscreen ?? false;
+            get => this.session?.RemoteContext.IsFullscreen ?? false;
             set
             {
                 this.logger.For().Debug("IsFullscreen is changing to {Fullscreen}", value);
-                this.Session.IsFullscreen = value;
+                this.Session.RemoteContext.IsFullscreen = value;
                 this.RaisePropertyChanged();
                 this.RaisePropertyChanged(nameof(this.RemoteCommandBarVisible));
             }
@@ -530,15 +556,15 @@ namespace Horizon.Client.ViewModels.Remote
 
         public bool IsMultimon
         {
-            get => this.Session?.IsMultimon ?? false;
+            get => this.Session?.RemoteContext.IsMultimon ?? false;
             set
             {
                 this.logger.For().Debug("IsMultimon is changed to {Multimon}.", value);
                 // Change notifications, including both screen capture visibilities, are raised
                 // only on a real change.
-                if (this.Session.IsMultimon != value)
+                if (this.Session.RemoteContext.IsMultimon != value)
                 {
-                    this.Session.IsMultimon = value;
+                    this.Session.RemoteContext.IsMultimon = value;
                     this.RaisePropertyChanged();
                     this.RaisePropertyChanged(nameof(this.ScreenCaptureVisibility));
                     this.RaisePropertyChanged(nameof(this.ScreenCaptureMonitorSelectionVisibility));
@@ -588,7 +614,7 @@ namespace Horizon.Client.ViewModels.Remote
             // lets the window choose its own monitor.
             this.AppliedMonitors = this.IsMultimon || this.SelectedScreens.Any() ? this.GetEffectiveMonitors() : null;
             this.RemoteWindow.EnterFullscreen(this.AppliedMonitors);
-            this.session?.DisplayChanged();
+            this.session?.RemoteContext.DisplayChanged();
             this.RemoteWindow.ShowShadeBar(true);
         }
 
@@ -740,7 +766,7 @@ namespace Horizon.Client.ViewModels.Remote
             // The list is validated against the monitors that exist now. The result is written
             // back to the session, so the remote side gets the same set.
             monitors = this.monitorService.ValidateMonitors(monitors.ToList());
-            this.Session.Monitors = monitors.ToList();
+            this.Session.RemoteContext.Monitors = monitors.ToArray();
             this.logger.For().Debug("The available monitors ({Monitors}).", string.Join(", ", monitors));
 
             // An empty validated list falls back to every monitor, not to none.
@@ -755,7 +781,7 @@ namespace Horizon.Client.ViewModels.Remote
         {
             var bounds = this.GetLastMonitor().Bounds;
             // The default window is the last monitor's bounds shrunk to 75% and kept centered.
-            RectangleExtensions.CenterScale(ref bounds, 0.75, 0.75);
+            bounds.CenterScale(0.75, 0.75);
             return bounds;
         }
 
@@ -764,25 +790,26 @@ namespace Horizon.Client.ViewModels.Remote
         {
             // The frame and the remote size are added in device pixels. A logical remote size is
             // converted first using the monitor's DPI scale.
-            var frameSize = (Vector) this.CalcWindowFrameSize(monitor, withTitlebar, withResizeBorder, withToolbar);
+            var frameSize = this.CalcWindowFrameSize(monitor, withTitlebar, withResizeBorder, withToolbar);
             if (logicalSizeForRemote)
             {
-                remoteSize = remoteSize.LogicalToDeviceUnits(monitor.DpiScale);
+                remoteSize = remoteSize.LogicalToDeviceUnits(monitor.Scaling);
             }
 
-            var windowSize = Vector.Add((Vector) remoteSize, frameSize);
-            var workarea = (Vector) monitor.WorkingArea.Size;
+            var windowSize = new Vector(remoteSize.Width + frameSize.Width, remoteSize.Height + frameSize.Height);
+            var workarea = new Vector(monitor.WorkingArea.Width, monitor.WorkingArea.Height);
             // Each side is clamped to the work area, then the window is centered in it. For
             // example, 1920x1080 logical at scale 1.25 gives 2400x1350 plus the frame, which is
             // clamped to a 2560x1400 work area: the width fits, and the height becomes min(1400,
             // 1350 + frame).
-            windowSize.X = Math.Min(workarea.X, windowSize.X.ToInt32());
-            windowSize.Y = Math.Min(workarea.Y, windowSize.Y.ToInt32());
+            windowSize = new Vector(Math.Min(workarea.X, windowSize.X.ToInt32()), Math.Min(workarea.Y, windowSize.Y.ToInt32()));
             return monitor.WorkingArea.Center(windowSize.X, windowSize.Y);
         }
 
         private Size CalcWindowFrameSize(IMonitor monitor, bool withTitleBar, bool withResizeBorder, bool withToolbar)
         {
+            // An Avalonia window is sized by its client area, so no frame is added to it.
+#if EVTETO_REMOTE
             Size frameSize = default;
             if (withTitleBar)
             {
@@ -795,8 +822,8 @@ namespace Horizon.Client.ViewModels.Remote
                 // The resize border is counted on both sides horizontally, but only once
                 // vertically plus one extra logical pixel, all scaled to device pixels. For
                 // example, a border of 4 at scale 1.5 adds 12 to the width and 7.5 to the height.
-                frameSize.Width += 2 * resizeBorder.Width * monitor.Scale;
-                frameSize.Height += (resizeBorder.Height + 1) * monitor.Scale;
+                frameSize.Width += 2 * resizeBorder.Width * monitor.Scaling;
+                frameSize.Height += (resizeBorder.Height + 1) * monitor.Scaling;
             }
 
             if (withToolbar)
@@ -805,6 +832,9 @@ namespace Horizon.Client.ViewModels.Remote
             }
 
             return frameSize;
+#else
+            return default;
+#endif
         }
 
         private void OnDisplaySettingsChanged(object sender, EventArgs e)
@@ -827,7 +857,7 @@ namespace Horizon.Client.ViewModels.Remote
             this.RaisePropertyChanged(nameof(this.SelectedScreens));
             // Monitors are looked up again by index, so the collection holds the current monitor
             // objects after the display change.
-            this.SelectedScreens.AddRange(selectedMonitors.Select(i => this.monitorService.At(i)));
+            selectedMonitors.ForEach(i => this.SelectedScreens.Add(this.monitorService.At(i)));
 
             // A fullscreen window is rebuilt on the dispatcher with the new monitor set. The
             // windowed bounds are reset to the default for the last monitor, which may have
@@ -873,7 +903,7 @@ namespace Horizon.Client.ViewModels.Remote
 
                 if (this.IsApplication)
                 {
-                    this.Session.WorkAreaChanged();
+                    this.Session.RemoteContext.WorkAreaChanged();
                 }
             });
         }
@@ -895,14 +925,14 @@ namespace Horizon.Client.ViewModels.Remote
             this.logger.For().Info("Show a dialog to confirm if the user wants to disconnect session.");
 
             var dialogTitle = this.session.IsDesktop
-                ? this.localizer.GetString("DisconnectFromDesktop.Title")
-                : this.localizer.GetString("DisconnectFromApplication.Title");
+                ? Resources.DisconnectFromDesktop_Title
+                : Resources.DisconnectFromApplication_Title;
             string dialogContent = this.session.IsDesktop
-                ? this.session.LogoffAfterDisconnectMins.GetDisconnectPrompt(this.localizer, false)
-                : (string)this.localizer["DisconnectFromSession.Format", this.localizer["ApplicationSession.Text"]];
+                ? this.session.LogoffAfterDisconnectMins.GetDisconnectPrompt(false)
+                : string.Format(Resources.DisconnectFromSession_Format, Resources.ApplicationSession_Text);
 
-            if (await this.ShowContentDialogAsync(dialogTitle, dialogContent, this.localizer.GetString("OK.Text"),
-                this.localizer.GetString("Cancel.Text"), DialogButton.Primary).ConfigureAwait(true) == DialogResult.Primary)
+            if (await this.ShowContentDialogAsync(dialogTitle, dialogContent, Resources.OK_Text,
+                Resources.Cancel_Text, DialogButton.Primary).ConfigureAwait(true) == DialogResult.Primary)
             {
                 this.logger.For().Info("The user has conformed closing remote window.");
                 if (this.RemoteWindow != null)
@@ -1007,7 +1037,7 @@ namespace Horizon.Client.ViewModels.Remote
         private void OnSettingsClicked()
         {
             this.logger.For().Info("User clicked 'Settings' button.");
-
+#if EVTETO_REMOTE
             if (this.settingsDialog?.IsWindow ?? false)
             {
                 this.settingsDialog.Activate();
@@ -1016,6 +1046,7 @@ namespace Horizon.Client.ViewModels.Remote
             {
                 this.settingsDialog = this.serverSettingsViewService.ShowDialog(this.session.Server);
             }
+#endif
         }
 
         public bool IsCommandbarFlyoutOpen
@@ -1042,6 +1073,7 @@ namespace Horizon.Client.ViewModels.Remote
         public DelegateCommand AboutCommand => this.aboutCommand ??= new DelegateCommand(() =>
         {
             this.logger.For().Info("User clicked 'About' button.");
+#if EVTETO_REMOTE
             if (this.aboutDialog?.IsWindow ?? false)
             {
                 this.aboutDialog.Activate();
@@ -1050,15 +1082,18 @@ namespace Horizon.Client.ViewModels.Remote
             {
                 this.aboutDialog = this.aboutViewService?.ShowDialog();
             }
+#endif
         });
 
         public DelegateCommand TabletModeKeyboardCommand => this.tabletModeKeyboardCommand ??= new DelegateCommand(() =>
         {
             this.logger.For().Info("User clicked 'Keyboard' button.");
+#if EVTETO_REMOTE
             this.keyboardService?.ToggleTouchKeyboard();
+#endif
             // Input is grabbed again after a 300 ms delay, so the touch keyboard toggle does not
             // keep focus.
-            this.Session.RequestGrab(300);
+            this.Session.RemoteContext.RequestGrab(300);
         });
 
         public DelegateCommand DisconnectCommand => this.disconnectCommand ??= new DelegateCommand(() =>
@@ -1067,14 +1102,14 @@ namespace Horizon.Client.ViewModels.Remote
             this.RemoteWindow.Close();
         });
 
-        public DelegateCommand SendCADCommand => this.sendCADCommand ??= new DelegateCommand(() => this.Session.SendCAD());
+        public DelegateCommand SendCADCommand => this.sendCADCommand ??= new DelegateCommand(() => this.Session.RemoteContext.SendCAD());
 
         public DelegateCommand LogoffCommand => this.logoffCommand
             ??= new DelegateCommand(async () =>
             {
-                if (await this.ShowContentDialogAsync(this.localizer.GetString("LogoffFromDesktop.Title"),
-                    this.localizer.GetString("LogoffFromDesktop.Text"), this.localizer.GetString("OK.Text"),
-                    this.localizer.GetString("Cancel.Text")).ConfigureAwait(true) == DialogResult.Primary)
+                if (await this.ShowContentDialogAsync(Resources.LogoffFromDesktop_Title,
+                    Resources.LogoffFromDesktop_Text, Resources.OK_Text,
+                    Resources.Cancel_Text).ConfigureAwait(true) == DialogResult.Primary)
                 {
                     this.Session.Logoff();
                 }
@@ -1083,9 +1118,9 @@ namespace Horizon.Client.ViewModels.Remote
         public DelegateCommand ResetCommand => this.resetCommand
             ??= new DelegateCommand(async () =>
             {
-                if (await this.ShowContentDialogAsync(this.localizer.GetString("ResetDesktopConfirm.Text"),
-                    this.localizer.GetString("ResetDesktopDescription.Text"), this.localizer.GetString("OK.Text"),
-                    this.localizer.GetString("Cancel.Text")).ConfigureAwait(true) == DialogResult.Primary)
+                if (await this.ShowContentDialogAsync(Resources.ResetDesktopConfirm_Text,
+                    Resources.ResetDesktopDescription_Text, Resources.OK_Text,
+                    Resources.Cancel_Text).ConfigureAwait(true) == DialogResult.Primary)
                 {
                     this.Session.Reset();
                 }
@@ -1095,9 +1130,9 @@ namespace Horizon.Client.ViewModels.Remote
         public DelegateCommand RestartCommand => this.restartCommand
             ??= new DelegateCommand(async () =>
             {
-                if (await this.ShowContentDialogAsync(this.localizer.GetString("RestartDesktopConfirm.Text"),
-                    this.localizer.GetString("RestartDesktopDescription.Text"), this.localizer.GetString("OK.Text"),
-                    this.localizer.GetString("Cancel.Text")).ConfigureAwait(true) == DialogResult.Primary)
+                if (await this.ShowContentDialogAsync(Resources.RestartDesktopConfirm_Text,
+                    Resources.RestartDesktopDescription_Text, Resources.OK_Text,
+                    Resources.Cancel_Text).ConfigureAwait(true) == DialogResult.Primary)
                 {
                     this.session?.Restart();
                 }
@@ -1119,6 +1154,7 @@ namespace Horizon.Client.ViewModels.Remote
             DialogButton defaultButton = DialogButton.Primary)
         {
             // Close informational dialogs so that it does not overlaid.
+#if EVTETO_REMOTE
             if (this.aboutDialog?.IsWindow ?? false)
             {
                 this.aboutDialog.Close();
@@ -1127,17 +1163,20 @@ namespace Horizon.Client.ViewModels.Remote
             {
                 this.settingsDialog.Close();
             }
+#endif
 
             // Input to the session is blocked while the modal dialog is open and unblocked once it
             // returns, whatever the answer was.
-            this.Session.IsEnabled = false;
+            this.Session.RemoteContext.IsEnabled = false;
             var result = await this.RemoteWindow.ShowContentDialogAsync(title, content, primaryButton,
                 secondaryButton, defaultButton);
-            this.Session.IsEnabled = true;
+            this.Session.RemoteContext.IsEnabled = true;
             return result;
         }
 
+#if EVTETO_REMOTE
         public ISessionView UsbSettings => this.usbSettings ??= this.sessionViewFactory.CreateSessionUsbView(this.session);
+#endif
         public bool BluetoothVisibility => this.groupPolicies.ShowBluetoothIcon ?? this.preference.ShowBluetoothIcon;
         public DelegateCommand BluetoothCommand => this.bluetoothCommand ??= new DelegateCommand(() =>
         {
@@ -1155,11 +1194,12 @@ namespace Horizon.Client.ViewModels.Remote
                 sharingFolders.Count, autoAccessRemovable);
 
             DriveSharingPrompted = true;
-            this.Session.ApplyFolderRedirectionSetting(autoAccessRemovable, sharingFolders);
+            this.Session.RemoteContext.SetFolderRedirection(autoAccessRemovable, sharingFolders);
         }
 
         public void OnFolderRedirectionReady(HorizonFolderRedirectionMode mode)
         {
+#if EVTETO_REMOTE
             if (this.groupPolicies.DisableSharing ?? false)
             {
                 this.logger.For().Info("Folder redirection is disabled by policy.");
@@ -1173,6 +1213,7 @@ namespace Horizon.Client.ViewModels.Remote
                 this.RemoteWindow.ShowDialog<DriveSharingPromptDialogView>(vm, false, true);
             }
             else
+#endif
             {
                 this.UpdateDriveSharing(this.preference.SharingAccessRemovable, this.preference.SharingDirectories.ToList());
             }
@@ -1224,11 +1265,11 @@ namespace Horizon.Client.ViewModels.Remote
 
             if (type == FileCopyType.File)
             {
-                this.Session.CancelFileCopyPaste();
+                this.Session.RemoteContext.CancelFileCopyPaste();
             }
             else
             {
-                this.Session.CancelFileDragDrop();
+                this.Session.RemoteContext.CancelFileDragDrop();
             }
         }
 
@@ -1243,7 +1284,7 @@ namespace Horizon.Client.ViewModels.Remote
                 allowed ? "allowed" : "denied");
 
             GeolocationSharingPrompted = true;
-            this.Session.SetGeolocationRedirectionEnabled(allowed);
+            this.Session.RemoteContext.SetGeolocationRedirectionEnabled(allowed);
         }
 
         public void OnGeolocationRedirectionRequested()
@@ -1252,15 +1293,18 @@ namespace Horizon.Client.ViewModels.Remote
 
             // If the prompt is not shown and the preference does not allow access, nothing is sent
             // to the session, leaving redirection at its current state.
+#if EVTETO_REMOTE
             if (this.preference.GeoSharingPrompt && !this.SuppressSharingPrompt && !GeolocationSharingPrompted)
             {
                 var vm = this.Container.Resolve<GeolocationSharingPromptViewModel>();
                 this.RemoteWindow.ShowDialog<GeolocationSharingPromptWindow>(vm, false, true);
             }
-            else if (this.preference.GeoSharingAllowed)
+            else
+#endif
+            if (this.preference.GeoSharingAllowed)
             {
                 this.logger.For().Info("Accessing to geolocation is allowed automatically.");
-                this.Session.SetGeolocationRedirectionEnabled(true);
+                this.Session.RemoteContext.SetGeolocationRedirectionEnabled(true);
             }
         }
 
@@ -1302,16 +1346,18 @@ namespace Horizon.Client.ViewModels.Remote
             }
 
             var windowHandle = this.RemoteWindow.GetFocusedWindow();
-            var networkQualityState = networkQuality.Parameters.GetValue<HorizonNetworkQuality>("@QualityState");
+            var networkQualityState = networkQuality.QualityState;
             // Once the user has dismissed the info bar for the focused window, no more notices are
             // shown there.
+#if EVTETO_REMOTE
             if (this.infobarService.GetDismissed(windowHandle))
             {
                 return;
             }
+#endif
 
-            if (networkQualityState >= HorizonNetworkQuality.Yellow
-                && networkQualityState == HorizonNetworkQuality.Red)
+            if (networkQualityState >= HorizonNetworkQuality.Ok
+                && networkQualityState == HorizonNetworkQuality.Bad)
             {
                 // On the first notice, the flag is set and the start time is recorded, so the
                 // elapsed time is zero and the notice is shown. Later notices use the current
@@ -1326,7 +1372,7 @@ namespace Horizon.Client.ViewModels.Remote
                 }
 
                 this.lastInfoBarTime = currentTime;
-                this.infobarService.Show(windowHandle, (string)this.localizer["RemoteDesktopNetworkUnstable.Text"]);
+                this.infobarService.Show(windowHandle, Resources.RemoteDesktopNetworkUnstable_Text);
             }
         }
 
@@ -1336,11 +1382,10 @@ namespace Horizon.Client.ViewModels.Remote
 
             try
             {
-                var dispatcher = System.Windows.Application.Current?.Dispatcher
-                                 ?? Dispatcher.CurrentDispatcher;
+                var dispatcher = Dispatcher.UIThread;
                 // Work is queued at ContextIdle, after pending input and rendering. If there is no
                 // WPF application, the calling thread's dispatcher is used.
-                dispatcher.BeginInvoke(action, DispatcherPriority.ContextIdle);
+                dispatcher.Post(action, DispatcherPriority.ContextIdle);
             }
             catch (Exception ex)
             {
@@ -1361,7 +1406,7 @@ namespace Horizon.Client.ViewModels.Remote
             {
                 try
                 {
-                    this.Session.IsEnabled = false;
+                    this.Session.RemoteContext.IsEnabled = false;
                     this.RemoteWindow.IsRemoteEnabled = false;
                 }
                 catch (Exception ex)
@@ -1385,7 +1430,7 @@ namespace Horizon.Client.ViewModels.Remote
                         this.reconnectingTimer.IsEnabled = false;                
                 };
 
-                this.RemoteWindow.ShowOverlaidContent(new ReconnectingView() { DataContext = this });
+                this.RemoteWindow.ShowOverlaidContent(this);
                 this.reconnectingTimer.IsEnabled = true;
             });
         }
@@ -1409,7 +1454,7 @@ namespace Horizon.Client.ViewModels.Remote
             }
 
             this.RemoteWindow.HideOverlaidContent();
-            this.Session.IsEnabled = true;
+            this.Session.RemoteContext.IsEnabled = true;
             this.RemoteWindow.IsRemoteEnabled = true;
         }
 
@@ -1420,11 +1465,34 @@ namespace Horizon.Client.ViewModels.Remote
 
         public ObservableCollection<MonitorDisplayItem> Displays { get; set; } = new ObservableCollection<MonitorDisplayItem>();
 
+        private bool isScreenCaptureFlyoutOpen;
+
+        public bool IsScreenCaptureFlyoutOpen
+        {
+            get => this.isScreenCaptureFlyoutOpen;
+            set => this.SetProperty(ref this.isScreenCaptureFlyoutOpen, value);
+        }
+
+        /// <summary>
+        /// The print-screen flyout serves both the single-monitor button and the monitor picker.
+        /// </summary>
+        public bool IsScreenCaptureFlyoutEnabled => this.ScreenCaptureVisibility || this.ScreenCaptureMonitorSelectionVisibility;
+
+        public void PopulateDisplays() => this.LoadingMonitorsCommand.Execute(null);
+
+        public void HandleSingleMonitorCapture() => this.HandleScreenCaptureRequest();
+
+        public void SelectMonitorFromFlyout(MonitorDisplayItem item)
+        {
+            this.IsScreenCaptureFlyoutOpen = false;
+            this.SelectedDisplay = item;
+        }
+
         /// <summary>
         /// ScreenCaptureVisibility and ScreenCaptureMonitorSelectionVisibility are mutually
         /// exclusive: the single button is for one monitor, and the picker is for multi-monitor.
         /// </summary>
-        public bool ScreenCaptureVisibility => !this.IsApplication && this.session.ScreenCaptureEnabled && !this.IsMultimon;
+        public bool ScreenCaptureVisibility => !this.IsApplication && this.session.RemoteContext.ScreenCaptureEnabled && !this.IsMultimon;
 
         public bool ScreenCaptureReady
         {
@@ -1452,10 +1520,10 @@ namespace Horizon.Client.ViewModels.Remote
             }
             else
             {
-                var vm = this.Container.Resolve<ScreenCapturePromptDialogViewModel>();
-                this.RemoteWindow.ShowDialog<ScreenCapturePromptDialogView>(vm, false, true, () =>
+                var vm = this.Container.Resolve<ScreenCaptureConfirmViewModel>();
+                this.RemoteWindow.ShowDialog(vm, null, result =>
                 {
-                    if (vm.UserAccepted)
+                    if (result == DialogResult.Primary)
                     {
                         this.SendScreenCapture();
                     }
@@ -1470,7 +1538,7 @@ namespace Horizon.Client.ViewModels.Remote
         public void SendScreenCapture()
         {
             this.logger.For().Debug("Sending request to capture a screenshot.");
-            this.session?.SendScreenCapture();
+            this.session?.RemoteContext.SendScreenCapture();
         }
 
         public void CancelScreenCapture()
@@ -1484,10 +1552,11 @@ namespace Horizon.Client.ViewModels.Remote
             this.logger.For().Debug("Screen capture is ready.");
             this.RaisePropertyChanged(nameof(this.ScreenCaptureVisibility));
             this.RaisePropertyChanged(nameof(this.ScreenCaptureMonitorSelectionVisibility));
+            this.RaisePropertyChanged(nameof(this.IsScreenCaptureFlyoutEnabled));
             this.ScreenCaptureReady = true;
         }
 
-        public bool ScreenCaptureMonitorSelectionVisibility => !this.IsApplication && this.session.ScreenCaptureEnabled && this.IsMultimon;
+        public bool ScreenCaptureMonitorSelectionVisibility => !this.IsApplication && this.session.RemoteContext.ScreenCaptureEnabled && this.IsMultimon;
 
         public MonitorDisplayItem SelectedDisplay
         {
@@ -1518,8 +1587,13 @@ namespace Horizon.Client.ViewModels.Remote
             this._shiftPoint = this.GetCoordinatesForShift(this.monitorService.VirtualScreen);
             foreach (var monitor in this.monitorService.AllMonitors)
             {
-                var display = new MonitorDisplayItem();
-                display.Monitor = monitor;
+                var display = new MonitorDisplayItem
+                {
+                    Monitor = monitor,
+                    Label = (monitor.Index + 1).ToString(),
+                    ShiftedBounds = this.GetShiftedBounds(monitor.Bounds, this._shiftPoint),
+                };
+#if EVTETO_REMOTE
 
                 // before we transform this bitmap to a WPF catered image format, we scale it down to 30%
                 // so that it is cheaper to transform, which is important especially when there are a lot of monitors
@@ -1527,6 +1601,7 @@ namespace Horizon.Client.ViewModels.Remote
                 {
                     display.CurrentScreen = bitmapImage;
                 }
+#endif
 
                 this.Displays.Add(display);
             }
@@ -1544,10 +1619,10 @@ namespace Horizon.Client.ViewModels.Remote
             }
             else
             {
-                var vm = this.Container.Resolve<ScreenCapturePromptDialogViewModel>();
-                this.RemoteWindow.ShowDialog<ScreenCapturePromptDialogView>(vm, false, true, () =>
+                var vm = this.Container.Resolve<ScreenCaptureConfirmViewModel>();
+                this.RemoteWindow.ShowDialog(vm, null, result =>
                 {
-                    if (vm.UserAccepted)
+                    if (result == DialogResult.Primary)
                     {
                         this.SendScreenCapture(selectedDisplayBounds);
                     }
@@ -1564,9 +1639,10 @@ namespace Horizon.Client.ViewModels.Remote
             this.logger.For().Debug("Sending request to capture a screenshot.");
             // The bounds are truncated to integers, so fractional DPI-scaled edges round toward
             // zero.
-            this.session?.SendScreenCapture((int)selectedDisplayBounds.Left, (int)selectedDisplayBounds.Top, (int)selectedDisplayBounds.Width, (int)selectedDisplayBounds.Height);
+            this.session?.RemoteContext.SendScreenCapture((int)selectedDisplayBounds.Left, (int)selectedDisplayBounds.Top, (int)selectedDisplayBounds.Width, (int)selectedDisplayBounds.Height);
         }
 
+#if EVTETO_REMOTE
         // This function returns scaled down bitmap version of a specified screen
         public Bitmap GetBitmapScaled(Rect screenRect, float scaleFactor)
         {
@@ -1633,6 +1709,8 @@ namespace Horizon.Client.ViewModels.Remote
             }
         }
 
+#endif
+
         public Rect GetShiftedBounds(Rect screenRect, Point shift)
         {
             // The shift is truncated to whole pixels before it is added, so the bounds sent to the
@@ -1666,6 +1744,7 @@ namespace Horizon.Client.ViewModels.Remote
         ///////////////////////////////////////////////////////////////////////
         // IWebrtcSharingService
         ///////////////////////////////////////////////////////////////////////
+#if EVTETO_REMOTE
         
         public void PermitWebrtcSharing(IHorizonWebrtcSharing response)
         {
@@ -1709,5 +1788,6 @@ namespace Horizon.Client.ViewModels.Remote
                 this.RemoteWindow.ShowDialog<WebrtcSharingConsentDialog>(vm, false, true);
             }
         }
+#endif
     }
 }

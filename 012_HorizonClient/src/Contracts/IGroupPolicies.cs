@@ -175,5 +175,15 @@ namespace Horizon.Client.Contracts
       string? UserName { get; }
       string? UsernameLabel { get; }
       string? VirtualChannelDLLs { get; }
+
+      // Remote window and its desktop toolbar.
+      bool? AlwaysOnTop { get; }
+      bool? AutomaticInputFocus { get; }
+      bool? EnableShade { get; }
+      bool? PinTheShade { get; }
+      bool? HideHelpInDesktopToolbarMenu { get; }
+      bool? HideResetDesktopInDesktopToolbarMenu { get; }
+      bool? HideRestartDesktopInDesktopToolbarMenu { get; }
+      bool? HideSettingsInDesktopToolbarMenu { get; }
    }
 }

@@ -103,7 +103,7 @@ public interface IRemoteWindowService
     /// <summary>
     /// Shows the dialog whose view belongs to the view model over the remote window.
     /// </summary>
-    void ShowDialog(object viewModel, IDialogParameters? parameters = null, Action? closed = null);
+    void ShowDialog(object viewModel, IDialogParameters? parameters = null, Action<DialogResult>? closed = null);
 
     Task<DialogResult> ShowContentDialogAsync(string title, string content, string primaryButton,
         string secondaryButton, DialogButton defaultButton);
