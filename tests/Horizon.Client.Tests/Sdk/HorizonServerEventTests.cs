@@ -43,6 +43,7 @@ public sealed class RunningClient : IDisposable
     }
 }
 
+[Collection("engine")]
 public class HorizonServerEventTests(RunningClient client) : IClassFixture<RunningClient>
 {
     private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(5);
