@@ -95,4 +95,27 @@ public class EntitlementTileTests
         tile.ToggleFavoriteCommand.Execute();
         Assert.True(entitlement.IsFavorite);
     }
+
+    [Fact]
+    public void MultiLaunchChoiceIsSavedInTheFarmOnlyWhereTheAppsModeAllowsAChange()
+    {
+        var (tile, entitlement, server, _, _, _) = CreateTile();
+        var (serverPreference, fakeServerPreference) = Fake<IServerPreference>.Create();
+        var (farm, fakeFarm) = Fake<ISessionPreference>.Create();
+        server.Values[nameof(IServer.ServerPreference)] = serverPreference;
+        fakeServerPreference.Values[nameof(IServerPreference.GetFarm)] = farm;
+        var fakeEntitlement = (Fake<IHorizonEntitlement>)(object)entitlement;
+        fakeEntitlement.Values[nameof(IHorizonEntitlement.IsApplication)] = true;
+        fakeEntitlement.Values[nameof(IHorizonEntitlement.AppMultiSessionMode)] = HorizonAppMultiSessionMode.Disabled;
+
+        tile.IsMultiLaunchEnabled = true;
+        Assert.False(entitlement.IsMultiLaunchMode);
+        Assert.Empty(fakeFarm.Calls);
+
+        fakeEntitlement.Values[nameof(IHorizonEntitlement.AppMultiSessionMode)] = HorizonAppMultiSessionMode.DefaultOff;
+        tile.IsMultiLaunchEnabled = true;
+        Assert.True(entitlement.IsMultiLaunchMode);
+        var saved = Assert.Single(fakeFarm.Calls, c => c.Name == nameof(ISessionPreference.SetMultiSessionEnabled));
+        Assert.Equal(["desktop-1", true], saved.Args);
+    }
 }

@@ -64,6 +64,24 @@ namespace Horizon.Client.ViewModels
         }
 
         /// <summary>
+        /// The app's multi-session choice, kept in its farm preference where the server reads it
+        /// back when the app launches; only apps whose mode allows a change can be switched.
+        /// </summary>
+        public bool IsMultiLaunchEnabled
+        {
+            get => Entitlement.IsMultiLaunchMode;
+            set
+            {
+                if (Entitlement.IsMultiLaunchMode != value && Entitlement.IsMultiLaunchChangeAllowed())
+                {
+                    Entitlement.IsMultiLaunchMode = value;
+                    server.ServerPreference.GetFarm(Entitlement.OriginId)?.SetMultiSessionEnabled(Entitlement.Id, value);
+                    RaisePropertyChanged();
+                }
+            }
+        }
+
+        /// <summary>
         /// Favourites are off for an anonymous sign-in and when policy hides them, as in the lists.
         /// </summary>
         public bool CanToggleFavorite => !server.IsAnonymousAuthenticated && groupPolicies.HideFavoriteInToolbar != true;
