@@ -582,7 +582,7 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
     public override void OnServerEntitlements(IServer server)
     {
         base.OnServerEntitlements(server);
-        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server } });
     }
 
     public override async void OnServerError(ServerGeneralErrorEventArgs args)
@@ -669,7 +669,7 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
             return;
         }
 
-        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server } });
     }
 
     public override void OnServerLoggedIn(IServer server)
@@ -730,7 +730,7 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
     {
         base.OnServerReAuthCanceled(server);
 
-        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server } });
     }
 
     public override void OnServerRefreshed(IServer server)
@@ -948,7 +948,7 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
     public override void OnSessionLaunchCancelled(IServer server)
     {
         base.OnSessionLaunchCancelled(server);
-        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server } });
     }
 
     public override void OnSessionLaunchFailed(LaunchFailedEventArgs args)

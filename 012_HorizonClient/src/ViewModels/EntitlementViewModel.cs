@@ -24,6 +24,9 @@ namespace Horizon.Client.ViewModels
         private DelegateCommand? launchCommand;
         private DelegateCommand? toggleFavoriteCommand;
         private DelegateCommand? settingsCommand;
+        private DelegateCommand? logOffCommand;
+        private DelegateCommand? resetCommand;
+        private DelegateCommand? restartCommand;
 
         public EntitlementViewModel(IHorizonEntitlement entitlement, IServer server,
             IServerService serverService, IEventAggregator eventAggregator, IGroupPolicies groupPolicies,
@@ -110,6 +113,19 @@ namespace Horizon.Client.ViewModels
         /// </summary>
         public DelegateCommand SettingsCommand => settingsCommand ??= new DelegateCommand(() =>
             serverSettingsService.NavigateToPage(server, IsApplication ? SettingType.Applications : SettingType.Desktops, Entitlement.Id));
+
+        /// <summary>
+        /// Desktop menu: the application service confirms, then the server logs off, resets or
+        /// restarts the desktop; a refusal comes back from the server as a warning.
+        /// </summary>
+        public DelegateCommand LogOffCommand => logOffCommand ??= new DelegateCommand(() =>
+            eventAggregator.GetEvent<LogoffDesktopRequestEvent>().Publish(new LogoffDesktopRequestEventArgs { EntitlementId = Entitlement.Id, Server = server }));
+
+        public DelegateCommand ResetCommand => resetCommand ??= new DelegateCommand(() =>
+            eventAggregator.GetEvent<ResetDesktopRequestEvent>().Publish(new ResetDesktopRequestEventArgs { EntitlementId = Entitlement.Id, Server = server }));
+
+        public DelegateCommand RestartCommand => restartCommand ??= new DelegateCommand(() =>
+            eventAggregator.GetEvent<RestartDesktopRequestEvent>().Publish(new RestartDesktopRequestEventArgs { EntitlementId = Entitlement.Id, Server = server }));
 
         /// <summary>
         /// Called when the server has fetched the icons, so the tile reads its icon again.

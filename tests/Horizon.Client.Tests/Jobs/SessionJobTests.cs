@@ -1,0 +1,228 @@
+using System.Net;
+using Avalonia;
+using Avalonia.Threading;
+using Avalonia.Interactivity;
+using Avalonia.VisualTree;
+using Horizon.Client.Assets;
+using Horizon.Client.Views.Remote;
+using Avalonia.Controls;
+using Horizon.Client.Events;
+using Prism.Events;
+using Horizon.Client.Essentials;
+using Avalonia.Headless.XUnit;
+using Horizon.Client.Contracts;
+using Horizon.Client.SDK;
+using Horizon.Client.Views;
+using Prism.Ioc;
+using Prism.Regions;
+using Xunit;
+
+namespace Horizon.Client.Tests.Jobs;
+
+public class SessionJobTests
+{
+    /// <summary>Headless has no screen: the Linux application with one 1920×1080 monitor.</summary>
+    class OneScreenApp : Platforms.Linux.App
+    {
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            base.RegisterTypes(containerRegistry);
+            containerRegistry.RegisterInstance<IDeviceDisplay>(new OneScreen());
+        }
+    }
+
+    class OneScreen : IDeviceDisplay
+    {
+        public event EventHandler? DisplayChanged;
+        public IMonitor[] AllMonitors => [new MonitorInfo(0, 96, new Rect(0, 0, 1920, 1080), new Rect(0, 0, 1920, 1080), true, 0)];
+        public IMonitor MonitorFromWindow(nint window, DefaultTo defaultTo = DefaultTo.Nearest) => AllMonitors[0];
+        public IMonitor MonitorFromPoint(Point point, DefaultTo defaultTo = DefaultTo.Nearest) => AllMonitors[0];
+        public Point ScreenPointToWorkArea(Point point) => point;
+        public Point WorkAreaPointToScreen(Point point) => point;
+        public void RaiseDisplayChanged() => DisplayChanged?.Invoke(this, EventArgs.Empty);
+        public bool HasRetinaScreen() => false;
+    }
+
+    static Platforms.Linux.App Start()
+    {
+        var config = Directory.CreateTempSubdirectory("horizon-session-").FullName;
+        Directory.CreateDirectory(Path.Combine(config, "horizon-client"));
+        File.WriteAllText(Path.Combine(config, "horizon-client", "horizon-preferences"), "view.OOBEVersion = '1'\n");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+        Environment.SetEnvironmentVariable("XDG_STATE_HOME", config);
+        var app = new OneScreenApp();
+        app.Initialize();
+        app.OnFrameworkInitializationCompleted();
+        Dispatcher.UIThread.RunJobs();
+        return app;
+    }
+
+    static void Until(Func<bool> done)
+    {
+        var end = DateTime.UtcNow.AddSeconds(10);
+        while (!done() && DateTime.UtcNow < end)
+        {
+            Dispatcher.UIThread.RunJobs();
+            Thread.Sleep(20);
+        }
+        Assert.True(done());
+    }
+
+    static object? Shown(Platforms.Linux.App app) =>
+        app.Container.Resolve<IRegionManager>().Regions["MainRegion"].ActiveViews.FirstOrDefault();
+
+    /// <summary>Signs alice in on broker.example.test through the server's own submit calls; returns the server.</summary>
+    static IServer SignIn(Platforms.Linux.App app)
+    {
+        var server = app.Container.Resolve<IServerService>().CreateServer(new Uri("https://broker.example.test/"));
+        server.Connect();
+        Until(() => Shown(app) is ServerAuthenticationView);
+        server.ContinueAuthentication();
+        Thread.Sleep(300);
+        Dispatcher.UIThread.RunJobs();
+        server.SubmitWindowsPassword("alice", new NetworkCredential("", "secret").SecurePassword, "CORP");
+        Until(() => Shown(app) is ServerEntitlementsView);
+        return server;
+    }
+
+    static readonly List<Window> Windows = [];
+
+    static SessionJobTests()
+    {
+        Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => Windows.Add(w));
+        Window.WindowClosedEvent.AddClassHandler<Window>((w, _) => Windows.Remove(w));
+    }
+
+    /// <summary>Clicks the button showing <paramref name="text"/> in the open dialog titled <paramref name="title"/>.</summary>
+    static void Press(string title, string text)
+    {
+        Until(() => Windows.Any(w => w.Title == title));
+        var button = Windows.Last(w => w.Title == title).GetVisualDescendants().OfType<Button>().First(b => Equals(b.Content, text));
+        button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        Dispatcher.UIThread.RunJobs();
+    }
+
+    static ViewModels.ServerEntitlementsAllViewModel AllView(Platforms.Linux.App app)
+    {
+        var all = (ViewModels.ServerEntitlementsAllViewModel)((Control)app.Container.Resolve<IRegionManager>().Regions["ServerMainRegion"].ActiveViews.First()).DataContext!;
+        Until(() => all.DesktopItems.Count > 0);
+        return all;
+    }
+
+    static ViewModels.EntitlementViewModel Tile(Platforms.Linux.App app, string name) =>
+        AllView(app).DesktopItems.Concat(AllView(app).AppItems).First(e => e.Name == name);
+
+    /// <summary>Launches from the tile: the launching screen, then the session reports connected.</summary>
+    static ISession Launch(Platforms.Linux.App app, string name)
+    {
+        var connected = new List<ISession>();
+        using var token = app.Container.Resolve<IEventAggregator>().GetEvent<SessionConnectedEvent>().Subscribe(connected.Add);
+        var launching = false;
+        Tile(app, name).LaunchCommand.Execute();
+        Until(() => (launching |= Shown(app) is LaunchingView) && connected.Count == 1);
+        Until(() => Shown(app) is ServerEntitlementsView);
+        Assert.Equal(name, connected[0].Name);
+        return connected[0];
+    }
+
+    static RemoteWindow Remote()
+    {
+        Until(() => Windows.OfType<RemoteWindow>().Any(w => w.IsVisible));
+        return Assert.Single(Windows.OfType<RemoteWindow>());
+    }
+
+    [AvaloniaFact]
+    public void LaunchingADesktopOpensItsRemoteWindowAndClosingItDisconnects()
+    {
+        var app = Start();
+        try
+        {
+            SignIn(app);
+            Launch(app, "Windows 11");
+
+            Remote().Close();
+            Press(Resources.DisconnectFromDesktop_Title, Resources.OK_Text);
+            Until(() => !Windows.OfType<RemoteWindow>().Any());
+            Assert.IsType<ServerEntitlementsView>(Shown(app));
+        }
+        finally
+        {
+            app.Container.Resolve<IHorizonClient>().Shutdown();
+        }
+    }
+
+    [AvaloniaFact]
+    public void LaunchingAnApplicationConnectsItsSession()
+    {
+        var app = Start();
+        try
+        {
+            SignIn(app);
+            var session = Launch(app, "Notepad");
+
+            var disconnected = false;
+            app.Container.Resolve<IEventAggregator>().GetEvent<SessionDisconnectedEvent>().Subscribe(_ => disconnected = true);
+            session.Disconnect();
+            Until(() => disconnected);
+            Assert.IsType<ServerEntitlementsView>(Shown(app));
+        }
+        finally
+        {
+            app.Container.Resolve<IHorizonClient>().Shutdown();
+        }
+    }
+
+    /// <summary>Log off, reset and restart from the desktop's menu: each asks, then ends the session, whose window closes.</summary>
+    [AvaloniaFact]
+    public void TheDesktopMenuLogsOffResetsAndRestarts()
+    {
+        var app = Start();
+        try
+        {
+            SignIn(app);
+            foreach (var (command, title) in new (Func<ViewModels.EntitlementViewModel, Prism.Commands.DelegateCommand>, string)[]
+            {
+                (t => t.LogOffCommand, Resources.LogoffDesktopConfirm_Title),
+                (t => t.ResetCommand, Resources.ResetDesktopConfirm_Text),
+                (t => t.RestartCommand, Resources.RestartDesktopConfirm_Text),
+            })
+            {
+                Launch(app, "Windows 11");
+                Remote();
+                command(Tile(app, "Windows 11")).Execute();
+                Press(title, Resources.OK_Text);
+                Until(() => !Windows.OfType<RemoteWindow>().Any());
+            }
+        }
+        finally
+        {
+            app.Container.Resolve<IHorizonClient>().Shutdown();
+        }
+    }
+
+    [AvaloniaFact]
+    public void MarkingAndUnmarkingAFavouriteShowsInTheFavouritesView()
+    {
+        var app = Start();
+        try
+        {
+            SignIn(app);
+            Tile(app, "Windows 11").ToggleFavoriteCommand.Execute();
+            var entitlements = (ViewModels.ServerEntitlementsViewModel)((Control)Shown(app)!).DataContext!;
+            entitlements.SelectedItem = entitlements.Categories.First(c => c.View == nameof(ServerEntitlementsFavoriteView));
+            Dispatcher.UIThread.RunJobs();
+            var favourites = (ViewModels.ServerEntitlementsFavoriteViewModel)((Control)app.Container.Resolve<IRegionManager>().Regions["ServerMainRegion"].ActiveViews.First()).DataContext!;
+            Assert.Equal(["Notepad", "Windows 11"], favourites.EntitlementItems.Select(e => e.Name).Order());
+
+            favourites.EntitlementItems.First(e => e.Name == "Windows 11").IsFavorite = false;
+            entitlements.SelectedItem = entitlements.Categories.First(c => c.View == nameof(ServerEntitlementsAllView));
+            entitlements.SelectedItem = entitlements.Categories.First(c => c.View == nameof(ServerEntitlementsFavoriteView));
+            Dispatcher.UIThread.RunJobs();
+            Assert.Equal(["Notepad"], favourites.EntitlementItems.Select(e => e.Name));
+        }
+        finally
+        {
+            app.Container.Resolve<IHorizonClient>().Shutdown();
+        }
+    }
+}
