@@ -1,6 +1,8 @@
 using System.Net;
 using Avalonia;
 using Avalonia.Threading;
+using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Themes.Fluent;
 using Avalonia.Interactivity;
 using Avalonia.VisualTree;
 using Horizon.Client.Assets;
@@ -13,6 +15,7 @@ using Avalonia.Headless.XUnit;
 using Horizon.Client.Contracts;
 using Horizon.Client.SDK;
 using Horizon.Client.Views;
+using Horizon.Client.Views.Settings;
 using Prism.Ioc;
 using Prism.Regions;
 using Xunit;
@@ -50,6 +53,13 @@ public class SessionJobTests
         File.WriteAllText(Path.Combine(config, "horizon-client", "horizon-preferences"), "view.OOBEVersion = '1'\n");
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
         Environment.SetEnvironmentVariable("XDG_STATE_HOME", config);
+        // The headless application is the test one: it gets the theme the program's App carries.
+        if (!Application.Current!.Resources.ContainsKey("NavigationItem"))
+        {
+            Application.Current.Styles.Add(new FluentTheme());
+            Application.Current.Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://Horizon.Client.AvaloniaUI/"))
+                { Source = new Uri("avares://Horizon.Client.AvaloniaUI/src/Themes/Theme.axaml") });
+        }
         var app = new OneScreenApp();
         app.Initialize();
         app.OnFrameworkInitializationCompleted();
@@ -219,6 +229,58 @@ public class SessionJobTests
             entitlements.SelectedItem = entitlements.Categories.First(c => c.View == nameof(ServerEntitlementsFavoriteView));
             Dispatcher.UIThread.RunJobs();
             Assert.Equal(["Notepad"], favourites.EntitlementItems.Select(e => e.Name));
+        }
+        finally
+        {
+            app.Container.Resolve<IHorizonClient>().Shutdown();
+        }
+    }
+
+    /// <summary>Picks the settings pages shown in the main region one by one; returns the view each one brings up.</summary>
+    static string[] Pages(Platforms.Linux.App app, string region, params SettingType[] pages)
+    {
+        var settings = (ViewModels.SettingsViewModelBase)((Control)Shown(app)!).DataContext!;
+        return pages.Select(page =>
+        {
+            settings.SelectedItem = settings.SettingItems.Concat(settings.FooterItems).First(item => item.Category == page.ToString());
+            Dispatcher.UIThread.RunJobs();
+            return app.Container.Resolve<IRegionManager>().Regions[region].ActiveViews.Single().GetType().Name;
+        }).ToArray();
+    }
+
+    static readonly SettingType[] SettingPages = [SettingType.General, SettingType.Security, SettingType.Blast, SettingType.About];
+    static readonly string[] SettingViews = [nameof(GeneralSettingView), nameof(SecuritySettingView), nameof(BlastSettingView), nameof(AboutView)];
+
+    [AvaloniaFact]
+    public void ClientSettingsOpenFromTheServerListAndTheirPagesNavigate()
+    {
+        var app = Start();
+        try
+        {
+            ((ViewModels.ServersViewModel)((Control)Shown(app)!).DataContext!).SettingsCommand.Execute(null);
+            Dispatcher.UIThread.RunJobs();
+
+            Assert.IsType<ClientSettingsView>(Shown(app));
+            Assert.Equal(SettingViews, Pages(app, "ClientSettings", SettingPages));
+        }
+        finally
+        {
+            app.Container.Resolve<IHorizonClient>().Shutdown();
+        }
+    }
+
+    [AvaloniaFact]
+    public void ServerSettingsOpenFromTheEntitlementsAndTheirPagesNavigate()
+    {
+        var app = Start();
+        try
+        {
+            SignIn(app);
+            ((ViewModels.ServerEntitlementsViewModel)((Control)Shown(app)!).DataContext!).SettingsCommand.Execute(null);
+            Dispatcher.UIThread.RunJobs();
+
+            Assert.IsType<ServerSettingsView>(Shown(app));
+            Assert.Equal(SettingViews, Pages(app, "ServerSettings", SettingPages));
         }
         finally
         {
