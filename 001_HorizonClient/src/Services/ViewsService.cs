@@ -104,5 +104,19 @@ public class ViewsService(IContainerExtension container) : IViewsService
                 container.Register(typeof(object), view, name);
             }
         }
+
+        // Sign-in screens are navigated to inside the sign-in page by their screen names.
+        foreach (var (screen, name) in new[]
+        {
+            (AuthenticationScreenNames.AnonymousAuth, "AnonymousLoginView"), (AuthenticationScreenNames.Disclaimer, "DisclaimerView"),
+            (AuthenticationScreenNames.OAuthCode, "OAuthCodeView"), (AuthenticationScreenNames.PeerCertificate, "PeerCertificateView"),
+            (AuthenticationScreenNames.SecurIdNextTokencode, "SecurIdNextTokencodeAuthView"), (AuthenticationScreenNames.SecurIdPasscode, "SecurIdPasscodeAuthView"),
+            (AuthenticationScreenNames.SecurIdPinChange, "SecurIdPinChangeAuthView"), (AuthenticationScreenNames.SecurIdWait, "SecurIdWaitAuthView"),
+            (AuthenticationScreenNames.SmartCardAuth, "SmartCardAuthView"), (AuthenticationScreenNames.X509CertificateAuth, "SmartCardSelectCertificatesView"),
+            (AuthenticationScreenNames.WindowPassword, "WindowsPasswordAuthView"), (AuthenticationScreenNames.WindowPasswordChange, "WindowsPasswordChangeAuthView"),
+        })
+        {
+            container.Register(typeof(object), views[name], screen);
+        }
     }
 }

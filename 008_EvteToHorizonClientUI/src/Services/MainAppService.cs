@@ -477,10 +477,15 @@ public class MainAppService : BaseApplicationService
     public override void OnServerAuthenticate(ServerAuthenticateEventArgs args)
     {
         base.OnServerAuthenticate(args);
-        var screen = (Name: args.Authentication.AuthType.ToString(), args.Server);
+        var screen = (Name: args.Authentication.AuthType switch
+        {
+            SDK.HorizonAuthType.WindowsPasswordExpired => AuthenticationScreenNames.WindowPasswordChange,
+            SDK.HorizonAuthType.Anonymous => AuthenticationScreenNames.AnonymousAuth,
+            var type => type.ToString()
+        }, args.Server);
         // The screen name is used as the view name, so each authentication screen must be
         // registered as a view.
-        regionService.NavigateTo(viewsService.ServerAuthenticationView, "MainRegion", new Prism.Regions.NavigationParameters { { "Screen", screen.Name }, { "server", screen.Server }, { "authentication", args.Authentication } });
+        regionService.NavigateTo(viewsService.ServerAuthenticationView, "MainRegion", new Prism.Regions.NavigationParameters { { "Screen", screen.Name }, { "Server", screen.Server }, { "Authentication", args.Authentication } });
         OnClientShow();
     }
 
@@ -489,8 +494,8 @@ public class MainAppService : BaseApplicationService
         base.OnServerAuthenticating(args);
         regionService.NavigateTo("AuthenticatingView", "MainRegion", new Prism.Regions.NavigationParameters
         {
-            { "server", args.Server },
-            { "endpoint", args.AuthenticationEndpoint }
+            { "Server", args.Server },
+            { "Endpoint", args.AuthenticationEndpoint }
         });
     }
 
@@ -499,15 +504,15 @@ public class MainAppService : BaseApplicationService
         base.OnServerAuthenticationFailed(args);
         regionService.NavigateTo("AuthenticationFailedView", "MainRegion", new Prism.Regions.NavigationParameters
         {
-            { "server", args.Server },
-            { "error", args.Error }
+            { "Server", args.Server },
+            { "Error", args.Error }
         });
     }
 
     public override void OnServerCertificateError(ServerCertificateErrorEventArgs args)
     {
         base.OnServerCertificateError(args);
-        regionService.NavigateTo("CertificateErrorView", "MainRegion", new Prism.Regions.NavigationParameters { { "args", args } });
+        regionService.NavigateTo("CertificateErrorView", "MainRegion", new Prism.Regions.NavigationParameters { { "Server", args.Server }, { "Error", args.Error }, { "ErrorCode", args.ErrorCode }, { "Certificates", args.Certificates }, { "SecondaryConnection", args.SecondaryConnection } });
     }
 
     public override void OnServerConnected(IServer server)
@@ -582,7 +587,7 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
     public override void OnServerEntitlements(IServer server)
     {
         base.OnServerEntitlements(server);
-        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server } });
     }
 
     public override async void OnServerError(ServerGeneralErrorEventArgs args)
@@ -669,7 +674,7 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
             return;
         }
 
-        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server } });
     }
 
     public override void OnServerLoggedIn(IServer server)
@@ -730,7 +735,7 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
     {
         base.OnServerReAuthCanceled(server);
 
-        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server } });
     }
 
     public override void OnServerRefreshed(IServer server)
@@ -948,7 +953,7 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
     public override void OnSessionLaunchCancelled(IServer server)
     {
         base.OnSessionLaunchCancelled(server);
-        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo(viewsService.ServerEntitlementsView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server } });
     }
 
     public override void OnSessionLaunchFailed(LaunchFailedEventArgs args)
