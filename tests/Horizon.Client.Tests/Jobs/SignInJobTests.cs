@@ -21,6 +21,8 @@ namespace Horizon.Client.Tests.Jobs;
 /// </summary>
 public class SignInJobTests
 {
+    private static readonly List<Window> dialogs = [];
+
     [AvaloniaFact]
     public void AddServerSignInThroughDisclaimerAndPasswordShowTheEntitlementsThenSignOut()
     {
@@ -49,13 +51,102 @@ public class SignInJobTests
             var favorites = Page<ServerEntitlementsFavoriteView, ServerEntitlementsFavoriteViewModel>(main, model => model.EntitlementItems.Count > 0);
             Assert.Equal(["Notepad"], favorites.EntitlementItems.Select(item => item.Name));
 
-            var dialogs = new List<Window>();
-            using var opened = Window.WindowOpenedEvent.AddClassHandler(typeof(Window), (sender, _) => dialogs.Add((Window)sender!));
             home.DisconnectCommand.Execute(null);
-            Until(() => dialogs.LastOrDefault()?.GetLogicalDescendants().OfType<Button>().FirstOrDefault(button => button.IsDefault), main)!
-                .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+            ConfirmDialog(main);
             Screen<ServersView, ServersViewModel>(main);
         });
+    }
+
+    [AvaloniaFact]
+    public void CertificateErrorCancelsOrProceedsToSecurIdPasscodeNextTokencodeThenPassword()
+    {
+        Run(main =>
+        {
+            AddServer(main, "selfsigned.example.test");
+            Screen<CertificateErrorView, CertificateErrorViewModel>(main).CancelCommand.Execute(null);
+            Screen<ServersView, ServersViewModel>(main);
+
+            AddServer(main, "selfsigned.example.test");
+            Screen<CertificateErrorView, CertificateErrorViewModel>(main).ContinueCommand.Execute(null);
+            var securId = Inner<SecurIdPasscodeAuthView, SecurIdPasscodeAuthViewModel>(main);
+            securId.Username = "dave";
+            securId.Passcode = Secure("111111");
+            securId.LoginCommand.Execute(null);
+            var nextTokencode = Inner<SecurIdNextTokencodeAuthView, SecurIdNextTokencodeAuthViewModel>(main);
+            nextTokencode.NextToken = Secure("222222");
+            nextTokencode.LoginCommand.Execute(null);
+            var password = Inner<WindowsPasswordAuthView, WindowsPasswordAuthViewModel>(main);
+            password.Username = "dave";
+            password.Password = Secure("secret");
+            password.LoginCommand.Execute(null);
+
+            var all = Page<ServerEntitlementsAllView, ServerEntitlementsAllViewModel>(main, model => model.DesktopItems.Count > 0);
+            Assert.Equal(["Ubuntu 24.04"], all.DesktopItems.Select(item => item.Name));
+        }, "view.sslVerificationMode = '2'\n");
+    }
+
+    [AvaloniaFact]
+    public void ExpiredPasswordIsChangedThenTheEntitlementsShow()
+    {
+        Run(main =>
+        {
+            AddServer(main, "broker.example.test");
+            Inner<DisclaimerView, DisclaimerViewModel>(main).AcceptCommand.Execute();
+            var password = Inner<WindowsPasswordAuthView, WindowsPasswordAuthViewModel>(main);
+            password.Username = "bob";
+            password.Domain = "LAB";
+            password.Password = Secure("old");
+            password.LoginCommand.Execute(null);
+
+            var change = Inner<WindowsPasswordChangeAuthView, WindowsPasswordChangeAuthViewModel>(main);
+            change.OldPassword = Secure("old");
+            change.NewPassword = Secure("new-secret");
+            change.ConfirmPassword = Secure("new-secret");
+            change.LoginCommand.Execute(null);
+
+            var all = Page<ServerEntitlementsAllView, ServerEntitlementsAllViewModel>(main, model => model.DesktopItems.Count > 0);
+            Assert.Equal(["Ubuntu 24.04"], all.DesktopItems.Select(item => item.Name));
+        });
+    }
+
+    [AvaloniaFact]
+    public void AnonymousSignInThenTheSavedServerIsConnectedAgainAndDeleted()
+    {
+        Run(main =>
+        {
+            AddServer(main, "kiosk.example.test");
+            Inner<AnonymousLoginView, AnonymousLoginViewModel>(main).LoginCommand.Execute(null);
+            var all = Page<ServerEntitlementsAllView, ServerEntitlementsAllViewModel>(main, model => model.DesktopItems.Count > 0);
+            Assert.Equal(["Kiosk Desktop"], all.DesktopItems.Select(item => item.Name));
+            Screen<ServerEntitlementsView, ServerEntitlementsViewModel>(main).DisconnectCommand.Execute(null);
+            ConfirmDialog(main);
+
+            var servers = Screen<ServersView, ServersViewModel>(main);
+            var saved = Assert.Single(servers.Servers).Uri;
+            servers.ConnectCommand.Execute(saved);
+            Inner<AnonymousLoginView, AnonymousLoginViewModel>(main).CancelCommand.Execute(null);
+            servers = Screen<ServersView, ServersViewModel>(main);
+            servers.DeleteCommand.Execute(saved);
+            Assert.Empty(servers.Servers);
+        });
+    }
+
+    /// <summary>
+    /// Presses the default button of the dialog opened last.
+    /// </summary>
+    private static void ConfirmDialog(IRegion main)
+    {
+        var count = dialogs.Count;
+        Until(() => dialogs.Skip(count - 1).LastOrDefault()?.GetLogicalDescendants().OfType<Button>().FirstOrDefault(button => button.IsDefault), main)!
+            .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
+    }
+
+    private static void AddServer(IRegion main, string url)
+    {
+        Screen<ServersView, ServersViewModel>(main).AddServerCommand.Execute(null);
+        var newServer = Screen<NewServerView, NewServerViewModel>(main);
+        newServer.Url = url;
+        newServer.ConnectCommand.Execute(null);
     }
 
     private static SecureString Secure(string text)
@@ -68,13 +159,14 @@ public class SignInJobTests
         return secure;
     }
 
-    private static void Run(Action<IRegion> job)
+    private static void Run(Action<IRegion> job, string preferences = "")
     {
         var config = Directory.CreateTempSubdirectory("horizon-signin-").FullName;
         Directory.CreateDirectory(Path.Combine(config, "horizon-client"));
-        File.WriteAllText(Path.Combine(config, "horizon-client", "horizon-preferences"), "view.OOBEVersion = '1'\n");
+        File.WriteAllText(Path.Combine(config, "horizon-client", "horizon-preferences"), "view.OOBEVersion = '1'\n" + preferences);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
         var app = new Platforms.Linux.App();
+        using var opened = Window.WindowOpenedEvent.AddClassHandler(typeof(Window), (sender, _) => dialogs.Add((Window)sender!));
         try
         {
             app.Initialize();
