@@ -9,7 +9,6 @@ using Horizon.Client.Contracts;
 using Horizon.Client.Extensions;
 using Horizon.Client.SDK;
 using Horizon.Client.UI;
-using Horizon.Client.UI.Settings;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
@@ -17,6 +16,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Horizon.Client.Assets;
 using Avalonia.Controls.Shapes;
+using Path = Avalonia.Controls.Shapes.Path;
 using Horizon.Client.Models; // for DeviceSelectionTag type
 
 namespace Horizon.Client.Platforms.Macos.Services
