@@ -57,7 +57,6 @@ void HzClient_SetClientH264YUV444Allowed(int32_t a0) { }
 void HzClient_SetClientHEVCAllowed(int32_t a0) { }
 void HzClient_SetClientHEVCYUV444Allowed(int32_t a0) { }
 void HzClient_SetClientInfoSkipMachineDN(int32_t a0) { }
-void HzClient_SetClientSupportFolders(int32_t a0) { }
 void HzClient_SetCodeMonitor(int32_t a0) { }
 void HzClient_SetCollaborationAllowed(int32_t a0) { }
 void HzClient_SetDefaultIconSize(int32_t a0, int32_t a1) { }
@@ -85,12 +84,6 @@ void HzClient_SetUnityModeTimeout(uint32_t a0) { }
 void HzClient_SetUsbVirtualChannelEnabled(int32_t a0) { }
 void HzClient_SetWindowsHelloForBusinessCredentialsDisabled(int32_t a0) { }
 uint32_t HzDebug_GetLastEvent(void) { return 0; }
-void* HzEntitlementFolder_Clone(void* a0) { return (void*)0; }
-void HzEntitlementFolder_Free(void* a0) { }
-void HzEntitlementFolder_FreeList(void* a0) { }
-uint32_t HzEntitlementFolder_GetColorType(void* a0) { return 0; }
-const char* HzEntitlementFolder_GetName(void* a0) { return (void*)0; }
-bool HzEntitlementFolder_IsFavorite(void* a0) { return 0; }
 bool HzEntitlement_CanAutoConnect(void* a0) { return 0; }
 bool HzEntitlement_CreateShortcuts(void* a0, int32_t a1) { return 0; }
 const char* HzEntitlement_GetAppPreferredIcon(void* a0) { return (void*)0; }
@@ -100,8 +93,6 @@ int32_t HzEntitlement_GetMonitors(void* a0, void* a1, int32_t a2) { return 0; }
 void* HzEntitlement_GetShortcutIconPath(void* a0) { return (void*)0; }
 int32_t HzEntitlement_GetSource(void* a0) { return 0; }
 bool HzEntitlement_IsApplicationSession(void* a0) { return 0; }
-bool HzEntitlement_IsFoldersSupported(void* a0) { return 0; }
-bool HzEntitlement_IsItemInEntitlementFolder(void* a0, const char* a1) { return 0; }
 void HzEntitlement_SetAudioOutDevice(void* a0, const char* a1, const char* a2) { }
 void HzEntitlement_SetAutoConnectUsbDevicesOnInsert(void* a0, void* a1, int32_t a2) { }
 void HzEntitlement_SetAutoConnectUsbDevicesOnStartup(void* a0, void* a1, int32_t a2) { }
@@ -247,17 +238,14 @@ void HzRunningApplication_Free(void* a0) { }
 void HzRunningApplication_FreeList(void* a0) { }
 const char* HzRunningApplication_GetIcon(void* a0) { return (void*)0; }
 const char* HzRunningApplication_GetName(void* a0) { return (void*)0; }
-void* HzServer_GetEntitlementFolders(void* a0) { return (void*)0; }
 void* HzServer_GetPluginsInfo(void* a0) { return (void*)0; }
 bool HzServer_InitiateSamlUnlock(void* a0, const char* a1, const char* a2) { return 0; }
 void* HzServer_InstallShortcuts(void* a0, int32_t a1) { return (void*)0; }
 void* HzServer_InstallShortcutsAsync(void* a0, int32_t a1) { return (void*)0; }
-bool HzServer_IsEntitlementFoldersEnabled(void* a0) { return 0; }
 bool HzServer_IsLastLogInAsCurrentUser(void* a0) { return 0; }
 bool HzServer_IsResumingFromWakeUpUnderProgress(void* a0) { return 0; }
 bool HzServer_IsShortcutsConfigured(void* a0) { return 0; }
 bool HzServer_IsWs1Mode(void* a0) { return 0; }
-void HzServer_RefreshEntitlementFolders(void* a0) { }
 void HzServer_RegisterAppAssociations(void* a0) { }
 void HzServer_RegisterAppAssociationsAsync(void* a0) { }
 void HzServer_RequestGetAuthStatus(void* a0) { }
@@ -284,7 +272,6 @@ void* HzServer_UninstallShortcutsAsync(void* a0) { return (void*)0; }
 bool HzServer_UnlockDesktop(void* a0, const char* a1, const char* a2, const char* a3) { return 0; }
 void HzServer_UnregisterAppAssociations(void* a0) { }
 void HzServer_UnregisterAppAssociationsAsync(void* a0) { }
-bool HzServer_UpdateEntitlementFolder(void* a0, const char* a1, const char* a2, void* a3, int32_t a4, uint32_t a5, int32_t a6) { return 0; }
 void* HzStorageDrive_AddEventHandler(void* a0, HzEventCb a1, void* a2) { return (void*)0; }
 void* HzStorageDrive_Clone(void* a0) { return (void*)0; }
 bool HzStorageDrive_Connect(void* a0) { return 0; }

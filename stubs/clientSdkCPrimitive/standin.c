@@ -21,7 +21,7 @@ enum { E_CONNECTING = 1, E_CONNECTED, E_HANDOFF, E_CONNECTION_FAILED, E_AUTH_REQ
        E_SESSION_READY = 23, E_SESSION_CONNECTING, E_SESSION_LOADING, E_SESSION_CONNECTED, E_SESSION_DISCONNECTED = 31, E_SESSION_ENDED = 33,
        E_LOGGING_OUT = 38, E_LOGGED_OUT = 40, E_ERROR_WARNING = 60, E_CERTIFICATE_ERROR = 66, E_LAST = 115 };
 enum { A_DISCLAIMER = 1, A_SECURID_PASSCODE, A_SECURID_NEXT_TOKENCODE, A_PASSWORD = 6, A_PASSWORD_EXPIRED, A_CERT_AUTH, A_ANONYMOUS = 15, A_OAUTH_CODE = 18 };
-enum { T_SERVER = 1, T_ENT, T_SESSION, T_AUTH, T_CERTERR, T_CONN, T_CERTS, T_CERT, T_CTX, T_BLOB };
+enum { T_SERVER = 1, T_ENT, T_SESSION, T_AUTH, T_CERTERR, T_CONN, T_CERTS, T_CERT, T_CTX, T_BLOB, T_FOLDER };
 
 static pthread_mutex_t L = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;  // guards all state; never held while calling managed code
 #define LOCK pthread_mutex_lock(&L)
@@ -670,3 +670,43 @@ AUTH(void *, GetDomains, NULL, strlist(a->domains))         // a fresh list each
 AUTH(void *, GetAnonymousAccounts, NULL, strlist(a->anon))
 void *HzAuthInfo_GetSmartCardCerts(void *p) { Auth *a = is(p, T_AUTH); Certs *l = certs(); for (int i = 0; a && a->cards && i < a->cards->n; i++) certs_add(l, a->cards->v[i]); return l; }
 void HzServer_OnResumingFromWakeUpPrepareLaunchDone(void *p, const char *id) { Server *s = is(p, T_SERVER); if (s) say(3, "%s: prepared launch of %s after wake-up", s->host, id ? id : ""); }
+
+// ---- entitlement folders: kept per user; a folder holds entitlement ids, a colour and a favourite flag ----
+typedef struct { Sec *user; char *name; uint32_t color; int fav; StrList ids; } Fld;
+typedef struct { Obj o; char *name; uint32_t color; int fav; } FldCopy;  // what a folder list hands out: a snapshot
+static Fld *flds; static int nflds, client_folders;
+static int fld_at(Sec *u, const char *name) { for (int i = 0; i < nflds; i++) if (flds[i].user == u && name && !strcmp(flds[i].name, name)) return i; return -1; }
+static void fld_copy_dtor(Obj *o) { free(((FldCopy *)o)->name); }
+void HzClient_SetClientSupportFolders(int32_t v) { client_folders = v; }
+bool HzServer_IsEntitlementFoldersEnabled(void *p) { Server *s = is(p, T_SERVER); return s && client_folders && s->state == S_LOGGED_IN && !s->anon; }
+bool HzEntitlement_IsFoldersSupported(void *p) { return is(p, T_ENT) != NULL; }
+void HzServer_RefreshEntitlementFolders(void *p) { (void)p; }
+void *HzServer_GetEntitlementFolders(void *p) {
+  Server *s = is(p, T_SERVER); void *l = NULL; LOCK;
+  for (int i = 0; s && s->state == S_LOGGED_IN && i < nflds; i++) if (flds[i].user == s->user) {
+    FldCopy *c = mk(sizeof *c, T_FOLDER, fld_copy_dtor); c->name = strdup(flds[i].name); c->color = flds[i].color; c->fav = flds[i].fav; l = HzList_Append(l, c); }
+  UNLOCK; return l;
+}
+// Saves the folder under its new name with these items; no items deletes it; a new name that another folder has is refused.
+bool HzServer_UpdateEntitlementFolder(void *p, const char *old, const char *nw, void *ids, int32_t n, uint32_t color, int32_t fav) {
+  Server *s = is(p, T_SERVER); bool ok = false; LOCK;
+  if (s && s->state == S_LOGGED_IN && old && nw && *nw) { int i = fld_at(s->user, old), j = fld_at(s->user, nw);
+    if (n <= 0) { ok = true; if (i >= 0) { free(flds[i].name); for (int k = 0; k < flds[i].ids.n; k++) free(flds[i].ids.v[k]); free(flds[i].ids.v); flds[i] = flds[--nflds]; } }
+    else if (j < 0 || j == i) { ok = true;
+      if (i < 0) { flds = realloc(flds, (nflds + 1) * sizeof(Fld)); i = nflds++; flds[i] = (Fld){ .user = s->user }; }
+      set(&flds[i].name, nw); flds[i].color = color; flds[i].fav = fav;
+      for (int k = 0; k < flds[i].ids.n; k++) free(flds[i].ids.v[k]); flds[i].ids.n = 0;
+      for (int k = 0; k < n; k++) HzStringList_Append(&flds[i].ids, ((const char **)ids)[k]); }
+    say(3, "%s: folder '%s' %s as '%s' with %d items: %s", s->host, old, n > 0 ? "saved" : "deleted", nw, n, ok ? "done" : "name taken"); }
+  UNLOCK; return ok;
+}
+bool HzEntitlement_IsItemInEntitlementFolder(void *p, const char *name) {
+  Ent *e = is(p, T_ENT); bool in = false; LOCK; int i = e ? fld_at(e->user, name) : -1;
+  for (int k = 0; i >= 0 && k < flds[i].ids.n; k++) in |= same(flds[i].ids.v[k], e->id); UNLOCK; return in;
+}
+void *HzEntitlementFolder_Clone(void *p) { return ref(is(p, T_FOLDER)); }
+void HzEntitlementFolder_Free(void *p) { unref(is(p, T_FOLDER)); }
+void HzEntitlementFolder_FreeList(void *l) { free_list(l); }
+const char *HzEntitlementFolder_GetName(void *p) { FldCopy *c = is(p, T_FOLDER); return c ? c->name : NULL; }
+uint32_t HzEntitlementFolder_GetColorType(void *p) { FldCopy *c = is(p, T_FOLDER); return c ? c->color : 0; }
+bool HzEntitlementFolder_IsFavorite(void *p) { FldCopy *c = is(p, T_FOLDER); return c && c->fav; }

@@ -55,8 +55,8 @@ public partial class EditKeyMappingViewModel : IDialogAware, INotifyPropertyChan
     public ObservableCollection<string> SelectedHostModifierKeys { get; }
     public ObservableCollection<string> SelectedGuestModifierKeys { get; }
 
-    public List<string> InitialHostModifiers { get; set; }
-    public List<string> InitialGuestModifiers { get; set; }
+    public List<string> InitialHostModifiers { get; set; } = [];
+    public List<string> InitialGuestModifiers { get; set; } = [];
     public string InitialHostKey { get; set; }
     public string InitialGuestKey { get; set; }
     public EditKeyMappingMode Mode { get; set; }
