@@ -3,13 +3,17 @@ using System.Security;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
+using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Themes.Fluent;
 using Avalonia.Threading;
 using Horizon.Client.Contracts;
 using Horizon.Client.SDK;
 using Horizon.Client.ViewModels;
 using Horizon.Client.ViewModels.Authentications;
+using Horizon.Client.ViewModels.Settings;
 using Horizon.Client.Views;
 using Horizon.Client.Views.Authentications;
+using Horizon.Client.Views.Settings;
 using Prism.Ioc;
 using Prism.Regions;
 using Xunit;
@@ -63,6 +67,33 @@ public class FolderJobTests
             ConfirmDialog(main);
             Until(() => folders.FolderItems.Count == 0 ? folders : null, main);
             Assert.Empty(server.GetEntitlementFolders());
+        });
+    }
+
+    [AvaloniaFact]
+    public void ApplicationSettingsDisplayTabListsTheMonitors()
+    {
+        Run((app, main) =>
+        {
+            // The headless test application stands in for the program's, so the program's themes are added to it.
+            var current = Avalonia.Application.Current!;
+            if (!current.Resources.ContainsKey("SettingContentMargin"))
+            {
+                current.Styles.Add(new FluentTheme());
+                current.Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://Horizon.Client.AvaloniaUI/"))
+                    { Source = new Uri("avares://Horizon.Client.AvaloniaUI/src/Themes/Theme.axaml") });
+            }
+            var views = app.Container.Resolve<IViewsService>();
+            var server = Screen<ServerEntitlementsView, ServerEntitlementsViewModel>(main).Server;
+            app.Container.Resolve<IRegionManager>().RequestNavigate("MainRegion", views.ApplicationSettingView,
+                result => Assert.Null(result.Error), new NavigationParameters { { "Server", server }, { "RegionName", "MainRegion" } });
+            var applicationsViewModel = Screen<ApplicationSettingView, ApplicationSettingViewModel>(main);
+            var applications = main.ActiveViews.OfType<ApplicationSettingView>().Single();
+            applicationsViewModel.SelectedItem = applicationsViewModel.SettingItems.First(item => item.View == views.ApplicationDisplaySettingView);
+            var display = (ApplicationDisplaySettingViewModel)Until(() => applications.GetLogicalDescendants().OfType<ApplicationDisplaySettingView>().FirstOrDefault(), main)!.DataContext!;
+
+            var monitors = app.Container.Resolve<IMonitorService>().AllMonitors;
+            Assert.Equal(monitors.Select(monitor => monitor.Index), display.MonitorViewModels!.Select(monitor => monitor.Index));
         });
     }
 
