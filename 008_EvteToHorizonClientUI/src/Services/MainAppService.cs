@@ -292,6 +292,7 @@ public class MainAppService : BaseApplicationService
     {
         logger.For().Info("Starting services...");
         // Arguments from another process instance are passed to the launcher.
+        processIdentity?.Start();
         // The hotkey is bound to the main window handle, so this must run after the window exists,
         // as it does in Startup.
         hotKeyService?.RegisterGrabDesktopHotKey(MainWindow);
@@ -306,6 +307,7 @@ public class MainAppService : BaseApplicationService
     private void ShutdownServices()
     {
         logger.For().Info("Shuting down all services...");
+        processIdentity?.Stop();
         processIdentity = null;
 
         autoUpdateService?.Shutdown();

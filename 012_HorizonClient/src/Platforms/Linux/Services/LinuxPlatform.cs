@@ -40,7 +40,11 @@ internal sealed class LinuxPlatform : IPlatform
     {
         Platform.SetCurrent(new LinuxPlatform());
         DeviceDisplay.SetCurrent(new LinuxDeviceDisplay());
+        // A Linux process already writes to the terminal that started it: nothing to attach.
+        ConsoleHelper.SetCurrent(new LinuxConsoleHelper());
     }
+
+    private sealed class LinuxConsoleHelper : IConsoleHelper;
 }
 
 /// <summary>

@@ -1,0 +1,175 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.LogicalTree;
+using Avalonia.Themes.Fluent;
+using Avalonia.Threading;
+using Horizon.Client.Contracts;
+using Horizon.Client.InterProcess;
+using Horizon.Client.SDK;
+using Horizon.Client.ViewModels.OOBE;
+using Horizon.Client.Views.OOBE;
+using Prism.Ioc;
+using Prism.Regions;
+using Xunit;
+
+namespace Horizon.Client.Tests.Jobs;
+
+/// <summary>
+/// Starting the client from a command line, a link or a second instance, and the first-run wizard,
+/// each through the real Linux application and its registrations.
+/// </summary>
+public class StartupJobTests
+{
+    [AvaloniaFact]
+    public void ALinkConnectsToItsServerWithTheUserDomainAndDesktopItNames()
+    {
+        var app = Start(oobeDone: true);
+        try
+        {
+            var handled = app.Container.Resolve<IParametricLauncher>()
+                .Launch(["horizon-client://broker.example.test/win11?userName=alice&domainName=CORP"], isStartup: true);
+
+            var server = WaitForServer(app);
+            Assert.False(handled);
+            Assert.Equal("broker.example.test", server.Uri.Host);
+            Assert.Equal(ParametricType.URI, server.ParametricPreference.ParametricType);
+            Assert.Equal("alice", server.ParametricPreference.UserName);
+            Assert.Equal("CORP", server.ParametricPreference.DomainName);
+            Assert.Equal("win11", server.ParametricPreference.Entitlement);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void ACommandLineRequestsTheConnectionToTheGivenServer()
+    {
+        var app = Start(oobeDone: true);
+        try
+        {
+            var handled = app.Container.Resolve<IParametricLauncher>().Launch(
+                ["--serverURL", "broker.example.test", "--userName", "alice", "--password", "secret", "--desktopName", "win11"],
+                isStartup: true);
+
+            var server = WaitForServer(app);
+            Assert.False(handled);
+            Assert.Equal(new Uri("https://broker.example.test/"), server.Uri);
+            Assert.Equal(ParametricType.CLI, server.ParametricPreference.ParametricType);
+            Assert.Equal("alice", server.ParametricPreference.UserName);
+            Assert.Equal("win11", server.ParametricPreference.Entitlement);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void ASecondInstanceHandsItsLinkToTheRunningOneThroughThePipe()
+    {
+        var app = Start(oobeDone: true);
+        var pipeName = $".horizon-client.test.{Guid.NewGuid():N}";
+        var ipcServer = app.Container.Resolve<IIpcServer>();
+        try
+        {
+            _ = ipcServer.StartAsync(pipeName);
+
+            Assert.True(app.Container.Resolve<IIpcClient>()
+                .SendMessage(pipeName, ["horizon-client://broker.example.test/win11?userName=alice"]));
+
+            var server = WaitForServer(app);
+            Assert.Equal("broker.example.test", server.Uri.Host);
+            Assert.Equal("alice", server.ParametricPreference.UserName);
+            Assert.Equal("win11", server.ParametricPreference.Entitlement);
+        }
+        finally
+        {
+            ((NamedPipeServer)ipcServer).Stop();
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void TheFirstRunWizardGoesThroughItsPagesAndKeepsTheChoices()
+    {
+        // The switches' templates come from a theme.
+        var fluent = new FluentTheme();
+        Avalonia.Application.Current!.Styles.Add(fluent);
+        var app = Start(oobeDone: false);
+        try
+        {
+            var preference = app.Container.Resolve<IPreference>();
+            var page = Region(app, "OOBEPage").ActiveViews.OfType<Control>().Single();
+            var wizard = (OOBEMainViewModel)page.FindLogicalAncestorOfType<OOBEMainView>()!.DataContext!;
+            var pages = new List<string?> { wizard.CurrentPage };
+
+            wizard.SetEULAAccepted(true);
+            while (preference.OOBEAvailable)
+            {
+                wizard.NextPageCommand.Execute(null);
+                Dispatcher.UIThread.RunJobs();
+                pages.Add(wizard.CurrentPage);
+                switch (Region(app, wizard.PageRegionName).ActiveViews.OfType<Control>().Single().DataContext)
+                {
+                    case OOBEDriveSharingPageViewModel driveSharing when wizard.CurrentPage == "OOBEDriveSharingPageView":
+                        driveSharing.IsShareHomeFolder = true;
+                        break;
+                    case OOBEMsTeamsPageViewModel teams when wizard.CurrentPage == "OOBEMsTeamsPageView":
+                        teams.MsTeamsSupportAllowed = true;
+                        break;
+                }
+            }
+
+            Assert.Equal(
+                ["OOBEWelcomePageView", "OOBEDriveSharingPageView", "OOBEGeolocationPageView", "OOBEMsTeamsPageView", "OOBEDonePageView", "OOBEDonePageView"],
+                pages);
+            Assert.Contains(Essentials.Platform.Current.HomePath, preference.SharingDirectories);
+            Assert.True(preference.WebrtcSharingAllowed);
+        }
+        finally
+        {
+            Stop(app);
+            Avalonia.Application.Current.Styles.Remove(fluent);
+        }
+    }
+
+    private static Platforms.Linux.App Start(bool oobeDone)
+    {
+        var config = Directory.CreateTempSubdirectory("horizon-startup-").FullName;
+        Directory.CreateDirectory(Path.Combine(config, "horizon-client"));
+        if (oobeDone)
+        {
+            File.WriteAllText(Path.Combine(config, "horizon-client", "horizon-preferences"), "view.OOBEVersion = '1'\n");
+        }
+
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+        var app = new Platforms.Linux.App();
+        app.Initialize();
+        app.OnFrameworkInitializationCompleted();
+        Dispatcher.UIThread.RunJobs();
+        return app;
+    }
+
+    private static IRegion Region(Platforms.Linux.App app, string name) =>
+        app.Container.Resolve<IRegionManager>().Regions[name];
+
+    private static IServer WaitForServer(Platforms.Linux.App app)
+    {
+        var serverService = app.Container.Resolve<IServerService>();
+        for (var i = 0; i < 100 && serverService.Current is null; i++)
+        {
+            Dispatcher.UIThread.RunJobs();
+            Thread.Sleep(50);
+        }
+
+        return Assert.IsAssignableFrom<IServer>(serverService.Current);
+    }
+
+    private static void Stop(Platforms.Linux.App app)
+    {
+        app.Container.Resolve<IProcessIdentity>().Stop();
+        app.Container.Resolve<IHorizonClient>().Shutdown();
+    }
+}
