@@ -292,6 +292,7 @@ public class MainAppService : BaseApplicationService
     {
         logger.For().Info("Starting services...");
         // Arguments from another process instance are passed to the launcher.
+        processIdentity?.Start();
         // The hotkey is bound to the main window handle, so this must run after the window exists,
         // as it does in Startup.
         hotKeyService?.RegisterGrabDesktopHotKey(MainWindow);
@@ -306,6 +307,7 @@ public class MainAppService : BaseApplicationService
     private void ShutdownServices()
     {
         logger.For().Info("Shuting down all services...");
+        processIdentity?.Stop();
         processIdentity = null;
 
         autoUpdateService?.Shutdown();
@@ -477,10 +479,15 @@ public class MainAppService : BaseApplicationService
     public override void OnServerAuthenticate(ServerAuthenticateEventArgs args)
     {
         base.OnServerAuthenticate(args);
-        var screen = (Name: args.Authentication.AuthType.ToString(), args.Server);
+        var screen = (Name: args.Authentication.AuthType switch
+        {
+            SDK.HorizonAuthType.WindowsPasswordExpired => AuthenticationScreenNames.WindowPasswordChange,
+            SDK.HorizonAuthType.Anonymous => AuthenticationScreenNames.AnonymousAuth,
+            var type => type.ToString()
+        }, args.Server);
         // The screen name is used as the view name, so each authentication screen must be
         // registered as a view.
-        regionService.NavigateTo(viewsService.ServerAuthenticationView, "MainRegion", new Prism.Regions.NavigationParameters { { "Screen", screen.Name }, { "server", screen.Server }, { "authentication", args.Authentication } });
+        regionService.NavigateTo(viewsService.ServerAuthenticationView, "MainRegion", new Prism.Regions.NavigationParameters { { "Screen", screen.Name }, { "Server", screen.Server }, { "Authentication", args.Authentication } });
         OnClientShow();
     }
 
@@ -489,8 +496,8 @@ public class MainAppService : BaseApplicationService
         base.OnServerAuthenticating(args);
         regionService.NavigateTo("AuthenticatingView", "MainRegion", new Prism.Regions.NavigationParameters
         {
-            { "server", args.Server },
-            { "endpoint", args.AuthenticationEndpoint }
+            { "Server", args.Server },
+            { "Endpoint", args.AuthenticationEndpoint }
         });
     }
 
@@ -499,15 +506,15 @@ public class MainAppService : BaseApplicationService
         base.OnServerAuthenticationFailed(args);
         regionService.NavigateTo("AuthenticationFailedView", "MainRegion", new Prism.Regions.NavigationParameters
         {
-            { "server", args.Server },
-            { "error", args.Error }
+            { "Server", args.Server },
+            { "Error", args.Error }
         });
     }
 
     public override void OnServerCertificateError(ServerCertificateErrorEventArgs args)
     {
         base.OnServerCertificateError(args);
-        regionService.NavigateTo("CertificateErrorView", "MainRegion", new Prism.Regions.NavigationParameters { { "args", args } });
+        regionService.NavigateTo("CertificateErrorView", "MainRegion", new Prism.Regions.NavigationParameters { { "Server", args.Server }, { "Error", args.Error }, { "ErrorCode", args.ErrorCode }, { "Certificates", args.Certificates }, { "SecondaryConnection", args.SecondaryConnection } });
     }
 
     public override void OnServerConnected(IServer server)
