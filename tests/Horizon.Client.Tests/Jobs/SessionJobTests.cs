@@ -46,25 +46,34 @@ public class SessionJobTests
         public bool HasRetinaScreen() => false;
     }
 
-    static Platforms.Linux.App Start()
+    static Platforms.Linux.App Start(string preferences = "")
     {
         var config = Directory.CreateTempSubdirectory("horizon-session-").FullName;
         Directory.CreateDirectory(Path.Combine(config, "horizon-client"));
-        File.WriteAllText(Path.Combine(config, "horizon-client", "horizon-preferences"), "view.OOBEVersion = '1'\n");
+        File.WriteAllText(Path.Combine(config, "horizon-client", "horizon-preferences"), "view.OOBEVersion = '1'\n" + preferences);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
         Environment.SetEnvironmentVariable("XDG_STATE_HOME", config);
-        // The headless application is the test one: it gets the theme the program's App carries.
-        if (!Application.Current!.Resources.ContainsKey("NavigationItem"))
-        {
-            Application.Current.Styles.Add(new FluentTheme());
-            Application.Current.Resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://Horizon.Client.AvaloniaUI/"))
-                { Source = new Uri("avares://Horizon.Client.AvaloniaUI/src/Themes/Theme.axaml") });
-        }
+        // The headless application is the test one: it gets the theme the program's App carries, until Stop.
+        Application.Current!.Styles.Add(Fluent);
+        Application.Current.Resources.MergedDictionaries.Add(Theme);
         var app = new OneScreenApp();
         app.Initialize();
         app.OnFrameworkInitializationCompleted();
         Dispatcher.UIThread.RunJobs();
         return app;
+    }
+
+    static readonly FluentTheme Fluent = new();
+    static readonly ResourceInclude Theme = new(new Uri("avares://Horizon.Client.AvaloniaUI/"))
+        { Source = new Uri("avares://Horizon.Client.AvaloniaUI/src/Themes/Theme.axaml") };
+
+    /// <summary>Ends the client the way the other start tests do, and takes the theme back off.</summary>
+    static void Stop(Platforms.Linux.App app)
+    {
+        app.Container.Resolve<IProcessIdentity>().Stop();
+        app.Container.Resolve<IHorizonClient>().Shutdown();
+        Application.Current!.Styles.Remove(Fluent);
+        Application.Current.Resources.MergedDictionaries.Remove(Theme);
     }
 
     static void Until(Func<bool> done)
@@ -157,7 +166,7 @@ public class SessionJobTests
         }
         finally
         {
-            app.Container.Resolve<IHorizonClient>().Shutdown();
+            Stop(app);
         }
     }
 
@@ -178,7 +187,7 @@ public class SessionJobTests
         }
         finally
         {
-            app.Container.Resolve<IHorizonClient>().Shutdown();
+            Stop(app);
         }
     }
 
@@ -206,7 +215,7 @@ public class SessionJobTests
         }
         finally
         {
-            app.Container.Resolve<IHorizonClient>().Shutdown();
+            Stop(app);
         }
     }
 
@@ -232,7 +241,7 @@ public class SessionJobTests
         }
         finally
         {
-            app.Container.Resolve<IHorizonClient>().Shutdown();
+            Stop(app);
         }
     }
 
@@ -265,7 +274,7 @@ public class SessionJobTests
         }
         finally
         {
-            app.Container.Resolve<IHorizonClient>().Shutdown();
+            Stop(app);
         }
     }
 
@@ -284,7 +293,43 @@ public class SessionJobTests
         }
         finally
         {
-            app.Container.Resolve<IHorizonClient>().Shutdown();
+            Stop(app);
+        }
+    }
+
+    /// <summary>
+    /// dave's Ubuntu desktop (on the self-signed server, after its certificate and SecurID steps) may be
+    /// restarted but not reset: asking for a reset shows the server's refusal.
+    /// </summary>
+    [AvaloniaFact]
+    public void ResettingADesktopThatMayNotBeResetShowsTheRefusal()
+    {
+        var app = Start("view.sslVerificationMode = '2'\n");
+        try
+        {
+            var asked = 0;
+            app.Container.Resolve<IEventAggregator>().GetEvent<ServerAuthenticateEvent>().Subscribe(_ => asked++);
+            var server = app.Container.Resolve<IServerService>().CreateServer(new Uri("https://selfsigned.example.test/"));
+            server.Connect();
+            Until(() => Shown(app) is CertificateErrorView);
+            ((ViewModels.CertificateErrorViewModel)((Control)Shown(app)!).DataContext!).ContinueCommand.Execute(null);
+            Until(() => asked == 1);
+            server.SubmitSecurIdPasscode("dave", new NetworkCredential("", "111111").SecurePassword);
+            Until(() => asked == 2);
+            server.SubmitSecurIdNextTokencode(new NetworkCredential("", "222222").SecurePassword);
+            Until(() => asked == 3);
+            server.SubmitWindowsPassword("dave", new NetworkCredential("", "secret").SecurePassword, "CORP");
+            Until(() => Shown(app) is ServerEntitlementsView);
+
+            Tile(app, "Ubuntu 24.04").ResetCommand.Execute();
+            Press(Resources.ResetDesktopConfirm_Text, Resources.OK_Text);
+            Until(() => Windows.Any(w => w.Title == Resources.BrokerWarning_Title));
+            Assert.Contains(Windows.Last(w => w.Title == Resources.BrokerWarning_Title).GetVisualDescendants().OfType<TextBlock>(), t => t.Text == "Reset of Ubuntu 24.04 is not allowed.");
+            Press(Resources.BrokerWarning_Title, Resources.OK_Text);
+        }
+        finally
+        {
+            Stop(app);
         }
     }
 }
