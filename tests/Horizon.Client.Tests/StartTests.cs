@@ -30,15 +30,27 @@ public class StartTests
         {
             app.Initialize();
             app.OnFrameworkInitializationCompleted();
-            Dispatcher.UIThread.RunJobs();
+            // The main view fills the region once it is loaded, which the UI thread's jobs run.
+            var region = app.Container.Resolve<IRegionManager>().Regions["MainRegion"];
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            do
+            {
+                Dispatcher.UIThread.RunJobs();
+            }
+            while (!region.ActiveViews.Any() && watch.Elapsed < TimeSpan.FromSeconds(10) && Sleep());
 
             Assert.False(app.Container.Resolve<IPreference>().OOBEAvailable);
-            var region = app.Container.Resolve<IRegionManager>().Regions["MainRegion"];
             Assert.IsType<ServersView>(Assert.Single(region.ActiveViews));
         }
         finally
         {
             app.Container.Resolve<IHorizonClient>().Shutdown();
         }
+    }
+
+    private static bool Sleep()
+    {
+        Thread.Sleep(20);
+        return true;
     }
 }
