@@ -290,6 +290,7 @@ public class SessionJobTests
 
             Assert.IsType<ServerSettingsView>(Shown(app));
             Assert.Equal(SettingViews, Pages(app, "ServerSettings", SettingPages));
+            Assert.Equal([nameof(DesktopsSettingView)], Pages(app, "ServerSettings", SettingType.Desktops));
         }
         finally
         {

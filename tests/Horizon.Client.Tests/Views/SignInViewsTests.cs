@@ -49,8 +49,15 @@ public class SignInViewsTests
         Assert.Equal("CORP", domains.SelectedItem);
         Assert.False(login.IsEffectivelyEnabled);
 
-        boxes[0].Text = "alice";
-        boxes[1].Text = "secret";
+        // Typed a key at a time: the user box keeps the focus the screen gave it.
+        Dispatcher.UIThread.RunJobs();
+        Assert.True(boxes[0].IsFocused);
+        foreach (var key in "alice")
+        {
+            window.KeyTextInput(key.ToString());
+        }
+        boxes[1].Focus();
+        window.KeyTextInput("secret");
         Dispatcher.UIThread.RunJobs();
         Assert.Equal("alice", viewModel.Username);
         Assert.Equal("secret", viewModel.Password.ToPlainString());
