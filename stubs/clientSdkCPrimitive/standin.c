@@ -148,9 +148,13 @@ void HzClient_SetupLog(int32_t level, int32_t maxDebugLogs, HzLogCb cb) { (void)
 // ---- client ----
 static int cert_mode = 2, fips, split_mks, mic_opt, audio_opt, printer_redirect, printer_opt, protect, unity_off, ghi_mks;
 static char locale[64];
-bool HzClient_Init(const char *loc) { LOCK; load(); snprintf(locale, sizeof locale, "%s", loc ? loc : ""); int n = nsecs; UNLOCK;
+bool HzClient_Init(const char *loc) { pthread_mutex_lock(&Q); stopped = 0; pthread_mutex_unlock(&Q); LOCK; load(); snprintf(locale, sizeof locale, "%s", loc ? loc : ""); int n = nsecs; UNLOCK;
   say(3, "Client initialised for locale '%s' with broker data %s (%d sections)", locale, datapath, n); return true; }
-void HzClient_Exit(void) { say(3, "Client exits"); }
+// The client is gone: what it left queued must not reach the next client's loop.
+void HzClient_Exit(void) {
+  pthread_mutex_lock(&Q); Item *it = queue; queue = NULL; pthread_mutex_unlock(&Q);
+  while (it) { Item *n = it->next; unref(it->hold); unref(it->target); free(it->log); free(it); it = n; }
+}
 void HzClient_SetCertificateMode(int32_t m) { cert_mode = m; }
 void HzClient_SetFIPSModeEnabled(int32_t v) { fips = v; }            bool HzClient_IsFIPSModeEnabled(void) { return fips; }
 void HzClient_SetSplitMKSWindowAllowed(int32_t v) { split_mks = v; } bool HzClient_IsSplitMKSWindowAllowed(void) { return split_mks; }
