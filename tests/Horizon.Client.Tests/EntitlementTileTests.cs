@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Reflection;
 using Horizon.Client.Contracts;
 using Horizon.Client.Events;
 using Horizon.Client.Models.Requests;
@@ -13,47 +12,16 @@ namespace Horizon.Client.Tests;
 
 public class EntitlementTileTests
 {
-    /// <summary>
-    /// Stands in for an interface: records calls, and a property returns what was set or given.
-    /// </summary>
-    public class Fake<T> : DispatchProxy where T : class
-    {
-        public Dictionary<string, object?> Values { get; } = [];
-        public List<(string Name, object?[] Args)> Calls { get; } = [];
-
-        public static (T Object, Fake<T> Fake) Create()
-        {
-            var proxy = DispatchProxy.Create<T, Fake<T>>();
-            return (proxy, (Fake<T>)(object)proxy);
-        }
-
-        protected override object? Invoke(MethodInfo? method, object?[]? args)
-        {
-            Calls.Add((method!.Name, args ?? []));
-            if (method.Name.StartsWith("set_"))
-            {
-                Values[method.Name[4..]] = args![0];
-                return null;
-            }
-            var name = method.Name.StartsWith("get_") ? method.Name[4..] : method.Name;
-            if (Values.TryGetValue(name, out var value)) return value;
-            return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-        }
-    }
-
     private static (EntitlementViewModel Tile, IHorizonEntitlement Entitlement, Fake<IServer> Server, Fake<IServerService> ServerService, Fake<IGroupPolicies> Policies, IEventAggregator Events) CreateTile()
     {
-        var (entitlement, fakeEntitlement) = Fake<IHorizonEntitlement>.Create();
-        fakeEntitlement.Values["Id"] = "desktop-1";
-        fakeEntitlement.Values["Name"] = "Desktop 1";
-        var (server, fakeServer) = Fake<IServer>.Create();
-        fakeServer.Values["LookupEntitlement"] = entitlement;
-        var (serverService, fakeServerService) = Fake<IServerService>.Create();
-        var (policies, fakePolicies) = Fake<IGroupPolicies>.Create();
+        var entitlement = Fake<IHorizonEntitlement>.Create(("Id", "desktop-1"), ("Name", "Desktop 1"));
+        var server = Fake<IServer>.Create(("LookupEntitlement", entitlement));
+        var serverService = Fake<IServerService>.Create();
+        var policies = Fake<IGroupPolicies>.Create();
         var events = new EventAggregator();
         var tile = new EntitlementViewModel(entitlement, server, serverService, events, policies, NullLogger.Instance,
-            Fake<IEntitlementItemService>.Create().Object, Fake<IServerSettingsService>.Create().Object);
-        return (tile, entitlement, fakeServer, fakeServerService, fakePolicies, events);
+            Fake<IEntitlementItemService>.Create(), Fake<IServerSettingsService>.Create());
+        return (tile, entitlement, Fake<IServer>.Of(server), Fake<IServerService>.Of(serverService), Fake<IGroupPolicies>.Of(policies), events);
     }
 
     [Fact]
@@ -100,11 +68,10 @@ public class EntitlementTileTests
     public void MultiLaunchChoiceIsSavedInTheFarmOnlyWhereTheAppsModeAllowsAChange()
     {
         var (tile, entitlement, server, _, _, _) = CreateTile();
-        var (serverPreference, fakeServerPreference) = Fake<IServerPreference>.Create();
-        var (farm, fakeFarm) = Fake<ISessionPreference>.Create();
-        server.Values[nameof(IServer.ServerPreference)] = serverPreference;
-        fakeServerPreference.Values[nameof(IServerPreference.GetFarm)] = farm;
-        var fakeEntitlement = (Fake<IHorizonEntitlement>)(object)entitlement;
+        var farm = Fake<ISessionPreference>.Create();
+        var fakeFarm = Fake<ISessionPreference>.Of(farm);
+        server.Values[nameof(IServer.ServerPreference)] = Fake<IServerPreference>.Create((nameof(IServerPreference.GetFarm), farm));
+        var fakeEntitlement = Fake<IHorizonEntitlement>.Of(entitlement);
         fakeEntitlement.Values[nameof(IHorizonEntitlement.IsApplication)] = true;
         fakeEntitlement.Values[nameof(IHorizonEntitlement.AppMultiSessionMode)] = HorizonAppMultiSessionMode.Disabled;
 

@@ -1,4 +1,3 @@
-using System.Reflection;
 using Horizon.Client.Models.Services;
 using Horizon.Client.SDK;
 using Xunit;
@@ -10,7 +9,7 @@ public class RtavServiceTests
     [Fact]
     public void MicrophoneChoiceReadsBackByItsOption()
     {
-        var rtav = new RtavService(PropertyStore.Create<IHorizonClient>());
+        var rtav = new RtavService(Fake<IHorizonClient>.Create());
 
         rtav.PreferredMicrophone = null;
         Assert.Same(rtav.AllMicrophoneDevice, rtav.PreferredMicrophone);
@@ -20,30 +19,5 @@ public class RtavServiceTests
 
         rtav.PreferredMicrophone = new HorizonRtavDeviceInfo("usb-mic", "USB microphone") { Option = HorizonRtavDeviceOption.Preferred };
         Assert.Equal("usb-mic", rtav.PreferredMicrophone.Id);
-    }
-
-    /// <summary>
-    /// An interface whose properties keep what is set on them.
-    /// </summary>
-    public class PropertyStore : DispatchProxy
-    {
-        private readonly Dictionary<string, object?> values = new();
-
-        public static T Create<T>() where T : class => Create<T, PropertyStore>();
-
-        protected override object? Invoke(MethodInfo? method, object?[]? args)
-        {
-            var name = method!.Name;
-            if (name.StartsWith("set_"))
-            {
-                values[name[4..]] = args![0];
-                return null;
-            }
-            if (name.StartsWith("get_") && values.TryGetValue(name[4..], out var value))
-            {
-                return value;
-            }
-            return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-        }
     }
 }

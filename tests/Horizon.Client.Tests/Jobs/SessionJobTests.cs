@@ -1,8 +1,6 @@
 using System.Net;
 using Avalonia;
 using Avalonia.Threading;
-using Avalonia.Markup.Xaml.Styling;
-using Avalonia.Themes.Fluent;
 using Avalonia.Interactivity;
 using Avalonia.VisualTree;
 using Horizon.Client.Assets;
@@ -13,12 +11,12 @@ using Prism.Events;
 using Horizon.Client.Essentials;
 using Avalonia.Headless.XUnit;
 using Horizon.Client.Contracts;
-using Horizon.Client.SDK;
 using Horizon.Client.Views;
 using Horizon.Client.Views.Settings;
 using Prism.Ioc;
 using Prism.Regions;
 using Xunit;
+using static Horizon.Client.Tests.AppRun;
 
 namespace Horizon.Client.Tests.Jobs;
 
@@ -46,46 +44,7 @@ public class SessionJobTests
         public bool HasRetinaScreen() => false;
     }
 
-    static Platforms.Linux.App Start(string preferences = "")
-    {
-        var config = Directory.CreateTempSubdirectory("horizon-session-").FullName;
-        Directory.CreateDirectory(Path.Combine(config, "horizon-client"));
-        File.WriteAllText(Path.Combine(config, "horizon-client", "horizon-preferences"), "view.OOBEVersion = '1'\n" + preferences);
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-        Environment.SetEnvironmentVariable("XDG_STATE_HOME", config);
-        // The headless application is the test one: it gets the theme the program's App carries, until Stop.
-        Application.Current!.Styles.Add(Fluent);
-        Application.Current.Resources.MergedDictionaries.Add(Theme);
-        var app = new OneScreenApp();
-        app.Initialize();
-        app.OnFrameworkInitializationCompleted();
-        Dispatcher.UIThread.RunJobs();
-        return app;
-    }
-
-    static readonly FluentTheme Fluent = new();
-    static readonly ResourceInclude Theme = new(new Uri("avares://Horizon.Client.AvaloniaUI/"))
-        { Source = new Uri("avares://Horizon.Client.AvaloniaUI/src/Themes/Theme.axaml") };
-
-    /// <summary>Ends the client the way the other start tests do, and takes the theme back off.</summary>
-    static void Stop(Platforms.Linux.App app)
-    {
-        app.Container.Resolve<IProcessIdentity>().Stop();
-        app.Container.Resolve<IHorizonClient>().Shutdown();
-        Application.Current!.Styles.Remove(Fluent);
-        Application.Current.Resources.MergedDictionaries.Remove(Theme);
-    }
-
-    static void Until(Func<bool> done)
-    {
-        var end = DateTime.UtcNow.AddSeconds(10);
-        while (!done() && DateTime.UtcNow < end)
-        {
-            Dispatcher.UIThread.RunJobs();
-            Thread.Sleep(20);
-        }
-        Assert.True(done());
-    }
+    static Platforms.Linux.App Start(string preferences = "") => AppRun.Start(preferences, theme: true, () => new OneScreenApp());
 
     static object? Shown(Platforms.Linux.App app) =>
         app.Container.Resolve<IRegionManager>().Regions["MainRegion"].ActiveViews.FirstOrDefault();

@@ -1,17 +1,10 @@
-using System.Diagnostics;
-using System.Security;
-using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
-using Avalonia.LogicalTree;
-using Avalonia.Threading;
-using Horizon.Client.SDK;
 using Horizon.Client.ViewModels;
 using Horizon.Client.ViewModels.Authentications;
 using Horizon.Client.Views;
 using Horizon.Client.Views.Authentications;
-using Prism.Ioc;
-using Prism.Regions;
 using Xunit;
+using static Horizon.Client.Tests.AppRun;
 
 namespace Horizon.Client.Tests.Jobs;
 
@@ -21,12 +14,10 @@ namespace Horizon.Client.Tests.Jobs;
 /// </summary>
 public class SignInJobTests
 {
-    private static readonly List<Window> dialogs = [];
-
     [AvaloniaFact]
     public void AddServerSignInThroughDisclaimerAndPasswordShowTheEntitlementsThenSignOut()
     {
-        Run(main =>
+        Run((_, main) =>
         {
             Screen<ServersView, ServersViewModel>(main).AddServerCommand.Execute(null);
             var newServer = Screen<NewServerView, NewServerViewModel>(main);
@@ -60,7 +51,7 @@ public class SignInJobTests
     [AvaloniaFact]
     public void CertificateErrorCancelsOrProceedsToSecurIdPasscodeNextTokencodeThenPassword()
     {
-        Run(main =>
+        Run((_, main) =>
         {
             AddServer(main, "selfsigned.example.test");
             Screen<CertificateErrorView, CertificateErrorViewModel>(main).CancelCommand.Execute(null);
@@ -88,7 +79,7 @@ public class SignInJobTests
     [AvaloniaFact]
     public void ExpiredPasswordIsChangedThenTheEntitlementsShow()
     {
-        Run(main =>
+        Run((_, main) =>
         {
             AddServer(main, "broker.example.test");
             Inner<DisclaimerView, DisclaimerViewModel>(main).AcceptCommand.Execute();
@@ -112,7 +103,7 @@ public class SignInJobTests
     [AvaloniaFact]
     public void AnonymousSignInThenTheSavedServerIsConnectedAgainAndDeleted()
     {
-        Run(main =>
+        Run((_, main) =>
         {
             AddServer(main, "kiosk.example.test");
             Inner<AnonymousLoginView, AnonymousLoginViewModel>(main).LoginCommand.Execute(null);
@@ -129,89 +120,5 @@ public class SignInJobTests
             servers.DeleteCommand.Execute(saved);
             Assert.Empty(servers.Servers);
         });
-    }
-
-    /// <summary>
-    /// Presses the default button of the dialog opened last.
-    /// </summary>
-    private static void ConfirmDialog(IRegion main)
-    {
-        var count = dialogs.Count;
-        Until(() => dialogs.Skip(count - 1).LastOrDefault()?.GetLogicalDescendants().OfType<Button>().FirstOrDefault(button => button.IsDefault), main)!
-            .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Button.ClickEvent));
-    }
-
-    private static void AddServer(IRegion main, string url)
-    {
-        Screen<ServersView, ServersViewModel>(main).AddServerCommand.Execute(null);
-        var newServer = Screen<NewServerView, NewServerViewModel>(main);
-        newServer.Url = url;
-        newServer.ConnectCommand.Execute(null);
-    }
-
-    private static SecureString Secure(string text)
-    {
-        var secure = new SecureString();
-        foreach (var c in text)
-        {
-            secure.AppendChar(c);
-        }
-        return secure;
-    }
-
-    private static void Run(Action<IRegion> job, string preferences = "")
-    {
-        var config = Directory.CreateTempSubdirectory("horizon-signin-").FullName;
-        Directory.CreateDirectory(Path.Combine(config, "horizon-client"));
-        File.WriteAllText(Path.Combine(config, "horizon-client", "horizon-preferences"), "view.OOBEVersion = '1'\n" + preferences);
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-        var app = new Platforms.Linux.App();
-        using var opened = Window.WindowOpenedEvent.AddClassHandler(typeof(Window), (sender, _) => dialogs.Add((Window)sender!));
-        try
-        {
-            app.Initialize();
-            app.OnFrameworkInitializationCompleted();
-            Dispatcher.UIThread.RunJobs();
-            job(app.Container.Resolve<IRegionManager>().Regions["MainRegion"]);
-        }
-        finally
-        {
-            app.Container.Resolve<IHorizonClient>().Shutdown();
-        }
-    }
-
-    /// <summary>
-    /// Waits, running the UI thread's jobs, until the region shows the view; returns its view model.
-    /// </summary>
-    private static TViewModel Screen<TView, TViewModel>(IRegion region) where TView : Control =>
-        (TViewModel)Until(() => region.ActiveViews.OfType<TView>().FirstOrDefault(), region)!.DataContext!;
-
-    /// <summary>
-    /// Waits until the server's home page shows the page in its inner region; returns its view model.
-    /// </summary>
-    private static TViewModel Page<TView, TViewModel>(IRegion region, Func<TViewModel, bool> ready) where TView : Control =>
-        (TViewModel)Until(() => region.ActiveViews.OfType<ServerEntitlementsView>().FirstOrDefault()?.GetLogicalDescendants().OfType<TView>()
-            .FirstOrDefault(view => view.DataContext is TViewModel model && ready(model)), region)!.DataContext!;
-
-    /// <summary>
-    /// Waits until the sign-in page shows the screen in its inner region; returns its view model.
-    /// </summary>
-    private static TViewModel Inner<TView, TViewModel>(IRegion region, Func<TViewModel, bool>? ready = null) where TView : Control =>
-        (TViewModel)Until(() => region.ActiveViews.OfType<ServerAuthenticationView>().FirstOrDefault()?.GetLogicalDescendants().OfType<TView>()
-            .FirstOrDefault(view => view.DataContext is TViewModel model && (ready?.Invoke(model) ?? true)), region)!.DataContext!;
-
-    private static T? Until<T>(Func<T?> find, IRegion region) where T : class
-    {
-        var watch = Stopwatch.StartNew();
-        while (watch.Elapsed < TimeSpan.FromSeconds(10))
-        {
-            Dispatcher.UIThread.RunJobs();
-            if (find() is { } found)
-            {
-                return found;
-            }
-            Thread.Sleep(20);
-        }
-        throw new Xunit.Sdk.XunitException($"{typeof(T).Name} was not shown; the main region shows {string.Join(", ", region.ActiveViews.Select(v => v.GetType().Name))}");
     }
 }

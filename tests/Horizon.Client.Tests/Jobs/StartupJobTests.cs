@@ -1,16 +1,14 @@
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
-using Avalonia.Themes.Fluent;
 using Avalonia.Threading;
 using Horizon.Client.Contracts;
 using Horizon.Client.InterProcess;
-using Horizon.Client.SDK;
 using Horizon.Client.ViewModels.OOBE;
 using Horizon.Client.Views.OOBE;
 using Prism.Ioc;
-using Prism.Regions;
 using Xunit;
+using static Horizon.Client.Tests.AppRun;
 
 namespace Horizon.Client.Tests.Jobs;
 
@@ -23,7 +21,7 @@ public class StartupJobTests
     [AvaloniaFact]
     public void ALinkConnectsToItsServerWithTheUserDomainAndDesktopItNames()
     {
-        var app = Start(oobeDone: true);
+        var app = Start();
         try
         {
             var handled = app.Container.Resolve<IParametricLauncher>()
@@ -46,7 +44,7 @@ public class StartupJobTests
     [AvaloniaFact]
     public void ACommandLineRequestsTheConnectionToTheGivenServer()
     {
-        var app = Start(oobeDone: true);
+        var app = Start();
         try
         {
             var handled = app.Container.Resolve<IParametricLauncher>().Launch(
@@ -69,7 +67,7 @@ public class StartupJobTests
     [AvaloniaFact]
     public void ASecondInstanceHandsItsLinkToTheRunningOneThroughThePipe()
     {
-        var app = Start(oobeDone: true);
+        var app = Start();
         var pipeName = $".horizon-client.test.{Guid.NewGuid():N}";
         var ipcServer = app.Container.Resolve<IIpcServer>();
         try
@@ -95,9 +93,7 @@ public class StartupJobTests
     public void TheFirstRunWizardGoesThroughItsPagesAndKeepsTheChoices()
     {
         // The switches' templates come from a theme.
-        var fluent = new FluentTheme();
-        Avalonia.Application.Current!.Styles.Add(fluent);
-        var app = Start(oobeDone: false);
+        var app = Start(preferences: null, theme: true);
         try
         {
             var preference = app.Container.Resolve<IPreference>();
@@ -131,45 +127,13 @@ public class StartupJobTests
         finally
         {
             Stop(app);
-            Avalonia.Application.Current.Styles.Remove(fluent);
         }
     }
-
-    private static Platforms.Linux.App Start(bool oobeDone)
-    {
-        var config = Directory.CreateTempSubdirectory("horizon-startup-").FullName;
-        Directory.CreateDirectory(Path.Combine(config, "horizon-client"));
-        if (oobeDone)
-        {
-            File.WriteAllText(Path.Combine(config, "horizon-client", "horizon-preferences"), "view.OOBEVersion = '1'\n");
-        }
-
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-        var app = new Platforms.Linux.App();
-        app.Initialize();
-        app.OnFrameworkInitializationCompleted();
-        Dispatcher.UIThread.RunJobs();
-        return app;
-    }
-
-    private static IRegion Region(Platforms.Linux.App app, string name) =>
-        app.Container.Resolve<IRegionManager>().Regions[name];
 
     private static IServer WaitForServer(Platforms.Linux.App app)
     {
         var serverService = app.Container.Resolve<IServerService>();
-        for (var i = 0; i < 100 && serverService.Current is null; i++)
-        {
-            Dispatcher.UIThread.RunJobs();
-            Thread.Sleep(50);
-        }
-
+        Until(() => serverService.Current is not null);
         return Assert.IsAssignableFrom<IServer>(serverService.Current);
-    }
-
-    private static void Stop(Platforms.Linux.App app)
-    {
-        app.Container.Resolve<IProcessIdentity>().Stop();
-        app.Container.Resolve<IHorizonClient>().Shutdown();
     }
 }

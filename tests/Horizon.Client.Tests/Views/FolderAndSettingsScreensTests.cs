@@ -1,9 +1,5 @@
-using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
-using Avalonia.LogicalTree;
-using Avalonia.Markup.Xaml.Styling;
-using Avalonia.Themes.Fluent;
 using Avalonia.Threading;
 using Horizon.Client.Contracts;
 using Horizon.Client.Essentials;
@@ -22,8 +18,7 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Regions;
 using Xunit;
-using static Horizon.Client.Tests.RtavServiceTests;
-using static Horizon.Client.Tests.Views.SignInViewsTests;
+using static Horizon.Client.Tests.Ui;
 
 namespace Horizon.Client.Tests.Views;
 
@@ -115,7 +110,7 @@ public class FolderAndSettingsScreensTests
     private static IServer Server()
     {
         var folder = Fake<IHorizonEntitlementFolder>.Create(("Name", "Work"), ("ColorType", 0u));
-        var desktopPreference = PropertyStore.Create<ISessionPreference>();
+        var desktopPreference = Fake<ISessionPreference>.Create();
         return Fake<IServer>.Create(
             ("GetEntitlementFolders", new List<IHorizonEntitlementFolder> { folder }),
             ("GetEntitlements", new List<IHorizonEntitlement> { Desktop, App }),
@@ -146,10 +141,10 @@ public class FolderAndSettingsScreensTests
         container.RegisterSingleton<IStringLocalizer, StringLocalizer>();
         container.RegisterSingleton<IEntitlementItemService, EntitlementItemService>();
         container.RegisterSingleton<IEntitlementFolderItemService, EntitlementFolderItemService>();
-        var preference = PropertyStore.Create<IPreference>();
+        var preference = Fake<IPreference>.Create();
         preference.SharingDirectories = ["/srv/share"];
         container.RegisterInstance(preference);
-        container.RegisterInstance(PropertyStore.Create<IGroupPolicies>());
+        container.RegisterInstance(Fake<IGroupPolicies>.Create());
         container.RegisterInstance(Fake<IMonitorService>.Create(("AllMonitors", Array.Empty<IMonitor>())));
         container.RegisterInstance(Fake<IWindowManager>.Create());
         container.RegisterInstance(Fake<IApplication>.Create());
@@ -163,10 +158,7 @@ public class FolderAndSettingsScreensTests
         var views = container.Resolve<IViewsService>();
         views.RegisterViews();
 
-        var host = new ContentControl();
-        RegionManager.SetRegionManager(host, container.Resolve<IRegionManager>());
-        RegionManager.SetRegionName(host, regionName);
-        new Window { Content = host }.Show();
+        var host = Host(container, regionName);
         var opened = new List<Window>();
         Window.WindowOpenedEvent.AddClassHandler<Window>((window, _) => opened.Add(window));
         return (container, views, host, opened);
@@ -176,17 +168,4 @@ public class FolderAndSettingsScreensTests
     /// The commands await their dialogs, and the test ends when those awaits do.
     /// </summary>
     private static void CloseDialogs(List<Window> opened) => opened.ForEach(window => window.Close());
-
-    private static IEnumerable<T> Of<T>(Control view) => view.GetLogicalDescendants().OfType<T>();
-
-    private static void AddTheme()
-    {
-        var resources = Application.Current!.Resources;
-        if (!resources.ContainsKey("SettingContentMargin"))
-        {
-            Application.Current.Styles.Add(new FluentTheme());
-            resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://Horizon.Client.AvaloniaUI/"))
-                { Source = new Uri("avares://Horizon.Client.AvaloniaUI/src/Themes/Theme.axaml") });
-        }
-    }
 }

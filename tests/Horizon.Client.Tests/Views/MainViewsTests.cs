@@ -1,7 +1,5 @@
-using System.Reflection;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
-using Avalonia.LogicalTree;
 using Horizon.Client.Contracts;
 using Horizon.Client.Controls;
 using Horizon.Client.ViewModels;
@@ -9,6 +7,7 @@ using Horizon.Client.Views;
 using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Regions;
 using Xunit;
+using static Horizon.Client.Tests.Ui;
 
 namespace Horizon.Client.Tests.Views;
 
@@ -19,8 +18,8 @@ public class MainViewsTests
     [AvaloniaFact]
     public void NotInComplianceErrorShowsTheErrorAndFooterAndCancelLogsTheServerOut()
     {
-        var (server, _) = Recorder<IServer>.Create();
-        var (serverService, serverServiceCalls) = Recorder<IServerService>.Create();
+        var server = Fake<IServer>.Create();
+        var (serverService, serverServiceCalls) = Fake<IServerService>.Record();
         var viewModel = new NotInComplianceErrorViewModel(serverService, NullLogger.Instance, Policies("Call the help desk"));
         viewModel.OnNavigatedTo(Navigation(("Server", server), ("Error", "Device is not compliant")));
 
@@ -31,13 +30,13 @@ public class MainViewsTests
         Assert.True(footer.IsVisible);
         Assert.Equal("Call the help desk", footer.Text);
         Click(Assert.Single(Of<Button>(view)));
-        Assert.Equal(("LoggedOut", (object?)server), serverServiceCalls.Single());
+        Assert.Equal(("LoggedOut", (object?)server), serverServiceCalls.Select(c => (c.Name, c.Args.FirstOrDefault())).Single());
     }
 
     [AvaloniaFact]
     public void AuthenticationFailedShowsTheServerAndErrorAndCancelDisconnects()
     {
-        var (server, serverCalls) = Recorder<IServer>.Create(("get_Uri", BrokerUri));
+        var (server, serverCalls) = Fake<IServer>.Record(("Uri", BrokerUri));
         var viewModel = new AuthenticationFailedViewModel(NullLogger.Instance, Policies(null));
         viewModel.OnNavigatedTo(Navigation(("Server", server), ("Error", "Wrong password")));
 
@@ -50,13 +49,13 @@ public class MainViewsTests
         Assert.False(Assert.Single(Of<ErrorFooterControl>(view)).IsVisible);
         serverCalls.Clear();
         Click(Assert.Single(Of<Button>(view)));
-        Assert.Equal(("Disconnect", (object?)false), serverCalls.Single());
+        Assert.Equal(("Disconnect", (object?)false), serverCalls.Select(c => (c.Name, c.Args.FirstOrDefault())).Single());
     }
 
     [AvaloniaFact]
     public void ResumingProgressShowsTheMessageAndCancelStopsTheLaunch()
     {
-        var (server, serverCalls) = Recorder<IServer>.Create();
+        var (server, serverCalls) = Fake<IServer>.Record();
         var viewModel = new ResumingFromWakeUpProgressViewModel(NullLoggerFactory.Instance);
         viewModel.OnNavigatedTo(Navigation(("Server", server), ("Message", "Reconnecting to your desktop")));
 
@@ -65,16 +64,8 @@ public class MainViewsTests
         Assert.Contains(Of<TextBlock>(view), block => block.Text == "Reconnecting to your desktop");
         Click(Assert.Single(Of<Button>(view)));
         Assert.Equal(["CancelEntitlementActions", "CancelLaunchItemConnect"], serverCalls.Select(call => call.Name));
-        Assert.Equal(true, serverCalls[1].Argument);
+        Assert.Equal(true, serverCalls[1].Args.FirstOrDefault());
     }
-
-    private static T Show<T>(T view) where T : Control
-    {
-        new Window { Content = view }.Show();
-        return view;
-    }
-
-    private static IEnumerable<T> Of<T>(Control view) => view.GetLogicalDescendants().OfType<T>();
 
     private static void Click(Button button)
     {
@@ -93,33 +84,5 @@ public class MainViewsTests
     }
 
     private static IGroupPolicies Policies(string? errorFooterText) =>
-        Recorder<IGroupPolicies>.Create(("get_ErrorFooterText", errorFooterText)).Instance;
-
-    /// <summary>
-    /// Records the calls made through an interface and answers them from the given values or with defaults.
-    /// </summary>
-    public class Recorder<T> : DispatchProxy where T : class
-    {
-        private readonly List<(string Name, object? Argument)> calls = [];
-        private Dictionary<string, object?> answers = [];
-
-        public static (T Instance, List<(string Name, object? Argument)> Calls) Create(params (string Member, object? Value)[] answers)
-        {
-            var instance = DispatchProxy.Create<T, Recorder<T>>();
-            var recorder = (Recorder<T>)(object)instance;
-            recorder.answers = answers.ToDictionary(answer => answer.Member, answer => answer.Value);
-            return (instance, recorder.calls);
-        }
-
-        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
-        {
-            calls.Add((targetMethod!.Name, args?.FirstOrDefault()));
-            if (answers.TryGetValue(targetMethod.Name, out var value))
-            {
-                return value;
-            }
-            var type = targetMethod.ReturnType;
-            return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-        }
-    }
+        Fake<IGroupPolicies>.Create(("ErrorFooterText", errorFooterText));
 }

@@ -1,10 +1,6 @@
 using System.Reflection;
-using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
-using Avalonia.LogicalTree;
-using Avalonia.Markup.Xaml.Styling;
-using Avalonia.Themes.Fluent;
 using Avalonia.Threading;
 using Horizon.Client.Assets;
 using Horizon.Client.Contracts;
@@ -25,6 +21,7 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Regions;
 using Xunit;
+using static Horizon.Client.Tests.Ui;
 using DialogParameters = Prism.Services.Dialogs.DialogParameters;
 
 namespace Horizon.Client.Tests.Views;
@@ -40,19 +37,19 @@ public class ServerScreensTests
     [AvaloniaFact]
     public void ServerScreensOpenInTheMainRegionWithTheirViewModels()
     {
-        var (serverService, serverServiceCalls) = MainViewsTests.Recorder<IServerService>.Create();
+        var (serverService, serverServiceCalls) = Fake<IServerService>.Record();
         var container = Container((typeof(IServerService), serverService));
         var views = container.Resolve<IViewsService>();
         var regions = container.Resolve<IRegionService>();
-        var host = Region(container, "MainRegion");
-        var (server, serverCalls) = MainViewsTests.Recorder<IServer>.Create(("get_Uri", BrokerUri));
+        var host = Host(container, "MainRegion");
+        var (server, serverCalls) = Fake<IServer>.Record(("Uri", BrokerUri));
 
         regions.NavigateTo(views.NewServerView, "MainRegion");
         var newServer = Opened<NewServerView, NewServerViewModel>(host);
         Of<TextBox>(newServer).Single().Text = "broker.example";
         Click(Of<Button>(newServer).Single(button => button.IsDefault));
         Assert.Equal("CreateServer", serverServiceCalls[0].Name);
-        Assert.Equal("broker.example", ((Uri)serverServiceCalls[0].Argument!).Host);
+        Assert.Equal("broker.example", ((Uri)serverServiceCalls[0].Args.FirstOrDefault()!).Host);
 
         regions.NavigateTo(views.AuthenticatingView, "MainRegion", new NavigationParameters { { "Server", server } });
         Assert.Same(server, ((AuthenticatingViewModel)Opened<AuthenticatingView, AuthenticatingViewModel>(host).DataContext!).Server);
@@ -64,7 +61,7 @@ public class ServerScreensTests
         Click(Of<Button>(connectFailed).Single(button => button.IsDefault));
         Assert.Equal("RequestConnect", serverServiceCalls.Single().Name);
 
-        var desktop = MainViewsTests.Recorder<IHorizonEntitlement>.Create(("get_IsDesktop", true)).Instance;
+        var desktop = Fake<IHorizonEntitlement>.Create(("IsDesktop", true));
         regions.NavigateTo(views.LaunchingView, "MainRegion", new NavigationParameters { { "server", server }, { "launchItem", desktop } });
         var launching = Opened<LaunchingView, LaunchingViewModel>(host);
         Assert.Contains(Of<TextBlock>(launching), block => block.Text == Resources.LaunchingDesktop_Text);
@@ -80,7 +77,7 @@ public class ServerScreensTests
         var timedOut = Opened<BrokerSessionTimeoutView, BrokerSessionTimeoutViewModel>(host);
         Assert.Contains(Of<TextBlock>(timedOut), block => block.Text == Resources.BrokerSessionTimedout_Text);
 
-        var startup = MainViewsTests.Recorder<IClientApplicationStartupMode>.Create(("get_ParametricType", ParametricType.User)).Instance;
+        var startup = Fake<IClientApplicationStartupMode>.Create(("ParametricType", ParametricType.User));
         regions.NavigateTo(views.KeyloggerBlockingHelperView, "MainRegion", new NavigationParameters { { "startupInfo", startup } });
         var keylogger = Opened<KeyloggerBlockingHelperView, KeyloggerBlockingHelperViewModel>(host);
         Assert.Contains(Of<TextBlock>(keylogger), block => block.Text == Resources.KeyloggerBlockingHelperTitleUnsupported_Text);
@@ -99,14 +96,14 @@ public class ServerScreensTests
 
         var views = container.Resolve<IViewsService>();
         var regions = container.Resolve<IRegionService>();
-        var host = Region(container, "MainRegion");
-        var (serverPreference, _) = MainViewsTests.Recorder<IServerPreference>.Create();
-        var (server, serverCalls) = MainViewsTests.Recorder<IServer>.Create(("get_Uri", BrokerUri), ("get_ServerPreference", serverPreference));
-        var authentication = MainViewsTests.Recorder<IHorizonAuthentication>.Create(
-            ("get_Disclaimer", "Authorised use only"),
-            ("get_AnonymousAccounts", new List<string> { "kiosk-1", "kiosk-2" }),
-            ("get_AnonymousDefaultAccount", "kiosk-2"),
-            ("get_Error", "The PIN must be changed")).Instance;
+        var host = Host(container, "MainRegion");
+        var serverPreference = Fake<IServerPreference>.Create();
+        var (server, serverCalls) = Fake<IServer>.Record(("Uri", BrokerUri), ("ServerPreference", serverPreference));
+        var authentication = Fake<IHorizonAuthentication>.Create(
+            ("Disclaimer", "Authorised use only"),
+            ("AnonymousAccounts", new List<string> { "kiosk-1", "kiosk-2" }),
+            ("AnonymousDefaultAccount", "kiosk-2"),
+            ("Error", "The PIN must be changed"));
 
         NavigationParameters SignIn(string screen) => new() { { "Screen", screen }, { "Server", server }, { "Authentication", authentication } };
 
@@ -120,7 +117,7 @@ public class ServerScreensTests
         var anonymous = Inner<AnonymousLoginView, AnonymousLoginViewModel>(host);
         Assert.Equal("kiosk-2", ((UserNameViewModel)Of<ComboBox>(anonymous).Single().SelectedItem!).UserName);
         Click(Of<Button>(anonymous).Single(button => button.IsDefault));
-        Assert.Contains(("SubmitAnonymousLogin", (object?)"kiosk-2"), serverCalls);
+        Assert.Contains(("SubmitAnonymousLogin", (object?)"kiosk-2"), serverCalls.Select(c => (c.Name, c.Args.FirstOrDefault())));
 
         regions.NavigateTo(views.ServerAuthenticationView, "MainRegion", SignIn(nameof(SecurIdPinChangeAuthView)));
         var pinChange = Inner<SecurIdPinChangeAuthView, SecurIdPinChangeAuthViewModel>(host);
@@ -144,9 +141,9 @@ public class ServerScreensTests
         var dialogs = container.Resolve<IDialogService>();
         var opened = new List<Window>();
         using var watch = Window.WindowOpenedEvent.AddClassHandler(typeof(Window), (sender, _) => opened.Add((Window)sender!));
-        var (server, serverCalls) = MainViewsTests.Recorder<IServer>.Create(
-            ("get_SessionsToForceLogoffAfterDisconnection", Array.Empty<ISession>()),
-            ("get_MeaningfulSessions", Array.Empty<ISession>()));
+        var (server, serverCalls) = Fake<IServer>.Record(
+            ("SessionsToForceLogoffAfterDisconnection", Array.Empty<ISession>()),
+            ("MeaningfulSessions", Array.Empty<ISession>()));
 
         var switchProtocol = dialogs.ShowContentAsync(null, views.SwitchProtocolView,
             new DialogParameters { { "Data", new SwitchProtocolEventArgs { Server = server, EntitlementId = "desktop-1" } } },
@@ -187,10 +184,10 @@ public class ServerScreensTests
     public void SoftwareUpdatePageOpensInTheSettingsRegionAndChecksForUpdates()
     {
         AddTheme();
-        var (updates, updateCalls) = MainViewsTests.Recorder<IAutoUpdateService>.Create(("get_AutoCheckForUpdate", true));
+        var (updates, updateCalls) = Fake<IAutoUpdateService>.Record(("AutoCheckForUpdate", true));
         var container = Container((typeof(IAutoUpdateService), updates));
         var navigation = container.Resolve<INavigationService>();
-        var host = Region(container, "ClientSettings");
+        var host = Host(container, "ClientSettings");
         navigation.SetupRegion("ClientSettings");
 
         navigation.RequestNavigate("ClientSettings", Resources.AutoUpdate_Text, container.Resolve<IViewsService>().AutoUpdateView, null);
@@ -222,21 +219,12 @@ public class ServerScreensTests
             typeof(IAutoUpdateService), typeof(IPluginInstallationService) })
         {
             var given = services.FirstOrDefault(service => service.Type == type).Instance;
-            container.RegisterInstance(type, given ?? DispatchProxy.Create(type, typeof(MainViewsTests.Recorder<>).MakeGenericType(type)));
+            container.RegisterInstance(type, given ?? DispatchProxy.Create(type, typeof(Fake<>).MakeGenericType(type)));
         }
 
         ViewModelProvider.Initialize();
         container.Resolve<IViewsService>().RegisterViews();
         return container;
-    }
-
-    private static ContentControl Region(IContainerProvider container, string name)
-    {
-        var host = new ContentControl();
-        RegionManager.SetRegionManager(host, container.Resolve<IRegionManager>());
-        RegionManager.SetRegionName(host, name);
-        new Window { Content = host }.Show();
-        return host;
     }
 
     private static TView Opened<TView, TViewModel>(ContentControl host) where TView : Control
@@ -253,23 +241,10 @@ public class ServerScreensTests
         return Opened<TView, TViewModel>(Of<ContentControl>(page).Single(control => RegionManager.GetRegionName(control) is not null));
     }
 
-    private static IEnumerable<T> Of<T>(Control view) => view.GetLogicalDescendants().OfType<T>();
-
     private static void Click(Button button)
     {
         Assert.True(button.Command!.CanExecute(button.CommandParameter));
         button.Command.Execute(button.CommandParameter);
         Dispatcher.UIThread.RunJobs();
-    }
-
-    private static void AddTheme()
-    {
-        var resources = Application.Current!.Resources;
-        if (!resources.ContainsKey("SettingContentMargin"))
-        {
-            Application.Current.Styles.Add(new FluentTheme());
-            resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://Horizon.Client.AvaloniaUI/"))
-                { Source = new Uri("avares://Horizon.Client.AvaloniaUI/src/Themes/Theme.axaml") });
-        }
     }
 }

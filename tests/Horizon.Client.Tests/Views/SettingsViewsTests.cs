@@ -1,9 +1,6 @@
-using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
-using Avalonia.Markup.Xaml.Styling;
-using Avalonia.Themes.Fluent;
 using Avalonia.Threading;
 using Horizon.Client.Assets;
 using Horizon.Client.Contracts;
@@ -13,6 +10,7 @@ using Horizon.Client.ViewModels.Settings;
 using Horizon.Client.Views.Settings;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
+using static Horizon.Client.Tests.Ui;
 
 namespace Horizon.Client.Tests.Views;
 
@@ -25,8 +23,8 @@ public class SettingsViewsTests
         var file = Path.GetTempFileName();
         File.WriteAllText(file, "Call the help desk on 1234");
         var launcher = new RecordingUriLauncher();
-        var viewModel = new AboutViewModel(RtavServiceTests.PropertyStore.Create<ISupportDataService>(), launcher,
-            RtavServiceTests.PropertyStore.Create<IHelpService>(), new SupportInformation(NullLogger.Instance) { SupportTextFile = file });
+        var viewModel = new AboutViewModel(Fake<ISupportDataService>.Create(), launcher,
+            Fake<IHelpService>.Create(), new SupportInformation(NullLogger.Instance) { SupportTextFile = file });
 
         var view = Show(new AboutView { DataContext = viewModel });
 
@@ -41,7 +39,7 @@ public class SettingsViewsTests
     public void VipSettingViewListsPrintersAndWritesBackASelection()
     {
         AddTheme();
-        var client = RtavServiceTests.PropertyStore.Create<IHorizonClient>();
+        var client = Fake<IHorizonClient>.Create();
         client.PrinterRedirOption = HorizonPrinterRedirOption.OnlySelectedPrinters;
         client.PrinterDeviceList = [new HorizonPrinterDeviceInfo { Name = "Office", IsDefault = true }, new HorizonPrinterDeviceInfo { Name = "Lab" }];
         var viewModel = new VIPSettingViewModel(new PrinterService(client), NullLoggerFactory.Instance);
@@ -62,12 +60,12 @@ public class SettingsViewsTests
     public void BlastSettingViewTurnsOffH264ThroughItsToggle()
     {
         AddTheme();
-        var client = RtavServiceTests.PropertyStore.Create<IHorizonClient>();
-        var preference = RtavServiceTests.PropertyStore.Create<IPreference>();
+        var client = Fake<IHorizonClient>.Create();
+        var preference = Fake<IPreference>.Create();
         preference.BlastAllowBlastCodec = true;
         preference.BlastAllowH264 = true;
-        var viewModel = new BlastSettingViewModel(preference, RtavServiceTests.PropertyStore.Create<IGroupPolicies>(), client,
-            RtavServiceTests.PropertyStore.Create<IArmOsDisabledFeatures>());
+        var viewModel = new BlastSettingViewModel(preference, Fake<IGroupPolicies>.Create(), client,
+            Fake<IArmOsDisabledFeatures>.Create());
 
         var view = Show(new BlastSettingView { DataContext = viewModel });
 
@@ -76,26 +74,6 @@ public class SettingsViewsTests
         Assert.True(h264.IsChecked);
         h264.IsChecked = false;
         Assert.False(preference.BlastAllowH264);
-    }
-
-    private static T Show<T>(T view) where T : Control
-    {
-        new Window { Content = view }.Show();
-        return view;
-    }
-
-    /// <summary>
-    /// Avalonia's control templates and the program's theme, whose keys the views look up.
-    /// </summary>
-    private static void AddTheme()
-    {
-        var resources = Application.Current!.Resources;
-        if (!resources.ContainsKey("SettingContentMargin"))
-        {
-            Application.Current.Styles.Add(new FluentTheme());
-            resources.MergedDictionaries.Add(new ResourceInclude(new Uri("avares://Horizon.Client.AvaloniaUI/"))
-                { Source = new Uri("avares://Horizon.Client.AvaloniaUI/src/Themes/Theme.axaml") });
-        }
     }
 
     private class RecordingUriLauncher : IUriLauncherService

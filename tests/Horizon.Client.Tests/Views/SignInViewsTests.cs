@@ -1,5 +1,3 @@
-using System.Reflection;
-using System.Security;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless;
@@ -66,8 +64,8 @@ public class SignInViewsTests
         boxes[1].Focus();
         window.KeyPress(Key.Enter, RawInputModifiers.None, PhysicalKey.Enter, null);
 
-        var call = Assert.Single(Fake<IServer>.Of(server).Calls);
-        Assert.Equal(nameof(IServer.SubmitWindowsPassword), call.Method);
+        var call = Assert.Single(Fake<IServer>.Of(server).Methods);
+        Assert.Equal(nameof(IServer.SubmitWindowsPassword), call.Name);
         Assert.Equal(["alice", "secret", "CORP"], call.Args);
         Assert.Equal(string.Empty, boxes[1].Text);
         window.Close();
@@ -96,42 +94,6 @@ public class SignInViewsTests
         finally
         {
             Application.Current.Styles.Remove(fluent);
-        }
-    }
-
-    /// <summary>
-    /// Answers every member with the value given by name, or the type's default, and records the calls
-    /// (secure strings as their text at the time of the call, as the caller wipes them after).
-    /// </summary>
-    public class Fake<T> : DispatchProxy where T : class
-    {
-        private Dictionary<string, object?> values = [];
-
-        public List<(string Method, object?[] Args)> Calls { get; } = [];
-
-        public static T Create(params (string Name, object? Value)[] values)
-        {
-            var proxy = DispatchProxy.Create<T, Fake<T>>();
-            ((Fake<T>)(object)proxy).values = values.ToDictionary(v => v.Name, v => v.Value);
-            return proxy;
-        }
-
-        public static Fake<T> Of(T proxy) => (Fake<T>)(object)proxy;
-
-        protected override object? Invoke(MethodInfo? method, object?[]? args)
-        {
-            var name = method!.Name.StartsWith("get_") ? method.Name[4..] : method.Name;
-            if (values.TryGetValue(name, out var value))
-            {
-                return value;
-            }
-
-            if (!method.IsSpecialName)
-            {
-                Calls.Add((method.Name, (args ?? []).Select(a => a is SecureString s ? s.ToPlainString() : a).ToArray()));
-            }
-
-            return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
         }
     }
 }
