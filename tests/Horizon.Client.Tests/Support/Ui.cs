@@ -3,6 +3,13 @@ using Avalonia.Controls;
 using Avalonia.LogicalTree;
 using Avalonia.Markup.Xaml.Styling;
 using Avalonia.Themes.Fluent;
+using Horizon.Client.Contracts;
+using Horizon.Client.Services;
+using Horizon.Client.UI;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+using Prism.DryIoc;
+using Prism.Events;
 using Prism.Ioc;
 using Prism.Regions;
 
@@ -47,4 +54,24 @@ public static class Ui
     }
 
     public static IEnumerable<T> Of<T>(Control view) => view.GetLogicalDescendants().OfType<T>();
+
+    /// <summary>
+    /// The program's container with the navigation, view and dialog services it registers; the
+    /// caller adds what its screens need, then registers the views.
+    /// </summary>
+    public static DryIocContainerExtension NavigationContainer()
+    {
+        var container = new DryIocContainerExtension();
+        ContainerLocator.SetContainerExtension(() => container);
+        container.RegisterSingleton<IEventAggregator, EventAggregator>();
+        container.RegisterSingleton<IRegionManager, RegionManager>();
+        container.RegisterInstance<ILoggerFactory>(NullLoggerFactory.Instance);
+        container.RegisterInstance<ILogger>(NullLogger.Instance);
+        container.RegisterSingleton<IViewObserver, ViewObserver>();
+        container.RegisterSingleton<IRegionService, RegionService>();
+        container.RegisterSingleton<INavigationService, NavigationService>();
+        container.RegisterSingleton<IViewsService, ViewsService>();
+        container.RegisterSingleton<IDialogService, DialogService>();
+        return container;
+    }
 }

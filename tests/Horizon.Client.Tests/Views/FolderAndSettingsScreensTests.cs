@@ -125,18 +125,8 @@ public class FolderAndSettingsScreensTests
     private static (DryIocContainerExtension Container, IViewsService Views, ContentControl Host, List<Window> Opened) Start(string regionName)
     {
         AddTheme();
-        var container = new DryIocContainerExtension();
-        ContainerLocator.SetContainerExtension(() => container);
-        container.RegisterInstance<ILoggerFactory>(NullLoggerFactory.Instance);
-        container.RegisterInstance<ILogger>(NullLogger.Instance);
+        var container = NavigationContainer();
         container.RegisterInstance<ILogger<EditKeyMappingViewModel>>(NullLogger<EditKeyMappingViewModel>.Instance);
-        container.RegisterSingleton<IRegionManager, RegionManager>();
-        container.RegisterSingleton<IViewObserver, ViewObserver>();
-        container.RegisterSingleton<IRegionService, RegionService>();
-        container.RegisterSingleton<INavigationService, NavigationService>();
-        container.RegisterSingleton<IViewsService, ViewsService>();
-        container.RegisterSingleton<IDialogService, DialogService>();
-        container.RegisterSingleton<IEventAggregator, EventAggregator>();
         container.RegisterSingleton<IStringLocalizerFactory, StringLocalizerFactory>();
         container.RegisterSingleton<IStringLocalizer, StringLocalizer>();
         container.RegisterSingleton<IEntitlementItemService, EntitlementItemService>();

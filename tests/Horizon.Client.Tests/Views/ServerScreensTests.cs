@@ -203,17 +203,7 @@ public class ServerScreensTests
     /// </summary>
     private static IContainerExtension Container(params (Type Type, object Instance)[] services)
     {
-        var container = new DryIocContainerExtension();
-        ContainerLocator.SetContainerExtension(() => container);
-        container.RegisterSingleton(typeof(IEventAggregator), typeof(EventAggregator));
-        container.RegisterSingleton(typeof(IRegionManager), typeof(RegionManager));
-        container.RegisterInstance<ILoggerFactory>(NullLoggerFactory.Instance);
-        container.RegisterInstance<ILogger>(NullLogger.Instance);
-        container.RegisterSingleton<IViewObserver, ViewObserver>();
-        container.RegisterSingleton<IRegionService, RegionService>();
-        container.RegisterSingleton<INavigationService, NavigationService>();
-        container.RegisterSingleton<IViewsService, ViewsService>();
-        container.RegisterSingleton<IDialogService, DialogService>();
+        var container = NavigationContainer();
         foreach (var type in new[] { typeof(IServerService), typeof(IGroupPolicies), typeof(IPreference), typeof(IAuthenticationEndpointService),
             typeof(IClientApplicationStartupMode), typeof(IKeyloggerBlockingService), typeof(IAntiKeyLoggerService), typeof(ITimerService),
             typeof(IAutoUpdateService), typeof(IPluginInstallationService) })
