@@ -62,7 +62,11 @@ namespace Horizon.Client.Platforms.Windows
             containerRegistry.RegisterInstance<Client.Contracts.IPreference>(prefService);
             containerRegistry.RegisterInstance<IJumpListItemProvider>(prefService);
 
+            containerRegistry.RegisterInstance<Client.Contracts.IApplicationInstance>(new ApplicationInstance());
             containerRegistry.RegisterSingleton<Client.Contracts.ISupportDataService, Services.SupportDataService>();
+            containerRegistry.RegisterSingleton<Client.Contracts.INotificationService, Services.NotificationService>();
+            containerRegistry.RegisterSingleton<Client.Contracts.ILauncherService, Services.LauncherService>();
+            containerRegistry.RegisterSingleton<Client.Contracts.IHotKeyService, Client.Services.HotKeyService>();
             containerRegistry.RegisterSingleton<Client.Contracts.IAcknowledgementsService, Services.AcknowledgementsService>();
             containerRegistry.Register<Client.UI.IRemoteControl, Client.Services.RemoteControl>();
             containerRegistry.Register<Client.Remote.Services.IRemoteWindowService, Client.Services.SingleRemoteWindowService>();
@@ -80,6 +84,7 @@ namespace Horizon.Client.Platforms.Windows
         public override void OnFrameworkInitializationCompleted()
         {
             base.OnFrameworkInitializationCompleted();
+            DataContext = Container.Resolve<AppModel>();
 
             // Create and initialize the tray menu
             InitializeTrayMenu();

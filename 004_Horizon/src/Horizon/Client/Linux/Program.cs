@@ -5,10 +5,12 @@ using Horizon.Client.Platforms.Linux;
 namespace Horizon.Client.Linux;
 
 /// <summary>
-/// Sets process-wide state before Avalonia starts, then runs the Linux application on X11.
+/// Sets process-wide state before Avalonia starts, then runs the Windows application on Windows
+/// and the Linux application (on X11) elsewhere.
 /// </summary>
 class Program
 {
+    [STAThread]
     public static void Main(string[] args)
     {
         ThreadPool.SetMinThreads(Environment.ProcessorCount * 2, Environment.ProcessorCount);
@@ -26,7 +28,9 @@ class Program
     }
 
     // Avalonia configuration, don't remove; also used by visual designer.
-    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<Platforms.Linux.App>()
+    public static AppBuilder BuildAvaloniaApp() => (OperatingSystem.IsWindows()
+            ? AppBuilder.Configure<Platforms.Windows.App>()
+            : AppBuilder.Configure<Platforms.Linux.App>())
         .UsePlatformDetect()
         .UseSkia();
 }

@@ -1,11 +1,11 @@
 using Horizon.Client.Contracts;
 using Horizon.Client.UI;
 
-namespace Horizon.Client.Platforms.Linux.Services;
+namespace Horizon.Client.Services;
 
 /// <summary>
 /// Holds the window that the grab-desktop key brings to the front; the key itself reaches the
-/// client through <see cref="HotKeyPressed"/>, as Linux has no system-wide registration here.
+/// client through <see cref="HotKeyPressed"/>, as no system-wide registration is made.
 /// </summary>
 public class HotKeyService : IHotKeyService
 {
