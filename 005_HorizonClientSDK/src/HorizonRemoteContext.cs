@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Security;
 using Horizon.Client.SDK.Extensions;
 using Horizon.Client.SDK.NativeApi;
@@ -57,6 +58,32 @@ namespace Horizon.Client.SDK
                             break;
                         case NativeApi.HzEvent.OnNetworkRecovered:
                             NetworkRecovered?.Invoke();
+                            break;
+                        // The flag and mode events point to an int, the other two to their native struct;
+                        // each payload is read here, during the callback, and only the copy reaches the UI thread.
+                        case NativeApi.HzEvent.OnVisibilityChanged:
+                            var visible = Marshal.ReadInt32(ptr) != 0;
+                            Dispatcher.UI.InvokeAsync(() => VisibilityChanged?.Invoke(visible));
+                            break;
+                        case NativeApi.HzEvent.OnScreenCaptureReady:
+                            var captureReady = Marshal.ReadInt32(ptr) != 0;
+                            Dispatcher.UI.InvokeAsync(() => ScreenCaptureReady?.Invoke(captureReady));
+                            break;
+                        case NativeApi.HzEvent.OnGrabStateChanged:
+                            var grabbed = Marshal.ReadInt32(ptr) != 0;
+                            Dispatcher.UI.InvokeAsync(() => GrabStateChanged?.Invoke(grabbed));
+                            break;
+                        case NativeApi.HzEvent.OnFolderRedirectionReady:
+                            var mode = (HorizonFolderRedirectionMode)Marshal.ReadInt32(ptr);
+                            Dispatcher.UI.InvokeAsync(() => FolderRedirectionReady?.Invoke(mode));
+                            break;
+                        case NativeApi.HzEvent.OnNetworkQualityUpdated:
+                            var quality = new HorizonNetworkQualityState(Marshal.PtrToStructure<HzNetworkQualityState>(ptr));
+                            Dispatcher.UI.InvokeAsync(() => NetworkQualityUpdated?.Invoke(quality));
+                            break;
+                        case NativeApi.HzEvent.OnShowAppSignInWindow:
+                            HorizonAppSignInRequest request = Marshal.PtrToStructure<HzAppSignInRequest>(ptr);
+                            Dispatcher.UI.InvokeAsync(() => ShowAppSignInWindow?.Invoke(request));
                             break;
                         case NativeApi.HzEvent.OnFido2GetPIN:
                             unsafe

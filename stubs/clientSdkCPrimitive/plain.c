@@ -158,10 +158,7 @@ void* HzRemoteContext_GetRemoteWindow(void* a0) { return (void*)0; }
 void* HzRemoteContext_GetRunningApplications(void* a0) { return (void*)0; }
 void HzRemoteContext_HideOverlayContent(void* a0) { }
 bool HzRemoteContext_InputFido2PinCode(void* a0, void* a1, const char* a2) { return 0; }
-bool HzRemoteContext_IsFullscreen(void* a0) { return 0; }
-bool HzRemoteContext_IsMultimon(void* a0) { return 0; }
 bool HzRemoteContext_IsRelativeMouseSupported(void* a0) { return 0; }
-bool HzRemoteContext_IsScreenCaptureEnabled(void* a0) { return 0; }
 bool HzRemoteContext_IsSyncToggleKeysSupported(void* a0) { return 0; }
 void HzRemoteContext_NotifyDisplayChanged(void* a0) { }
 void HzRemoteContext_NotifyStateChanged(void* a0) { }
@@ -169,8 +166,6 @@ void HzRemoteContext_RegisterHookedHotKey(void* a0, HzHotKey a1) { }
 void HzRemoteContext_RequestGrab(void* a0, uint32_t a1) { }
 void HzRemoteContext_RequestUngrab(void* a0) { }
 void HzRemoteContext_SendCAD(void* a0) { }
-void HzRemoteContext_SendScreenCapture(void* a0) { }
-void HzRemoteContext_SendScreenCaptureWithRect(void* a0, int32_t a1, int32_t a2, int32_t a3, int32_t a4) { }
 void HzRemoteContext_SetAllowDisplayScaling(void* a0, int32_t a1) { }
 void HzRemoteContext_SetAutoConnectUsbDevicesOnInsert(void* a0, void* a1, int32_t a2) { }
 void HzRemoteContext_SetAutoConnectUsbDevicesOnStartup(void* a0, void* a1, int32_t a2) { }
@@ -185,11 +180,9 @@ void HzRemoteContext_SetEnableWebRTCRedirection(void* a0, int32_t a1) { }
 bool HzRemoteContext_SetFido2PinCode(void* a0, void* a1, const char* a2) { return 0; }
 void HzRemoteContext_SetFitToViewer(void* a0, int32_t a1) { }
 void HzRemoteContext_SetFullResolutionForRetinaEnabled(void* a0, int32_t a1) { }
-void HzRemoteContext_SetFullscreen(void* a0, int32_t a1) { }
 bool HzRemoteContext_SetGeolocationRedirectionEnabled(void* a0, int32_t a1) { return 0; }
 void HzRemoteContext_SetLocalIMEEnabled(void* a0, int32_t a1) { }
 void HzRemoteContext_SetMonitors(void* a0, void* a1, int32_t a2) { }
-void HzRemoteContext_SetMultimon(void* a0, int32_t a1) { }
 void HzRemoteContext_SetRdpAudioRedirectionEnable(void* a0, int32_t a1) { }
 void HzRemoteContext_SetRdpAudioRedirectionMode(void* a0, int32_t a1) { }
 void HzRemoteContext_SetRdpBitmapCacheSize(void* a0, int32_t a1) { }

@@ -232,7 +232,7 @@ typedef struct Ent {
   usb_start, usb_insert, fav, cstate; HzSize view, res, pref_res; StrList urls; Session *sess; struct Ent *next;
 } Ent;
 struct Session { Obj o; Server *srv; Ent *ent; char *id; int proto, state, prelaunch, activated, reason, width, height; Session *next; };
-typedef struct { Obj o; Session *sess; } Ctx;
+typedef struct { Obj o; Session *sess; int fullscreen, multimon; } Ctx;
 typedef struct { Obj o; Server *srv; } Conn;
 typedef struct { Obj o; Conn *conn; char *url, *msg; int code; Cert *cert; } CertErr;
 typedef struct {
@@ -607,12 +607,13 @@ SESS(bool, IsActivated, false, x->activated)
 SESS(bool, InPrelaunchMode, false, x->prelaunch)
 SESS(int32_t, GetDisconnectedReason, 0, x->reason)
 void HzSession_SetActivated(void *p, int32_t v) { Session *x = sess_of(p); if (x) x->activated = v; }
+static void ctx_connected(void *ctx);
 bool HzSession_Connect(void *p, void *ctx, int32_t w, int32_t h) {
-  Session *x = is(p, T_SESSION); bool ok = false; (void)ctx; LOCK;
+  Session *x = is(p, T_SESSION); bool ok = false; LOCK;
   if (x && x->state == 0 && x->srv->state == S_LOGGED_IN) { Server *s = x->srv; ok = true; x->state = 1; x->width = w; x->height = h; x->prelaunch = 0; s->pending = 0;
     x->ent->cstate = 2; set(&x->ent->sessid, x->id);
     post(s, x, E_SESSION_CONNECTING, NULL, NULL); post(s, x, E_SESSION_LOADING, NULL, NULL); post(s, x, E_SESSION_CONNECTED, NULL, NULL);
-    emit(s, E_SESSION_CONNECTED, NULL, NULL); emit(s, E_LAUNCH_DONE, NULL, NULL); say(3, "%s: session %s connected at %dx%d", s->host, x->id, w, h); }
+    emit(s, E_SESSION_CONNECTED, NULL, NULL); emit(s, E_LAUNCH_DONE, NULL, NULL); say(3, "%s: session %s connected at %dx%d", s->host, x->id, w, h); ctx_connected(ctx); }
   UNLOCK; return ok;
 }
 void HzSession_Disconnect(void *p) { Session *x = sess_of(p); LOCK; if (x && x->state != 2) end_session(x, x->state == 1 || x->ent->sessid != NULL, "The session was disconnected."); UNLOCK; }
@@ -651,6 +652,40 @@ HzSize HzRemoteContext_GetInitialViewSize(void *p) {
 int32_t HzRemoteContext_GetDesktopLayout(void *p) { Session *x = sess_of(p); return x ? x->ent->layout : 0; }
 void HzRemoteContext_SetDesktopLayout(void *p, int32_t v) { Session *x = sess_of(p); if (x) x->ent->layout = v; }
 bool HzRemoteContext_HasRemotableContent(void *p) { Session *x = sess_of(p); return x && x->state == 1 && flag(x->ent->item, "remotable_assets", 0); }
+#define KEPT(SET, GET, F) void HzRemoteContext_##SET(void *p, int32_t v) { Ctx *c = is(p, T_CTX); if (c) c->F = v; } bool HzRemoteContext_##GET(void *p) { Ctx *c = is(p, T_CTX); return c && c->F; }
+KEPT(SetFullscreen, IsFullscreen, fullscreen)
+KEPT(SetMultimon, IsMultimon, multimon)
+bool HzRemoteContext_IsScreenCaptureEnabled(void *p) { Session *x = sess_of(p); return x && x->state == 1 && flag(x->ent->item, "screen_capture", 0); }
+void HzRemoteContext_SendScreenCapture(void *p) { Session *x = sess_of(p); if (x) say(3, "%s: screen of session %s captured", x->srv->host, x->id); }
+void HzRemoteContext_SendScreenCaptureWithRect(void *p, int32_t l, int32_t t, int32_t w, int32_t h) {
+  Session *x = sess_of(p); if (x) say(3, "%s: screen of session %s captured at %d,%d %dx%d", x->srv->host, x->id, l, t, w, h); }
+// The remote-context events the data can name, with their payload: i an int, q a network quality state, s a sign-in window request.
+static const struct { const char *name; int code; char kind; } ctx_events[] = {
+  { "visibility", 28, 'i' }, { "reconnecting", 29, 0 }, { "reconnected", 30, 0 }, { "file_copy", 41, 'i' }, { "file_copy_error", 42, 0 },
+  { "drag_drop", 43, 'i' }, { "drag_drop_error", 44, 0 }, { "folder_redirection", 45, 'i' }, { "geolocation", 49, 0 }, { "app_sign_in", 73, 's' },
+  { "grab", 76, 'i' }, { "network_quality", 83, 'q' }, { "screen_capture_ready", 84, 'i' }, { "network_recovered", 105, 0 }, { "network_lost", 106, 0 } };
+// Runs before the loop delivers a context event: one whose session has ended meanwhile is dropped.
+static void ctx_live(void *p) { Item *it = p; LOCK; int live = ((Ctx *)it->target)->sess->state == 1; UNLOCK; if (!live) { unref(it->hold); unref(it->target); it->target = NULL; } }
+static void ctx_post(Ctx *c, double due, int code, char kind, const double *v) {
+  struct { int32_t show; double width, height; } signin = { (int32_t)v[0], v[1], v[2] };
+  Blob *b = kind == 's' ? blob(&signin, sizeof signin) : kind ? blob(NULL, kind == 'q' ? 32 : 4) : NULL;  // q: quality, then 0 for RTT, loss, jitter, indicators
+  if (b && kind != 's') *(int32_t *)b->d = (int32_t)v[0];
+  Item *it = calloc(1, sizeof *it); it->due = due; it->target = ref(c); it->code = code; it->hold = (Obj *)b; it->arg = b ? b->d : NULL; it->fn = ctx_live; it->ud = it; enqueue(it);
+}
+// Once connected: an application's window becomes visible, screen capture is ready where the data allows it,
+// and the events of remote_events follow ("<ms after the connect> <event> [<values>]", comma-separated).
+static void ctx_connected(void *p) {
+  Ctx *c = is(p, T_CTX); if (!c) return; Session *x = c->sess; double at = x->srv->next_due, on[3] = { 1 }; char b[256]; const char *l = get(x->ent->item, "remote_events");
+  if (!x->ent->desktop) ctx_post(c, at, 28, 'i', on);
+  if (flag(x->ent->item, "screen_capture", 0)) ctx_post(c, at, 84, 'i', on);
+  while (item(&l, b, sizeof b)) {
+    int ms = 0, off = (int)strlen(b); size_t k = 0; char name[32] = ""; double v[3] = { 0 }; sscanf(b, "%d %31s %n", &ms, name, &off);
+    char *q = b + off; for (int i = 0; i < 3; i++) v[i] = strtod(q, &q);
+    while (k < sizeof ctx_events / sizeof *ctx_events && strcmp(ctx_events[k].name, name)) k++;
+    if (k < sizeof ctx_events / sizeof *ctx_events) ctx_post(c, at + ms / 1000.0, ctx_events[k].code, ctx_events[k].kind, v);
+    else say(4, "%s: session %s: no remote event '%s'", x->srv->host, x->id, name);
+  }
+}
 
 // ---- authentication info ----
 #define AUTH(ret, name, dflt, expr) ret HzAuthInfo_##name(void *p) { Auth *a = is(p, T_AUTH); return a ? (expr) : dflt; }

@@ -21,4 +21,10 @@ internal enum HzEvent
     OnFido2PrepareCompleted = HorizonEvent.Fido2Close,
     OnNetworkRecovered = HorizonEvent.NetworkRecovered,
     OnNetworkLost = HorizonEvent.NetworkLost,
+    OnVisibilityChanged = HorizonEvent.SessionVisibilityChanged,
+    OnScreenCaptureReady = HorizonEvent.ScreenCaptureFunctionReady,
+    OnGrabStateChanged = HorizonEvent.GrabStateChanged,
+    OnFolderRedirectionReady = HorizonEvent.FolderRedirectionReady,
+    OnNetworkQualityUpdated = HorizonEvent.NetworkQualityUpdated,
+    OnShowAppSignInWindow = HorizonEvent.ShowAppSignInWindow,
 }

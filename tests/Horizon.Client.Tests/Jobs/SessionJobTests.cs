@@ -20,7 +20,7 @@ using static Horizon.Client.Tests.AppRun;
 
 namespace Horizon.Client.Tests.Jobs;
 
-public class SessionJobTests
+public partial class SessionJobTests
 {
     /// <summary>Headless has no screen: the Linux application with one 1920×1080 monitor.</summary>
     class OneScreenApp : Platforms.Linux.App
