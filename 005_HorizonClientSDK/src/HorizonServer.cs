@@ -326,6 +326,19 @@ namespace Horizon.Client.SDK
                                 new HorizonLaunchRequest(Marshal.PtrToStructure<HzLaunchRequest>(args));
                             Dispatcher.UI.InvokeAsync(() => PartnerAppLaunchRequest?.Invoke(horizonLaunchRequest));
                             break;
+                        // Only the completion is read from these four; their handlers get empty maps.
+                        case HorizonEvent.ShortcutsInstalled:
+                            Dispatcher.UI.InvokeAsync(() => ShortcutsInstalled?.Invoke(new HorizonShortcuts()));
+                            break;
+                        case HorizonEvent.ShortcutsUninstalled:
+                            Dispatcher.UI.InvokeAsync(() => ShortcutsUninstalled?.Invoke());
+                            break;
+                        case HorizonEvent.AppAssociationRegistered:
+                            Dispatcher.UI.InvokeAsync(() => AppAssociationRegistered?.Invoke(new HorizonAppExtensions()));
+                            break;
+                        case HorizonEvent.AppAssociationUnregistered:
+                            Dispatcher.UI.InvokeAsync(() => AppAssociationUnregistered?.Invoke(new HorizonAppExtensions()));
+                            break;
 
                         //
                         // Ignore other events
@@ -343,15 +356,11 @@ namespace Horizon.Client.SDK
                         case HorizonEvent.SessionReconnecting:
                         case HorizonEvent.SessionReconnected:
                         case HorizonEvent.SessionDisconnected:
-                        case HorizonEvent.ShortcutsInstalled:
-                        case HorizonEvent.ShortcutsUninstalled:
                         case HorizonEvent.FileCopyPasteProgress:
                         case HorizonEvent.FileCopyPasteError:
                         case HorizonEvent.FileDragDropProgress:
                         case HorizonEvent.FileDragDropError:
                         case HorizonEvent.FolderRedirectionReady:
-                        case HorizonEvent.AppAssociationRegistered:
-                        case HorizonEvent.AppAssociationUnregistered:
                         case HorizonEvent.GeolocationRedirectionRequested:
                         case HorizonEvent.WebrtcSharingPermRequested:
                         case HorizonEvent.BrokerError_Configuration:
@@ -792,6 +801,8 @@ namespace Horizon.Client.SDK
         public event HorizonEventHandler<IHorizonCertificateError> CertificateError;
         public event HorizonEventHandler<HorizonAppExtensions> AppAssociationUnregistered;
         public event HorizonEventHandler<HorizonAppExtensions> AppAssociationRegistered;
+        public event HorizonEventHandler<HorizonShortcuts> ShortcutsInstalled;
+        public event HorizonEventHandler ShortcutsUninstalled;
         public event HorizonEventHandler<HorizonError> ErrorCodeMonitor;
         public event HorizonEventHandler<HorizonError> ErrorGeneral;
         public event HorizonEventHandler<HorizonError> ErrorWarning;

@@ -29,6 +29,10 @@ public interface IHorizonServer : IDisposable
 
     event HorizonEventHandler<HorizonAppExtensions> AppAssociationRegistered;
 
+    event HorizonEventHandler<HorizonShortcuts> ShortcutsInstalled;
+
+    event HorizonEventHandler ShortcutsUninstalled;
+
     event HorizonEventHandler<HorizonError> ErrorCodeMonitor;
 
     event HorizonEventHandler<HorizonError> ErrorGeneral;

@@ -240,15 +240,9 @@ const char* HzRunningApplication_GetIcon(void* a0) { return (void*)0; }
 const char* HzRunningApplication_GetName(void* a0) { return (void*)0; }
 void* HzServer_GetPluginsInfo(void* a0) { return (void*)0; }
 bool HzServer_InitiateSamlUnlock(void* a0, const char* a1, const char* a2) { return 0; }
-void* HzServer_InstallShortcuts(void* a0, int32_t a1) { return (void*)0; }
-void* HzServer_InstallShortcutsAsync(void* a0, int32_t a1) { return (void*)0; }
 bool HzServer_IsLastLogInAsCurrentUser(void* a0) { return 0; }
 bool HzServer_IsResumingFromWakeUpUnderProgress(void* a0) { return 0; }
-bool HzServer_IsShortcutsConfigured(void* a0) { return 0; }
 bool HzServer_IsWs1Mode(void* a0) { return 0; }
-void HzServer_RegisterAppAssociations(void* a0) { }
-void HzServer_RegisterAppAssociationsAsync(void* a0) { }
-void HzServer_RequestGetAuthStatus(void* a0) { }
 void HzServer_RetryLaunch(void* a0) { }
 void HzServer_RevokeOta(void* a0, const char* a1) { }
 void HzServer_SetAllowFallBackToNTLMEnabled(void* a0, int32_t a1) { }
@@ -267,11 +261,7 @@ void HzServer_SetRedirectUrl(void* a0, const char* a1) { }
 void HzServer_SetSamlArtifact(void* a0, const char* a1) { }
 bool HzServer_StartPluginUpdate(void* a0, void* a1, int32_t a2) { return 0; }
 bool HzServer_SubmitSecurIdPinChange(void* a0, const char* a1, const char* a2) { return 0; }
-void* HzServer_UninstallShortcuts(void* a0) { return (void*)0; }
-void* HzServer_UninstallShortcutsAsync(void* a0) { return (void*)0; }
 bool HzServer_UnlockDesktop(void* a0, const char* a1, const char* a2, const char* a3) { return 0; }
-void HzServer_UnregisterAppAssociations(void* a0) { }
-void HzServer_UnregisterAppAssociationsAsync(void* a0) { }
 void* HzStorageDrive_AddEventHandler(void* a0, HzEventCb a1, void* a2) { return (void*)0; }
 void* HzStorageDrive_Clone(void* a0) { return (void*)0; }
 bool HzStorageDrive_Connect(void* a0) { return 0; }

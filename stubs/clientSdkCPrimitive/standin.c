@@ -434,6 +434,30 @@ bool HzServer_UnlockSSO(void *p) {
   UNLOCK; return ok;
 }
 
+// ---- sign-in status, shortcuts and file associations: each finishes at once for a signed-in user ----
+enum { E_GET_AUTH_STATUS_DONE = 15, E_SHORTCUTS_INSTALLED = 36, E_SHORTCUTS_UNINSTALLED, E_ASSOCIATIONS_REGISTERED = 46, E_ASSOCIATIONS_UNREGISTERED };
+void HzServer_RequestGetAuthStatus(void *p) {
+  Server *s = is(p, T_SERVER); if (!s) return; LOCK;
+  say(3, "%s: sign-in status: %s", s->host, s->state != S_LOGGED_IN ? "signed out" : s->locked ? "locked" : "signed in");
+  if (s->state == S_LOGGED_IN) emit(s, E_GET_AUTH_STATUS_DONE, NULL, NULL); UNLOCK;
+}
+bool HzServer_IsShortcutsConfigured(void *p) { Server *s = is(p, T_SERVER); return s && s->state == S_LOGGED_IN && flag(s->sec, "shortcuts", 0); }
+static void *user_op(void *p, const char *what, int code) {
+  Server *s = is(p, T_SERVER); if (!s) return NULL; LOCK;
+  if (s->state == S_LOGGED_IN) { char *ids = NULL;
+    for (Ent *e = s->ents; e; e = e->next) if (e->user == s->user) { char *n = ids ? fmt("%s, %s", ids, e->id) : sdup(e->id); free(ids); ids = n; }
+    say(3, "%s: %s for %s: %s", s->host, what, s->user->name, ids ? ids : "(none)"); free(ids); emit(s, code, NULL, NULL); }
+  UNLOCK; return NULL;
+}
+void *HzServer_InstallShortcuts(void *p, int32_t sub) { return user_op(p, "shortcuts installed", E_SHORTCUTS_INSTALLED); }
+void *HzServer_InstallShortcutsAsync(void *p, int32_t sub) { return user_op(p, "shortcuts installed", E_SHORTCUTS_INSTALLED); }
+void *HzServer_UninstallShortcuts(void *p) { return user_op(p, "shortcuts removed", E_SHORTCUTS_UNINSTALLED); }
+void *HzServer_UninstallShortcutsAsync(void *p) { return user_op(p, "shortcuts removed", E_SHORTCUTS_UNINSTALLED); }
+void HzServer_RegisterAppAssociations(void *p) { user_op(p, "file associations registered", E_ASSOCIATIONS_REGISTERED); }
+void HzServer_RegisterAppAssociationsAsync(void *p) { user_op(p, "file associations registered", E_ASSOCIATIONS_REGISTERED); }
+void HzServer_UnregisterAppAssociations(void *p) { user_op(p, "file associations unregistered", E_ASSOCIATIONS_UNREGISTERED); }
+void HzServer_UnregisterAppAssociationsAsync(void *p) { user_op(p, "file associations unregistered", E_ASSOCIATIONS_UNREGISTERED); }
+
 // ---- servers: state kept and returned ----
 const char *HzServer_GetUrl(void *p) { Server *s = is(p, T_SERVER); return s ? s->url : NULL; }
 const char *HzServer_GetEffectiveUrl(void *p) { Server *s = is(p, T_SERVER); return s ? s->url : NULL; }

@@ -1149,6 +1149,21 @@ public class Server : IServer
         .SmartCardRemovedConfirm(this);
     };
 
+    server.ShortcutsInstalled += _ =>
+    {
+      this.logger.LogDebug("Shortcuts are installed for server {ServerUri}.", Uri);
+      eventAggregator
+        .GetEvent<ShortcutsUpdatedEvent>()
+        .Publish(new ShortcutsUpdatedEventArgs { Server = this, IsInstalled = true });
+    };
+
+    server.ShortcutsUninstalled += () =>
+    {
+      eventAggregator
+        .GetEvent<ShortcutsUpdatedEvent>()
+        .Publish(new ShortcutsUpdatedEventArgs { Server = this, IsInstalled = false });
+    };
+
     server.AppAssociationRegistered += appExtensions =>
     {
       this.logger.LogDebug($"Register AppAssociations succeed for server {Uri}");

@@ -1,0 +1,82 @@
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Headless.XUnit;
+using Horizon.Client.Assets;
+using Horizon.Client.Contracts;
+using Horizon.Client.InterProcess;
+using Prism.Ioc;
+using Xunit;
+using static Horizon.Client.Tests.AppRun;
+
+namespace Horizon.Client.Tests.Jobs;
+
+/// <summary>
+/// What a command line or link does beyond connecting: an action on a signed-in desktop, installing
+/// shortcuts then quitting, and a start that ends at once.
+/// </summary>
+public class CommandLineActionJobTests
+{
+    /// <summary>Starts the Linux application as the program would with these command-line arguments.</summary>
+    static (Platforms.Linux.App App, Fake<IClassicDesktopStyleApplicationLifetime> Lifetime) StartWith(params string[] args)
+    {
+        var lifetime = Fake<IClassicDesktopStyleApplicationLifetime>.Create(("Args", args));
+        return (Start(create: () => new Platforms.Linux.App { ApplicationLifetime = lifetime }), Fake<IClassicDesktopStyleApplicationLifetime>.Of(lifetime));
+    }
+
+    static object?[] ShutdownArgs(Fake<IClassicDesktopStyleApplicationLifetime> lifetime)
+    {
+        Until(() => lifetime.Methods.Any(m => m.Name == nameof(IClassicDesktopStyleApplicationLifetime.Shutdown)));
+        return lifetime.Methods.Single(m => m.Name == nameof(IClassicDesktopStyleApplicationLifetime.Shutdown)).Args;
+    }
+
+    /// <summary>A reset link reaching the running instance waits for the sign-in status, asks, then resets the desktop, whose window closes.</summary>
+    [AvaloniaFact]
+    public void AResetLinkResetsTheSignedInDesktop()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            SessionJobTests.SignIn(app);
+            SessionJobTests.Launch(app, "Windows 11");
+            var remote = SessionJobTests.Remote();
+
+            app.Container.Resolve<IParametricLauncher>().Launch(["horizon-client://broker.example.test/Windows%2011?action=reset"], isStartup: false);
+            SessionJobTests.Press(Resources.ResetDesktopConfirm_Text, Resources.OK_Text);
+            Until(() => !remote.IsVisible);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void InstallShortcutsThenQuitSignsInInstallsAndQuitsWithSuccess()
+    {
+        var (app, lifetime) = StartWith("-installShortcutsThenQuit", "-nonInteractive", "--serverURL", "apps.example.test",
+            "--userName", "alice", "--password", "secret", "--domainName", "CORP");
+        try
+        {
+            Assert.Equal([(int)ExitCode.OK], ShutdownArgs(lifetime));
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void AStartEndedByARefusedOptionLeavesNoPidFile()
+    {
+        var (app, lifetime) = StartWith("--noSuchOption");
+        try
+        {
+            Assert.Equal([(int)ExitCode.InvalidArguments], ShutdownArgs(lifetime));
+            var identity = (ProcessIdentity)app.Container.Resolve<IProcessIdentity>();
+            Assert.False(File.Exists(Path.Join(identity.PidDir, identity.PipeName)));
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+}
