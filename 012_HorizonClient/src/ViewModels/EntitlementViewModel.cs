@@ -72,10 +72,10 @@ namespace Horizon.Client.ViewModels
         /// </summary>
         public bool IsMultiLaunchEnabled
         {
-            get => Entitlement.IsMultiLaunchMode;
+            get => server.ServerPreference.GetFarm(Entitlement.OriginId)?.GetMultiSessionEnabled(Entitlement.Id) ?? Entitlement.IsMultiLaunchMode;
             set
             {
-                if (Entitlement.IsMultiLaunchMode != value && Entitlement.IsMultiLaunchChangeAllowed())
+                if (IsMultiLaunchEnabled != value && Entitlement.IsMultiLaunchChangeAllowed())
                 {
                     Entitlement.IsMultiLaunchMode = value;
                     server.ServerPreference.GetFarm(Entitlement.OriginId)?.SetMultiSessionEnabled(Entitlement.Id, value);

@@ -13,7 +13,7 @@ public class SupportDataService(ILoggerService loggerService) : ISupportDataServ
     public void CollectLogs()
     {
         var target = Path.Join(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile),
-            $"horizon-client-logs-{DateTime.Now:yyyy-MM-dd-HHmmss}.zip");
+            $"horizon-client-logs-{DateTime.Now:yyyy-MM-dd-HHmmss-fff}.zip");
         ZipFile.CreateFromDirectory(loggerService.LogDir, target);
         loggerService.Logger.For().Info("Logs are collected to {File}.", target);
     }
