@@ -75,7 +75,7 @@ namespace Horizon.Client.ViewModels
             get => server.ServerPreference.GetFarm(Entitlement.OriginId)?.GetMultiSessionEnabled(Entitlement.Id) ?? Entitlement.IsMultiLaunchMode;
             set
             {
-                if (IsMultiLaunchEnabled != value && Entitlement.IsMultiLaunchChangeAllowed())
+                if (Entitlement.IsMultiLaunchChangeAllowed() && IsMultiLaunchEnabled != value)
                 {
                     Entitlement.IsMultiLaunchMode = value;
                     server.ServerPreference.GetFarm(Entitlement.OriginId)?.SetMultiSessionEnabled(Entitlement.Id, value);
