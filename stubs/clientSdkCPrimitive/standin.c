@@ -243,7 +243,7 @@ struct Server {
   int anon_enabled, as_current_user, card_sso, cards_only, true_sso, deleted; char steps[8][16]; Cert *cert; Certs *cards; Conn *wait;
   Obj *kept[E_LAST + 1][4]; int nkept[E_LAST + 1]; Ent *ents; Session *sessions; Kv *prefs; int nprefs; char *autoconnect; double next_due;
 };
-enum { S_IDLE, S_CONNECTING, S_AUTH, S_LOGGED_IN };
+enum { S_IDLE, S_CONNECTING, S_AUTH, S_LOGGED_IN, S_FAILED }; // a failed connection is over once the client disconnects or connects again
 
 static void keep(Server *s, int code, Obj *hold) {
   if (code < 0 || code > E_LAST) { unref(hold); return; }
@@ -382,13 +382,13 @@ static void conn_dtor(Obj *o) { unref(((Conn *)o)->srv); }
 static void certerr_dtor(Obj *o) { CertErr *c = (CertErr *)o; unref(c->conn); unref(c->cert); free(c->url); free(c->msg); }
 bool HzServer_Connect(void *p) {
   Server *s = is(p, T_SERVER); if (!s) return false; LOCK;
-  if (s->state != S_IDLE) { UNLOCK; return false; }
+  if (s->state != S_IDLE && s->state != S_FAILED) { UNLOCK; return false; }
   s->state = S_CONNECTING; emit(s, E_CONNECTING, NULL, NULL);
   const char *c = get(s->sec, "certificate"); int valid = !c || same(c, "valid"), selfsigned = same(c, "self-signed");
   say(3, "%s: connecting, certificate %s, client certificate mode %d", s->host, c ? c : "valid", cert_mode);
-  if (!s->sec) { s->state = S_IDLE; emit_msg(s, E_CONNECTION_FAILED, fmt("Couldn't connect to the server %s: the host is unknown.", s->host)); }
+  if (!s->sec) { s->state = S_FAILED; emit_msg(s, E_CONNECTION_FAILED, fmt("Couldn't connect to the server %s: the host is unknown.", s->host)); }
   else if (valid || cert_mode == 3) connected(s);
-  else if (cert_mode == 1) { s->state = S_IDLE; emit_msg(s, E_CONNECTION_FAILED, fmt("The certificate of %s is not trusted.", s->host)); }
+  else if (cert_mode == 1) { s->state = S_FAILED; emit_msg(s, E_CONNECTION_FAILED, fmt("The certificate of %s is not trusted.", s->host)); }
   else {
     Conn *cn = mk(sizeof *cn, T_CONN, conn_dtor); cn->srv = ref(s); unref(s->wait); s->wait = ref(cn);
     CertErr *e = mk(sizeof *e, T_CERTERR, certerr_dtor); e->conn = cn; e->url = sdup(s->url); e->code = selfsigned ? 1 : 0; e->cert = ref(s->cert);
@@ -401,7 +401,7 @@ bool HzConnection_Proceed(void *p) {
   Conn *c = is(p, T_CONN); bool ok = false; LOCK; Server *s = c ? c->srv : NULL;
   if (s && s->wait == c && s->state == S_CONNECTING) { unref(s->wait); s->wait = NULL;
     if (same(get(s->sec, "certificate"), "self-signed")) { ok = true; connected(s); }
-    else { s->state = S_IDLE; emit_msg(s, E_CONNECTION_FAILED, fmt("The certificate of %s is invalid; the connection can't go on.", s->host)); } }
+    else { s->state = S_FAILED; emit_msg(s, E_CONNECTION_FAILED, fmt("The certificate of %s is invalid; the connection can't go on.", s->host)); } }
   UNLOCK; return ok;
 }
 void *HzConnection_Clone(void *p) { return ref(is(p, T_CONN)); }

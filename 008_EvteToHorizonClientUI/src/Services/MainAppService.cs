@@ -536,7 +536,7 @@ public class MainAppService : BaseApplicationService
     public override void OnServerConnectionFailed(ConnectionFailedEventArgs args)
     {
         base.OnServerConnectionFailed(args);
-        regionService.NavigateTo("ConnectFailedView", "MainRegion", new Prism.Regions.NavigationParameters { { "args", args } });
+        regionService.NavigateTo("ConnectFailedView", "MainRegion", new Prism.Regions.NavigationParameters { { "Error", args.Error }, { "Server", args.Server } });
     }
 
     public override async void OnServerDisconnectRequest(ServerDisconnectRequestEventArgs args)

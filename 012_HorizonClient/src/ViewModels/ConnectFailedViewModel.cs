@@ -45,12 +45,13 @@ public partial class ConnectFailedViewModel : ViewModelBase, INavigationAware, I
         if (Server is not null)
         {
             // A new request for the same server carries over its ParametricPreference, so the
-            // retry uses the same launch parameters.
+            // retry uses the same launch parameters. As a retry it ends the failed connection
+            // first and connects once the server has logged out.
             var request = new ServerConnectRequest(Server, this.serverService)
             {
                 ParametricPreference = Server.ParametricPreference
             };
-            serverService.RequestConnect(request);
+            serverService.RequestConnect(request, retry: true);
         }
     }
 
