@@ -1,20 +1,22 @@
-using System.Diagnostics;
 using System.Security.Cryptography.X509Certificates;
 using Horizon.Client.Contracts;
 using Horizon.Client.UI;
+using DialogParameters = Prism.Services.Dialogs.DialogParameters;
 
 namespace Horizon.Client.Platforms.Linux.Services;
 
 /// <summary>
-/// Shows a server's certificates by writing them to a PEM file and opening it with the desktop's
-/// viewer (xdg-open).
+/// Shows a server's certificates in the client's own certificate dialog.
 /// </summary>
-public class CertificateService : ICertificateService
+public class CertificateService(IDialogService dialogService, IViewsService viewsService) : ICertificateService
 {
     public void ViewCertificates(X509Certificate2Collection certificates, string server, IWindow windowParent)
     {
-        var file = Path.Join(Path.GetTempPath(), $"{string.Join("_", server.Split(Path.GetInvalidFileNameChars()))}.pem");
-        File.WriteAllText(file, string.Concat(certificates.Select(c => c.ExportCertificatePem() + "\n")));
-        Process.Start(new ProcessStartInfo("xdg-open", [file]) { UseShellExecute = false })?.Dispose();
+        // The dialog preselects the first certificate, so it opens only when there is one.
+        if (certificates?.Count > 0)
+        {
+            _ = dialogService.ShowContentAsync(server, viewsService.CertificatesDetailsView, new DialogParameters { { "Certificates", certificates } },
+                null, null, Assets.Resources.Close_Text, DialogButton.Close, windowParent);
+        }
     }
 }
