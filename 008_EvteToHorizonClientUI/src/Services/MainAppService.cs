@@ -964,8 +964,8 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
 
         var parameters = new Prism.Regions.NavigationParameters
         {
-            { "message", args.ErrorMessage },
-            { "server", args.Server }
+            { "Error", args.ErrorMessage },
+            { "Server", args.Server }
         };
 
         regionService.NavigateTo("LaunchFailedView", "MainRegion", parameters);
