@@ -483,6 +483,7 @@ public class MainAppService : BaseApplicationService
         {
             SDK.HorizonAuthType.WindowsPasswordExpired => AuthenticationScreenNames.WindowPasswordChange,
             SDK.HorizonAuthType.Anonymous => AuthenticationScreenNames.AnonymousAuth,
+            SDK.HorizonAuthType.CertAuth or SDK.HorizonAuthType.X509Certificate => AuthenticationScreenNames.X509CertificateAuth,
             var type => type.ToString()
         }, args.Server);
         // The screen name is used as the view name, so each authentication screen must be
