@@ -143,6 +143,7 @@ public partial class AnonymousLoginViewModel(IEventAggregator eventAggregator, I
             // matches case-insensitively.
             anonymousAccounts.Add(new UserNameViewModel(account, account.Equals(defaultAccount)));
         }
+        RaisePropertyChanged(nameof(AnonymousAccounts));
     }
 
     public void OnNavigatedTo(NavigationContext navigationContext)
