@@ -1,0 +1,117 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.LogicalTree;
+using Horizon.Client.Contracts;
+using Horizon.Client.Events;
+using Horizon.Client.SDK;
+using Horizon.Client.ViewModels;
+using Horizon.Client.ViewModels.Authentications;
+using Horizon.Client.Views;
+using Horizon.Client.Views.Authentications;
+using Prism.Events;
+using Prism.Ioc;
+using Xunit;
+using static Horizon.Client.Tests.AppRun;
+
+namespace Horizon.Client.Tests.Jobs;
+
+/// <summary>
+/// The screens the application service opens on a failed connection, a failed launch, a smart card or
+/// anonymous sign-in and a certificate warning, run through the real Linux application against the
+/// engine stand-in's broker.
+/// </summary>
+public class FailureAndCertificateScreenJobTests
+{
+    [AvaloniaFact]
+    public void UnknownServerShowsConnectionFailedWhoseTryAgainRetriesAndCancelReturnsToTheServers()
+    {
+        Run((app, main) =>
+        {
+            var connecting = 0;
+            using var token = app.Container.Resolve<IEventAggregator>().GetEvent<ServerConnectingEvent>().Subscribe(_ => connecting++);
+            AddServer(main, "unknown.example.test");
+            var failed = Screen<ConnectFailedView, ConnectFailedViewModel>(main);
+            Assert.Equal("unknown.example.test", failed.ServerUrl.Host);
+            Assert.Equal("Couldn't connect to the server unknown.example.test: the host is unknown.", failed.Error);
+
+            failed.TryAgainCommand.Execute(null);
+            Until(() => connecting == 2);
+            failed = Screen<ConnectFailedView, ConnectFailedViewModel>(main);
+            Until(() => !string.IsNullOrEmpty(failed.Error));
+            failed.CancelCommand.Execute(null);
+            Screen<ServersView, ServersViewModel>(main);
+        });
+    }
+
+    [AvaloniaFact]
+    public void CalculatorLaunchShowsItsErrorAndCancelReturnsToTheEntitlements()
+    {
+        Run((_, main) =>
+        {
+            AddServer(main, "broker.example.test");
+            Inner<DisclaimerView, DisclaimerViewModel>(main).AcceptCommand.Execute();
+            var password = Inner<WindowsPasswordAuthView, WindowsPasswordAuthViewModel>(main);
+            password.Username = "alice";
+            password.Password = Secure("secret");
+            password.LoginCommand.Execute(null);
+            var all = Page<ServerEntitlementsAllView, ServerEntitlementsAllViewModel>(main, model => model.AppItems.Count > 0);
+
+            all.AppItems.First(item => item.Name == "Calculator").LaunchCommand.Execute();
+            var failed = Screen<LaunchFailedView, LaunchFailedViewModel>(main);
+            Assert.Equal("Calculator: No application sources are available.", failed.Error);
+            failed.CancelCommand.Execute(null);
+            Screen<ServerEntitlementsView, ServerEntitlementsViewModel>(main);
+        });
+    }
+
+    [AvaloniaFact]
+    public void SmartCardSignInAsksForThePinThenShowsTheEntitlements()
+    {
+        Run((_, main) =>
+        {
+            AddServer(main, "smartcard.example.test");
+            var smartCard = Inner<SmartCardAuthView, SmartCardAuthViewModel>(main);
+            Assert.Equal("Carol Smart", smartCard.SelectedCertificate?.Name);
+            smartCard.Pin = Secure("1234");
+            smartCard.LoginCommand.Execute(null);
+
+            var all = Page<ServerEntitlementsAllView, ServerEntitlementsAllViewModel>(main, model => model.DesktopItems.Count > 0);
+            Assert.Equal(["Windows 11"], all.DesktopItems.Select(item => item.Name));
+        });
+    }
+
+    [AvaloniaFact]
+    public void AnonymousSignInOffersEveryAccountAndSubmitsTheChosenOne()
+    {
+        Run((app, main) =>
+        {
+            var (server, calls) = Fake<IServer>.Record(("Uri", new Uri("https://kiosk.example.test/")), ("ServerPreference", Fake<IServerPreference>.Create()));
+            var authentication = Fake<IHorizonAuthentication>.Create(("AuthType", HorizonAuthType.Anonymous),
+                ("AnonymousAccounts", new List<string> { "guest", "visitor" }), ("AnonymousDefaultAccount", "guest"));
+            app.Container.Resolve<IEventAggregator>().GetEvent<ServerAuthenticateEvent>().Publish(new ServerAuthenticateEventArgs(server, authentication));
+
+            var anonymous = Inner<AnonymousLoginView, AnonymousLoginViewModel>(main);
+            var accounts = main.ActiveViews.OfType<ServerAuthenticationView>().Single().GetLogicalDescendants().OfType<ComboBox>().Single();
+            Assert.Equal(["guest", "visitor"], accounts.Items.Cast<UserNameViewModel>().Select(account => account.UserName));
+            accounts.SelectedIndex = 1;
+            anonymous.LoginCommand.Execute(null);
+            Assert.Contains(("SubmitAnonymousLogin", (object?)"visitor"), calls.Select(call => (call.Name, call.Args.FirstOrDefault())));
+        });
+    }
+
+    [AvaloniaFact]
+    public void ShowCertificateOpensTheCertificateDialogWithTheServersCertificateAndClosesIt()
+    {
+        Run((_, main) =>
+        {
+            AddServer(main, "badcert.example.test");
+            Screen<CertificateErrorView, CertificateErrorViewModel>(main).ShowCertsCommand.Execute(null);
+            var details = Dialog<CertificatesDetailsView, CertificatesDetailsViewModel>(main);
+            Assert.Equal("badcert.example.test", Assert.Single(details.Certificates).Name);
+
+            var dialog = Dialogs.Last(window => window.GetLogicalDescendants().OfType<CertificatesDetailsView>().Any());
+            ConfirmDialog(main);
+            Until(() => !dialog.IsVisible);
+        }, "view.sslVerificationMode = '2'\n");
+    }
+}
