@@ -249,7 +249,6 @@ bool HzServer_IsWs1Mode(void* a0) { return 0; }
 void HzServer_RegisterAppAssociations(void* a0) { }
 void HzServer_RegisterAppAssociationsAsync(void* a0) { }
 void HzServer_RequestGetAuthStatus(void* a0) { }
-void HzServer_RetryLaunch(void* a0) { }
 void HzServer_RevokeOta(void* a0, const char* a1) { }
 void HzServer_SetAllowFallBackToNTLMEnabled(void* a0, int32_t a1) { }
 void HzServer_SetAlwaysUseNTLMEnabled(void* a0, int32_t a1) { }

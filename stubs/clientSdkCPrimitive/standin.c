@@ -242,6 +242,7 @@ struct Server {
   Obj o; char *url, *host, *guid, *ws1, *err, *tried; Sec *sec, *user; int state, step, nsteps, sub, locked, reauth, anon, pending, nsess;
   int anon_enabled, as_current_user, card_sso, cards_only, true_sso, deleted; char steps[8][16]; Cert *cert; Certs *cards; Conn *wait;
   Obj *kept[E_LAST + 1][4]; int nkept[E_LAST + 1]; Ent *ents; Session *sessions; Kv *prefs; int nprefs; char *autoconnect; double next_due;
+  Ent *last;  // the entitlement last asked to launch, which RetryLaunch launches again
 };
 enum { S_IDLE, S_CONNECTING, S_AUTH, S_LOGGED_IN, S_FAILED }; // a failed connection is over once the client disconnects or connects again
 
@@ -568,7 +569,8 @@ static bool start(void *p, void *ent, int prelaunch) {
     else ok = launch(s, e, prelaunch) != NULL; }
   UNLOCK; return ok;
 }
-bool HzServer_Launch(void *p, void *e) { return start(p, e, 0); }
+bool HzServer_Launch(void *p, void *e) { Server *s = is(p, T_SERVER); if (s && is(e, T_ENT)) s->last = e; return start(p, e, 0); }
+void HzServer_RetryLaunch(void *p) { Server *s = is(p, T_SERVER); if (s && s->last) start(p, s->last, 0); }
 bool HzServer_PreLaunch(void *p, void *e) { return start(p, e, 1); }
 bool HzServer_HasPendingLaunch(void *p) { Server *s = is(p, T_SERVER); return s && s->pending; }
 void HzServer_CancelLaunchItemConnect(void *p) {
