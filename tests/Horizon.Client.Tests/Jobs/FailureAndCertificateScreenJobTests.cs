@@ -44,10 +44,12 @@ public class FailureAndCertificateScreenJobTests
     }
 
     [AvaloniaFact]
-    public void CalculatorLaunchShowsItsErrorAndCancelReturnsToTheEntitlements()
+    public void CalculatorLaunchShowsItsErrorWhoseTryAgainRetriesAndCancelReturnsToTheEntitlements()
     {
-        Run((_, main) =>
+        Run((app, main) =>
         {
+            var launching = 0;
+            using var token = app.Container.Resolve<IEventAggregator>().GetEvent<SessionLaunchingEvent>().Subscribe(_ => launching++);
             AddServer(main, "broker.example.test");
             Inner<DisclaimerView, DisclaimerViewModel>(main).AcceptCommand.Execute();
             var password = Inner<WindowsPasswordAuthView, WindowsPasswordAuthViewModel>(main);
@@ -59,6 +61,11 @@ public class FailureAndCertificateScreenJobTests
             all.AppItems.First(item => item.Name == "Calculator").LaunchCommand.Execute();
             var failed = Screen<LaunchFailedView, LaunchFailedViewModel>(main);
             Assert.Equal("Calculator: No application sources are available.", failed.Error);
+
+            failed.TryAgainCommand.Execute(null);
+            Until(() => launching == 2);
+            failed = Screen<LaunchFailedView, LaunchFailedViewModel>(main);
+            Until(() => !string.IsNullOrEmpty(failed.Error));
             failed.CancelCommand.Execute(null);
             Screen<ServerEntitlementsView, ServerEntitlementsViewModel>(main);
         });
