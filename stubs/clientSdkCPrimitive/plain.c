@@ -236,7 +236,6 @@ bool HzServer_InitiateSamlUnlock(void* a0, const char* a1, const char* a2) { ret
 bool HzServer_IsLastLogInAsCurrentUser(void* a0) { return 0; }
 bool HzServer_IsResumingFromWakeUpUnderProgress(void* a0) { return 0; }
 bool HzServer_IsWs1Mode(void* a0) { return 0; }
-void HzServer_RetryLaunch(void* a0) { }
 void HzServer_RevokeOta(void* a0, const char* a1) { }
 void HzServer_SetAllowFallBackToNTLMEnabled(void* a0, int32_t a1) { }
 void HzServer_SetAlwaysUseNTLMEnabled(void* a0, int32_t a1) { }

@@ -483,6 +483,7 @@ public class MainAppService : BaseApplicationService
         {
             SDK.HorizonAuthType.WindowsPasswordExpired => AuthenticationScreenNames.WindowPasswordChange,
             SDK.HorizonAuthType.Anonymous => AuthenticationScreenNames.AnonymousAuth,
+            SDK.HorizonAuthType.CertAuth or SDK.HorizonAuthType.X509Certificate => AuthenticationScreenNames.X509CertificateAuth,
             var type => type.ToString()
         }, args.Server);
         // The screen name is used as the view name, so each authentication screen must be
@@ -536,7 +537,7 @@ public class MainAppService : BaseApplicationService
     public override void OnServerConnectionFailed(ConnectionFailedEventArgs args)
     {
         base.OnServerConnectionFailed(args);
-        regionService.NavigateTo("ConnectFailedView", "MainRegion", new Prism.Regions.NavigationParameters { { "args", args } });
+        regionService.NavigateTo("ConnectFailedView", "MainRegion", new Prism.Regions.NavigationParameters { { "Error", args.Error }, { "Server", args.Server } });
     }
 
     public override async void OnServerDisconnectRequest(ServerDisconnectRequestEventArgs args)
@@ -964,8 +965,8 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
 
         var parameters = new Prism.Regions.NavigationParameters
         {
-            { "message", args.ErrorMessage },
-            { "server", args.Server }
+            { "Error", args.ErrorMessage },
+            { "Server", args.Server }
         };
 
         regionService.NavigateTo("LaunchFailedView", "MainRegion", parameters);
