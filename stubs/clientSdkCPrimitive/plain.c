@@ -13,16 +13,9 @@ bool HzAuthInfo_IsSmartCardUsernameHintEnabled(void* a0) { return 0; }
 void* HzCertificate_GetX509(void* a0) { return (void*)0; }
 void* HzCertificates_GetX509Chain(void* a0) { return (void*)0; }
 bool HzClientUpdater_Abort(void* a0) { return 0; }
-void* HzClientUpdater_AddEventHandler(void* a0, HzEventCb a1, void* a2) { return (void*)0; }
-bool HzClientUpdater_Connect(void* a0, const char* a1) { return 0; }
-void* HzClientUpdater_Create(void) { return (void*)0; }
 bool HzClientUpdater_Download(void* a0) { return 0; }
-void HzClientUpdater_Free(void* a0) { }
 bool HzClientUpdater_Install(void* a0, const char* a1) { return 0; }
-bool HzClientUpdater_Search(void* a0) { return 0; }
 void HzClient_DisableOnlineRevocationCheck(int32_t a0) { }
-void* HzClient_GetAudioOutDeviceList(void) { return (void*)0; }
-void* HzClient_GetAudioOutPreferredDeviceList(void) { return (void*)0; }
 bool HzClient_GetCanAzureActiveDirectoryLogin(void) { return 0; }
 bool HzClient_GetCanLogInAsCurrentUser(void) { return 0; }
 bool HzClient_GetHardwareSupportsAV1(void) { return 0; }
@@ -30,17 +23,10 @@ bool HzClient_GetHardwareSupportsHEVC(void) { return 0; }
 bool HzClient_GetHardwareSupportsHEVCHDR(void) { return 0; }
 bool HzClient_GetHardwareSupportsHEVCYUV444(void) { return 0; }
 int32_t HzClient_GetHznProtectServiceStatus(void) { return 0; }
-void* HzClient_GetPrintersForRedirect(void) { return (void*)0; }
-bool HzClient_GetRtavEnabled(void) { return 0; }
-void* HzClient_GetRtavMicrophoneList(void) { return (void*)0; }
-void* HzClient_GetRtavPreferredMicrophone(void) { return (void*)0; }
-void* HzClient_GetRtavPreferredWebcam(void) { return (void*)0; }
 uint32_t HzClient_GetRtavVersion(void) { return 0; }
-void* HzClient_GetRtavWebcamList(void) { return (void*)0; }
 bool HzClient_IsHznProtectMyselfProtected(void) { return 0; }
 bool HzClient_IsHznProtectSupported(void) { return 0; }
 void HzClient_SetAllowDataSharing(int32_t a0) { }
-void HzClient_SetAudioOutPreferredDeviceList(void* a0) { }
 void HzClient_SetBENITServerConnectionMode(const char* a0) { }
 void HzClient_SetBENITServerTcpConnectCount(uint32_t a0) { }
 void HzClient_SetBENITServerUdpSendCount(uint32_t a0) { }
@@ -69,10 +55,7 @@ void HzClient_SetIpProtocolUsage(const char* a0) { }
 void HzClient_SetLocalizedMessageDomain(const char* a0) { }
 void HzClient_SetLocalizedMessagePath(const char* a0) { }
 void HzClient_SetLoginScreenLongevityEnabled(int32_t a0) { }
-bool HzClient_SetPrintersForRedirect(void* a0) { return 0; }
 void HzClient_SetPublicClient(int32_t a0) { }
-void HzClient_SetRtavPreferredMicrophone(void* a0) { }
-void HzClient_SetRtavPreferredWebcam(void* a0) { }
 void HzClient_SetRunCodeAsSystem(int32_t a0) { }
 void HzClient_SetSecondaryCertMode(int32_t a0) { }
 void HzClient_SetServersTrustedForCreds(void* a0) { }
@@ -84,7 +67,6 @@ void HzClient_SetUnityModeTimeout(uint32_t a0) { }
 void HzClient_SetUsbVirtualChannelEnabled(int32_t a0) { }
 void HzClient_SetWindowsHelloForBusinessCredentialsDisabled(int32_t a0) { }
 uint32_t HzDebug_GetLastEvent(void) { return 0; }
-bool HzEntitlement_CanAutoConnect(void* a0) { return 0; }
 bool HzEntitlement_CreateShortcuts(void* a0, int32_t a1) { return 0; }
 const char* HzEntitlement_GetAppPreferredIcon(void* a0) { return (void*)0; }
 void* HzEntitlement_GetEntitlementFolders(void* a0) { return (void*)0; }
@@ -92,7 +74,6 @@ void* HzEntitlement_GetJumpListIconWithPath(void* a0) { return (void*)0; }
 int32_t HzEntitlement_GetMonitors(void* a0, void* a1, int32_t a2) { return 0; }
 void* HzEntitlement_GetShortcutIconPath(void* a0) { return (void*)0; }
 int32_t HzEntitlement_GetSource(void* a0) { return 0; }
-bool HzEntitlement_IsApplicationSession(void* a0) { return 0; }
 void HzEntitlement_SetAudioOutDevice(void* a0, const char* a1, const char* a2) { }
 void HzEntitlement_SetAutoConnectUsbDevicesOnInsert(void* a0, void* a1, int32_t a2) { }
 void HzEntitlement_SetAutoConnectUsbDevicesOnStartup(void* a0, void* a1, int32_t a2) { }
@@ -137,12 +118,6 @@ const char* HzPluginInfo_GetName(void* a0) { return (void*)0; }
 const char* HzPluginInfo_GetVersion(void* a0) { return (void*)0; }
 int32_t HzPluginInfo_IsInstallWithoutClient(void* a0) { return 0; }
 bool HzPluginInfo_IsUpToDate(void* a0) { return 0; }
-void HzPrinterInfo_Free(void* a0) { }
-void HzPrinterInfo_FreeList(void* a0) { }
-const char* HzPrinterInfo_GetName(void* a0) { return (void*)0; }
-bool HzPrinterInfo_IsDefault(void* a0) { return 0; }
-bool HzPrinterInfo_IsSelected(void* a0) { return 0; }
-void HzPrinterInfo_SetSelected(void* a0, int32_t a1) { }
 void HzRemoteContext_AddRedirectUrl(void* a0, const char* a1) { }
 bool HzRemoteContext_ApplyFolderRedirectionSetting(void* a0, void* a1) { return 0; }
 void HzRemoteContext_CancelDnDFileCopying(void* a0) { }
@@ -229,10 +204,6 @@ void HzRemoteContext_ShowOverlayContent(void* a0, void* a1, int32_t a2, double a
 bool HzRemoteContext_SubmitFido2CredentialSelection(void* a0, void* a1, int32_t a2) { return 0; }
 void* HzRemoteHost_Create(void* a0) { return (void*)0; }
 void HzRemoteHost_Free(void* a0) { }
-void HzRtavDeviceInfo_Free(void* a0) { }
-void HzRtavDeviceInfo_FreeList(void* a0) { }
-const char* HzRtavDeviceInfo_GetId(void* a0) { return (void*)0; }
-const char* HzRtavDeviceInfo_GetName(void* a0) { return (void*)0; }
 void* HzRunningApplication_Clone(void* a0) { return (void*)0; }
 void HzRunningApplication_Free(void* a0) { }
 void HzRunningApplication_FreeList(void* a0) { }

@@ -242,6 +242,7 @@ struct Server {
   Obj o; char *url, *host, *guid, *ws1, *err, *tried; Sec *sec, *user; int state, step, nsteps, sub, locked, reauth, anon, pending, nsess;
   int anon_enabled, as_current_user, card_sso, cards_only, true_sso, deleted; char steps[8][16]; Cert *cert; Certs *cards; Conn *wait;
   Obj *kept[E_LAST + 1][4]; int nkept[E_LAST + 1]; Ent *ents; Session *sessions; Kv *prefs; int nprefs; char *autoconnect; double next_due;
+  int logins, signins;  // sign-ins, and sign-ins with unlocks, so far: a timer set before the last one is void
 };
 enum { S_IDLE, S_CONNECTING, S_AUTH, S_LOGGED_IN };
 
@@ -288,7 +289,9 @@ static Ent *make_ent(Server *s, Sec *u, Sec *it, int desktop) {
   while (item(&p, b, sizeof b) && e->nprotos < 3) { int v = same(b, "pcoip") ? 1 : same(b, "blast") ? 2 : same(b, "rdp") ? 4 : 0; if (v) e->protos[e->nprotos++] = v; }
   e->layout = num(it, "layout", 0); e->next = s->ents; s->ents = e; return e;
 }
+static void signed_in(Server *s, int unlocked);
 static void login_done(Server *s) {
+  signed_in(s, s->reauth);
   if (s->reauth) { s->reauth = s->locked = 0; s->state = S_LOGGED_IN; emit(s, E_UNLOCKED, NULL, NULL); return; }
   s->state = S_LOGGED_IN; int have = 0;
   for (Ent *e = s->ents; e; e = e->next) have |= e->user == s->user;
@@ -485,6 +488,11 @@ void *HzServer_LookupEntitlement(void *p, const char *id) { Server *s = is(p, T_
 void *HzServer_LookupEntitlementwithPattern(void *p, const char *id, const char *pat) { Server *s = is(p, T_SERVER); LOCK; Ent *e = s ? ref(lookup(s, id, pat)) : NULL; UNLOCK; return e; }
 void HzServer_RefreshLaunchItemList(void *p) { Server *s = is(p, T_SERVER); LOCK; if (s && s->state == S_LOGGED_IN) emit(s, E_LOADED, NULL, NULL); UNLOCK; }
 void HzServer_DownloadAllIcons(void *p) { Server *s = is(p, T_SERVER); LOCK; if (s && s->state == S_LOGGED_IN) emit(s, E_ALL_ICONS_READY, NULL, NULL); UNLOCK; }
+// Favourites are kept per user, as folders are: each change is written back to the user's data, which the next sign-in reads.
+static void save_favorites(Server *s, Sec *u) {
+  char *l = NULL; for (Ent *e = s->ents; u && e; e = e->next) if (e->user == u && e->fav) { char *t = l ? fmt("%s, %s", l, e->id) : sdup(e->id); free(l); l = t; }
+  if (u) put(u, "favorites", l ? l : ""); free(l);
+}
 void *HzServer_GetFavoriteList(void *p) {
   Server *s = is(p, T_SERVER); StrList *l = HzStringList_Create(); LOCK;
   for (Ent *e = s ? s->ents : NULL; e; e = e->next) if (e->user == s->user && e->fav) HzStringList_Append(l, e->id); UNLOCK; return l;
@@ -492,6 +500,7 @@ void *HzServer_GetFavoriteList(void *p) {
 void *HzServer_SetFavoriteList(void *p, void *list) {
   Server *s = is(p, T_SERVER); StrList *l = list; LOCK;
   for (Ent *e = s ? s->ents : NULL; e; e = e->next) if (e->user == s->user) { e->fav = 0; for (int i = 0; l && i < l->n; i++) e->fav |= same(l->v[i], e->id); }
+  if (s) save_favorites(s, s->user);
   UNLOCK; return NULL;
 }
 #define ENT(ret, name, dflt, expr) ret HzEntitlement_##name(void *p) { Ent *e = is(p, T_ENT); if (!e) return dflt; LOCK; ret r = (expr); UNLOCK; return r; }
@@ -536,7 +545,7 @@ ENTSET(HzSize, SetPreferredRemoteResolution, pref_res)
 ENTSET(int32_t, SetMultiLaunchMode, multi)
 ENTSET(int32_t, SetAutoConnectUsbOnStartup, usb_start)
 ENTSET(int32_t, SetAutoConnectUsbOnInsert, usb_insert)
-ENTSET(int32_t, SetFavorite, fav)
+void HzEntitlement_SetFavorite(void *p, int32_t v) { Ent *e = is(p, T_ENT); if (e) { LOCK; e->fav = v; save_favorites(e->srv, e->user); UNLOCK; } }
 int32_t HzEntitlement_GetSupportedProtocols(void *p, void *buf, int32_t size) {
   Ent *e = is(p, T_ENT); int n = 0; for (; e && buf && n < e->nprotos && n < size; n++) ((int32_t *)buf)[n] = e->protos[n]; return n;
 }
@@ -546,6 +555,30 @@ void HzEntitlement_AddRedirectUrl(void *p, const char *u) { Ent *e = is(p, T_ENT
 void HzEntitlement_ClearRedirectUrls(void *p) { Ent *e = is(p, T_ENT); LOCK; if (e) { for (int i = 0; i < e->urls.n; i++) free(e->urls.v[i]); e->urls.n = 0; } UNLOCK; }
 void *HzEntitlement_GetRedirectUrls(void *p) { Ent *e = is(p, T_ENT); StrList *l = HzStringList_Create(); LOCK; for (int i = 0; e && i < e->urls.n; i++) HzStringList_Append(l, e->urls.v[i]); UNLOCK; return l; }
 
+// ---- engine payloads with UTF-16 text, and protocol switching ----
+enum { E_IDLE_WARNING = 20, E_IDLE_TIMEOUT, E_BROKER_WARNING = 34, E_BROKER_TIMEOUT, E_SWITCH_PROTOCOL = 51 };
+#pragma pack(push, 4)
+typedef struct { uint16_t *id; int32_t protocol; } SwitchInfo;           // Launch_SwitchProtocol
+typedef struct { int32_t seconds; uint16_t *message; } TimeoutWarning;  // BrokerSessionTimeoutWarning
+#pragma pack(pop)
+// A blob holding a payload of head bytes, then text as UTF-16 (from UTF-8), which *text is set to.
+static Blob *utf16_blob(size_t head, const char *s, uint16_t **text) {
+  Blob *b = blob(NULL, head + 8 + (strlen(s) + 1) * 2); uint16_t *w = *text = (uint16_t *)(b->d + ((head + 7) & ~(size_t)7));
+  for (const unsigned char *c = (const unsigned char *)s; *c; ) {
+    unsigned v = *c++; int more = v >= 0xE0 ? 2 : v >= 0xC0 ? 1 : 0; v &= more == 2 ? 0x0F : more ? 0x1F : 0x7F;
+    while (more-- > 0 && (*c & 0xC0) == 0x80) v = v << 6 | (*c++ & 0x3F);
+    *w++ = (uint16_t)v; }
+  *w = 0; return b;
+}
+// The protocol a launch asks for: the preferred one where the entitlement offers it, else its first.
+static int wanted_protocol(Ent *e) { int p = e->nprotos ? e->protos[0] : 2; for (int i = 0; i < e->nprotos; i++) if (e->protos[i] == e->pref_proto) p = e->pref_proto; return p; }
+// A session keeps the protocol it opened in: a launch in another asks the client to switch (reconnect as it is, or log off and reconnect).
+static Session *switch_protocol(Server *s, Ent *e, Session *x) {
+  uint16_t *id; Blob *b = utf16_blob(sizeof(SwitchInfo), e->id, &id); SwitchInfo *i = (SwitchInfo *)b->d; i->id = id; i->protocol = x->proto;
+  say(3, "%s: session %s of %s is open in protocol %d, not %d", s->host, x->id, e->id, x->proto, wanted_protocol(e));
+  emit(s, E_SWITCH_PROTOCOL, b, b->d); return x;
+}
+
 // ---- launch and sessions ----
 static void session_dtor(Obj *o) { Session *x = (Session *)o; unref(x->ent); free(x->id); }
 static Session *launch(Server *s, Ent *e, int prelaunch) {
@@ -553,6 +586,7 @@ static Session *launch(Server *s, Ent *e, int prelaunch) {
   const char *err = get(e->item, "launch_error");
   if (err && *err) { emit_msg(s, prelaunch ? E_PRELAUNCH_FAILED : E_LAUNCH_FAILED, fmt("%s: %s", ent_name(e), err)); return NULL; }
   Session *x = e->sess;
+  if (x && x->proto != wanted_protocol(e)) return switch_protocol(s, e, x);
   if (!x) {
     x = mk(sizeof *x, T_SESSION, session_dtor); x->srv = s; x->ent = ref(e); x->id = e->sessid ? sdup(e->sessid) : fmt("%s-%d", e->id, ++s->nsess);
     x->next = s->sessions; s->sessions = x; e->sess = x; x->prelaunch = prelaunch;
@@ -714,3 +748,92 @@ void HzEntitlementFolder_FreeList(void *l) { free_list(l); }
 const char *HzEntitlementFolder_GetName(void *p) { FldCopy *c = is(p, T_FOLDER); return c ? c->name : NULL; }
 uint32_t HzEntitlementFolder_GetColorType(void *p) { FldCopy *c = is(p, T_FOLDER); return c ? c->color : 0; }
 bool HzEntitlementFolder_IsFavorite(void *p) { FldCopy *c = is(p, T_FOLDER); return c && c->fav; }
+
+// ---- a server's time-outs, counted from sign-in (idle ones from an unlock too); application sessions; auto-connect ----
+// A timer is a queued item that runs tick with itself: hold is its server, arg the sign-in it was set for.
+static void tick(void *p) {
+  Item *it = p; Server *s = (Server *)it->hold; int idle = it->code == E_IDLE_WARNING || it->code == E_IDLE_TIMEOUT; LOCK;
+  if (s->state == S_LOGGED_IN && (intptr_t)it->arg == (idle ? s->signins : s->logins) && !(idle && s->locked)) {
+    say(3, "%s: time-out event %d", s->host, it->code);
+    if (it->code == E_BROKER_TIMEOUT) emit_msg(s, it->code, fmt("Your session on %s has timed out.", s->host));
+    else if (it->code == E_BROKER_WARNING) {
+      int left = num(s->sec, "session_timeout", 0) - num(s->sec, "session_warning", 0); char *m = fmt("Your session on %s will time out.", s->host); uint16_t *text;
+      Blob *b = utf16_blob(sizeof(TimeoutWarning), m, &text); free(m); TimeoutWarning *w = (TimeoutWarning *)b->d; w->seconds = left; w->message = text; emit(s, it->code, b, b->d); }
+    else emit(s, it->code, NULL, NULL); }
+  UNLOCK; it->hold = NULL; unref(s);
+}
+static void arm(Server *s, const char *key, int code, int serial) {
+  int secs = num(s->sec, key, 0); if (secs <= 0) return;
+  Item *it = calloc(1, sizeof *it); it->due = now() + secs; it->fn = tick; it->ud = it; it->hold = ref(s); it->code = code; it->arg = (void *)(intptr_t)serial; enqueue(it);
+}
+static void signed_in(Server *s, int unlocked) {
+  s->signins++; arm(s, "idle_warning", E_IDLE_WARNING, s->signins); arm(s, "idle_timeout", E_IDLE_TIMEOUT, s->signins);
+  if (unlocked) return;
+  s->logins++; arm(s, "session_warning", E_BROKER_WARNING, s->logins); arm(s, "session_timeout", E_BROKER_TIMEOUT, s->logins);
+  const char *l = get(s->user, "entitlements"); char b[256]; Sec *d;
+  while (item(&l, b, sizeof b)) if ((d = find("desktop", b)) && flag(d, "auto_connect", 0)) HzServer_SetAutoConnectTo(s, b, 1);
+}
+ENT(bool, IsApplicationSession, false, flag(e->item, "application_session", 0))
+ENT(bool, CanAutoConnect, false, e->desktop)
+
+// ---- the update service: answers from [client] update_* ----
+enum { T_UPDATER = 40, T_DEVICE, T_PRINTER };
+enum { U_CONNECTED = 1, U_NEW_VERSION, U_LATEST };
+static void post_to(void *target, int code, void *hold, void *arg) {
+  Item *it = calloc(1, sizeof *it); it->due = now() + delay_ms / 1000.0; it->target = ref(target); it->code = code; it->hold = hold; it->arg = arg; enqueue(it);
+}
+void *HzClientUpdater_Create(void) { LOCK; load(); UNLOCK; return mk(sizeof(Obj), T_UPDATER, NULL); }
+void HzClientUpdater_Free(void *p) { unref(is(p, T_UPDATER)); }
+void *HzClientUpdater_AddEventHandler(void *p, HzEventCb cb, void *ud) { return add_handler(is(p, T_UPDATER), cb, ud); }
+bool HzClientUpdater_Connect(void *p, const char *url) { if (!is(p, T_UPDATER)) return false; say(3, "Update service %s: connected", url ? url : ""); post_to(p, U_CONNECTED, NULL, NULL); return true; }
+bool HzClientUpdater_Search(void *p) {
+  if (!is(p, T_UPDATER)) return false; const char *v = client_kv("update_version");
+  struct { const char *version, *market, *build, *notes; } f = { v, client_kv("update_market_version"), client_kv("update_build_number"), client_kv("update_whats_new") };
+  say(3, "Update service: %s %s", v && *v ? "offers" : "has nothing newer than", v && *v ? v : client_kv("product_version"));
+  if (v && *v) { Blob *b = blob(&f, sizeof f); post_to(p, U_NEW_VERSION, b, b->d); } else post_to(p, U_LATEST, NULL, NULL);
+  return true;
+}
+
+// ---- devices of this machine, named in [client]: webcams, microphones, speakers, printers (the first is the default) ----
+typedef struct { Obj o; char *name; int dflt, selected; } Dev;  // a webcam or microphone (its id is its name), or a printer
+static void dev_dtor(Obj *o) { free(((Dev *)o)->name); }
+static char *webcam, *microphone, *printing;  // the chosen webcam, microphone and printers
+static Dev *dev(const char *name, int tag, int dflt) { Dev *d = mk(sizeof *d, tag, dev_dtor); d->name = strdup(name); d->dflt = dflt; LOCK; d->selected = inlist(printing, name); UNLOCK; return d; }
+static void *devices(const char *key, int tag) { const char *l = client_kv(key); char b[256]; void *list = NULL; while (item(&l, b, sizeof b)) list = HzList_Append(list, dev(b, tag, !list)); return list; }
+static void *chosen(const char *key, char **name) { LOCK; Dev *d = *name && inlist(client_kv(key), *name) ? dev(*name, T_DEVICE, 0) : NULL; UNLOCK; return d; }
+static void choose(char **name, void *p) { Dev *d = is(p, T_DEVICE); LOCK; set(name, d ? d->name : NULL); UNLOCK; }
+bool HzClient_GetRtavEnabled(void) { LOCK; load(); bool on = flag(find("client", NULL), "rtav", 0); UNLOCK; return on; }
+void *HzClient_GetRtavWebcamList(void) { return devices("webcams", T_DEVICE); }
+void *HzClient_GetRtavMicrophoneList(void) { return devices("microphones", T_DEVICE); }
+void *HzClient_GetRtavPreferredWebcam(void) { return chosen("webcams", &webcam); }
+void *HzClient_GetRtavPreferredMicrophone(void) { return chosen("microphones", &microphone); }
+void HzClient_SetRtavPreferredWebcam(void *p) { choose(&webcam, p); }
+void HzClient_SetRtavPreferredMicrophone(void *p) { choose(&microphone, p); }
+void HzRtavDeviceInfo_Free(void *p) { unref(is(p, T_DEVICE)); }
+void HzRtavDeviceInfo_FreeList(void *l) { free_list(l); }
+const char *HzRtavDeviceInfo_GetId(void *p) { Dev *d = is(p, T_DEVICE); return d ? d->name : NULL; }
+const char *HzRtavDeviceInfo_GetName(void *p) { Dev *d = is(p, T_DEVICE); return d ? d->name : NULL; }
+void *HzClient_GetPrintersForRedirect(void) { return devices("printers", T_PRINTER); }
+bool HzClient_SetPrintersForRedirect(void *l) {
+  char *on = NULL; for (int i = 0; i < HzList_Length(l); i++) { Dev *d = is(HzList_GetData(l, i), T_PRINTER); if (d && d->selected) { char *t = on ? fmt("%s,%s", on, d->name) : sdup(d->name); free(on); on = t; } }
+  LOCK; free(printing); printing = on; UNLOCK; return true;
+}
+void HzPrinterInfo_Free(void *p) { unref(is(p, T_PRINTER)); }
+void HzPrinterInfo_FreeList(void *l) { free_list(l); }
+const char *HzPrinterInfo_GetName(void *p) { Dev *d = is(p, T_PRINTER); return d ? d->name : NULL; }
+bool HzPrinterInfo_IsDefault(void *p) { Dev *d = is(p, T_PRINTER); return d && d->dflt; }
+bool HzPrinterInfo_IsSelected(void *p) { Dev *d = is(p, T_PRINTER); return d && d->selected; }
+void HzPrinterInfo_SetSelected(void *p, int32_t v) { Dev *d = is(p, T_PRINTER); if (d) d->selected = v; }
+// Speakers: the engine keeps its lists, items { guid, description }, both the speaker's name; the preferred list is a copy of the client's.
+typedef struct { char *guid, *description; } Speaker;
+static void *speakers, *preferred_speakers;
+void *HzClient_GetAudioOutDeviceList(void) {
+  LOCK; if (!speakers) { const char *l = client_kv("speakers"); char b[256]; while (item(&l, b, sizeof b)) { Speaker *k = malloc(sizeof *k); k->guid = strdup(b); k->description = strdup(b); speakers = HzList_Append(speakers, k); } }
+  UNLOCK; return speakers;
+}
+void *HzClient_GetAudioOutPreferredDeviceList(void) { return preferred_speakers; }
+void HzClient_SetAudioOutPreferredDeviceList(void *l) {
+  void *copy = NULL; for (int i = 0; i < HzList_Length(l); i++) { Speaker *k = HzList_GetData(l, i), *c = malloc(sizeof *c); c->guid = sdup(k->guid); c->description = sdup(k->description); copy = HzList_Append(copy, c); }
+  LOCK; void *old = preferred_speakers; preferred_speakers = copy; UNLOCK;
+  for (Node *x = old, *nx; x; x = nx) { nx = x->next; Speaker *k = x->data; free(k->guid); free(k->description); free(k); free(x); }
+}
