@@ -407,10 +407,13 @@ public class HorizonClient : IHorizonClient
         HorizonDispatcher.Current.InvokeAsync(action);
     }
 
+    /// <summary>
+    /// A device the engine names is one to prefer, so it carries the Preferred option (the All and Default entries carry theirs).
+    /// </summary>
     private static List<HorizonRtavDeviceInfo> ReadRtavDevices(nint native)
     {
         using var list = new HorizonList(native, HzRtavDeviceInfo.FreeList);
-        return list.Select(device => new HorizonRtavDeviceInfo(HzRtavDeviceInfo.GetId(device), HzRtavDeviceInfo.GetName(device))).ToList();
+        return list.Select(device => new HorizonRtavDeviceInfo(HzRtavDeviceInfo.GetId(device), HzRtavDeviceInfo.GetName(device), HorizonRtavDeviceOption.Preferred)).ToList();
     }
 
     private static HorizonRtavDeviceInfo ReadRtavDevice(nint device)
@@ -419,7 +422,7 @@ public class HorizonClient : IHorizonClient
         {
             return null;
         }
-        var info = new HorizonRtavDeviceInfo(HzRtavDeviceInfo.GetId(device), HzRtavDeviceInfo.GetName(device));
+        var info = new HorizonRtavDeviceInfo(HzRtavDeviceInfo.GetId(device), HzRtavDeviceInfo.GetName(device), HorizonRtavDeviceOption.Preferred);
         HzRtavDeviceInfo.Free(device);
         return info;
     }

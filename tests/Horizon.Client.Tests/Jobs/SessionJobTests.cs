@@ -44,9 +44,9 @@ public class SessionJobTests
         public bool HasRetinaScreen() => false;
     }
 
-    static Platforms.Linux.App Start(string preferences = "") => AppRun.Start(preferences, theme: true, () => new OneScreenApp());
+    internal static Platforms.Linux.App Start(string preferences = "") => AppRun.Start(preferences, theme: true, () => new OneScreenApp());
 
-    static object? Shown(Platforms.Linux.App app) =>
+    internal static object? Shown(Platforms.Linux.App app) =>
         app.Container.Resolve<IRegionManager>().Regions["MainRegion"].ActiveViews.FirstOrDefault();
 
     /// <summary>Signs alice in on broker.example.test through the server's own submit calls; returns the server.</summary>
@@ -87,11 +87,11 @@ public class SessionJobTests
         return all;
     }
 
-    static ViewModels.EntitlementViewModel Tile(Platforms.Linux.App app, string name) =>
+    internal static ViewModels.EntitlementViewModel Tile(Platforms.Linux.App app, string name) =>
         AllView(app).DesktopItems.Concat(AllView(app).AppItems).First(e => e.Name == name);
 
     /// <summary>Launches from the tile: the launching screen, then the session reports connected.</summary>
-    static ISession Launch(Platforms.Linux.App app, string name)
+    internal static ISession Launch(Platforms.Linux.App app, string name)
     {
         var connected = new List<ISession>();
         using var token = app.Container.Resolve<IEventAggregator>().GetEvent<SessionConnectedEvent>().Subscribe(connected.Add);

@@ -1,0 +1,235 @@
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using Horizon.Client.Contracts;
+using Horizon.Client.Events;
+using Horizon.Client.SDK;
+using Horizon.Client.ViewModels;
+using Horizon.Client.ViewModels.Settings;
+using Horizon.Client.Views;
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Regions;
+using Xunit;
+using static Horizon.Client.Tests.AppRun;
+using static Horizon.Client.Tests.Jobs.SessionJobTests;
+
+namespace Horizon.Client.Tests.Jobs;
+
+/// <summary>
+/// The jobs that wait for the broker: favourites, protocol switching, idle lock, broker session time-out,
+/// reopening application sessions, kiosk auto-connect, updates and this machine's devices.
+/// </summary>
+public class BrokerBehaviourJobTests
+{
+    /// <summary>Signs the user in on the host through the server's own submit calls (after its disclaimer, where it has one).</summary>
+    static IServer SignIn(Platforms.Linux.App app, string host, string user)
+    {
+        var server = app.Container.Resolve<IServerService>().CreateServer(new Uri($"https://{host}/"));
+        server.Connect();
+        Until(() => Shown(app) is ServerAuthenticationView);
+        if (server.ContinueAuthentication())
+        {
+            Thread.Sleep(300);
+            Dispatcher.UIThread.RunJobs();
+        }
+        server.SubmitWindowsPassword(user, Secure("secret"), "CORP");
+        Until(() => Shown(app) is ServerEntitlementsView);
+        return server;
+    }
+
+    /// <summary>Subscribes through <paramref name="act"/>, which may then start the job; waits up to the seconds for what is published.</summary>
+    static T Published<T>(Platforms.Linux.App app, Action<Action<T>> act, int seconds = 10) where T : class
+    {
+        T? seen = null;
+        act(value => seen = value);
+        Thread.Sleep(Math.Max(0, seconds - 10) * 1000);
+        return Until(() => seen, Region(app, "MainRegion"))!;
+    }
+
+    [AvaloniaFact]
+    public void FavouritesSurviveSignOutAndSignIn()
+    {
+        var app = SessionJobTests.Start();
+        IServer? server = null;
+        try
+        {
+            server = SignIn(app, "broker.example.test", "alice");
+            foreach (var name in new[] { "Windows 11", "Calculator", "Notepad" })
+            {
+                Tile(app, name).ToggleFavoriteCommand.Execute();
+            }
+            server.Disconnect(true);
+            Until(() => Shown(app) is ServersView);
+
+            server = SignIn(app, "broker.example.test", "alice");
+            Assert.Equal(["calc", "win11"], server.GetFavoriteList().Order());
+        }
+        finally
+        {
+            server?.SetFavoriteList(["notepad"]);
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void RelaunchingAnOpenDesktopInAnotherProtocolAsksToSwitch()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            var server = SignIn(app, "broker.example.test", "alice");
+            Launch(app, "Windows 11");
+            server.ServerPreference.GetDesktop("win11").Protocol = HorizonProtocol.RDP;
+
+            Tile(app, "Windows 11").LaunchCommand.Execute();
+            var prompt = Dialog<SwitchProtocolView, SwitchProtocolViewModel>(Region(app, "MainRegion"));
+            var connected = Published<ISession>(app, got =>
+            {
+                app.Container.Resolve<IEventAggregator>().GetEvent<SessionConnectedEvent>().Subscribe(got);
+                prompt.LogoutAndReconnectCommand.Execute(null);
+            });
+            Assert.Equal("Windows 11", connected.Name);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void TheIdleServerLocksTheClientAndSigningInAgainUnlocksIt()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            var server = SignIn(app, "idle.example.test", "erin");
+            var events = app.Container.Resolve<IEventAggregator>();
+            Published<IServer>(app, got => events.GetEvent<ShowEntitlementsEvent>().Subscribe(got), seconds: 12);
+
+            server.GetStuffBack();
+            Until(() => Shown(app) is ServerAuthenticationView);
+            var unlocked = Published<IServer>(app, got =>
+            {
+                events.GetEvent<ServerUnlockedEvent>().Subscribe(got);
+                server.SubmitWindowsPassword("erin", Secure("secret"), "CORP");
+            });
+            Assert.Same(server, unlocked);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void TheBrokerSessionWarnsWithItsRemainingTimeThenTimesOutAndSignsOut()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            var server = SignIn(app, "timeout.example.test", "erin");
+            var warning = Dialog<BrokerSessionTimeoutWarningView, BrokerSessionTimeoutWarningViewModel>(Region(app, "MainRegion"));
+            Assert.Contains("timeout.example.test", warning.WarningMessage);
+            Assert.NotEqual(string.Format(Assets.Resources.TimeRemaining_Format, ""), warning.TimeoutRemainingTime);
+
+            var timedOut = Published<BrokerTimeoutEventArgs>(app, got => app.Container.Resolve<IEventAggregator>().GetEvent<BrokerTimeoutEvent>().Subscribe(got), seconds: 16);
+            Assert.Same(server, timedOut.Server);
+            Until(() => Shown(app) is ServersView);
+            Assert.False(server.IsLoggedIn);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void ReopeningPreviousApplicationsLaunchesTheUsersApplicationSessions()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            SignIn(app, "broker.example.test", "erin");
+            var entitlements = (ServerEntitlementsViewModel)((Avalonia.Controls.Control)Shown(app)!).DataContext!;
+            Until(() => entitlements.ShowResumptionPrompt);
+
+            var connected = Published<ISession>(app, got =>
+            {
+                app.Container.Resolve<IEventAggregator>().GetEvent<SessionConnectedEvent>().Subscribe(got);
+                entitlements.StartAppResumptionCommand.Execute(null);
+            });
+            Assert.Equal("Mail", connected.Name);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void AnUnattendedStartWithTheKioskAccountLaunchesTheKioskDesktop()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            var connected = Published<ISession>(app, got =>
+            {
+                app.Container.Resolve<IEventAggregator>().GetEvent<SessionConnectedEvent>().Subscribe(got);
+                app.Container.Resolve<IParametricLauncher>().Launch(
+                    ["--unattended", "--serverURL", "kiosk.example.test", "--unauthenticatedAccessAccount", "guest"], isStartup: true);
+            });
+            Assert.Equal("Kiosk Desktop", connected.Name);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void CheckingForUpdatesOffersTheNewerVersion()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            var updates = app.Container.Resolve<IAutoUpdateService>();
+            var found = Published<HorizonClientVersion>(app, got =>
+            {
+                app.Container.Resolve<IEventAggregator>().GetEvent<NewVersionAvailableEvent>().Subscribe(got);
+                updates.CheckForUpdates();
+            });
+            Assert.Equal("8.17.0-25012345", found.GetFormattedVersion());
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void TheAudioVideoPageListsAndKeepsTheChosenDevicesAndThePrinterPageListsThePrinters()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            var page = app.Container.Resolve<RtavSettingViewModel>();
+            page.OnNavigatedTo(null!);
+            Assert.Equal(["Integrated Camera", "USB Webcam"], page.WebcamList.Skip(1).Select(device => device.Name));
+            page.PreferredWebcam = page.WebcamList.Single(device => device.Name == "USB Webcam");
+            page.PreferredMicrophone = page.MicrophoneList.Single(device => device.Name == "Headset Microphone");
+
+            var reopened = app.Container.Resolve<RtavSettingViewModel>();
+            reopened.OnNavigatedTo(null!);
+            Assert.Equal("USB Webcam", reopened.PreferredWebcam.Name);
+            Assert.Equal("Headset Microphone", reopened.PreferredMicrophone.Name);
+
+            var printers = app.Container.Resolve<VIPSettingViewModel>();
+            printers.OnNavigatedTo(null!);
+            Assert.Equal(["Office Laser", "Home Inkjet"], printers.LocalPrinterList.Select(printer => printer.Name));
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+}
