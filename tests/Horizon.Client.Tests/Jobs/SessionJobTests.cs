@@ -44,7 +44,12 @@ public partial class SessionJobTests
         public bool HasRetinaScreen() => false;
     }
 
-    internal static Platforms.Linux.App Start(string preferences = "") => AppRun.Start(preferences, theme: true, () => new OneScreenApp());
+    /// <summary>Starts the application; windows that an earlier run left open, with its sessions ended, are not counted.</summary>
+    internal static Platforms.Linux.App Start(string preferences = "")
+    {
+        Windows.Clear();
+        return AppRun.Start(preferences, theme: true, () => new OneScreenApp());
+    }
 
     internal static object? Shown(Platforms.Linux.App app) =>
         app.Container.Resolve<IRegionManager>().Regions["MainRegion"].ActiveViews.FirstOrDefault();
