@@ -168,7 +168,6 @@ void HzRemoteContext_NotifyStateChanged(void* a0) { }
 void HzRemoteContext_RegisterHookedHotKey(void* a0, HzHotKey a1) { }
 void HzRemoteContext_RequestGrab(void* a0, uint32_t a1) { }
 void HzRemoteContext_RequestUngrab(void* a0) { }
-void HzRemoteContext_SendCAD(void* a0) { }
 void HzRemoteContext_SendScreenCapture(void* a0) { }
 void HzRemoteContext_SendScreenCaptureWithRect(void* a0, int32_t a1, int32_t a2, int32_t a3, int32_t a4) { }
 void HzRemoteContext_SetAllowDisplayScaling(void* a0, int32_t a1) { }

@@ -626,6 +626,7 @@ static void sess_op(void *p, const char *what, const char *key, int dflt) { Sess
 void HzSession_Logoff(void *p) { sess_op(p, "Log off", "can_logoff", 1); }
 void HzSession_Reset(void *p) { sess_op(p, "Reset", "can_reset", 0); }
 void HzSession_Restart(void *p) { sess_op(p, "Restart", "can_restart", 0); }
+void HzRemoteContext_SendCAD(void *p) { Session *x = sess_of(p); if (x) say(3, "%s: Ctrl+Alt+Del sent to session %s", x->srv->host, x->id); }
 static bool srv_op(void *p, const char *id, const char *what, const char *key, int dflt, int need_session, int desktop) {
   Server *s = is(p, T_SERVER); bool ok = false; LOCK; Ent *e = s ? lookup(s, id, NULL) : NULL;
   if (e && (desktop < 0 || e->desktop == desktop) && (!need_session || e->sess || e->sessid)) ok = end_for_good(s, e, what, key, dflt);
