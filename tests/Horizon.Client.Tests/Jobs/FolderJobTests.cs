@@ -86,7 +86,7 @@ public class FolderJobTests
     /// <summary>
     /// Starts the application on a fresh profile and signs alice in to broker.example.test.
     /// </summary>
-    private static void Run(Action<Platforms.Linux.App, IRegion> job) => AppRun.Run((app, main) =>
+    internal static void Run(Action<Platforms.Linux.App, IRegion> job) => AppRun.Run((app, main) =>
     {
         AddServer(main, "broker.example.test");
         Inner<DisclaimerView, DisclaimerViewModel>(main).AcceptCommand.Execute();

@@ -44,13 +44,13 @@ public class SessionJobTests
         public bool HasRetinaScreen() => false;
     }
 
-    static Platforms.Linux.App Start(string preferences = "") => AppRun.Start(preferences, theme: true, () => new OneScreenApp());
+    internal static Platforms.Linux.App Start(string preferences = "") => AppRun.Start(preferences, theme: true, () => new OneScreenApp());
 
     static object? Shown(Platforms.Linux.App app) =>
         app.Container.Resolve<IRegionManager>().Regions["MainRegion"].ActiveViews.FirstOrDefault();
 
     /// <summary>Signs alice in on broker.example.test through the server's own submit calls; returns the server.</summary>
-    static IServer SignIn(Platforms.Linux.App app)
+    internal static IServer SignIn(Platforms.Linux.App app)
     {
         var server = app.Container.Resolve<IServerService>().CreateServer(new Uri("https://broker.example.test/"));
         server.Connect();
@@ -63,7 +63,7 @@ public class SessionJobTests
         return server;
     }
 
-    static readonly List<Window> Windows = [];
+    internal static readonly List<Window> Windows = [];
 
     static SessionJobTests()
     {
@@ -72,7 +72,7 @@ public class SessionJobTests
     }
 
     /// <summary>Clicks the button showing <paramref name="text"/> in the open dialog titled <paramref name="title"/>.</summary>
-    static void Press(string title, string text)
+    internal static void Press(string title, string text)
     {
         Until(() => Windows.Any(w => w.Title == title));
         var button = Windows.Last(w => w.Title == title).GetVisualDescendants().OfType<Button>().First(b => Equals(b.Content, text));
@@ -91,7 +91,7 @@ public class SessionJobTests
         AllView(app).DesktopItems.Concat(AllView(app).AppItems).First(e => e.Name == name);
 
     /// <summary>Launches from the tile: the launching screen, then the session reports connected.</summary>
-    static ISession Launch(Platforms.Linux.App app, string name)
+    internal static ISession Launch(Platforms.Linux.App app, string name)
     {
         var connected = new List<ISession>();
         using var token = app.Container.Resolve<IEventAggregator>().GetEvent<SessionConnectedEvent>().Subscribe(connected.Add);
@@ -103,7 +103,7 @@ public class SessionJobTests
         return connected[0];
     }
 
-    static RemoteWindow Remote()
+    internal static RemoteWindow Remote()
     {
         Until(() => Windows.OfType<RemoteWindow>().Any(w => w.IsVisible));
         return Assert.Single(Windows.OfType<RemoteWindow>());
