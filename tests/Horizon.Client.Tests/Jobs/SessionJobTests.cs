@@ -68,7 +68,7 @@ public partial class SessionJobTests
         return server;
     }
 
-    static readonly List<Window> Windows = [];
+    internal static readonly List<Window> Windows = [];
 
     static SessionJobTests()
     {
