@@ -7,8 +7,10 @@ using Avalonia.VisualTree;
 using Horizon.Client.Assets;
 using Horizon.Client.Contracts;
 using Horizon.Client.ViewModels;
+using Horizon.Client.ViewModels.Authentications;
 using Horizon.Client.ViewModels.Remote;
 using Horizon.Client.Views;
+using Horizon.Client.Views.Authentications;
 using Horizon.Client.Views.Remote;
 using Prism.Ioc;
 using Prism.Regions;
@@ -48,8 +50,12 @@ public class ViewMenuJobTests
         Until(() => region.ActiveViews.OfType<Control>().SelectMany(view => view.GetVisualDescendants()).OfType<Control>()
             .FirstOrDefault(control => control.ContextMenu is not null && control.DataContext == item), region)!;
 
-    static ServersViewModel SignOutOfKiosk(IRegion main)
+    /// <summary>Picks kiosk.example.test's first account, remembered for good if asked, then signs out.</summary>
+    static ServersViewModel SignOutOfKiosk(IRegion main, bool alwaysUse = false)
     {
+        var login = Inner<AnonymousLoginView, AnonymousLoginViewModel>(main);
+        login.AlwaysUseThisAccount = alwaysUse;
+        login.LoginCommand.Execute(null);
         Page<ServerEntitlementsAllView, ServerEntitlementsAllViewModel>(main, model => model.DesktopItems.Count > 0);
         Screen<ServerEntitlementsView, ServerEntitlementsViewModel>(main).DisconnectCommand.Execute(null);
         ConfirmDialog(main);
@@ -114,17 +120,13 @@ public class ViewMenuJobTests
         AppRun.Run((app, main) =>
         {
             AddServer(main, "kiosk.example.test");
-            Page<ServerEntitlementsAllView, ServerEntitlementsAllViewModel>(main, model => model.DesktopItems.Count > 0);
-            var saved = Screen<ServerEntitlementsView, ServerEntitlementsViewModel>(main).Server.ServerPreference;
-            saved.AnonymousPrompt = false;
-            app.Container.Resolve<IPreference>().SaveServer(saved);
-            var kiosk = Assert.Single(SignOutOfKiosk(main).Servers);
+            var kiosk = Assert.Single(SignOutOfKiosk(main, alwaysUse: true).Servers);
             Assert.True(kiosk.HasUnauthenticatedAccount);
 
             Pick(Holder(main, kiosk), Resources.WipeUnauthenticatedAccount_Text);
 
             Assert.False(kiosk.HasUnauthenticatedAccount);
-            saved = Assert.Single(app.Container.Resolve<IPreference>().Servers);
+            var saved = Assert.Single(app.Container.Resolve<IPreference>().Servers);
             Assert.True(saved.AnonymousPrompt);
             Assert.Null(saved.LastAnonymousUser);
         });
