@@ -346,7 +346,8 @@ static bool card_auth(void *p, void *cert, const char *pin, int check_pin) {
     else { s->user = c->user; advance(s); } }
   UNLOCK; return ok;
 }
-bool HzServer_SubmitSmartCardAuth(void *p, void *cert, const char *pin, const char *hint) { (void)hint; return card_auth(p, cert, pin, 1); }
+// A submit without a certificate declines the smart card: the sign-in ends, as the client's cancel expects.
+bool HzServer_SubmitSmartCardAuth(void *p, void *cert, const char *pin, const char *hint) { (void)hint; return cert ? card_auth(p, cert, pin, 1) : HzServer_Disconnect(p, 0); }
 bool HzServer_SubmitCertificateAuth(void *p, void *cert) { return card_auth(p, cert, NULL, 0); }
 static bool oauth(void *p, const char *key, const char *value) {
   Server *s = is(p, T_SERVER); bool ok = false; LOCK;

@@ -3,7 +3,6 @@ using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
 using Horizon.Client.Contracts;
 using Horizon.Client.Events;
-using Horizon.Client.SDK;
 using Horizon.Client.ViewModels;
 using Horizon.Client.ViewModels.Authentications;
 using Horizon.Client.Views;
@@ -72,11 +71,14 @@ public class FailureAndCertificateScreenJobTests
     }
 
     [AvaloniaFact]
-    public void SmartCardSignInAsksForThePinThenShowsTheEntitlements()
+    public void SmartCardSignInIsCancelledOrAsksForThePinThenShowsTheEntitlements()
     {
         Run((_, main) =>
         {
             AddServer(main, "smartcard.example.test");
+            Inner<SmartCardAuthView, SmartCardAuthViewModel>(main).CancelCommand.Execute(null);
+            var servers = Screen<ServersView, ServersViewModel>(main);
+            servers.ConnectCommand.Execute(Assert.Single(servers.Servers).Uri);
             var smartCard = Inner<SmartCardAuthView, SmartCardAuthViewModel>(main);
             Assert.Equal("Carol Smart", smartCard.SelectedCertificate?.Name);
             smartCard.Pin = Secure("1234");
@@ -88,21 +90,19 @@ public class FailureAndCertificateScreenJobTests
     }
 
     [AvaloniaFact]
-    public void AnonymousSignInOffersEveryAccountAndSubmitsTheChosenOne()
+    public void AnonymousSignInOffersEveryAccountAndSignsInWithTheChosenOne()
     {
-        Run((app, main) =>
+        Run((_, main) =>
         {
-            var (server, calls) = Fake<IServer>.Record(("Uri", new Uri("https://kiosk.example.test/")), ("ServerPreference", Fake<IServerPreference>.Create()));
-            var authentication = Fake<IHorizonAuthentication>.Create(("AuthType", HorizonAuthType.Anonymous),
-                ("AnonymousAccounts", new List<string> { "guest", "visitor" }), ("AnonymousDefaultAccount", "guest"));
-            app.Container.Resolve<IEventAggregator>().GetEvent<ServerAuthenticateEvent>().Publish(new ServerAuthenticateEventArgs(server, authentication));
-
+            AddServer(main, "kiosk.example.test");
             var anonymous = Inner<AnonymousLoginView, AnonymousLoginViewModel>(main);
             var accounts = main.ActiveViews.OfType<ServerAuthenticationView>().Single().GetLogicalDescendants().OfType<ComboBox>().Single();
             Assert.Equal(["guest", "visitor"], accounts.Items.Cast<UserNameViewModel>().Select(account => account.UserName));
             accounts.SelectedIndex = 1;
             anonymous.LoginCommand.Execute(null);
-            Assert.Contains(("SubmitAnonymousLogin", (object?)"visitor"), calls.Select(call => (call.Name, call.Args.FirstOrDefault())));
+
+            var all = Page<ServerEntitlementsAllView, ServerEntitlementsAllViewModel>(main, model => model.DesktopItems.Count > 0);
+            Assert.Equal(["Ubuntu 24.04"], all.DesktopItems.Select(item => item.Name));
         });
     }
 
