@@ -833,6 +833,8 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
         if (!(groupPolicies.DisableDisconnectMessages ?? false))
         {
             regionService.NavigateTo(viewsService.BrokerSessionTimeoutView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server }, { "Message", args.Message } });
+            // The timed-out screen stays until its Close, which signs out or keeps the forever session.
+            return;
         }
         else
         {

@@ -134,6 +134,7 @@ public class BrokerBehaviourJobTests
 
             var timedOut = Published<BrokerTimeoutEventArgs>(app, got => app.Container.Resolve<IEventAggregator>().GetEvent<BrokerTimeoutEvent>().Subscribe(got), seconds: 16);
             Assert.Same(server, timedOut.Server);
+            Screen<BrokerSessionTimeoutView, BrokerSessionTimeoutViewModel>(Region(app, "MainRegion")).CloseCommand.Execute(null);
             Until(() => Shown(app) is ServersView);
             Assert.False(server.IsLoggedIn);
         }
