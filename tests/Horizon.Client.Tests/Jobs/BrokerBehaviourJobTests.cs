@@ -21,22 +21,6 @@ namespace Horizon.Client.Tests.Jobs;
 /// </summary>
 public class BrokerBehaviourJobTests
 {
-    /// <summary>Signs the user in on the host through the server's own submit calls (after its disclaimer, where it has one).</summary>
-    static IServer SignIn(Platforms.Linux.App app, string host, string user)
-    {
-        var server = app.Container.Resolve<IServerService>().CreateServer(new Uri($"https://{host}/"));
-        server.Connect();
-        Until(() => Shown(app) is ServerAuthenticationView);
-        if (server.ContinueAuthentication())
-        {
-            Thread.Sleep(300);
-            Dispatcher.UIThread.RunJobs();
-        }
-        server.SubmitWindowsPassword(user, Secure("secret"), "CORP");
-        Until(() => Shown(app) is ServerEntitlementsView);
-        return server;
-    }
-
     /// <summary>Subscribes through <paramref name="act"/>, which may then start the job; waits up to the seconds for what is published.</summary>
     static T Published<T>(Platforms.Linux.App app, Action<Action<T>> act, int seconds = 10) where T : class
     {

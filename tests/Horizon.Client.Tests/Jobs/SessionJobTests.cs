@@ -54,16 +54,18 @@ public partial class SessionJobTests
     internal static object? Shown(Platforms.Linux.App app) =>
         app.Container.Resolve<IRegionManager>().Regions["MainRegion"].ActiveViews.FirstOrDefault();
 
-    /// <summary>Signs alice in on broker.example.test through the server's own submit calls; returns the server.</summary>
-    internal static IServer SignIn(Platforms.Linux.App app)
+    /// <summary>Signs the user (alice) in on the host (broker.example.test) through the server's own submit calls, after its disclaimer where it has one; returns the server.</summary>
+    internal static IServer SignIn(Platforms.Linux.App app, string host = "broker.example.test", string user = "alice")
     {
-        var server = app.Container.Resolve<IServerService>().CreateServer(new Uri("https://broker.example.test/"));
+        var server = app.Container.Resolve<IServerService>().CreateServer(new Uri($"https://{host}/"));
         server.Connect();
         Until(() => Shown(app) is ServerAuthenticationView);
-        server.ContinueAuthentication();
-        Thread.Sleep(300);
-        Dispatcher.UIThread.RunJobs();
-        server.SubmitWindowsPassword("alice", new NetworkCredential("", "secret").SecurePassword, "CORP");
+        if (server.ContinueAuthentication())
+        {
+            Thread.Sleep(300);
+            Dispatcher.UIThread.RunJobs();
+        }
+        server.SubmitWindowsPassword(user, new NetworkCredential("", "secret").SecurePassword, "CORP");
         Until(() => Shown(app) is ServerEntitlementsView);
         return server;
     }

@@ -1,14 +1,11 @@
-using System.Net;
 using Avalonia.Automation;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
 using Horizon.Client.Contracts;
 using Horizon.Client.ViewModels;
-using Horizon.Client.ViewModels.Authentications;
 using Horizon.Client.ViewModels.Settings;
 using Horizon.Client.Views;
-using Horizon.Client.Views.Authentications;
 using Horizon.Client.Views.Settings;
 using Prism.Ioc;
 using Prism.Regions;
@@ -116,13 +113,7 @@ public class SettingsChoiceJobTests
         var app = Start(theme: true, create: create);
         try
         {
-            var main = Region(app, "MainRegion");
-            var server = app.Container.Resolve<IServerService>().CreateServer(new Uri("https://broker.example.test/"));
-            server.Connect();
-            Inner<DisclaimerView, DisclaimerViewModel>(main).AcceptCommand.Execute();
-            Inner<WindowsPasswordAuthView, WindowsPasswordAuthViewModel>(main);
-            server.SubmitWindowsPassword("alice", new NetworkCredential("", "secret").SecurePassword, "CORP");
-            job(app, Screen<ServerEntitlementsView, ServerEntitlementsViewModel>(main).Server);
+            job(app, SessionJobTests.SignIn(app));
         }
         finally
         {
