@@ -29,6 +29,8 @@ static pthread_mutex_t L = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;  // guards al
 static char *sdup(const char *s) { return s ? strdup(s) : NULL; }
 static void set(char **dst, const char *s) { char *o = *dst; *dst = sdup(s); free(o); }
 static char *fmt(const char *f, ...) { va_list a; va_start(a, f); char *s = NULL; if (vasprintf(&s, f, a) < 0) s = NULL; va_end(a); return s; }
+// Adds s to the list *l, after sep where the list already has an item.
+static void append(char **l, const char *sep, const char *s) { char *n = *l ? fmt("%s%s%s", *l, sep, s) : sdup(s); free(*l); *l = n; }
 static int same(const char *a, const char *b) { return a && b && !strcasecmp(a, b); }
 
 // ---- data file ----
@@ -276,8 +278,8 @@ static void require(Server *s) {
   a->label2fa = sdup(get(s->sec, "passcode_title")); a->ulabel = sdup(get(s->sec, "username_label")); a->plabel = sdup(get(s->sec, "passcode_label"));
   char *doms = sdup(get(s->sec, "domains")), *anon = NULL; a->cards = ref(s->cards);
   for (int i = 0; i < nsecs; i++) { Sec *u = &secs[i]; if (!same(u->kind, "user") || !serves(u, s->host)) continue;
-    const char *d = get(u, "domain"); if (!get(s->sec, "domains") && d && *d && !inlist(doms, d)) { char *n = doms ? fmt("%s,%s", doms, d) : sdup(d); free(doms); doms = n; }
-    if (flag(u, "anonymous", 0)) { char *n = anon ? fmt("%s,%s", anon, u->name) : sdup(u->name); free(anon); anon = n; } }
+    const char *d = get(u, "domain"); if (!get(s->sec, "domains") && d && *d && !inlist(doms, d)) append(&doms, ",", d);
+    if (flag(u, "anonymous", 0)) append(&anon, ",", u->name); }
   a->domains = doms; a->anon = anon; char b[256]; const char *p = anon; if (item(&p, b, sizeof b)) a->anon_default = sdup(b);
   const char *ud = s->user ? get(s->user, "domain") : NULL; p = doms; a->domain = sdup(ud ? ud : item(&p, b, sizeof b) ? b : NULL);
   say(3, "%s: authentication required, type %d", s->host, a->type); emit(s, E_AUTH_REQUIRED, a, a);
@@ -450,7 +452,7 @@ bool HzServer_IsShortcutsConfigured(void *p) { Server *s = is(p, T_SERVER); retu
 static void *user_op(void *p, const char *what, int code) {
   Server *s = is(p, T_SERVER); if (!s) return NULL; LOCK;
   if (s->state == S_LOGGED_IN) { char *ids = NULL;
-    for (Ent *e = s->ents; e; e = e->next) if (e->user == s->user) { char *n = ids ? fmt("%s, %s", ids, e->id) : sdup(e->id); free(ids); ids = n; }
+    for (Ent *e = s->ents; e; e = e->next) if (e->user == s->user) append(&ids, ", ", e->id);
     say(3, "%s: %s for %s: %s", s->host, what, s->user->name, ids ? ids : "(none)"); free(ids); emit(s, code, NULL, NULL); }
   UNLOCK; return NULL;
 }
@@ -495,8 +497,8 @@ const char *HzServer_GetUserPreference(void *p, const char *k) {
 bool HzServer_IsAutoConnectTo(void *p, const char *id) { Server *s = is(p, T_SERVER); LOCK; bool r = s && inlist(s->autoconnect, id); UNLOCK; return r; }
 void HzServer_SetAutoConnectTo(void *p, const char *id, int32_t on) {
   Server *s = is(p, T_SERVER); if (!s || !id) return; LOCK; char *n = NULL, b[256]; const char *l = s->autoconnect;
-  while (item(&l, b, sizeof b)) if (!same(b, id)) { char *t = n ? fmt("%s,%s", n, b) : sdup(b); free(n); n = t; }
-  if (on) { char *t = n ? fmt("%s,%s", n, id) : sdup(id); free(n); n = t; } free(s->autoconnect); s->autoconnect = n; UNLOCK;
+  while (item(&l, b, sizeof b)) if (!same(b, id)) append(&n, ",", b);
+  if (on) append(&n, ",", id); free(s->autoconnect); s->autoconnect = n; UNLOCK;
 }
 
 // ---- entitlements ----
@@ -516,7 +518,7 @@ void HzServer_RefreshLaunchItemList(void *p) { Server *s = is(p, T_SERVER); LOCK
 void HzServer_DownloadAllIcons(void *p) { Server *s = is(p, T_SERVER); LOCK; if (s && s->state == S_LOGGED_IN) emit(s, E_ALL_ICONS_READY, NULL, NULL); UNLOCK; }
 // Favourites are kept per user, as folders are: each change is written back to the user's data, which the next sign-in reads.
 static void save_favorites(Server *s, Sec *u) {
-  char *l = NULL; for (Ent *e = s->ents; u && e; e = e->next) if (e->user == u && e->fav) { char *t = l ? fmt("%s, %s", l, e->id) : sdup(e->id); free(l); l = t; }
+  char *l = NULL; for (Ent *e = s->ents; u && e; e = e->next) if (e->user == u && e->fav) append(&l, ", ", e->id);
   if (u) put(u, "favorites", l ? l : ""); free(l);
 }
 void *HzServer_GetFavoriteList(void *p) {
@@ -878,7 +880,7 @@ const char *HzRtavDeviceInfo_GetId(void *p) { Dev *d = is(p, T_DEVICE); return d
 const char *HzRtavDeviceInfo_GetName(void *p) { Dev *d = is(p, T_DEVICE); return d ? d->name : NULL; }
 void *HzClient_GetPrintersForRedirect(void) { return devices("printers", T_PRINTER); }
 bool HzClient_SetPrintersForRedirect(void *l) {
-  char *on = NULL; for (int i = 0; i < HzList_Length(l); i++) { Dev *d = is(HzList_GetData(l, i), T_PRINTER); if (d && d->selected) { char *t = on ? fmt("%s,%s", on, d->name) : sdup(d->name); free(on); on = t; } }
+  char *on = NULL; for (int i = 0; i < HzList_Length(l); i++) { Dev *d = is(HzList_GetData(l, i), T_PRINTER); if (d && d->selected) append(&on, ",", d->name); }
   LOCK; free(printing); printing = on; UNLOCK; return true;
 }
 void HzPrinterInfo_Free(void *p) { unref(is(p, T_PRINTER)); }
