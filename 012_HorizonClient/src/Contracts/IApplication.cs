@@ -77,6 +77,11 @@ namespace Horizon.Client.Contracts
       /// </summary>
       bool CanShowMainWindow { get; }
 
+      /// <summary>
+      /// The code the process ends with when the client quits; null for OK.
+      /// </summary>
+      ExitCode? QuitCode { get; }
+
       bool Startup();
 
       /// <summary>

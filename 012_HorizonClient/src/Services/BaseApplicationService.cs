@@ -18,6 +18,8 @@ namespace Horizon.Client.Services
 
         protected ExitCode? exitCode;
 
+        public ExitCode? QuitCode => exitCode;
+
         protected virtual bool SuppressDisconnectNotification => false;
 
         public BaseApplicationService(ILoggerFactory loggerFactory, IGroupPolicies groupPolicies, INotificationService notificationService)
