@@ -150,7 +150,8 @@ void HzClient_SetupLog(int32_t level, int32_t maxDebugLogs, HzLogCb cb) { (void)
 // ---- client ----
 static int cert_mode = 2, fips, split_mks, mic_opt, audio_opt, printer_redirect, printer_opt, protect, unity_off, ghi_mks;
 static char locale[64];
-bool HzClient_Init(const char *loc) { pthread_mutex_lock(&Q); stopped = 0; pthread_mutex_unlock(&Q); LOCK; load(); snprintf(locale, sizeof locale, "%s", loc ? loc : ""); int n = nsecs; UNLOCK;
+static void store(void), restore(void);  // the engine's own settings file, below the devices
+bool HzClient_Init(const char *loc) { pthread_mutex_lock(&Q); stopped = 0; pthread_mutex_unlock(&Q); LOCK; load(); restore(); snprintf(locale, sizeof locale, "%s", loc ? loc : ""); int n = nsecs; UNLOCK;
   say(3, "Client initialised for locale '%s' with broker data %s (%d sections)", locale, datapath, n); return true; }
 // The client is gone: what it left queued must not reach the next client's loop.
 void HzClient_Exit(void) {
@@ -160,10 +161,10 @@ void HzClient_Exit(void) {
 void HzClient_SetCertificateMode(int32_t m) { cert_mode = m; }
 void HzClient_SetFIPSModeEnabled(int32_t v) { fips = v; }            bool HzClient_IsFIPSModeEnabled(void) { return fips; }
 void HzClient_SetSplitMKSWindowAllowed(int32_t v) { split_mks = v; } bool HzClient_IsSplitMKSWindowAllowed(void) { return split_mks; }
-void HzClient_SetMicrophoneDeviceOption(int32_t v) { mic_opt = v; } int32_t HzClient_GetMicrophoneDeviceOption(void) { return mic_opt; }
-void HzClient_SetAudioOutDeviceSelectOption(int32_t v) { audio_opt = v; } int32_t HzClient_GetAudioOutDeviceSelectOption(void) { return audio_opt; }
+void HzClient_SetMicrophoneDeviceOption(int32_t v) { mic_opt = v; store(); } int32_t HzClient_GetMicrophoneDeviceOption(void) { return mic_opt; }
+void HzClient_SetAudioOutDeviceSelectOption(int32_t v) { audio_opt = v; store(); } int32_t HzClient_GetAudioOutDeviceSelectOption(void) { return audio_opt; }
 bool HzClient_SetPrinterRedirect(int32_t v) { printer_redirect = v; return true; }
-bool HzClient_SetPrinterRedirectOption(int32_t v) { printer_opt = v; return true; } int32_t HzClient_GetPrinterRedirectOption(void) { return printer_opt; }
+bool HzClient_SetPrinterRedirectOption(int32_t v) { printer_opt = v; store(); return true; } int32_t HzClient_GetPrinterRedirectOption(void) { return printer_opt; }
 void HzClient_SetHznProtectServiceEnabled(int32_t v) { protect = v; } bool HzClient_IsHznProtectServiceEnabled(void) { return protect; }
 void HzClient_SetForceUnityOff(int32_t v) { unity_off = v; }         bool HzClient_GetForceUnityOff(void) { return unity_off; }
 void HzClient_SetGHIMessagesOverMKSControl(int32_t v) { ghi_mks = v; } bool HzClient_GetGHIMessagesOverMKSControl(void) { return ghi_mks; }
@@ -866,7 +867,7 @@ static char *webcam, *microphone, *printing;  // the chosen webcam, microphone a
 static Dev *dev(const char *name, int tag, int dflt) { Dev *d = mk(sizeof *d, tag, dev_dtor); d->name = strdup(name); d->dflt = dflt; LOCK; d->selected = inlist(printing, name); UNLOCK; return d; }
 static void *devices(const char *key, int tag) { const char *l = client_kv(key); char b[256]; void *list = NULL; while (item(&l, b, sizeof b)) list = HzList_Append(list, dev(b, tag, !list)); return list; }
 static void *chosen(const char *key, char **name) { LOCK; Dev *d = *name && inlist(client_kv(key), *name) ? dev(*name, T_DEVICE, 0) : NULL; UNLOCK; return d; }
-static void choose(char **name, void *p) { Dev *d = is(p, T_DEVICE); LOCK; set(name, d ? d->name : NULL); UNLOCK; }
+static void choose(char **name, void *p) { Dev *d = is(p, T_DEVICE); LOCK; set(name, d ? d->name : NULL); UNLOCK; store(); }
 bool HzClient_GetRtavEnabled(void) { LOCK; load(); bool on = flag(find("client", NULL), "rtav", 0); UNLOCK; return on; }
 void *HzClient_GetRtavWebcamList(void) { return devices("webcams", T_DEVICE); }
 void *HzClient_GetRtavMicrophoneList(void) { return devices("microphones", T_DEVICE); }
@@ -881,7 +882,7 @@ const char *HzRtavDeviceInfo_GetName(void *p) { Dev *d = is(p, T_DEVICE); return
 void *HzClient_GetPrintersForRedirect(void) { return devices("printers", T_PRINTER); }
 bool HzClient_SetPrintersForRedirect(void *l) {
   char *on = NULL; for (int i = 0; i < HzList_Length(l); i++) { Dev *d = is(HzList_GetData(l, i), T_PRINTER); if (d && d->selected) append(&on, ",", d->name); }
-  LOCK; free(printing); printing = on; UNLOCK; return true;
+  LOCK; free(printing); printing = on; UNLOCK; store(); return true;
 }
 void HzPrinterInfo_Free(void *p) { unref(is(p, T_PRINTER)); }
 void HzPrinterInfo_FreeList(void *l) { free_list(l); }
@@ -892,13 +893,33 @@ void HzPrinterInfo_SetSelected(void *p, int32_t v) { Dev *d = is(p, T_PRINTER); 
 // Speakers: the engine keeps its lists, items { guid, description }, both the speaker's name; the preferred list is a copy of the client's.
 typedef struct { char *guid, *description; } Speaker;
 static void *speakers, *preferred_speakers;
-void *HzClient_GetAudioOutDeviceList(void) {
-  LOCK; if (!speakers) { const char *l = client_kv("speakers"); char b[256]; while (item(&l, b, sizeof b)) { Speaker *k = malloc(sizeof *k); k->guid = strdup(b); k->description = strdup(b); speakers = HzList_Append(speakers, k); } }
-  UNLOCK; return speakers;
-}
+static void *speaker_list(const char *l) { void *list = NULL; char b[256]; while (item(&l, b, sizeof b)) { Speaker *k = malloc(sizeof *k); k->guid = strdup(b); k->description = strdup(b); list = HzList_Append(list, k); } return list; }
+void *HzClient_GetAudioOutDeviceList(void) { LOCK; if (!speakers) speakers = speaker_list(client_kv("speakers")); UNLOCK; return speakers; }
 void *HzClient_GetAudioOutPreferredDeviceList(void) { return preferred_speakers; }
+static void prefer_speakers(void *l) {
+  LOCK; void *old = preferred_speakers; preferred_speakers = l; UNLOCK;
+  for (Node *x = old, *nx; x; x = nx) { nx = x->next; Speaker *k = x->data; free(k->guid); free(k->description); free(k); free(x); }
+}
 void HzClient_SetAudioOutPreferredDeviceList(void *l) {
   void *copy = NULL; for (int i = 0; i < HzList_Length(l); i++) { Speaker *k = HzList_GetData(l, i), *c = malloc(sizeof *c); c->guid = sdup(k->guid); c->description = sdup(k->description); copy = HzList_Append(copy, c); }
-  LOCK; void *old = preferred_speakers; preferred_speakers = copy; UNLOCK;
-  for (Node *x = old, *nx; x; x = nx) { nx = x->next; Speaker *k = x->data; free(k->guid); free(k->description); free(k); free(x); }
+  prefer_speakers(copy); store();
+}
+// The chosen devices and options, kept as the engine keeps its own settings: key = value lines in engine-settings in the
+// client's configuration folder ($XDG_CONFIG_HOME/horizon-client, else ~/.config/horizon-client), read back at init.
+static char *settings_path(void) { const char *x = getenv("XDG_CONFIG_HOME"); return x && *x ? fmt("%s/horizon-client/engine-settings", x) : fmt("%s/.config/horizon-client/engine-settings", getenv("HOME")); }
+static void store(void) {
+  char *path = settings_path(), *sp = NULL; LOCK; for (Node *x = preferred_speakers; x; x = x->next) append(&sp, ",", ((Speaker *)x->data)->description);
+  FILE *f = fopen(path, "w");
+  if (f) { fprintf(f, "webcam = %s\nmicrophone = %s\nmicrophone_option = %d\nspeakers = %s\nspeaker_option = %d\nprinters = %s\nprinter_option = %d\n",
+             webcam ? webcam : "", microphone ? microphone : "", mic_opt, sp ? sp : "", audio_opt, printing ? printing : "", printer_opt); fclose(f); }
+  UNLOCK; free(sp); free(path);
+}
+static void restore(void) {
+  char *path = settings_path(), line[1024]; FILE *f = fopen(path, "r"); Sec s = { 0 };
+  while (f && fgets(line, sizeof line, f)) { char *eq = strchr(line, '='); if (eq) { *eq = 0; put(&s, trim(line), trim(eq + 1)); } }
+  if (f) fclose(f); free(path);
+  LOCK; set(&webcam, get(&s, "webcam")); set(&microphone, get(&s, "microphone")); set(&printing, get(&s, "printers"));
+  mic_opt = num(&s, "microphone_option", 0); audio_opt = num(&s, "speaker_option", 0); printer_opt = num(&s, "printer_option", 0); UNLOCK;
+  prefer_speakers(speaker_list(get(&s, "speakers")));
+  for (int i = 0; i < s.n; i++) { free(s.kv[i].k); free(s.kv[i].v); } free(s.kv);
 }

@@ -4,7 +4,6 @@ using Horizon.Client.Contracts;
 using Horizon.Client.Events;
 using Horizon.Client.SDK;
 using Horizon.Client.ViewModels;
-using Horizon.Client.ViewModels.Settings;
 using Horizon.Client.Views;
 using Prism.Events;
 using Prism.Ioc;
@@ -17,7 +16,7 @@ namespace Horizon.Client.Tests.Jobs;
 
 /// <summary>
 /// The jobs that wait for the broker: favourites, protocol switching, idle lock, broker session time-out,
-/// reopening application sessions, kiosk auto-connect, updates and this machine's devices.
+/// reopening application sessions, kiosk auto-connect and updates.
 /// </summary>
 public class BrokerBehaviourJobTests
 {
@@ -184,33 +183,6 @@ public class BrokerBehaviourJobTests
                 updates.CheckForUpdates();
             });
             Assert.Equal("8.17.0-25012345", found.GetFormattedVersion());
-        }
-        finally
-        {
-            Stop(app);
-        }
-    }
-
-    [AvaloniaFact]
-    public void TheAudioVideoPageListsAndKeepsTheChosenDevicesAndThePrinterPageListsThePrinters()
-    {
-        var app = SessionJobTests.Start();
-        try
-        {
-            var page = app.Container.Resolve<RtavSettingViewModel>();
-            page.OnNavigatedTo(null!);
-            Assert.Equal(["Integrated Camera", "USB Webcam"], page.WebcamList.Skip(1).Select(device => device.Name));
-            page.PreferredWebcam = page.WebcamList.Single(device => device.Name == "USB Webcam");
-            page.PreferredMicrophone = page.MicrophoneList.Single(device => device.Name == "Headset Microphone");
-
-            var reopened = app.Container.Resolve<RtavSettingViewModel>();
-            reopened.OnNavigatedTo(null!);
-            Assert.Equal("USB Webcam", reopened.PreferredWebcam.Name);
-            Assert.Equal("Headset Microphone", reopened.PreferredMicrophone.Name);
-
-            var printers = app.Container.Resolve<VIPSettingViewModel>();
-            printers.OnNavigatedTo(null!);
-            Assert.Equal(["Office Laser", "Home Inkjet"], printers.LocalPrinterList.Select(printer => printer.Name));
         }
         finally
         {

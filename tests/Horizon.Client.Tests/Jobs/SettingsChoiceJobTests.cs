@@ -49,19 +49,37 @@ public class SettingsChoiceJobTests
         });
     }
 
+    /// <summary>The server's settings keep the multi-launch choice on leaving them, the engine the chosen devices.</summary>
     [AvaloniaFact]
-    public void MultiLaunchChoiceIsShownAfterARestart()
+    public void MultiLaunchAndDeviceChoicesAreShownAfterARestart()
     {
         var profile = "";
         Run((app, server) =>
         {
             profile = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME")!;
+            var settings = ServerSettings(app);
+            var devices = SettingsPage<RtavSettingViewModel>(app, settings, SettingType.AudioAndVideo);
+            devices.PreferredWebcam = devices.WebcamList.Single(device => device.Name == "USB Webcam");
+            devices.PreferredMicrophone = devices.MicrophoneList.Single(device => device.Name == "Headset Microphone");
+            devices.PreferredAudioOutDevice = devices.AudioOutDeviceList.Single(device => device.Description == "Headset");
+            var printers = SettingsPage<VIPSettingViewModel>(app, settings, SettingType.VIP);
+            printers.PrinterRedirOption = Assets.Resources.Printer_RO_OnlySelectedPrinters;
+            printers.LocalPrinterList.Single(printer => printer.Name == "Home Inkjet").IsSelected = true;
             MultiLaunchToggle(app, server).IsChecked = true;
-            app.Container.Resolve<IPreference>().SaveServer(server.ServerPreference);
+            settings.GoBackCommand.Execute(null);
         });
-        Run((app, server) => Assert.True(MultiLaunchToggle(app, server).IsChecked), () =>
+        Run((app, server) =>
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", profile);
+            var settings = ServerSettings(app);
+            var devices = SettingsPage<RtavSettingViewModel>(app, settings, SettingType.AudioAndVideo);
+            Assert.Equal(["USB Webcam", "Headset Microphone", "Headset"],
+                [devices.PreferredWebcam.Name, devices.PreferredMicrophone.Name, devices.PreferredAudioOutDevice.Description]);
+            var printers = SettingsPage<VIPSettingViewModel>(app, settings, SettingType.VIP);
+            Assert.Equal(["Home Inkjet"], printers.LocalPrinterList.Where(printer => printer.IsSelected).Select(printer => printer.Name));
+            Assert.True(MultiLaunchToggle(app, server).IsChecked);
+        }, () =>
+        {
+            UseProfile(profile);
             return new Platforms.Linux.App();
         });
     }
@@ -91,20 +109,34 @@ public class SettingsChoiceJobTests
         }
     }
 
-    /// <summary>Shows the server's settings page in the main region.</summary>
-    private static TView Open<TView>(Platforms.Linux.App app, IServer server, Func<IViewsService, string> view, NavigationParameters parameters) where TView : Control
+    /// <summary>Shows the server's settings page in the region (the main one unless named).</summary>
+    private static TView Open<TView>(Platforms.Linux.App app, IServer server, Func<IViewsService, string> view, NavigationParameters parameters, string region = "MainRegion") where TView : Control
     {
         parameters.Add("Server", server);
-        app.Container.Resolve<IRegionManager>().RequestNavigate("MainRegion", view(app.Container.Resolve<IViewsService>()),
+        app.Container.Resolve<IRegionManager>().RequestNavigate(region, view(app.Container.Resolve<IViewsService>()),
             result => Assert.Null(result.Error), parameters);
-        return Until(() => Region(app, "MainRegion").ActiveViews.OfType<TView>().FirstOrDefault(), Region(app, "MainRegion"))!;
+        return Until(() => Region(app, region).ActiveViews.OfType<TView>().FirstOrDefault(), Region(app, region))!;
     }
 
-    /// <summary>The multi-session check box of Notepad, the one app whose mode allows a change.</summary>
+    /// <summary>The multi-session check box of Notepad, the one app whose mode allows a change, on its page in the server's settings.</summary>
     private static CheckBox MultiLaunchToggle(Platforms.Linux.App app, IServer server)
     {
-        var page = Open<MultiLaunchSettingView>(app, server, v => v.MultiLaunchSettingView, []);
-        return Until(() => page.GetLogicalDescendants().OfType<CheckBox>().SingleOrDefault(), Region(app, "MainRegion"))!;
+        var page = Open<MultiLaunchSettingView>(app, server, v => v.MultiLaunchSettingView, [], "ServerSettings");
+        return Until(() => page.GetLogicalDescendants().OfType<CheckBox>().SingleOrDefault(), Region(app, "ServerSettings"))!;
+    }
+
+    /// <summary>Opens the server's settings from its entitlements.</summary>
+    private static ServerSettingsViewModel ServerSettings(Platforms.Linux.App app)
+    {
+        Screen<ServerEntitlementsView, ServerEntitlementsViewModel>(Region(app, "MainRegion")).SettingsCommand.Execute(null);
+        return Screen<ServerSettingsView, ServerSettingsViewModel>(Region(app, "MainRegion"));
+    }
+
+    /// <summary>Picks the page in the server's settings; returns its view model.</summary>
+    private static T SettingsPage<T>(Platforms.Linux.App app, ServerSettingsViewModel settings, SettingType page)
+    {
+        settings.SelectedItem = settings.SettingItems.First(item => item.Category == page.ToString());
+        return (T)Until(() => Region(app, "ServerSettings").ActiveViews.OfType<Control>().FirstOrDefault(view => view.DataContext is T), Region(app, "ServerSettings"))!.DataContext!;
     }
 
     /// <summary>Starts the application with the program's theme and signs alice in to broker.example.test.</summary>

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Net;
+using System.Runtime.InteropServices;
 using System.Security;
 using Avalonia.Controls;
 using Avalonia.LogicalTree;
@@ -35,8 +36,7 @@ public static class AppRun
         {
             File.WriteAllText(Path.Combine(config, "horizon-client", "horizon-preferences"), "view.OOBEVersion = '1'\n" + preferences);
         }
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-        Environment.SetEnvironmentVariable("XDG_STATE_HOME", config);
+        UseProfile(config);
         if (theme)
         {
             Avalonia.Application.Current!.Styles.Add(Ui.Fluent);
@@ -48,6 +48,19 @@ public static class AppRun
         app.OnFrameworkInitializationCompleted();
         Dispatcher.UIThread.RunJobs();
         return app;
+    }
+
+    [DllImport("libc")]
+    private static extern int setenv(string name, string value, int overwrite);
+
+    /// <summary>Points the client, and the engine, which reads the process's own environment, at the profile folder.</summary>
+    public static void UseProfile(string config)
+    {
+        foreach (var name in new[] { "XDG_CONFIG_HOME", "XDG_STATE_HOME" })
+        {
+            Environment.SetEnvironmentVariable(name, config);
+            setenv(name, config, 1);
+        }
     }
 
     /// <summary>Ends the client and its instance listener, and takes the theme back off.</summary>
