@@ -1,6 +1,9 @@
 using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
 using Horizon.Client.Contracts;
+using Horizon.Client.Events;
 using Horizon.Client.Services;
+using Prism.Events;
 using Prism.Ioc;
 using Xunit;
 
@@ -11,10 +14,11 @@ public class WindowsStartTests
     /// <summary>
     /// The Windows application's container builds the interactive application service that the
     /// start resolves, and the support data service; only the jump list, which needs the Windows
-    /// shell, is replaced by the Linux recent list.
+    /// shell, is replaced by the Linux recent list. The tray menu's Exit, through the services
+    /// the Windows application registers, quits the client.
     /// </summary>
     [AvaloniaFact]
-    public void TheWindowsAppResolvesTheServicesOfTheStart()
+    public void TheWindowsAppResolvesTheServicesOfTheStartAndItsTrayExitQuitsTheClient()
     {
         var folder = Directory.CreateTempSubdirectory("horizon-windows-").FullName;
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
@@ -25,5 +29,10 @@ public class WindowsStartTests
 
         Assert.NotNull(app.Container.Resolve<MainAppService>());
         Assert.NotNull(app.Container.Resolve<ISupportDataService>());
+        var quit = false;
+        app.Container.Resolve<IEventAggregator>().GetEvent<ClientQuitEvent>().Subscribe(() => quit = true);
+        app.Container.Resolve<Platforms.Windows.AppModel>().ExitCommand.Execute(null);
+        Dispatcher.UIThread.RunJobs();
+        Assert.True(quit);
     }
 }

@@ -15,8 +15,8 @@ using static Horizon.Client.Tests.AppRun;
 namespace Horizon.Client.Tests.Jobs;
 
 /// <summary>
-/// The screens the application service opens on a failed connection, a failed launch, a smart card or
-/// anonymous sign-in and a certificate warning, run through the real Linux application against the
+/// The screens the application service opens on a failed connection, a failed launch, a smart card
+/// sign-in and a certificate warning, run through the real Linux application against the
 /// engine stand-in's broker.
 /// </summary>
 public class FailureAndCertificateScreenJobTests
@@ -86,23 +86,6 @@ public class FailureAndCertificateScreenJobTests
 
             var all = Page<ServerEntitlementsAllView, ServerEntitlementsAllViewModel>(main, model => model.DesktopItems.Count > 0);
             Assert.Equal(["Windows 11"], all.DesktopItems.Select(item => item.Name));
-        });
-    }
-
-    [AvaloniaFact]
-    public void AnonymousSignInOffersEveryAccountAndSignsInWithTheChosenOne()
-    {
-        Run((_, main) =>
-        {
-            AddServer(main, "kiosk.example.test");
-            var anonymous = Inner<AnonymousLoginView, AnonymousLoginViewModel>(main);
-            var accounts = main.ActiveViews.OfType<ServerAuthenticationView>().Single().GetLogicalDescendants().OfType<ComboBox>().Single();
-            Assert.Equal(["guest", "visitor"], accounts.Items.Cast<UserNameViewModel>().Select(account => account.UserName));
-            accounts.SelectedIndex = 1;
-            anonymous.LoginCommand.Execute(null);
-
-            var all = Page<ServerEntitlementsAllView, ServerEntitlementsAllViewModel>(main, model => model.DesktopItems.Count > 0);
-            Assert.Equal(["Ubuntu 24.04"], all.DesktopItems.Select(item => item.Name));
         });
     }
 

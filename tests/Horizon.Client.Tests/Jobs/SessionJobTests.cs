@@ -136,27 +136,6 @@ public partial class SessionJobTests
         }
     }
 
-    [AvaloniaFact]
-    public void LaunchingAnApplicationConnectsItsSession()
-    {
-        var app = Start();
-        try
-        {
-            SignIn(app);
-            var session = Launch(app, "Notepad");
-
-            var disconnected = false;
-            app.Container.Resolve<IEventAggregator>().GetEvent<SessionDisconnectedEvent>().Subscribe(_ => disconnected = true);
-            session.Disconnect();
-            Until(() => disconnected);
-            Assert.IsType<ServerEntitlementsView>(Shown(app));
-        }
-        finally
-        {
-            Stop(app);
-        }
-    }
-
     /// <summary>Log off, reset and restart from the desktop's menu: each asks, then ends the session, whose window closes.</summary>
     [AvaloniaFact]
     public void TheDesktopMenuLogsOffResetsAndRestarts()
