@@ -28,7 +28,7 @@ public class SettingsChoiceJobTests
             var applications = Open<ApplicationSettingView>(app, server, v => v.ApplicationSettingView, new() { { "RegionName", "MainRegion" } });
             ComboBox Reconnect() => Until(() => applications.GetLogicalDescendants().OfType<ComboBox>()
                 .FirstOrDefault(box => AutomationProperties.GetAutomationId(box) == "ApplicationReconnectBehavior"), Region(app, "MainRegion"))!;
-            Assert.Equal(ApplicationReconnectBehavior.Ask, Reconnect().SelectedItem);
+            Assert.Equal(Assets.Resources.ApplicationReconnectBehavior_Ask, Reconnect().SelectedItem);
 
             Reconnect().SelectedIndex = 1;
             Assert.Equal(ApplicationReconnectBehavior.Always, app.Container.Resolve<IPreference>().AppReconnectBehavior);
@@ -36,14 +36,14 @@ public class SettingsChoiceJobTests
             var general = tabs.SelectedItem;
             tabs.SelectedItem = tabs.SettingItems.Last();
             tabs.SelectedItem = general;
-            Assert.Equal(ApplicationReconnectBehavior.Always, Reconnect().SelectedItem);
+            Assert.Equal(Assets.Resources.ApplicationReconnectBehavior_Always, Reconnect().SelectedItem);
 
             var desktops = Open<DesktopsSettingView>(app, server, v => v.DesktopsSettingView, new() { { "Data", "win11" } });
             ((DesktopSettingViewModel)desktops.GetLogicalDescendants().OfType<DesktopSettingView>().Single().DataContext!).AdvancedCommand.Execute(null);
             var advanced = Dialog<DesktopAdvancedSettingView, DesktopAdvancedSettingViewModel>(Region(app, "MainRegion"));
             var displays = Dialogs.Last().GetLogicalDescendants().OfType<ComboBox>().First(box => AutomationProperties.GetAutomationId(box) == "FullscreenDisplayMode");
-            Assert.Equal(advanced.DisplayMode, displays.SelectedItem);
-            displays.SelectedItem = FullscreenDisplayMode.Single;
+            Assert.Equal(Assets.Resources.Display_Use_All_Displays_Text, displays.SelectedItem);
+            displays.SelectedItem = Assets.Resources.Display_Use_Single_Display_Text;
             Assert.Equal(FullscreenDisplayMode.Single, advanced.DisplayMode);
             advanced.Cancel();
         });
