@@ -62,6 +62,11 @@ public partial class NewServerViewModel(
     /// Cancels adding the new server and notifies the event aggregator of the cancellation.
     /// </summary>
     [RelayCommand]
-    public void Cancel() => eventAggregator.GetEvent<NewServerCancelledEvent>().Publish();
+    public void Cancel()
+    {
+        Url = string.Empty;
+        IsAutoConnect = false;
+        eventAggregator.GetEvent<NewServerCancelledEvent>().Publish();
+    }
 
 }

@@ -85,6 +85,10 @@ public class ViewMenuJobTests
             Assert.True(kiosk.IsAutoConnectServer);
             Pick(Holder(main, kiosk), Resources.AutoConnectToThisServer_Text);
             servers.DeleteCommand.Execute(kiosk.Uri);
+            servers.AddServerCommand.Execute(null);
+            newServer = Screen<NewServerView, NewServerViewModel>(main);
+            Assert.Equal(("", false), (newServer.Url, newServer.IsAutoConnect));
+            newServer.CancelCommand.Execute(null);
         }
         finally
         {
