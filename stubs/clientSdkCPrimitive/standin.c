@@ -615,6 +615,9 @@ static Session *launch(Server *s, Ent *e, int prelaunch) {
   if (err && *err) { emit_msg(s, prelaunch ? E_PRELAUNCH_FAILED : E_LAUNCH_FAILED, fmt("%s: %s", ent_name(e), err)); return NULL; }
   Session *x = e->sess;
   if (x && x->proto != wanted_protocol(e)) return switch_protocol(s, e, x);
+  if (x && x->state == 1) {  // already connected: the launch ends there and the session is shown again
+    say(3, "%s: session %s of %s is connected already", s->host, x->id, e->id);
+    post(s, x, E_SESSION_CONNECTED, NULL, NULL); emit(s, E_SESSION_CONNECTED, NULL, NULL); emit(s, E_LAUNCH_DONE, NULL, NULL); return x; }
   if (!x) {
     x = mk(sizeof *x, T_SESSION, session_dtor); x->srv = s; x->ent = ref(e); x->id = e->sessid ? sdup(e->sessid) : fmt("%s-%d", e->id, ++s->nsess);
     x->next = s->sessions; s->sessions = x; e->sess = x; x->prelaunch = prelaunch;

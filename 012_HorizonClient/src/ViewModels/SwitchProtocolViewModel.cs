@@ -59,6 +59,7 @@ namespace Horizon.Client.ViewModels
                     server.Launch(desktop);
                 }
             }
+            CloseContentDialog();
         }
 
         [RelayCommand]

@@ -1,4 +1,5 @@
 using Avalonia.Headless.XUnit;
+using Avalonia.LogicalTree;
 using Avalonia.Threading;
 using Horizon.Client.Contracts;
 using Horizon.Client.Events;
@@ -65,6 +66,13 @@ public class BrokerBehaviourJobTests
             Launch(app, "Windows 11");
             server.ServerPreference.GetDesktop("win11").Protocol = HorizonProtocol.RDP;
 
+            Tile(app, "Windows 11").LaunchCommand.Execute();
+            Published<ISession>(app, got =>
+            {
+                app.Container.Resolve<IEventAggregator>().GetEvent<SessionConnectedEvent>().Subscribe(got);
+                Dialog<SwitchProtocolView, SwitchProtocolViewModel>(Region(app, "MainRegion")).ReConnectCommand.Execute(null);
+            });
+            Until(() => Shown(app) is ServerEntitlementsView && !Dialogs.Any(window => window.IsVisible && window.GetLogicalDescendants().OfType<SwitchProtocolView>().Any()));
             Tile(app, "Windows 11").LaunchCommand.Execute();
             var prompt = Dialog<SwitchProtocolView, SwitchProtocolViewModel>(Region(app, "MainRegion"));
             var connected = Published<ISession>(app, got =>

@@ -74,7 +74,7 @@ public partial class SessionJobTests
 
     static SessionJobTests()
     {
-        Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => Windows.Add(w));
+        Window.WindowOpenedEvent.AddClassHandler<Window>((w, _) => { if (!Windows.Contains(w)) Windows.Add(w); });
         Window.WindowClosedEvent.AddClassHandler<Window>((w, _) => Windows.Remove(w));
     }
 
@@ -124,8 +124,12 @@ public partial class SessionJobTests
         {
             SignIn(app);
             Launch(app, "Windows 11");
+            var remote = Remote();
+            remote.IsVisible = false;
+            Launch(app, "Windows 11");
+            Assert.True(remote.IsVisible);
 
-            Remote().Close();
+            remote.Close();
             Press(Resources.DisconnectFromDesktop_Title, Resources.OK_Text);
             Until(() => !Windows.OfType<RemoteWindow>().Any());
             Assert.IsType<ServerEntitlementsView>(Shown(app));
