@@ -22,6 +22,7 @@ public class SingleRemoteWindowService(IContainerExtension container, ILoggerFac
     private readonly ILogger logger = loggerFactory.GetLogger<SingleRemoteWindowService>();
     private IHorizonRemoteHost? remoteHost;
     private bool initialized;
+    private readonly List<Control> dialogs = [];
 
     protected RemoteWindow? Window { get; private set; }
 
@@ -273,7 +274,7 @@ public class SingleRemoteWindowService(IContainerExtension container, ILoggerFac
 
     /// <summary>
     /// The view is the one named like the view model (ViewModels.Remote.XViewModel shows Views.Remote.XView),
-    /// shown over the remote display until the view model asks to close.
+    /// shown over the remote display until the view model asks to close; then the dialog it covered is shown again.
     /// </summary>
     public void ShowDialog(object viewModel, IDialogParameters? parameters = null, Action<DialogResult>? closed = null)
     {
@@ -290,7 +291,8 @@ public class SingleRemoteWindowService(IContainerExtension container, ILoggerFac
             void OnRequestClose(DialogResult result)
             {
                 dialog.RequestClose -= OnRequestClose;
-                dialogHost.Content = null;
+                dialogs.Remove(view);
+                dialogHost.Content = dialogs.LastOrDefault();
                 dialog.OnDialogClosed(result);
                 closed?.Invoke(result);
             }
@@ -299,6 +301,7 @@ public class SingleRemoteWindowService(IContainerExtension container, ILoggerFac
             dialog.OnDialogOpened(parameters ?? new DialogParameters());
         }
 
+        dialogs.Add(view);
         dialogHost.Content = view;
     }
 

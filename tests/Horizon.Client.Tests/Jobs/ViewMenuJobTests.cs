@@ -6,6 +6,8 @@ using Avalonia.Threading;
 using Avalonia.VisualTree;
 using Horizon.Client.Assets;
 using Horizon.Client.Contracts;
+using Horizon.Client.Remote.Services;
+using Horizon.Client.SDK;
 using Horizon.Client.ViewModels;
 using Horizon.Client.ViewModels.Authentications;
 using Horizon.Client.ViewModels.Remote;
@@ -221,13 +223,19 @@ public class ViewMenuJobTests
         });
     }
 
-    /// <summary>The screen-capture consent prompt stands on the dialog background, so its black text shows over the black remote area.</summary>
+    /// <summary>
+    /// The screen-capture consent prompt stands on the dialog background, so its black text shows over the black remote area;
+    /// asked for over a file copy's progress, it stays when the copy ends.
+    /// </summary>
     [AvaloniaFact]
     public void TheScreenCaptureConsentPromptCanBeRead()
     {
         InWindows11((_, remote) =>
         {
-            ((RemoteWindowViewModel)remote.DataContext!).HandleScreenCaptureRequest();
+            var model = (RemoteWindowViewModel)remote.DataContext!;
+            model.OnFileCopyProgress(FileCopyType.File, new() { State = HorizonOperationState.States.InProgress, Progress = 30 });
+            model.HandleScreenCaptureRequest();
+            model.OnFileCopyProgress(FileCopyType.File, new() { State = HorizonOperationState.States.Completed, Progress = 100 });
             Dispatcher.UIThread.RunJobs();
 
             var host = remote.FindControl<ContentControl>("DialogHost")!;
