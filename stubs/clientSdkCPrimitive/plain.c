@@ -190,7 +190,6 @@ void HzRemoteContext_SetRelativeMouseEnabled(void* a0, int32_t a1) { }
 void HzRemoteContext_SetRemoteDpiScaling(void* a0, int32_t a1) { }
 void HzRemoteContext_SetRemoteResolution(void* a0, int32_t a1, int32_t a2) { }
 void HzRemoteContext_SetSendHookedKeysToHostEnabled(void* a0, int32_t a1) { }
-void HzRemoteContext_SetTopWindow(void* a0, void* a1) { }
 void HzRemoteContext_SetWebrtcSharingPerm(void* a0, void* a1) { }
 void HzRemoteContext_ShowOverlayContent(void* a0, void* a1, int32_t a2, double a3, double a4, int32_t a5, int32_t a6) { }
 bool HzRemoteContext_SubmitFido2CredentialSelection(void* a0, void* a1, int32_t a2) { return 0; }

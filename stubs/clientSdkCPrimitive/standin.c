@@ -233,7 +233,7 @@ typedef struct Ent {
   Obj o; Server *srv; Sec *user, *item; char *id, *sessid, *cmdline, *launch_ctx; int desktop, protos[3], nprotos, pref_proto, layout, dpi, pref_dpi, multi,
   usb_start, usb_insert, fav, cstate; HzSize view, res, pref_res; StrList urls; Session *sess; struct Ent *next;
 } Ent;
-struct Session { Obj o; Server *srv; Ent *ent; char *id; int proto, state, prelaunch, activated, reason, width, height; Session *next; };
+struct Session { Obj o; Server *srv; Ent *ent; char *id; int proto, state, prelaunch, activated, reason, width, height; Session *next; void *top; };
 typedef struct { Obj o; Session *sess; int fullscreen, multimon; } Ctx;
 typedef struct { Obj o; Server *srv; } Conn;
 typedef struct { Obj o; Conn *conn; char *url, *msg; int code; Cert *cert; } CertErr;
@@ -609,6 +609,12 @@ static Session *switch_protocol(Server *s, Ent *e, Session *x) {
 
 // ---- launch and sessions ----
 static void session_dtor(Obj *o) { Session *x = (Session *)o; unref(x->ent); free(x->id); }
+// Raises the session's top window, which the engine draws into (on X11, where there is a display), so it comes back from behind or minimised.
+static void raise_top(void *w) {
+  void *x = w ? dlopen("libX11.so.6", RTLD_LAZY) : NULL, *d; if (!x) return;
+  void *(*open)(const char *) = dlsym(x, "XOpenDisplay"); int (*map)(void *, unsigned long) = dlsym(x, "XMapRaised"), (*done)(void *) = dlsym(x, "XCloseDisplay");
+  if (open && map && done && (d = open(NULL))) { map(d, (unsigned long)w); done(d); } dlclose(x);
+}
 static Session *launch(Server *s, Ent *e, int prelaunch) {
   emit(s, E_LAUNCHING, ref(e), e);
   const char *err = get(e->item, "launch_error");
@@ -616,7 +622,7 @@ static Session *launch(Server *s, Ent *e, int prelaunch) {
   Session *x = e->sess;
   if (x && x->proto != wanted_protocol(e)) return switch_protocol(s, e, x);
   if (x && x->state == 1) {  // already connected: the launch ends there and the session is shown again
-    say(3, "%s: session %s of %s is connected already", s->host, x->id, e->id);
+    say(3, "%s: session %s of %s is connected already", s->host, x->id, e->id); raise_top(x->top);
     post(s, x, E_SESSION_CONNECTED, NULL, NULL); emit(s, E_SESSION_CONNECTED, NULL, NULL); emit(s, E_LAUNCH_DONE, NULL, NULL); return x; }
   if (!x) {
     x = mk(sizeof *x, T_SESSION, session_dtor); x->srv = s; x->ent = ref(e); x->id = e->sessid ? sdup(e->sessid) : fmt("%s-%d", e->id, ++s->nsess);
@@ -673,6 +679,7 @@ SESS(bool, IsActivated, false, x->activated)
 SESS(bool, InPrelaunchMode, false, x->prelaunch)
 SESS(int32_t, GetDisconnectedReason, 0, x->reason)
 void HzSession_SetActivated(void *p, int32_t v) { Session *x = sess_of(p); if (x) x->activated = v; }
+void HzRemoteContext_SetTopWindow(void *p, void *w) { Session *x = sess_of(p); if (x) x->top = w; }
 static void ctx_connected(void *ctx);
 bool HzSession_Connect(void *p, void *ctx, int32_t w, int32_t h) {
   Session *x = is(p, T_SESSION); bool ok = false; LOCK;
