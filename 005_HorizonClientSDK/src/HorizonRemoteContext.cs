@@ -107,11 +107,14 @@ namespace Horizon.Client.SDK
                                 Fido2SetPinCode?.Invoke(message);
                             }
                             break;
+                        // The security-key prompts: the message carries the event's name as its request type.
+                        case NativeApi.HzEvent.OnFido2MakeCredential:
+                        case NativeApi.HzEvent.OnFido2GetAssertion:
                         case NativeApi.HzEvent.OnFido2OperateSecurityKey:
                             unsafe
                             {
                                 var messagePtr = *(IntPtr*)ptr.ToPointer();
-                                var message = new HorizonFido2Message(messagePtr);
+                                var message = new HorizonFido2Message(messagePtr, ((HorizonEvent)evt).ToString());
                                 // This handler is queued on the UI thread rather than raised on
                                 // the native callback thread; only the wrapper built above is
                                 // captured, not the raw argument pointer.

@@ -91,12 +91,6 @@ void* HzExternalRemoteWindow_GetView(void* a0) { return (void*)0; }
 bool HzExternalRemoteWindow_HandleEvent(void* a0, void* a1) { return 0; }
 void HzExternalRemoteWindow_ResizeView(void* a0, double a1, double a2) { }
 void* HzExternalRemoteWindow_SetWindow(void* a0, void* a1) { return (void*)0; }
-void* HzFido2Message_Clone(void* a0) { return (void*)0; }
-void HzFido2Message_Free(void* a0) { }
-void* HzFido2Message_GetCredentials(void* a0) { return (void*)0; }
-bool HzFido2Message_GetLastPinWrong(void* a0) { return 0; }
-const char* HzFido2Message_GetRpIdentifier(void* a0) { return (void*)0; }
-const char* HzFido2Message_GetUserName(void* a0) { return (void*)0; }
 void HzKeyMapping_EnsureProfileExists(void) { }
 const char* HzKeyMapping_GetCurrentKeyboardDisplayName(void) { return (void*)0; }
 const char* HzKeyMapping_GetCurrentLanguageKeyboardId(void) { return (void*)0; }
@@ -121,7 +115,6 @@ bool HzPluginInfo_IsUpToDate(void* a0) { return 0; }
 void HzRemoteContext_AddRedirectUrl(void* a0, const char* a1) { }
 bool HzRemoteContext_ApplyFolderRedirectionSetting(void* a0, void* a1) { return 0; }
 void HzRemoteContext_CancelDnDFileCopying(void* a0) { }
-bool HzRemoteContext_CancelFido2Operation(void* a0, void* a1) { return 0; }
 void* HzRemoteContext_EnumerateStorageDrives(void* a0) { return (void*)0; }
 HzUsbDeviceEnumResult HzRemoteContext_EnumerateUsbDevices(void* a0) { HzUsbDeviceEnumResult r; memset(&r, 0, sizeof r); return r; }
 bool HzRemoteContext_GetAllowDisplayScaling(void* a0) { return 0; }
@@ -132,7 +125,6 @@ bool HzRemoteContext_GetRelativeMouseEnabled(void* a0) { return 0; }
 void* HzRemoteContext_GetRemoteWindow(void* a0) { return (void*)0; }
 void* HzRemoteContext_GetRunningApplications(void* a0) { return (void*)0; }
 void HzRemoteContext_HideOverlayContent(void* a0) { }
-bool HzRemoteContext_InputFido2PinCode(void* a0, void* a1, const char* a2) { return 0; }
 bool HzRemoteContext_IsRelativeMouseSupported(void* a0) { return 0; }
 bool HzRemoteContext_IsSyncToggleKeysSupported(void* a0) { return 0; }
 void HzRemoteContext_NotifyDisplayChanged(void* a0) { }
@@ -151,7 +143,6 @@ void HzRemoteContext_SetClientHTML5MMREnabled(void* a0, int32_t a1) { }
 void HzRemoteContext_SetClientMMREnabled(void* a0, int32_t a1) { }
 void HzRemoteContext_SetClientTeamsOptimizationEnabled(void* a0, int32_t a1) { }
 void HzRemoteContext_SetEnableWebRTCRedirection(void* a0, int32_t a1) { }
-bool HzRemoteContext_SetFido2PinCode(void* a0, void* a1, const char* a2) { return 0; }
 void HzRemoteContext_SetFitToViewer(void* a0, int32_t a1) { }
 void HzRemoteContext_SetFullResolutionForRetinaEnabled(void* a0, int32_t a1) { }
 bool HzRemoteContext_SetGeolocationRedirectionEnabled(void* a0, int32_t a1) { return 0; }
@@ -193,7 +184,6 @@ void HzRemoteContext_SetSendHookedKeysToHostEnabled(void* a0, int32_t a1) { }
 void HzRemoteContext_SetTopWindow(void* a0, void* a1) { }
 void HzRemoteContext_SetWebrtcSharingPerm(void* a0, void* a1) { }
 void HzRemoteContext_ShowOverlayContent(void* a0, void* a1, int32_t a2, double a3, double a4, int32_t a5, int32_t a6) { }
-bool HzRemoteContext_SubmitFido2CredentialSelection(void* a0, void* a1, int32_t a2) { return 0; }
 void* HzRemoteHost_Create(void* a0) { return (void*)0; }
 void HzRemoteHost_Free(void* a0) { }
 void* HzRunningApplication_Clone(void* a0) { return (void*)0; }

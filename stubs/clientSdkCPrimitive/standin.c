@@ -727,10 +727,13 @@ void HzRemoteContext_SendScreenCaptureWithRect(void *p, int32_t l, int32_t t, in
 static const struct { const char *name; int code; char kind; } ctx_events[] = {
   { "visibility", 28, 'i' }, { "reconnecting", 29, 0 }, { "reconnected", 30, 0 }, { "file_copy", 41, 'i' }, { "file_copy_error", 42, 0 },
   { "drag_drop", 43, 'i' }, { "drag_drop_error", 44, 0 }, { "folder_redirection", 45, 'i' }, { "geolocation", 49, 0 }, { "app_sign_in", 73, 's' },
-  { "grab", 76, 'i' }, { "network_quality", 83, 'q' }, { "screen_capture_ready", 84, 'i' }, { "network_recovered", 105, 0 }, { "network_lost", 106, 0 } };
+  { "grab", 76, 'i' }, { "network_quality", 83, 'q' }, { "screen_capture_ready", 84, 'i' }, { "network_recovered", 105, 0 }, { "network_lost", 106, 0 },
+  { "fido2", 0, 'f' } };
 // Runs before the loop delivers a context event: one whose session has ended meanwhile is dropped.
 static void ctx_live(void *p) { Item *it = p; LOCK; int live = ((Ctx *)it->target)->sess->state == 1; UNLOCK; if (!live) { unref(it->hold); unref(it->target); it->target = NULL; } }
+static void fido2_request(Ctx *c, double due, int touch_ms);
 static void ctx_post(Ctx *c, double due, int code, char kind, const double *v) {
+  if (kind == 'f') { fido2_request(c, due, (int)v[0]); return; }
   struct { int32_t show; double width, height; } signin = { (int32_t)v[0], v[1], v[2] };
   Blob *b = kind == 's' ? blob(&signin, sizeof signin) : kind ? blob(NULL, kind == 'q' ? 32 : 4) : NULL;  // q: quality, then 0 for RTT, loss, jitter, indicators
   if (b && kind != 's') *(int32_t *)b->d = (int32_t)v[0];
@@ -749,6 +752,58 @@ static void ctx_connected(void *p) {
     if (k < sizeof ctx_events / sizeof *ctx_events) ctx_post(c, at + ms / 1000.0, ctx_events[k].code, ctx_events[k].kind, v);
     else say(4, "%s: session %s: no remote event '%s'", x->srv->host, x->id, name);
   }
+}
+
+// ---- security keys: fido2 in remote_events starts the desktop's request for fido2_rp (fido2_user, fido2_credentials); the key's PIN
+// is fido2_pin, set first where there is none; the key is touched the ms given with fido2 after the right PIN. Each step is an event with the message. ----
+enum { T_FIDO2 = 60, F_MAKE = 90, F_ASSERT, F_GET_PIN, F_SET_PIN = 98, F_PIN_SET, F_SELECT, F_CLOSE };
+typedef struct { Obj o; void *self; Ctx *c; int step, wrong, touch_ms; } Fido2;  // self: the slot the events point to
+static void fido2_dtor(Obj *o) { unref(((Fido2 *)o)->c); }
+static Sec *fido2_data(Fido2 *m) { return m->c->sess->ent->item; }
+static Item *fido2_item(Fido2 *m, double due, int step) {
+  m->step = step; Item *it = calloc(1, sizeof *it); it->due = due; it->target = ref(m->c); it->code = step; it->hold = ref(m); it->arg = &m->self; it->fn = ctx_live; it->ud = it; return it;
+}
+static void fido2_send(Fido2 *m, double due, int step) { enqueue(fido2_item(m, due, step)); }
+// The request's first step, when it comes: the PIN, or a new one where the key has none (yet).
+static void fido2_begin(void *p) {
+  Item *it = p; Fido2 *m = (Fido2 *)it->hold; LOCK; const char *pin = get(fido2_data(m), "fido2_pin"); it->code = m->step = pin && *pin ? F_GET_PIN : F_SET_PIN; UNLOCK; ctx_live(it);
+}
+static void fido2_request(Ctx *c, double due, int touch_ms) {
+  Fido2 *m = mk(sizeof *m, T_FIDO2, fido2_dtor); m->self = m; m->c = ref(c); m->touch_ms = touch_ms; Item *it = fido2_item(m, due, 0); it->fn = fido2_begin; enqueue(it); unref(m);
+}
+#define FIDO2(ret, name, dflt, expr) ret HzFido2Message_##name(void *p) { Fido2 *m = is(p, T_FIDO2); if (!m) return dflt; LOCK; ret r = (expr); UNLOCK; return r; }
+void *HzFido2Message_Clone(void *p) { return ref(is(p, T_FIDO2)); }
+void HzFido2Message_Free(void *p) { unref(is(p, T_FIDO2)); }
+FIDO2(const char *, GetRpIdentifier, NULL, get(fido2_data(m), "fido2_rp"))
+FIDO2(const char *, GetUserName, NULL, get(fido2_data(m), "fido2_user"))
+FIDO2(bool, GetLastPinWrong, false, m->wrong)
+FIDO2(void *, GetCredentials, NULL, strlist(get(fido2_data(m), "fido2_credentials")))
+static int fido2_creds(Fido2 *m) { StrList *l = HzFido2Message_GetCredentials(m); int n = HzStringList_Length(l); HzStringList_Free(l); return n; }
+// The message of the context's request at the step; a reply to another step does nothing.
+static Fido2 *fido2_at(void *ctx, void *msg, int step) { Fido2 *m = is(msg, T_FIDO2); return m && m->c == is(ctx, T_CTX) && m->step == step ? m : NULL; }
+// The key touched: the choice of a credential where there are several, else the end.
+static void fido2_touched(void *p) { Fido2 *m = p; LOCK; if (m->step == F_MAKE || m->step == F_ASSERT) fido2_send(m, now(), fido2_creds(m) > 1 ? F_SELECT : F_CLOSE); UNLOCK; unref(m); }
+// A wrong PIN asks again, flagged; the right one asks for a touch of the key (to register it where the key holds no credential).
+bool HzRemoteContext_InputFido2PinCode(void *ctx, void *msg, const char *pin) {
+  LOCK; Fido2 *m = fido2_at(ctx, msg, F_GET_PIN); const char *want = m ? get(fido2_data(m), "fido2_pin") : NULL;
+  if (m) m->wrong = !pin || !want || strcmp(pin, want) != 0;
+  if (m && m->wrong) fido2_send(m, now(), F_GET_PIN);
+  else if (m) { fido2_send(m, now(), fido2_creds(m) ? F_ASSERT : F_MAKE);
+    Item *it = calloc(1, sizeof *it); it->due = now() + m->touch_ms / 1000.0; it->fn = fido2_touched; it->ud = ref(m); enqueue(it); }
+  UNLOCK; return m != NULL;
+}
+// A new PIN is kept and reported set; none (the prompt's Cancel) ends the request.
+bool HzRemoteContext_SetFido2PinCode(void *ctx, void *msg, const char *pin) {
+  LOCK; Fido2 *m = fido2_at(ctx, msg, F_SET_PIN); if (m && pin && *pin) put(fido2_data(m), "fido2_pin", pin); if (m) fido2_send(m, now(), pin && *pin ? F_PIN_SET : F_CLOSE); UNLOCK; return m != NULL;
+}
+bool HzRemoteContext_SubmitFido2CredentialSelection(void *ctx, void *msg, int32_t i) {
+  LOCK; Fido2 *m = fido2_at(ctx, msg, F_SELECT); bool ok = m && i >= 0 && i < fido2_creds(m);
+  if (ok) { say(3, "%s: session %s signed in to %s with a security key", m->c->sess->srv->host, m->c->sess->id, get(fido2_data(m), "fido2_rp")); fido2_send(m, now(), F_CLOSE); }
+  UNLOCK; return ok;
+}
+// Cancel ends the request; one already ended has nothing left to cancel.
+bool HzRemoteContext_CancelFido2Operation(void *ctx, void *msg) {
+  LOCK; Fido2 *m = is(msg, T_FIDO2); bool ok = m && m->c == is(ctx, T_CTX); if (ok && m->step != F_CLOSE) fido2_send(m, now(), F_CLOSE); UNLOCK; return ok;
 }
 
 // ---- authentication info ----

@@ -14,6 +14,8 @@ internal enum HzEvent
     OnFileDragDropError = HorizonEvent.FileDragDropError,
     OnGeolocationRedirectionRequested = HorizonEvent.GeolocationRedirectionRequested,
     OnFido2GetPIN = HorizonEvent.Fido2GetPinCode,
+    OnFido2MakeCredential = HorizonEvent.Fido2MakeCredential,
+    OnFido2GetAssertion = HorizonEvent.Fido2GetAssertion,
     OnFido2OperateSecurityKey = HorizonEvent.Fido2DeviceNeedInsert,
     OnFido2SetPIN = HorizonEvent.Fido2SetPinCode,
     OnFido2SetPinSuccessfully = HorizonEvent.Fido2SetPinSuccess,

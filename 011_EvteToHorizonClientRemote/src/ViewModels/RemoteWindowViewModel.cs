@@ -26,6 +26,7 @@ using Horizon.Client.Extensions;
 using Horizon.Client.Models.Contracts;
 using Horizon.Client.Remote.Services;
 using Horizon.Client.SDK;
+using Horizon.Client.ViewModels.Authentications;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using Size = Avalonia.Size;
@@ -146,6 +147,13 @@ namespace Horizon.Client.ViewModels.Remote
             remoteContext.Reconnecting += this.OnReconnecting;
             remoteContext.Reconnected += this.OnReconnected;
             remoteContext.ShowAppSignInWindow += request => this.OnShowAppSignInWindow(request, remoteContext.AppSignInWindowTimeout);
+            var fido2Service = new Fido2MessageService(remoteContext);
+            remoteContext.Fido2GetPinCode += message => this.ShowFido2Dialog<Fido2GetPinCodeViewModel>(fido2Service, message, vm => vm.CancelCommand);
+            remoteContext.Fido2SetPinCode += message => this.ShowFido2Dialog<Fido2SetPinCodeViewModel>(fido2Service, message, vm => vm.CloseCommand);
+            remoteContext.Fido2SetPinSuccess += message => this.ShowFido2Dialog<Fido2SetPinSuccessViewModel>(fido2Service, message, vm => vm.DoneCommand);
+            remoteContext.Fido2OperateSecurityKey += message => this.ShowFido2Dialog<Fido2OperateSecurityKeyViewModel>(fido2Service, message, vm => vm.CancelCommand);
+            remoteContext.Fido2SelectCredential += message => this.ShowFido2Dialog<Fido2SelectCredentialViewModel>(fido2Service, message, vm => vm.CancelCommand);
+            remoteContext.Fido2CancelOperation += _ => this.OnFido2Completed();
             this.OnRemoteWindowAttached();
             this.RemoteWindow.Open(this, remoteContext);
             return remoteContext.Connect();
@@ -1271,6 +1279,48 @@ namespace Horizon.Client.ViewModels.Remote
             {
                 this.Session.RemoteContext.CancelFileDragDrop();
             }
+        }
+
+        ///////////////////////////////////////////////////////////////////////
+        // Security keys
+        ///////////////////////////////////////////////////////////////////////
+        private readonly List<System.Windows.Input.ICommand> fido2Dismissals = new();
+
+        /// <summary>
+        /// Each step of a security-key request opens its dialog over the remote area, from the UI thread: the
+        /// PIN prompts come on the engine's thread.
+        /// </summary>
+        private void ShowFido2Dialog<T>(IFido2MessageService service, IHorizonFido2Message message, Func<T, System.Windows.Input.ICommand> dismiss)
+        {
+            this.Async(() =>
+            {
+                this.logger.For().Info("Security key request: {dialog} for {relyingParty}.", typeof(T).Name, message.RpIdentifier);
+                var vm = this.Container.Resolve<T>();
+                var dismissal = dismiss(vm);
+                this.fido2Dismissals.Add(dismissal);
+                var parameters = new DialogParameters
+                {
+                    { "Fido2MessageService", service },
+                    { "Fido2Message", message },
+                };
+                this.RemoteWindow.ShowDialog(vm, parameters, _ => this.fido2Dismissals.Remove(dismissal));
+            });
+        }
+
+        /// <summary>
+        /// The request is over: the dialogs of its steps still open are dismissed, the last shown first, each by
+        /// its own Cancel (Close, Done), which finds nothing left to cancel.
+        /// </summary>
+        private void OnFido2Completed()
+        {
+            this.Async(() =>
+            {
+                this.logger.For().Info("Security key request completed.");
+                foreach (var dismissal in Enumerable.Reverse(this.fido2Dismissals.ToList()))
+                {
+                    dismissal.Execute(null);
+                }
+            });
         }
 
         ///////////////////////////////////////////////////////////////////////
