@@ -7,7 +7,8 @@ namespace Horizon.Client.Services;
 
 /// <summary>
 /// Shows each dialog in its own window: a registered view (a window itself, or put in one) with
-/// its view model, or a title and text, above a row of the buttons asked for.
+/// its view model, a view model in its registered view, or a title and text, above a row of the
+/// buttons asked for.
 /// </summary>
 public class DialogService(IContainerExtension container) : IDialogService
 {
@@ -39,7 +40,7 @@ public class DialogService(IContainerExtension container) : IDialogService
         Action<Action<bool>>? configure = null, string? metadataText = null)
     {
         var window = new Window { SizeToContent = SizeToContent.WidthAndHeight, CanResize = false, Title = title as string };
-        var body = content as Control ?? new TextBlock { Text = content?.ToString(), TextWrapping = Avalonia.Media.TextWrapping.Wrap, MaxWidth = 480 };
+        var body = content as Control ?? ViewOf(content) ?? new TextBlock { Text = content?.ToString(), TextWrapping = Avalonia.Media.TextWrapping.Wrap, MaxWidth = 480 };
         return Show(window, body, primaryButtonText, secondaryButtonText, closeButtonText, defaultButton, owner, null, null, null, dialogCloseToken);
     }
 
@@ -58,6 +59,22 @@ public class DialogService(IContainerExtension container) : IDialogService
         var name = view.GetType().FullName!.Replace(".Views.", ".ViewModels.");
         var type = Type.GetType($"{name}{(name.EndsWith("View") ? "Model" : "ViewModel")}, Horizon.Client.Core");
         return type is null ? null : container.Resolve(type);
+    }
+
+    /// <summary>
+    /// The view registered under the name the view model's type maps to, showing it; null when none is.
+    /// </summary>
+    private Control? ViewOf(object? viewModel)
+    {
+        var name = viewModel?.GetType().Name.Replace("ViewModel", "View");
+        if (name is null || !container.IsRegistered(typeof(object), name))
+        {
+            return null;
+        }
+
+        var view = (Control)container.Resolve(typeof(object), name);
+        view.DataContext = viewModel;
+        return view;
     }
 
     private static Task<DialogResult> Show(Window window, Control? body, string? primary, string? secondary, string? close,

@@ -105,6 +105,12 @@ public class ViewsService(IContainerExtension container) : IViewsService
             }
         }
 
+        // Kiosk progress screens and sign-out confirmations are navigated to and shown by their own names.
+        foreach (var name in new[] { "KioskConnectingView", "KioskLaunchingView", "SignoutConfirmView", "ServerLogOffConfirmView" })
+        {
+            container.Register(typeof(object), views[name], name);
+        }
+
         // Sign-in screens are navigated to inside the sign-in page by their screen names.
         foreach (var (screen, name) in new[]
         {

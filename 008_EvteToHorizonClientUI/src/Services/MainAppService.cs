@@ -548,21 +548,30 @@ public class MainAppService : BaseApplicationService
         if (args.Server.IsLoggedIn)
         {
             DialogResult result;
+            System.Windows.Input.ICommand confirmed;
 
             if (args.SignOut)
             {
-                result = await ShowContentDialogAsync(Resources.OAuthCode_SignoutConfirm_Title, Resources.OAuthCode_SignoutConfirm_Text, Resources.OK_Text, Resources.Cancel_Text).ConfigureAwait(true);
+                var viewModel = new ViewModels.SignoutConfirmViewModel(args.Server);
+                confirmed = viewModel.SignOutAccountConfirmed;
+                result = await contentDialogService.ShowContentAsync(Resources.OAuthCode_SignoutConfirm_Title, viewModel, Resources.OK_Text, Resources.Cancel_Text, null, DialogButton.Primary, MainWindow).ConfigureAwait(true);
             }
             else
             {
-                result = await ShowContentDialogAsync(Resources.ServerLogOffConfirm_Title, Resources.ServerLogOffConfirm_Text, Resources.OK_Text, Resources.Cancel_Text).ConfigureAwait(true);
+                var viewModel = new ViewModels.ServerLogOffConfirmViewModel(args.Server);
+                confirmed = viewModel.LogOffServerConfirmed;
+                result = await contentDialogService.ShowContentAsync(Resources.ServerLogOffConfirm_Title, viewModel, Resources.OK_Text, Resources.Cancel_Text, null, DialogButton.Primary, MainWindow).ConfigureAwait(true);
             }
 
             // Only the secondary button cancels pending actions; the view models handle the other
             // choices.
-            if (result == DialogResult.Primary)
+            if (result == DialogResult.Secondary)
             {
-                args.Server.Disconnect(args.SignOut);
+                serverService.CancelPendingActions();
+            }
+            else if (result == DialogResult.Primary)
+            {
+                confirmed.Execute(null);
             }
         }
         else

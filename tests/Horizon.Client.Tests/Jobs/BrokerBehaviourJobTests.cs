@@ -151,19 +151,22 @@ public class BrokerBehaviourJobTests
         }
     }
 
+    /// <summary>A kiosk start shows its connecting screen, then its launching screen until the kiosk desktop's session connects.</summary>
     [AvaloniaFact]
-    public void AnUnattendedStartWithTheKioskAccountLaunchesTheKioskDesktop()
+    public void AnUnattendedStartWithTheKioskAccountShowsItsProgressAndLaunchesTheKioskDesktop()
     {
-        var app = SessionJobTests.Start();
+        var app = SessionJobTests.Start("", "-unattended", "-serverURL", "kiosk.example.test", "-unauthenticatedAccessEnabled", "-unauthenticatedAccessAccount", "guest");
         try
         {
-            var connected = Published<ISession>(app, got =>
+            Until(() => Shown(app) is KioskConnectingView);
+            object? launching = null;
+            var connected = Published<ISession>(app, got => app.Container.Resolve<IEventAggregator>().GetEvent<SessionConnectedEvent>().Subscribe(session =>
             {
-                app.Container.Resolve<IEventAggregator>().GetEvent<SessionConnectedEvent>().Subscribe(got);
-                app.Container.Resolve<IParametricLauncher>().Launch(
-                    ["--unattended", "--serverURL", "kiosk.example.test", "--unauthenticatedAccessAccount", "guest"], isStartup: true);
-            });
+                launching = Shown(app);
+                got(session);
+            }));
             Assert.Equal("Kiosk Desktop", connected.Name);
+            Assert.IsType<KioskLaunchingView>(launching);
         }
         finally
         {

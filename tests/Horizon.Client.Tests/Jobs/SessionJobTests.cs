@@ -44,11 +44,12 @@ public partial class SessionJobTests
         public bool HasRetinaScreen() => false;
     }
 
-    /// <summary>Starts the application; windows that an earlier run left open, with its sessions ended, are not counted.</summary>
-    internal static Platforms.Linux.App Start(string preferences = "")
+    /// <summary>Starts the application, with the command-line arguments if any; windows that an earlier run left open, with its sessions ended, are not counted.</summary>
+    internal static Platforms.Linux.App Start(string preferences = "", params string[] args)
     {
         Windows.Clear();
-        return AppRun.Start(preferences, theme: true, () => new OneScreenApp());
+        return AppRun.Start(preferences, theme: true, () => new OneScreenApp
+            { ApplicationLifetime = args.Length > 0 ? Fake<Avalonia.Controls.ApplicationLifetimes.IClassicDesktopStyleApplicationLifetime>.Create(("Args", args)) : null });
     }
 
     internal static object? Shown(Platforms.Linux.App app) =>

@@ -1,0 +1,49 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
+using Horizon.Client.Assets;
+using Horizon.Client.ViewModels;
+using Horizon.Client.Views;
+using Xunit;
+using static Horizon.Client.Tests.AppRun;
+using static Horizon.Client.Tests.Jobs.SessionJobTests;
+
+namespace Horizon.Client.Tests.Jobs;
+
+/// <summary>
+/// Signing out of a server with a session open asks first. (The kiosk start's progress screens are
+/// checked by the kiosk test among the broker behaviours.)
+/// </summary>
+public class ConfirmAndKioskJobTests
+{
+    /// <summary>erin reopens her Mail session, then signs out: the warning names the open sessions; Cancel keeps them, OK signs out.</summary>
+    [AvaloniaFact]
+    public void SigningOutWithASessionOpenWarnsAndSignsOutOnlyOnOk()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            var server = SignIn(app, "broker.example.test", "erin");
+            ServerEntitlementsViewModel Entitlements() => (ServerEntitlementsViewModel)((Control)Shown(app)!).DataContext!;
+            Until(() => Entitlements().ShowResumptionPrompt);
+            Entitlements().StartAppResumptionCommand.Execute(null);
+            Until(() => server.MeaningfulSessions.Any() && Shown(app) is ServerEntitlementsView);
+
+            Entitlements().DisconnectCommand.Execute(null);
+            var warning = Until(() => SessionJobTests.Windows.LastOrDefault(w => w.Title == Resources.ServerLogOffConfirm_Title), Region(app, "MainRegion"))!;
+            Assert.Contains(warning.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == Resources.ServerLogOffConfirmWithSessionConnected_Text);
+            Press(Resources.ServerLogOffConfirm_Title, Resources.Cancel_Text);
+            Assert.True(server.IsLoggedIn);
+            Assert.NotEmpty(server.MeaningfulSessions);
+
+            Entitlements().DisconnectCommand.Execute(null);
+            Press(Resources.ServerLogOffConfirm_Title, Resources.OK_Text);
+            Until(() => Shown(app) is ServersView);
+            Assert.False(server.IsLoggedIn);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+}
