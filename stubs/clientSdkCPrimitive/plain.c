@@ -109,15 +109,7 @@ void* HzKeyMapping_Validate(void* a0) { return (void*)0; }
 void HzMainWindowDialogObserver_OnDialogClosed(void) { }
 void HzMainWindowDialogObserver_OnDialogOpened(void) { }
 void HzMainWindowViewObserver_OnViewChanged(void* a0, void* a1) { }
-void* HzPluginInfo_Clone(void* a0) { return (void*)0; }
-void* HzPluginInfo_Free(void* a0) { return (void*)0; }
-void HzPluginInfo_FreeList(void* a0) { }
-const char* HzPluginInfo_GetId(void* a0) { return (void*)0; }
-const char* HzPluginInfo_GetInstalledVersion(void* a0) { return (void*)0; }
-const char* HzPluginInfo_GetName(void* a0) { return (void*)0; }
-const char* HzPluginInfo_GetVersion(void* a0) { return (void*)0; }
 int32_t HzPluginInfo_IsInstallWithoutClient(void* a0) { return 0; }
-bool HzPluginInfo_IsUpToDate(void* a0) { return 0; }
 void HzRemoteContext_AddRedirectUrl(void* a0, const char* a1) { }
 bool HzRemoteContext_ApplyFolderRedirectionSetting(void* a0, void* a1) { return 0; }
 void HzRemoteContext_CancelDnDFileCopying(void* a0) { }
@@ -201,7 +193,6 @@ void HzRunningApplication_Free(void* a0) { }
 void HzRunningApplication_FreeList(void* a0) { }
 const char* HzRunningApplication_GetIcon(void* a0) { return (void*)0; }
 const char* HzRunningApplication_GetName(void* a0) { return (void*)0; }
-void* HzServer_GetPluginsInfo(void* a0) { return (void*)0; }
 bool HzServer_InitiateSamlUnlock(void* a0, const char* a1, const char* a2) { return 0; }
 bool HzServer_IsLastLogInAsCurrentUser(void* a0) { return 0; }
 bool HzServer_IsResumingFromWakeUpUnderProgress(void* a0) { return 0; }
@@ -221,7 +212,6 @@ void HzServer_SetPrelaunchAllow(void* a0, int32_t a1) { }
 void HzServer_SetRecursiveUnlockEnabled(void* a0, int32_t a1) { }
 void HzServer_SetRedirectUrl(void* a0, const char* a1) { }
 void HzServer_SetSamlArtifact(void* a0, const char* a1) { }
-bool HzServer_StartPluginUpdate(void* a0, void* a1, int32_t a2) { return 0; }
 bool HzServer_SubmitSecurIdPinChange(void* a0, const char* a1, const char* a2) { return 0; }
 bool HzServer_UnlockDesktop(void* a0, const char* a1, const char* a2, const char* a3) { return 0; }
 void* HzStorageDrive_AddEventHandler(void* a0, HzEventCb a1, void* a2) { return (void*)0; }

@@ -723,8 +723,21 @@ bool HzRemoteContext_IsScreenCaptureEnabled(void *p) { Session *x = sess_of(p); 
 void HzRemoteContext_SendScreenCapture(void *p) { Session *x = sess_of(p); if (x) say(3, "%s: screen of session %s captured", x->srv->host, x->id); }
 void HzRemoteContext_SendScreenCaptureWithRect(void *p, int32_t l, int32_t t, int32_t w, int32_t h) {
   Session *x = sess_of(p); if (x) say(3, "%s: screen of session %s captured at %d,%d %dx%d", x->srv->host, x->id, l, t, w, h); }
+// A data list of events, "<ms> <event> [<values>]" comma-separated: each known one is handed to post with its due time, the
+// numbers its kind takes (s three, p two, i q r w one) and the text after them.
+typedef struct { const char *name; int code; char kind; } Ev;
+static void schedule(const char *l, const Ev *evs, size_t n, double at, void *to, const char *who, void (*post)(void *, double, const Ev *, const double *, const char *)) {
+  char b[512];
+  while (item(&l, b, sizeof b)) {
+    int ms = 0, off = (int)strlen(b); size_t k = 0; char name[32] = ""; double v[3] = { 0 }; sscanf(b, "%d %31s %n", &ms, name, &off);
+    while (k < n && strcmp(evs[k].name, name)) k++;
+    char c = k < n ? evs[k].kind : 0, *q = b + off; int nv = c == 's' ? 3 : c == 'p' ? 2 : c && strchr("iqrw", c) ? 1 : 0;
+    for (int i = 0; i < nv; i++) v[i] = strtod(q, &q);
+    if (k < n) post(to, at + ms / 1000.0, &evs[k], v, trim(q)); else say(4, "%s: no event '%s'", who, name);
+  }
+}
 // The remote-context events the data can name, with their payload: i an int, q a network quality state, s a sign-in window request.
-static const struct { const char *name; int code; char kind; } ctx_events[] = {
+static const Ev ctx_events[] = {
   { "visibility", 28, 'i' }, { "reconnecting", 29, 0 }, { "reconnected", 30, 0 }, { "file_copy", 41, 'i' }, { "file_copy_error", 42, 0 },
   { "drag_drop", 43, 'i' }, { "drag_drop_error", 44, 0 }, { "folder_redirection", 45, 'i' }, { "geolocation", 49, 0 }, { "app_sign_in", 73, 's' },
   { "grab", 76, 'i' }, { "network_quality", 83, 'q' }, { "screen_capture_ready", 84, 'i' }, { "network_recovered", 105, 0 }, { "network_lost", 106, 0 } };
@@ -736,20 +749,79 @@ static void ctx_post(Ctx *c, double due, int code, char kind, const double *v) {
   if (b && kind != 's') *(int32_t *)b->d = (int32_t)v[0];
   Item *it = calloc(1, sizeof *it); it->due = due; it->target = ref(c); it->code = code; it->hold = (Obj *)b; it->arg = b ? b->d : NULL; it->fn = ctx_live; it->ud = it; enqueue(it);
 }
+static void ctx_event(void *c, double due, const Ev *e, const double *v, const char *text) { (void)text; ctx_post(c, due, e->code, e->kind, v); }
 // Once connected: an application's window becomes visible, screen capture is ready where the data allows it,
 // and the events of remote_events follow ("<ms after the connect> <event> [<values>]", comma-separated).
 static void ctx_connected(void *p) {
-  Ctx *c = is(p, T_CTX); if (!c) return; Session *x = c->sess; double at = x->srv->next_due, on[3] = { 1 }; char b[256]; const char *l = get(x->ent->item, "remote_events");
+  Ctx *c = is(p, T_CTX); if (!c) return; Session *x = c->sess; double at = x->srv->next_due, on[3] = { 1 }; const char *l = get(x->ent->item, "remote_events");
   if (!x->ent->desktop) ctx_post(c, at, 28, 'i', on);
   if (flag(x->ent->item, "screen_capture", 0)) ctx_post(c, at, 84, 'i', on);
-  while (item(&l, b, sizeof b)) {
-    int ms = 0, off = (int)strlen(b); size_t k = 0; char name[32] = ""; double v[3] = { 0 }; sscanf(b, "%d %31s %n", &ms, name, &off);
-    char *q = b + off; for (int i = 0; i < 3; i++) v[i] = strtod(q, &q);
-    while (k < sizeof ctx_events / sizeof *ctx_events && strcmp(ctx_events[k].name, name)) k++;
-    if (k < sizeof ctx_events / sizeof *ctx_events) ctx_post(c, at + ms / 1000.0, ctx_events[k].code, ctx_events[k].kind, v);
-    else say(4, "%s: session %s: no remote event '%s'", x->srv->host, x->id, name);
-  }
+  schedule(l, ctx_events, sizeof ctx_events / sizeof *ctx_events, at, c, x->id, ctx_event);
 }
+
+// ---- the server's events, from server_events ("<ms after sign-in> <event> [<values>]"), sent while that sign-in lasts ----
+// Payloads: t UTF-8 text; r a launch retry (seconds, entitlement id): the launch of that entitlement is shown, could not start,
+// and starts after those seconds; w a wake-up warning (quit 0|1, title|information); p a partner launch (protocol, layout, id|SAML artefact).
+enum { E_SMARTCARD_REMOVED = 48, E_LAUNCH_RETRY = 52, E_FILE_INFO_READY = 85, E_FILE_DONE, E_FILE_ALL_DONE };
+static const Ev srv_events[] = {
+  { "smartcard_removed", 48, 0 }, { "launch_retry", 52, 'r' }, { "kill_session", 54, 't' }, { "not_entitled", 56, 't' }, { "not_in_compliance", 59, 't' },
+  { "code_monitor", 62, 't' }, { "tunnel_general_error", 67, 't' }, { "tunnel_disconnected", 68, 't' }, { "tunnel_network_interrupted", 69, 't' },
+  { "tunnel_socket_error", 70, 't' }, { "tunnel_reconnect_disallowed", 72, 't' }, { "partner_launch", 74, 'p' }, { "network_validation_failed", 103, 't' },
+  { "resuming_progress", 107, 't' }, { "resuming_warning", 108, 'w' }, { "resuming_prepare_launch", 109, 't' } };
+#pragma pack(push, 4)
+typedef struct { uint16_t *id; uint32_t seconds; } RetryInfo;                        // Launch_Retry
+typedef struct { uint16_t *title, *info; uint8_t quit; } WakeWarning;                // ResumingFromWakeUpWarning
+typedef struct { uint16_t *id; int32_t protocol, layout; uint16_t *saml; } Partner;  // PartnerApp_Launch
+#pragma pack(pop)
+typedef struct { Server *s; int login, code; char kind; double v[3]; char *text; } SrvEv;
+// Ends UTF-16 text at its first '|': returns what follows it (empty where there is none).
+static uint16_t *rest16(uint16_t *t) { while (*t && *t != '|') t++; if (*t) *t++ = 0; return t; }
+static void srv_at(Server *s, double due, int code, char kind, const double *v, const char *text);
+static void srv_fire(void *p) {
+  SrvEv *q = p; Server *s = q->s; uint16_t *t; Blob *b = NULL; LOCK;
+  if (s->state == S_LOGGED_IN && q->login == s->logins) {
+    Ent *e = lookup(s, q->text, NULL); say(3, "%s: server event %d %s", s->host, q->code, q->text);
+    if (q->code == E_LAUNCHING) { if (e && s->pending) launch(s, e, 0); }  // the start a retry promised, unless cancelled
+    else if (q->kind == 't') emit_msg(s, q->code, strdup(q->text));
+    else if (q->kind == 'r') { b = utf16_blob(sizeof(RetryInfo), q->text, &t); *(RetryInfo *)b->d = (RetryInfo){ t, (uint32_t)q->v[0] };
+      if (e) { s->last = e; s->pending = 1; emit(s, E_LAUNCHING, ref(e), e); srv_at(s, now() + q->v[0], E_LAUNCHING, 0, q->v, q->text); } }
+    else if (q->kind == 'w') { b = utf16_blob(sizeof(WakeWarning), q->text, &t); *(WakeWarning *)b->d = (WakeWarning){ t, rest16(t), q->v[0] != 0 }; }
+    else if (q->kind == 'p') { b = utf16_blob(sizeof(Partner), q->text, &t); *(Partner *)b->d = (Partner){ t, (int32_t)q->v[0], (int32_t)q->v[1], rest16(t) }; }
+    else emit(s, q->code, NULL, NULL);
+    if (b) emit(s, q->code, b, b->d); }
+  UNLOCK; unref(s); free(q->text); free(q);
+}
+static void srv_at(Server *s, double due, int code, char kind, const double *v, const char *text) {
+  SrvEv *q = calloc(1, sizeof *q); *q = (SrvEv){ ref(s), s->logins, code, kind, { v[0], v[1], v[2] }, strdup(text ? text : "") };
+  Item *it = calloc(1, sizeof *it); it->due = due; it->fn = srv_fire; it->ud = q; enqueue(it);
+}
+static void srv_event(void *s, double due, const Ev *e, const double *v, const char *text) { srv_at(s, due, e->code, e->kind, v, text); }
+
+// ---- the server's plugins ([server] plugins names [plugin ID] sections: name, version, installed_version); the info is
+// ready a second after sign-in, and installing one makes its installed version its version ----
+enum { T_PLUGIN = 50 };
+typedef struct { Obj o; Sec *sec; } Plug;
+static Plug *plug(Sec *g) { Plug *x = mk(sizeof *x, T_PLUGIN, NULL); x->sec = g; return x; }
+static Sec *plug_sec(Server *s, const char *id) { return s && s->state == S_LOGGED_IN && id && inlist(get(s->sec, "plugins"), id) ? find("plugin", id) : NULL; }
+void *HzServer_GetPluginsInfo(void *p) {
+  Server *s = is(p, T_SERVER); void *l = NULL; char b[256]; Sec *g; LOCK; const char *ids = s ? get(s->sec, "plugins") : NULL;
+  while (item(&ids, b, sizeof b)) if ((g = plug_sec(s, b))) l = HzList_Append(l, plug(g)); UNLOCK; return l;
+}
+bool HzServer_StartPluginUpdate(void *p, void *ids, int32_t n) {
+  Server *s = is(p, T_SERVER); Sec *g; bool ok = false; LOCK;
+  for (int i = 0; s && i < n; i++) if ((g = plug_sec(s, ((const char **)ids)[i]))) { const char *v = get(g, "version");
+    ok = true; put(g, "installed_version", v ? v : ""); say(3, "%s: plugin %s %s installed", s->host, g->name, v ? v : ""); Plug *x = plug(g); emit(s, E_FILE_DONE, x, x); }
+  if (ok) emit(s, E_FILE_ALL_DONE, NULL, NULL); UNLOCK; return ok;
+}
+#define PLUG(ret, name, dflt, expr) ret HzPluginInfo_##name(void *p) { Plug *x = is(p, T_PLUGIN); if (!x) return dflt; LOCK; ret r = (expr); UNLOCK; return r; }
+PLUG(const char *, GetId, NULL, x->sec->name)
+PLUG(const char *, GetName, NULL, get(x->sec, "name"))
+PLUG(const char *, GetVersion, NULL, get(x->sec, "version"))
+PLUG(const char *, GetInstalledVersion, NULL, get(x->sec, "installed_version"))
+PLUG(bool, IsUpToDate, false, same(get(x->sec, "installed_version"), get(x->sec, "version")))
+void *HzPluginInfo_Clone(void *p) { return ref(is(p, T_PLUGIN)); }
+void *HzPluginInfo_Free(void *p) { unref(is(p, T_PLUGIN)); return NULL; }
+void HzPluginInfo_FreeList(void *l) { free_list(l); }
 
 // ---- authentication info ----
 #define AUTH(ret, name, dflt, expr) ret HzAuthInfo_##name(void *p) { Auth *a = is(p, T_AUTH); return a ? (expr) : dflt; }
@@ -772,7 +844,11 @@ AUTH(bool, IsHideDomainList, false, a->hide)
 AUTH(void *, GetDomains, NULL, strlist(a->domains))         // a fresh list each time: the caller frees it
 AUTH(void *, GetAnonymousAccounts, NULL, strlist(a->anon))
 void *HzAuthInfo_GetSmartCardCerts(void *p) { Auth *a = is(p, T_AUTH); Certs *l = certs(); for (int i = 0; a && a->cards && i < a->cards->n; i++) certs_add(l, a->cards->v[i]); return l; }
-void HzServer_OnResumingFromWakeUpPrepareLaunchDone(void *p, const char *id) { Server *s = is(p, T_SERVER); if (s) say(3, "%s: prepared launch of %s after wake-up", s->host, id ? id : ""); }
+// The client has prepared the launch of an entitlement open before the wake-up: the engine launches it again.
+void HzServer_OnResumingFromWakeUpPrepareLaunchDone(void *p, const char *id) {
+  Server *s = is(p, T_SERVER); if (!s) return; LOCK; Ent *e = lookup(s, id, NULL); say(3, "%s: prepared launch of %s after wake-up", s->host, id ? id : "");
+  if (e) { s->last = e; launch(s, e, 0); } UNLOCK;
+}
 
 // ---- entitlement folders: kept per user; a folder holds entitlement ids, a colour and a favourite flag ----
 typedef struct { Sec *user; char *name; uint32_t color; int fav; StrList ids; } Fld;
@@ -835,6 +911,8 @@ static void signed_in(Server *s, int unlocked) {
   s->signins++; arm(s, "idle_warning", E_IDLE_WARNING, s->signins); arm(s, "idle_timeout", E_IDLE_TIMEOUT, s->signins);
   if (unlocked) return;
   s->logins++; arm(s, "session_warning", E_BROKER_WARNING, s->logins); arm(s, "session_timeout", E_BROKER_TIMEOUT, s->logins);
+  double none[3] = { 0 }; schedule(get(s->sec, "server_events"), srv_events, sizeof srv_events / sizeof *srv_events, now(), s, s->host, srv_event);
+  if (get(s->sec, "plugins")) srv_at(s, now() + 1, E_FILE_INFO_READY, 0, none, NULL);
   const char *l = get(s->user, "entitlements"); char b[256]; Sec *d;
   while (item(&l, b, sizeof b)) if ((d = find("desktop", b)) && flag(d, "auto_connect", 0)) HzServer_SetAutoConnectTo(s, b, 1);
 }

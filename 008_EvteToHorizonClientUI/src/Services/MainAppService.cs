@@ -731,7 +731,7 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
     public override void OnServerNotInComplianceError(NotInComplianceErrorEventArgs args)
     {
         base.OnServerNotInComplianceError(args);
-        regionService.NavigateTo("NotInComplianceErrorView", "MainRegion", new Prism.Regions.NavigationParameters { { "message", args.ErrorMessage }, { "server", args.Server } });
+        regionService.NavigateTo("NotInComplianceErrorView", "MainRegion", new Prism.Regions.NavigationParameters { { "Error", args.ErrorMessage }, { "Server", args.Server } });
     }
 
     public override void OnServerReAuthCanceled(IServer server)
@@ -863,6 +863,18 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
         regionService.NavigateTo(viewsService.CodeMonitorErrorView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", args.Server }, { "Message", args.Message } });
     }
 
+    public override void OnResumingFromWakeUpProgress(ResumingFromWakeUpProgressEventArgs args)
+    {
+        base.OnResumingFromWakeUpProgress(args);
+        regionService.NavigateTo(viewsService.ResumingFromWakeUpProgressView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", args.Server }, { "Message", args.Message } });
+    }
+
+    public override void OnResumingFromWakeUpWarning(ResumingFromWakeUpWarningEventArgs args)
+    {
+        base.OnResumingFromWakeUpWarning(args);
+        regionService.NavigateTo(viewsService.ResumingFromWakeUpWarningView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", args.Server }, { "Id", args.Title }, { "Message", args.Information }, { "QuitClient", args.QuitClient } });
+    }
+
     public override async void OnServerTimeoutWarn(BrokerSessionTimeoutWarningEventArgs args)
     {
         // The base handler is skipped too when the policy hides timeout messages.
@@ -885,7 +897,7 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
     {
         base.OnServerUnlocking(server);
         eventAggregator.GetEvent<CloseActiveDialogsEvent>().Publish();
-        regionService.NavigateTo("AuthenticatingView", "MainRegion", new Prism.Regions.NavigationParameters { { "server", server } });
+        regionService.NavigateTo("AuthenticatingView", "MainRegion", new Prism.Regions.NavigationParameters { { "Server", server } });
     }
 
     public override async void OnServerWarning(ServerGeneralWarningEventArgs args)
