@@ -762,7 +762,7 @@ static void ctx_connected(void *p) {
 // ---- the server's events, from server_events ("<ms after sign-in> <event> [<values>]"), sent while that sign-in lasts ----
 // Payloads: t UTF-8 text; r a launch retry (seconds, entitlement id): the launch of that entitlement is shown, could not start,
 // and starts after those seconds; w a wake-up warning (quit 0|1, title|information); p a partner launch (protocol, layout, id|SAML artefact).
-enum { E_SMARTCARD_REMOVED = 48, E_LAUNCH_RETRY = 52, E_FILE_INFO_READY = 85, E_FILE_DONE, E_FILE_ALL_DONE };
+enum { E_FILE_INFO_READY = 85, E_FILE_DONE, E_FILE_ALL_DONE };
 static const Ev srv_events[] = {
   { "smartcard_removed", 48, 0 }, { "launch_retry", 52, 'r' }, { "kill_session", 54, 't' }, { "not_entitled", 56, 't' }, { "not_in_compliance", 59, 't' },
   { "code_monitor", 62, 't' }, { "tunnel_general_error", 67, 't' }, { "tunnel_disconnected", 68, 't' }, { "tunnel_network_interrupted", 69, 't' },
