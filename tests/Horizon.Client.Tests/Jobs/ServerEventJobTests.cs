@@ -88,7 +88,7 @@ public class ServerEventJobTests
     public void ALaunchRetryShowsTheRetryMessageThenTheSessionOpens() => Run("retry.example.test", app =>
     {
         var launching = Screen<LaunchingView, LaunchingViewModel>(Region(app, "MainRegion"));
-        Until(() => launching.Message == string.Format(Resources.ConnectionRetryMessage_Format, Resources.DesktopSession_Text));
+        Until(() => launching.Message == string.Format(Resources.ConnectionRetryMessage_Format, Resources.DesktopSession_Text, 4));
         Connects(app, "Windows 11");
     });
 
