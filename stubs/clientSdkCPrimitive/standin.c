@@ -115,6 +115,7 @@ static void enqueue(Item *it) {
   while (*p && (*p)->due <= it->due) p = &(*p)->next;
   it->next = *p; *p = it; pthread_cond_signal(&QC); pthread_mutex_unlock(&Q);
 }
+static void later(double due, HzInvokeCb fn, void *ud) { Item *it = calloc(1, sizeof *it); it->due = due; it->fn = fn; it->ud = ud; enqueue(it); }
 static void say(int level, const char *f, ...) {
   if (!log_cb || level < log_min) return; va_list a; va_start(a, f); Item *it = calloc(1, sizeof *it);
   if (vasprintf(&it->log, f, a) < 0) { free(it); va_end(a); return; } va_end(a); it->level = level; it->due = now(); enqueue(it);
@@ -144,7 +145,7 @@ void HzClient_RunLoop(void) {
   stopping = 0; pthread_mutex_unlock(&Q);
 }
 void HzClient_StopLoop(void) { pthread_mutex_lock(&Q); stopping = stopped = 1; pthread_cond_broadcast(&QC); pthread_mutex_unlock(&Q); }
-bool HzClient_InvokeAsync(HzInvokeCb cb, void *ud) { if (!cb || stopped) return false; Item *it = calloc(1, sizeof *it); it->fn = cb; it->ud = ud; it->due = now(); enqueue(it); return true; }
+bool HzClient_InvokeAsync(HzInvokeCb cb, void *ud) { if (!cb || stopped) return false; later(now(), cb, ud); return true; }
 void HzClient_SetupLog(int32_t level, int32_t maxDebugLogs, HzLogCb cb) { (void)maxDebugLogs; log_cb = cb; log_min = level; }
 
 // ---- client ----
@@ -756,12 +757,16 @@ static const Ev ctx_events[] = {
 // Runs before the loop delivers a context event: one whose session has ended meanwhile is dropped.
 static void ctx_live(void *p) { Item *it = p; LOCK; int live = ((Ctx *)it->target)->sess->state == 1; UNLOCK; if (!live) { unref(it->hold); unref(it->target); it->target = NULL; } }
 static void fido2_request(Ctx *c, double due, int touch_ms);
+// A context event at its due time, holding what its argument lies in; the loop sends it if the session still lives.
+static Item *ctx_item(Ctx *c, double due, int code, Obj *hold, void *arg) {
+  Item *it = calloc(1, sizeof *it); it->due = due; it->target = ref(c); it->code = code; it->hold = hold; it->arg = arg; it->fn = ctx_live; it->ud = it; return it;
+}
 static void ctx_post(Ctx *c, double due, int code, char kind, const double *v) {
   if (kind == 'f') { fido2_request(c, due, (int)v[0]); return; }
   struct { int32_t show; double width, height; } signin = { (int32_t)v[0], v[1], v[2] };
   Blob *b = kind == 's' ? blob(&signin, sizeof signin) : kind ? blob(NULL, kind == 'q' ? 32 : 4) : NULL;  // q: quality, then 0 for RTT, loss, jitter, indicators
   if (b && kind != 's') *(int32_t *)b->d = (int32_t)v[0];
-  Item *it = calloc(1, sizeof *it); it->due = due; it->target = ref(c); it->code = code; it->hold = (Obj *)b; it->arg = b ? b->d : NULL; it->fn = ctx_live; it->ud = it; enqueue(it);
+  enqueue(ctx_item(c, due, code, (Obj *)b, b ? b->d : NULL));
 }
 static void ctx_event(void *c, double due, const Ev *e, const double *v, const char *text) { (void)text; ctx_post(c, due, e->code, e->kind, v); }
 // Once connected: an application's window becomes visible, screen capture is ready where the data allows it,
@@ -780,7 +785,7 @@ typedef struct { Obj o; void *self; Ctx *c; int step, wrong, touch_ms; } Fido2; 
 static void fido2_dtor(Obj *o) { unref(((Fido2 *)o)->c); }
 static Sec *fido2_data(Fido2 *m) { return m->c->sess->ent->item; }
 static Item *fido2_item(Fido2 *m, double due, int step) {
-  m->step = step; Item *it = calloc(1, sizeof *it); it->due = due; it->target = ref(m->c); it->code = step; it->hold = ref(m); it->arg = &m->self; it->fn = ctx_live; it->ud = it; return it;
+  m->step = step; return ctx_item(m->c, due, step, (Obj *)ref(m), &m->self);
 }
 static void fido2_send(Fido2 *m, double due, int step) { enqueue(fido2_item(m, due, step)); }
 // The request's first step, when it comes: the PIN, or a new one where the key has none (yet).
@@ -808,7 +813,7 @@ bool HzRemoteContext_InputFido2PinCode(void *ctx, void *msg, const char *pin) {
   if (m) m->wrong = !pin || !want || strcmp(pin, want) != 0;
   if (m && m->wrong) fido2_send(m, now(), F_GET_PIN);
   else if (m) { fido2_send(m, now(), fido2_creds(m) ? F_ASSERT : F_MAKE);
-    Item *it = calloc(1, sizeof *it); it->due = now() + m->touch_ms / 1000.0; it->fn = fido2_touched; it->ud = ref(m); enqueue(it); }
+    later(now() + m->touch_ms / 1000.0, fido2_touched, ref(m)); }
   UNLOCK; return m != NULL;
 }
 // A new PIN is kept and reported set; none (the prompt's Cancel) ends the request.
@@ -859,7 +864,7 @@ static void srv_fire(void *p) {
 }
 static void srv_at(Server *s, double due, int code, char kind, const double *v, const char *text) {
   SrvEv *q = calloc(1, sizeof *q); *q = (SrvEv){ ref(s), s->logins, code, kind, { v[0], v[1], v[2] }, strdup(text ? text : "") };
-  Item *it = calloc(1, sizeof *it); it->due = due; it->fn = srv_fire; it->ud = q; enqueue(it);
+  later(due, srv_fire, q);
 }
 static void srv_event(void *s, double due, const Ev *e, const double *v, const char *text) { srv_at(s, due, e->code, e->kind, v, text); }
 
