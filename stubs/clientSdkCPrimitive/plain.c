@@ -12,9 +12,6 @@ bool HzAuthInfo_IsPinBlocked(void* a0) { return 0; }
 bool HzAuthInfo_IsSmartCardUsernameHintEnabled(void* a0) { return 0; }
 void* HzCertificate_GetX509(void* a0) { return (void*)0; }
 void* HzCertificates_GetX509Chain(void* a0) { return (void*)0; }
-bool HzClientUpdater_Abort(void* a0) { return 0; }
-bool HzClientUpdater_Download(void* a0) { return 0; }
-bool HzClientUpdater_Install(void* a0, const char* a1) { return 0; }
 void HzClient_DisableOnlineRevocationCheck(int32_t a0) { }
 bool HzClient_GetCanAzureActiveDirectoryLogin(void) { return 0; }
 bool HzClient_GetCanLogInAsCurrentUser(void) { return 0; }

@@ -624,8 +624,9 @@ static Session *launch(Server *s, Ent *e, int prelaunch) {
   Session *x = e->sess;
   if (x && x->proto != wanted_protocol(e)) return switch_protocol(s, e, x);
   if (x && x->state == 1) {  // already connected: the launch ends there and the session is shown again
-    say(3, "%s: session %s of %s is connected already", s->host, x->id, e->id); raise_top(x->top);
-    post(s, x, E_SESSION_CONNECTED, NULL, NULL); emit(s, E_SESSION_CONNECTED, NULL, NULL); emit(s, E_LAUNCH_DONE, NULL, NULL); return x; }
+    say(3, "%s: session %s of %s is connected already", s->host, x->id, e->id);
+    post(s, x, E_SESSION_CONNECTED, NULL, NULL); emit(s, E_SESSION_CONNECTED, NULL, NULL); emit(s, E_LAUNCH_DONE, NULL, NULL);
+    later(s->next_due, raise_top, x->top); return x; }  // raised once the client has shown its main window for the launch
   if (!x) {
     x = mk(sizeof *x, T_SESSION, session_dtor); x->srv = s; x->ent = ref(e); x->id = e->sessid ? sdup(e->sessid) : fmt("%s-%d", e->id, ++s->nsess);
     x->next = s->sessions; s->sessions = x; e->sess = x; x->prelaunch = prelaunch;
@@ -990,13 +991,14 @@ static void signed_in(Server *s, int unlocked) {
 ENT(bool, IsApplicationSession, false, flag(e->item, "application_session", 0))
 ENT(bool, CanAutoConnect, false, e->desktop)
 
-// ---- the update service: answers from [client] update_* ----
+// ---- the update service: answers from [client] update_*, and plays the download and install of the version it offers ----
 enum { T_UPDATER = 40, T_DEVICE, T_PRINTER };
-enum { U_CONNECTED = 1, U_NEW_VERSION, U_LATEST };
+enum { U_CONNECTED = 1, U_NEW_VERSION, U_LATEST, U_DOWNLOADING = 5, U_INSTALLING = 8, U_DOWNLOADED, U_DOWNLOAD_FAILED, U_INSTALLED, U_INSTALL_FAILED };
+typedef struct { Obj o; int run; } Updater;  // run: the download or install under way; Abort ends it
 static void post_to(void *target, int code, void *hold, void *arg) {
   Item *it = calloc(1, sizeof *it); it->due = now() + delay_ms / 1000.0; it->target = ref(target); it->code = code; it->hold = hold; it->arg = arg; enqueue(it);
 }
-void *HzClientUpdater_Create(void) { LOCK; load(); UNLOCK; return mk(sizeof(Obj), T_UPDATER, NULL); }
+void *HzClientUpdater_Create(void) { LOCK; load(); UNLOCK; return mk(sizeof(Updater), T_UPDATER, NULL); }
 void HzClientUpdater_Free(void *p) { unref(is(p, T_UPDATER)); }
 void *HzClientUpdater_AddEventHandler(void *p, HzEventCb cb, void *ud) { return add_handler(is(p, T_UPDATER), cb, ud); }
 bool HzClientUpdater_Connect(void *p, const char *url) { if (!is(p, T_UPDATER)) return false; say(3, "Update service %s: connected", url ? url : ""); post_to(p, U_CONNECTED, NULL, NULL); return true; }
@@ -1007,6 +1009,21 @@ bool HzClientUpdater_Search(void *p) {
   if (v && *v) { Blob *b = blob(&f, sizeof f); post_to(p, U_NEW_VERSION, b, b->d); } else post_to(p, U_LATEST, NULL, NULL);
   return true;
 }
+// A step of a run, sent unless the run was aborted: progress (pct, the payload) or the result (pct < 0).
+typedef struct { Updater *u; int run, code; int32_t pct; } UStep;
+static void ustep(void *p) {
+  UStep *q = p; LOCK; if (q->u->run == q->run) { Blob *b = q->pct < 0 ? NULL : blob(&q->pct, sizeof q->pct); post_to(q->u, q->code, b, b ? b->d : NULL); } UNLOCK; unref(q->u); free(q);
+}
+// Each stage from first to last at 50 and 100%, half a second apart, then the result: failed where [client] update_fails names what.
+static bool play(void *p, int first, int last, int done, const char *what) {
+  Updater *u = is(p, T_UPDATER); if (!u) return false; LOCK; int run = ++u->run, n = 0, fails = same(client_kv("update_fails"), what);
+  for (int c = first; c <= last; c++) for (int pct = 50; pct <= 100; pct += 50) { UStep *q = malloc(sizeof *q); *q = (UStep){ ref(u), run, c, pct }; later(now() + ++n / 2.0, ustep, q); }
+  UStep *q = malloc(sizeof *q); *q = (UStep){ ref(u), run, done + fails, -1 }; later(now() + n / 2.0, ustep, q); UNLOCK;
+  say(3, "Update service: %s of %s started%s", what, client_kv("update_version"), fails ? ", to fail" : ""); return true;
+}
+bool HzClientUpdater_Download(void *p) { return play(p, U_DOWNLOADING, U_INSTALLING - 1, U_DOWNLOADED, "download"); }  // downloading, verifying, extracting
+bool HzClientUpdater_Install(void *p, const char *path) { (void)path; return play(p, U_INSTALLING, U_INSTALLING, U_INSTALLED, "install"); }
+bool HzClientUpdater_Abort(void *p) { Updater *u = is(p, T_UPDATER); if (u) { LOCK; u->run++; UNLOCK; } return u != NULL; }
 
 // ---- devices of this machine, named in [client]: webcams, microphones, speakers, printers (the first is the default) ----
 typedef struct { Obj o; char *name; int dflt, selected; } Dev;  // a webcam or microphone (its id is its name), or a printer

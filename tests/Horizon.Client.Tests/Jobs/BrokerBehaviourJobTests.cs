@@ -5,7 +5,9 @@ using Horizon.Client.Contracts;
 using Horizon.Client.Events;
 using Horizon.Client.SDK;
 using Horizon.Client.ViewModels;
+using Horizon.Client.ViewModels.Settings;
 using Horizon.Client.Views;
+using Horizon.Client.Views.Settings;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Regions;
@@ -181,8 +183,9 @@ public class BrokerBehaviourJobTests
         }
     }
 
+    /// <summary>The update check offers the newer version; Download on Settings › Updates moves the bar, then offers to install it.</summary>
     [AvaloniaFact]
-    public void CheckingForUpdatesOffersTheNewerVersion()
+    public void CheckingForUpdatesOffersTheNewerVersionWhoseDownloadLeadsToTheInstallChoice()
     {
         var app = SessionJobTests.Start();
         try
@@ -194,6 +197,14 @@ public class BrokerBehaviourJobTests
                 updates.CheckForUpdates();
             });
             Assert.Equal("8.17.0-25012345", found.GetFormattedVersion());
+
+            ((ServersViewModel)((Avalonia.Controls.Control)Shown(app)!).DataContext!).SettingsCommand.Execute(null);
+            var settings = Screen<ClientSettingsView, ClientSettingsViewModel>(Region(app, "MainRegion"));
+            settings.SelectedItem = settings.FooterItems.First(item => item.Category == nameof(SettingType.SoftwareUpdate));
+            var page = Screen<AutoUpdateView, AutoUpdateViewModel>(Region(app, "ClientSettings"));
+            page.DownloadCommand.Execute(null);
+            Until(() => page.AutoUpdateProgress > 0 && page.IsUpgrading);
+            Until(() => page.IsWaitForInstall);
         }
         finally
         {
