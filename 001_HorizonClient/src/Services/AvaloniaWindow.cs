@@ -22,5 +22,6 @@ public class AvaloniaWindow(Window window) : IWindow
     {
         Window.Topmost = true;
         Window.Topmost = false;
+        Window.Activate();
     }
 }

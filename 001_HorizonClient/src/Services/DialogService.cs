@@ -143,6 +143,7 @@ public class DialogService(IContainerExtension container) : IDialogService
             window.Show();
         }
 
+        window.Activate();
         aware?.OnDialogOpened(parameters!);
         return done.Task;
     }

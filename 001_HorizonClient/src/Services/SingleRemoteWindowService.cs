@@ -286,6 +286,8 @@ public class SingleRemoteWindowService(IContainerExtension container, ILoggerFac
         var name = viewModel.GetType().FullName!.Replace(".ViewModels.", ".Views.").Replace("ViewModel", "View");
         var view = (Control)Activator.CreateInstance(typeof(RemoteWindow).Assembly.GetType(name)!)!;
         view.DataContext = viewModel;
+        dialogs.Add(view);
+        dialogHost.Content = view;
         if (viewModel is IDialogAware dialog)
         {
             void OnRequestClose(DialogResult result)
@@ -300,9 +302,6 @@ public class SingleRemoteWindowService(IContainerExtension container, ILoggerFac
             dialog.RequestClose += OnRequestClose;
             dialog.OnDialogOpened(parameters ?? new DialogParameters());
         }
-
-        dialogs.Add(view);
-        dialogHost.Content = view;
     }
 
     public Task<DialogResult> ShowContentDialogAsync(string title, string content, string primaryButton,

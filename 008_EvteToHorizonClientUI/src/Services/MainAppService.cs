@@ -399,6 +399,11 @@ public class MainAppService : BaseApplicationService
         }
     }
 
+    public override void RequestShutdown(bool forcibly)
+    {
+        serverService.Shutdown(forcibly);
+    }
+
     public override void OnExit()
     {
         ShutdownServices();
@@ -449,7 +454,7 @@ public class MainAppService : BaseApplicationService
         }
 
 
-        RequestShutdown(true);
+        base.RequestShutdown(true);
     }
 
     public override void OnClientAbout()
@@ -875,12 +880,14 @@ if (await ShowContentDialogAsync(Resources.ItemNotFound_Title, view, Resources.O
     public override void OnResumingFromWakeUpProgress(ResumingFromWakeUpProgressEventArgs args)
     {
         base.OnResumingFromWakeUpProgress(args);
+        OnClientShow();
         regionService.NavigateTo(viewsService.ResumingFromWakeUpProgressView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", args.Server }, { "Message", args.Message } });
     }
 
     public override void OnResumingFromWakeUpWarning(ResumingFromWakeUpWarningEventArgs args)
     {
         base.OnResumingFromWakeUpWarning(args);
+        OnClientShow();
         regionService.NavigateTo(viewsService.ResumingFromWakeUpWarningView, "MainRegion", new Prism.Regions.NavigationParameters { { "Server", args.Server }, { "Id", args.Title }, { "Message", args.Information }, { "QuitClient", args.QuitClient } });
     }
 

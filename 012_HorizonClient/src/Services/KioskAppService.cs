@@ -75,6 +75,12 @@ internal class KioskAppService : BaseApplicationService
         regionService.NavigateTo(viewsService.ConnectFailedView, "MainRegion", new NavigationParameters { { "Error", args.Error }, { "Server", args.Server } });
     }
 
+    public override void OnServerDisconnectRequest(ServerDisconnectRequestEventArgs args)
+    {
+        base.OnServerDisconnectRequest(args);
+        args.Server.Disconnect(false);
+    }
+
     public override void OnServerAuthenticationFailed(ServerAuthenticationFailedEventArgs args)
     {
         base.OnServerAuthenticationFailed(args);

@@ -33,7 +33,7 @@ namespace Horizon.Client.ViewModels
                 if (entitlement.Id.Equals(arg.EntitlementId))
                 {
                     var type = entitlement.IsDesktop ? Horizon.Client.Assets.Resources.DesktopSession_Text : Horizon.Client.Assets.Resources.AppSession_Text;
-                    RetryMessage = string.Format(Horizon.Client.Assets.Resources.ConnectionRetryMessage_Format, type, arg.RetryTimeoutSeconds);
+                    RetryMessage = string.Format(Horizon.Client.Assets.Resources.ConnectionRetryMessage_Format, type, type);
                     RaisePropertyChanged(nameof(RetryMessage));
                 }
             }

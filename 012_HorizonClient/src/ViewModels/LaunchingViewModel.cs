@@ -67,7 +67,7 @@ namespace Horizon.Client.ViewModels
             if (ReferenceEquals(server, arg.Server) && launchItem!.Id == arg.EntitlementId)
             {
                 var type = launchItem.IsDesktop ? Horizon.Client.Assets.Resources.DesktopSession_Text : Horizon.Client.Assets.Resources.AppSession_Text;
-                Message = string.Format(Horizon.Client.Assets.Resources.ConnectionRetryMessage_Format, type, arg.RetryTimeoutSeconds);
+                Message = string.Format(Horizon.Client.Assets.Resources.ConnectionRetryMessage_Format, type);
             }
         }
 

@@ -2,8 +2,11 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.VisualTree;
 using Horizon.Client.Assets;
+using Horizon.Client.Events;
 using Horizon.Client.ViewModels;
 using Horizon.Client.Views;
+using Prism.Events;
+using Prism.Ioc;
 using Xunit;
 using static Horizon.Client.Tests.AppRun;
 using static Horizon.Client.Tests.Jobs.SessionJobTests;
@@ -11,8 +14,8 @@ using static Horizon.Client.Tests.Jobs.SessionJobTests;
 namespace Horizon.Client.Tests.Jobs;
 
 /// <summary>
-/// Signing out of a server with a session open asks first. (The kiosk start's progress screens are
-/// checked by the kiosk test among the broker behaviours.)
+/// Signing out of a server with a session open asks first; a kiosk start that can't connect tries again. (The kiosk
+/// start's progress screens are checked by the kiosk test among the broker behaviours.)
 /// </summary>
 public class ConfirmAndKioskJobTests
 {
@@ -40,6 +43,24 @@ public class ConfirmAndKioskJobTests
             Press(Resources.ServerLogOffConfirm_Title, Resources.OK_Text);
             Until(() => Shown(app) is ServersView);
             Assert.False(server.IsLoggedIn);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void AKioskStartThatCannotConnectTriesAgainOnTryAgain()
+    {
+        var app = SessionJobTests.Start("", "-unattended", "-serverURL", "nohost.example.test");
+        try
+        {
+            var failed = Screen<ConnectFailedView, ConnectFailedViewModel>(Region(app, "MainRegion"));
+            var connecting = 0;
+            using var token = app.Container.Resolve<IEventAggregator>().GetEvent<ServerConnectingEvent>().Subscribe(_ => connecting++);
+            failed.TryAgainCommand.Execute(null);
+            Until(() => connecting == 1);
         }
         finally
         {

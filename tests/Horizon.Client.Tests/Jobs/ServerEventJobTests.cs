@@ -88,20 +88,23 @@ public class ServerEventJobTests
     public void ALaunchRetryShowsTheRetryMessageThenTheSessionOpens() => Run("retry.example.test", app =>
     {
         var launching = Screen<LaunchingView, LaunchingViewModel>(Region(app, "MainRegion"));
-        Until(() => launching.Message == string.Format(Resources.ConnectionRetryMessage_Format, Resources.DesktopSession_Text, 4));
+        Until(() => launching.Message == string.Format(Resources.ConnectionRetryMessage_Format, Resources.DesktopSession_Text));
         Connects(app, "Windows 11");
     });
 
-    /// <summary>Resuming from sleep shows its progress, relaunches the prepared desktop, then its warning, whose OK returns to the entitlements.</summary>
+    /// <summary>Resuming from sleep shows its progress, relaunches the prepared desktop, then its warning, whose OK quits the client.</summary>
     [AvaloniaFact]
     public void ResumingFromSleepShowsItsProgressRelaunchesAndWarns() => Run("resume.example.test", app =>
     {
         Until(() => Shown(app) is ResumingFromWakeUpProgressView view && Shows(view, "Reconnecting after sleep…"));
         Connects(app, "Windows 11");
         var warning = Screen<ResumingFromWakeUpWarningView, ResumingFromWakeUpWarningViewModel>(Region(app, "MainRegion"));
-        Assert.Equal(("Back from sleep", "Windows 11 was opened again.", false), (warning.Title, warning.Information, warning.QuitClient));
+        Assert.Equal(("Back from sleep", "Windows 11 was opened again.", true), (warning.Title, warning.Information, warning.QuitClient));
+        var identity = (InterProcess.ProcessIdentity)app.Container.Resolve<IProcessIdentity>();
+        var pid = Path.Join(identity.PidDir, identity.PipeName);
+        Assert.True(File.Exists(pid));
         warning.OKCommand.Execute();
-        Until(() => Shown(app) is ServerEntitlementsView);
+        Until(() => !File.Exists(pid));
     });
 
     /// <summary>The plugin banner leads to the software update page, whose rows show each plugin's state; installing brings them up to date.</summary>

@@ -225,7 +225,7 @@ public class ViewMenuJobTests
 
     /// <summary>
     /// The screen-capture consent prompt stands on the dialog background, so its black text shows over the black remote area;
-    /// asked for over a file copy's progress, it stays when the copy ends.
+    /// asked for over a file copy's progress, it stays when the copy ends. A copy done at once leaves no dialog.
     /// </summary>
     [AvaloniaFact]
     public void TheScreenCaptureConsentPromptCanBeRead()
@@ -233,12 +233,14 @@ public class ViewMenuJobTests
         InWindows11((_, remote) =>
         {
             var model = (RemoteWindowViewModel)remote.DataContext!;
+            var host = remote.FindControl<ContentControl>("DialogHost")!;
+            model.OnFileCopyProgress(FileCopyType.File, new() { State = HorizonOperationState.States.Completed, Progress = 100 });
+            Assert.Null(host.Content);
             model.OnFileCopyProgress(FileCopyType.File, new() { State = HorizonOperationState.States.InProgress, Progress = 30 });
             model.HandleScreenCaptureRequest();
             model.OnFileCopyProgress(FileCopyType.File, new() { State = HorizonOperationState.States.Completed, Progress = 100 });
             Dispatcher.UIThread.RunJobs();
 
-            var host = remote.FindControl<ContentControl>("DialogHost")!;
             var prompt = Assert.IsType<ScreenCaptureConfirmView>(host.Content);
             var background = Assert.IsAssignableFrom<ISolidColorBrush>(host.Background).Color;
             Assert.All(prompt.GetVisualDescendants().OfType<TextBlock>().Where(text => text.FindAncestorOfType<Button>() is null),
