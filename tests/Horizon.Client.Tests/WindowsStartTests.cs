@@ -1,9 +1,6 @@
+using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless.XUnit;
-using Avalonia.Threading;
 using Horizon.Client.Contracts;
-using Horizon.Client.Events;
-using Horizon.Client.Services;
-using Prism.Events;
 using Prism.Ioc;
 using Xunit;
 
@@ -12,27 +9,32 @@ namespace Horizon.Client.Tests;
 public class WindowsStartTests
 {
     /// <summary>
-    /// The Windows application's container builds the interactive application service that the
-    /// start resolves, and the support data service; only the jump list, which needs the Windows
-    /// shell, is replaced by the Linux recent list. The tray menu's Exit, through the services
-    /// the Windows application registers, quits the client.
+    /// The Windows application starts with the services it registers; only the jump list and the
+    /// console attach, which need Windows, are replaced by Linux ones. The tray menu's Exit quits the client.
     /// </summary>
     [AvaloniaFact]
-    public void TheWindowsAppResolvesTheServicesOfTheStartAndItsTrayExitQuitsTheClient()
+    public void TheWindowsAppStartsAndItsTrayExitQuitsTheClient()
     {
         var folder = Directory.CreateTempSubdirectory("horizon-windows-").FullName;
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+        AppRun.UseProfile(folder);
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
-        var app = new Platforms.Windows.App();
-        app.Initialize();
-        ((IContainerRegistry)app.Container).RegisterSingleton<IRecentListService, Platforms.Linux.Services.RecentListService>();
+        var lifetime = Fake<IClassicDesktopStyleApplicationLifetime>.Create(("Args", Array.Empty<string>()));
+        Platforms.Linux.Services.LinuxEssentials.Use();
+        var app = new Platforms.Windows.App { ApplicationLifetime = lifetime };
+        try
+        {
+            app.Initialize();
+            ((IContainerRegistry)app.Container).RegisterSingleton<IRecentListService, Platforms.Linux.Services.RecentListService>();
+            app.OnFrameworkInitializationCompleted();
 
-        Assert.NotNull(app.Container.Resolve<MainAppService>());
-        Assert.NotNull(app.Container.Resolve<ISupportDataService>());
-        var quit = false;
-        app.Container.Resolve<IEventAggregator>().GetEvent<ClientQuitEvent>().Subscribe(() => quit = true);
-        app.Container.Resolve<Platforms.Windows.AppModel>().ExitCommand.Execute(null);
-        Dispatcher.UIThread.RunJobs();
-        Assert.True(quit);
+            ((Platforms.Windows.AppModel)app.DataContext!).ExitCommand.Execute(null);
+            var calls = Fake<IClassicDesktopStyleApplicationLifetime>.Of(lifetime).Methods;
+            AppRun.Until(() => calls.Any(call => call.Name == nameof(lifetime.Shutdown)));
+            Assert.Equal([(int)ExitCode.OK], calls.Single(call => call.Name == nameof(lifetime.Shutdown)).Args);
+        }
+        finally
+        {
+            AppRun.Stop(app);
+        }
     }
 }

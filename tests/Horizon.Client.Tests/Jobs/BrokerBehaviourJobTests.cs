@@ -46,7 +46,10 @@ public class BrokerBehaviourJobTests
             Until(() => Shown(app) is ServersView);
 
             server = SignIn(app, "broker.example.test", "alice");
-            Assert.Equal(["calc", "win11"], server.GetFavoriteList().Order());
+            var home = (ServerEntitlementsViewModel)((Avalonia.Controls.Control)Shown(app)!).DataContext!;
+            home.SelectedItem = home.Categories.First(c => c.View == nameof(ServerEntitlementsFavoriteView));
+            var favourites = Page<ServerEntitlementsFavoriteView, ServerEntitlementsFavoriteViewModel>(Region(app, "MainRegion"), _ => true);
+            Assert.Equal(["Calculator", "Windows 11"], favourites.EntitlementItems.Select(e => e.Name).Order());
         }
         finally
         {

@@ -49,18 +49,22 @@ public class CommandLineActionJobTests
         }
     }
 
+    /// <summary>Installing shortcuts then quitting ends with success; with a wrong password it ends with AuthFailure.</summary>
     [AvaloniaFact]
-    public void InstallShortcutsThenQuitSignsInInstallsAndQuitsWithSuccess()
+    public void InstallShortcutsThenQuitEndsWithTheSignInsExitCode()
     {
-        var (app, lifetime) = StartWith("-installShortcutsThenQuit", "-nonInteractive", "--serverURL", "apps.example.test",
-            "--userName", "alice", "--password", "secret", "--domainName", "CORP");
-        try
+        foreach (var (password, code) in new[] { ("secret", ExitCode.OK), ("wrong", ExitCode.AuthFailure) })
         {
-            Assert.Equal([(int)ExitCode.OK], ShutdownArgs(lifetime));
-        }
-        finally
-        {
-            Stop(app);
+            var (app, lifetime) = StartWith("-installShortcutsThenQuit", "-nonInteractive", "--serverURL", "apps.example.test",
+                "--userName", "alice", "--password", password, "--domainName", "CORP");
+            try
+            {
+                Assert.Equal([(int)code], ShutdownArgs(lifetime));
+            }
+            finally
+            {
+                Stop(app);
+            }
         }
     }
 

@@ -4,6 +4,7 @@ using Avalonia.VisualTree;
 using Horizon.Client.Assets;
 using Horizon.Client.ViewModels;
 using Horizon.Client.Views;
+using Horizon.Client.Views.Remote;
 using Xunit;
 using static Horizon.Client.Tests.AppRun;
 using static Horizon.Client.Tests.Jobs.SessionJobTests;
@@ -11,7 +12,7 @@ using static Horizon.Client.Tests.Jobs.SessionJobTests;
 namespace Horizon.Client.Tests.Jobs;
 
 /// <summary>
-/// Signing out of a server with a session open asks first. (The kiosk start's progress screens are
+/// Signing out of a server, or of the account, with a session open asks first. (The kiosk start's progress screens are
 /// checked by the kiosk test among the broker behaviours.)
 /// </summary>
 public class ConfirmAndKioskJobTests
@@ -39,6 +40,28 @@ public class ConfirmAndKioskJobTests
             Entitlements().DisconnectCommand.Execute(null);
             Press(Resources.ServerLogOffConfirm_Title, Resources.OK_Text);
             Until(() => Shown(app) is ServersView);
+            Assert.False(server.IsLoggedIn);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    /// <summary>alice signs out of the account with her desktop open: the sign-out warning asks; OK signs out and ends the desktop.</summary>
+    [AvaloniaFact]
+    public void SigningOutOfTheAccountWithASessionOpenAsksAndOkSignsOut()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            var server = SignIn(app);
+            Launch(app, "Windows 11");
+            ((ServerEntitlementsViewModel)((Control)Shown(app)!).DataContext!).OAuthSignOutCommand.Execute(null);
+            var warning = Until(() => SessionJobTests.Windows.LastOrDefault(w => w.Title == Resources.OAuthCode_SignoutConfirm_Title), Region(app, "MainRegion"))!;
+            Assert.Contains(warning.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == Resources.OAuthCode_SignoutConfirm_Text);
+            Press(Resources.OAuthCode_SignoutConfirm_Title, Resources.OK_Text);
+            Until(() => Shown(app) is ServersView && !SessionJobTests.Windows.OfType<RemoteWindow>().Any());
             Assert.False(server.IsLoggedIn);
         }
         finally

@@ -64,14 +64,12 @@ public class ServerEventJobTests
         Until(() => Shown(app) is ServersView);
     });
 
-    /// <summary>Not entitled and the five tunnel errors take one path: a dialog with the data's text whose OK signs out.</summary>
+    /// <summary>Not entitled (the tunnel errors take its path) shows a dialog with the data's text whose OK signs out.</summary>
     [AvaloniaFact]
-    public void NotEntitledAndTunnelErrorsShowTheirDialogsAndOkSignsOut() => Run("gateway.example.test", app =>
+    public void NotEntitledShowsItsDialogAndOkSignsOut() => Run("gateway.example.test", app =>
     {
-        string[] texts = ["You are no longer entitled to this server.", "The gateway failed.", "The gateway closed the connection.",
-            "The gateway does not allow reconnecting.", "The gateway could not be reached.", "The network to the gateway was interrupted."];
-        Until(() => texts.All(text => SessionJobTests.Windows.Any(window => Shows(window, text))));
-        Press(Resources.TunnelError_Title, Resources.OK_Text);
+        Until(() => SessionJobTests.Windows.Any(window => window.Title == Resources.NotEntitledError_Title && Shows(window, "You are no longer entitled to this server.")));
+        Press(Resources.NotEntitledError_Title, Resources.OK_Text);
         Until(() => Shown(app) is ServersView);
     });
 

@@ -118,7 +118,7 @@ public class ViewMenuJobTests
         }
     }
 
-    /// <summary>kiosk.example.test offers one account, so its sign-in never asks; the account is remembered as "always use" would.</summary>
+    /// <summary>The kiosk account picked with "always use" (kiosk.example.test offers two) is remembered; forgetting it has the sign-in ask again.</summary>
     [AvaloniaFact]
     public void TheRememberedAnonymousAccountIsForgottenFromTheList()
     {

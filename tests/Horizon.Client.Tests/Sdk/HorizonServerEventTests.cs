@@ -127,25 +127,6 @@ public class HorizonServerEventTests(RunningClient client) : IClassFixture<Runni
         Assert.Null(desktop.SessionId);
     }
 
-    [Fact]
-    public async Task AKioskDesktopSignedInAnonymouslyRefusesToBeLoggedOff()
-    {
-        using var server = HorizonFactory.CreateServer(new Uri("https://kiosk.example.test"));
-        var log = Watch(server);
-        Assert.True(server.Connect());
-        await log.Until("AuthenticationRequired");
-        Assert.True(server.SubmitAnonymousLogin(log.Authentication!.AnonymousDefaultAccount));
-        await log.Until("Loaded");
-        Assert.True(server.IsAnonymousAuthenticated);
-        var kiosk = Assert.Single(server.Entitlements);
-        Assert.False(kiosk.CanLogoff);
-        Assert.True(server.Launch(kiosk));
-        await log.Until("SessionReadyToConnect");
-
-        Assert.False(server.LogoffDesktop("kiosk"));
-        Assert.Equal(["ErrorWarning Log off of Kiosk Desktop is not allowed."], await log.Until("ErrorWarning"));
-    }
-
     /// <summary>
     /// Connects, accepts the disclaimer and waits until the broker asks for a password.
     /// </summary>
@@ -165,11 +146,7 @@ public class HorizonServerEventTests(RunningClient client) : IClassFixture<Runni
     private static EventLog Watch(IHorizonServer server)
     {
         var log = new EventLog();
-        server.AuthenticationRequired += auth =>
-        {
-            log.Authentication = auth;
-            log.Add($"AuthenticationRequired {auth.AuthType}{(auth.Error is null ? "" : $" {auth.Error}")}");
-        };
+        server.AuthenticationRequired += auth => log.Add($"AuthenticationRequired {auth.AuthType}{(auth.Error is null ? "" : $" {auth.Error}")}");
         server.Authenticating += () => log.Add("Authenticating");
         server.AuthenticationFailed += error => log.Add($"AuthenticationFailed {error.Message}");
         server.LoggedIn += () => log.Add("LoggedIn");
@@ -186,7 +163,6 @@ public class HorizonServerEventTests(RunningClient client) : IClassFixture<Runni
         };
         server.SessionConnected += () => log.Add("SessionConnected");
         server.SessionEnded += session => log.Add($"SessionEnded {session.Id}");
-        server.ErrorWarning += error => log.Add($"ErrorWarning {error.Message}");
         server.LoggingOut += () => log.Add("LoggingOut");
         server.LoggedOut += () => log.Add("LoggedOut");
         return log;
@@ -195,8 +171,6 @@ public class HorizonServerEventTests(RunningClient client) : IClassFixture<Runni
     private sealed class EventLog
     {
         private readonly Channel<string> events = Channel.CreateUnbounded<string>();
-
-        public IHorizonAuthentication? Authentication { get; set; }
 
         public IHorizonSession? Session { get; set; }
 

@@ -64,7 +64,7 @@ public static class AppRun
     }
 
     /// <summary>Ends the client and its instance listener, and takes the theme back off.</summary>
-    public static void Stop(Platforms.Linux.App app)
+    public static void Stop(Client.App app)
     {
         try
         {

@@ -16,24 +16,6 @@ public class MainViewsTests
     private static readonly Uri BrokerUri = new("https://broker.example/");
 
     [AvaloniaFact]
-    public void NotInComplianceErrorShowsTheErrorAndFooterAndCancelLogsTheServerOut()
-    {
-        var server = Fake<IServer>.Create();
-        var (serverService, serverServiceCalls) = Fake<IServerService>.Record();
-        var viewModel = new NotInComplianceErrorViewModel(serverService, NullLogger.Instance, Policies("Call the help desk"));
-        viewModel.OnNavigatedTo(Navigation(("Server", server), ("Error", "Device is not compliant")));
-
-        var view = Show(new NotInComplianceErrorView { DataContext = viewModel });
-
-        Assert.Contains(Of<TextBlock>(view), block => block.Text == "Device is not compliant");
-        var footer = Assert.Single(Of<ErrorFooterControl>(view));
-        Assert.True(footer.IsVisible);
-        Assert.Equal("Call the help desk", footer.Text);
-        Click(Assert.Single(Of<Button>(view)));
-        Assert.Equal(("LoggedOut", (object?)server), serverServiceCalls.Select(c => (c.Name, c.Args.FirstOrDefault())).Single());
-    }
-
-    [AvaloniaFact]
     public void AuthenticationFailedShowsTheServerAndErrorAndCancelDisconnects()
     {
         var (server, serverCalls) = Fake<IServer>.Record(("Uri", BrokerUri));

@@ -141,9 +141,7 @@ public class ServerScreensTests
         var dialogs = container.Resolve<IDialogService>();
         var opened = new List<Window>();
         using var watch = Window.WindowOpenedEvent.AddClassHandler(typeof(Window), (sender, _) => opened.Add((Window)sender!));
-        var (server, serverCalls) = Fake<IServer>.Record(
-            ("SessionsToForceLogoffAfterDisconnection", Array.Empty<ISession>()),
-            ("MeaningfulSessions", Array.Empty<ISession>()));
+        var (server, serverCalls) = Fake<IServer>.Record();
 
         var switchProtocol = dialogs.ShowContentAsync(null, views.SwitchProtocolView,
             new DialogParameters { { "Data", new SwitchProtocolEventArgs { Server = server, EntitlementId = "desktop-1" } } },
@@ -165,18 +163,6 @@ public class ServerScreensTests
         _ = dialogs.ShowAlertAsyncWithOwner(Resources.PluginUpdateDialog_Title, views.InstallationErrorHelpView, new DialogParameters(),
             okActionTitle: Resources.Close_Text);
         Assert.Contains(Of<TextBlock>(opened.Last()), block => block.Text == Resources.PluginInstallErrorHelp_Text);
-        opened.Last().Close();
-
-        _ = dialogs.ShowContentAsync(Resources.ServerLogOffConfirm_Title,
-            new ServerLogOffConfirmView { DataContext = new ServerLogOffConfirmViewModel(server) },
-            Resources.YesLogoff_Text, null, Resources.Cancel_Text, DialogButton.Primary, null);
-        Assert.Contains(Of<TextBlock>(opened.Last()), block => block.Text == Resources.ServerLogOffConfirm_Text);
-        opened.Last().Close();
-
-        _ = dialogs.ShowContentAsync(Resources.OAuthCode_SignoutConfirm_Title,
-            new SignoutConfirmView { DataContext = new SignoutConfirmViewModel(server) },
-            Resources.SignOut_Button, null, Resources.Cancel_Text, DialogButton.Primary, null);
-        Assert.Contains(Of<TextBlock>(opened.Last()), block => block.Text == Resources.OAuthCode_SignoutConfirm_Text);
         opened.Last().Close();
     }
 
