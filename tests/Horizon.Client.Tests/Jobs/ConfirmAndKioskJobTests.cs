@@ -5,6 +5,7 @@ using Horizon.Client.Assets;
 using Horizon.Client.Events;
 using Horizon.Client.ViewModels;
 using Horizon.Client.Views;
+using Horizon.Client.Views.Remote;
 using Prism.Events;
 using Prism.Ioc;
 using Xunit;
@@ -14,8 +15,8 @@ using static Horizon.Client.Tests.Jobs.SessionJobTests;
 namespace Horizon.Client.Tests.Jobs;
 
 /// <summary>
-/// Signing out of a server with a session open asks first; a kiosk start that can't connect tries again. (The kiosk
-/// start's progress screens are checked by the kiosk test among the broker behaviours.)
+/// Signing out of a server, or of the account, with a session open asks first; a kiosk start that can't connect tries
+/// again. (The kiosk start's progress screens are checked by the kiosk test among the broker behaviours.)
 /// </summary>
 public class ConfirmAndKioskJobTests
 {
@@ -50,6 +51,29 @@ public class ConfirmAndKioskJobTests
         }
     }
 
+    /// <summary>alice signs out of the account with her desktop open: the sign-out warning asks; OK signs out and ends the desktop.</summary>
+    [AvaloniaFact]
+    public void SigningOutOfTheAccountWithASessionOpenAsksAndOkSignsOut()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            var server = SignIn(app);
+            Launch(app, "Windows 11");
+            ((ServerEntitlementsViewModel)((Control)Shown(app)!).DataContext!).OAuthSignOutCommand.Execute(null);
+            var warning = Until(() => SessionJobTests.Windows.LastOrDefault(w => w.Title == Resources.OAuthCode_SignoutConfirm_Title), Region(app, "MainRegion"))!;
+            Assert.Contains(warning.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == Resources.OAuthCode_SignoutConfirm_Text);
+            Press(Resources.OAuthCode_SignoutConfirm_Title, Resources.OK_Text);
+            Until(() => Shown(app) is ServersView && !SessionJobTests.Windows.OfType<RemoteWindow>().Any());
+            Assert.False(server.IsLoggedIn);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
+    /// <summary>A kiosk start against a server that can't be reached: Try again on the failure screen connects again.</summary>
     [AvaloniaFact]
     public void AKioskStartThatCannotConnectTriesAgainOnTryAgain()
     {
