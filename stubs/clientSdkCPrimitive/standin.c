@@ -611,11 +611,18 @@ static Session *switch_protocol(Server *s, Ent *e, Session *x) {
 
 // ---- launch and sessions ----
 static void session_dtor(Obj *o) { Session *x = (Session *)o; unref(x->ent); free(x->id); }
-// Raises the session's top window, which the engine draws into (on X11, where there is a display), so it comes back from behind or minimised.
+// Raises the session's top window, which the engine draws into (on X11, where there is a display), so it comes back from behind or minimised,
+// and asks the window manager to make it the active window (_NET_ACTIVE_WINDOW, as a pager does), so the keyboard goes to the session.
 static void raise_top(void *w) {
   void *x = w ? dlopen("libX11.so.6", RTLD_LAZY) : NULL, *d; if (!x) return;
   void *(*open)(const char *) = dlsym(x, "XOpenDisplay"); int (*map)(void *, unsigned long) = dlsym(x, "XMapRaised"), (*done)(void *) = dlsym(x, "XCloseDisplay");
-  if (open && map && done && (d = open(NULL))) { map(d, (unsigned long)w); done(d); } dlclose(x);
+  unsigned long (*atom)(void *, const char *, int) = dlsym(x, "XInternAtom"), (*root)(void *) = dlsym(x, "XDefaultRootWindow");
+  int (*send)(void *, unsigned long, int, long, void *) = dlsym(x, "XSendEvent");
+  if (open && map && done && atom && root && send && (d = open(NULL))) {
+    struct { int type; unsigned long serial; int send_event; void *display; unsigned long window, message_type; int format; long l[5], pad[19]; } ev =
+      { 33, 0, 1, d, (unsigned long)w, atom(d, "_NET_ACTIVE_WINDOW", 0), 32, { 2 } };  // a ClientMessage: source 2, no time
+    map(d, (unsigned long)w); send(d, root(d), 0, (1L << 19) | (1L << 20), &ev); done(d); }  // SubstructureNotify|RedirectMask
+  dlclose(x);
 }
 static Session *launch(Server *s, Ent *e, int prelaunch) {
   emit(s, E_LAUNCHING, ref(e), e);
@@ -1009,10 +1016,13 @@ bool HzClientUpdater_Search(void *p) {
   if (v && *v) { Blob *b = blob(&f, sizeof f); post_to(p, U_NEW_VERSION, b, b->d); } else post_to(p, U_LATEST, NULL, NULL);
   return true;
 }
-// A step of a run, sent unless the run was aborted: progress (pct, the payload) or the result (pct < 0).
+// A step of a run, delivered unless the run was aborted by then: progress (pct, the payload) or the result (pct < 0).
 typedef struct { Updater *u; int run, code; int32_t pct; } UStep;
 static void ustep(void *p) {
-  UStep *q = p; LOCK; if (q->u->run == q->run) { Blob *b = q->pct < 0 ? NULL : blob(&q->pct, sizeof q->pct); post_to(q->u, q->code, b, b ? b->d : NULL); } UNLOCK; unref(q->u); free(q);
+  UStep *q = p; LOCK; int live = q->u->run == q->run; UNLOCK;
+  if (live) { Blob *b = q->pct < 0 ? NULL : blob(&q->pct, sizeof q->pct); Item *it = calloc(1, sizeof *it);
+    it->target = ref(q->u); it->code = q->code; it->hold = (Obj *)b; it->arg = b ? b->d : NULL; run(it); }
+  unref(q->u); free(q);
 }
 // Each stage from first to last at 50 and 100%, half a second apart, then the result: failed where [client] update_fails names what.
 static bool play(void *p, int first, int last, int done, const char *what) {
