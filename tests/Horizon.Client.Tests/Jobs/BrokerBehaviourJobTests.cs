@@ -32,26 +32,34 @@ public class BrokerBehaviourJobTests
         return Until(() => seen, Region(app, "MainRegion"))!;
     }
 
+    /// <summary>Shows the Favourites view afresh, coming to it from the All view; returns it.</summary>
+    static ServerEntitlementsFavoriteViewModel Favourites(Platforms.Linux.App app)
+    {
+        var home = (ServerEntitlementsViewModel)((Avalonia.Controls.Control)Shown(app)!).DataContext!;
+        home.SelectedItem = home.Categories.First(c => c.View == nameof(ServerEntitlementsAllView));
+        home.SelectedItem = home.Categories.First(c => c.View == nameof(ServerEntitlementsFavoriteView));
+        Dispatcher.UIThread.RunJobs();
+        return (ServerEntitlementsFavoriteViewModel)((Avalonia.Controls.Control)app.Container.Resolve<IRegionManager>().Regions["ServerMainRegion"].ActiveViews.First()).DataContext!;
+    }
+
     [AvaloniaFact]
-    public void FavouritesSurviveSignOutAndSignIn()
+    public void AMarkedFavouriteShowsInTheFavouritesViewStaysThereAfterSignOutAndSignInAndGoesWhenUnmarked()
     {
         var app = SessionJobTests.Start();
         IServer? server = null;
         try
         {
             server = SignIn(app, "broker.example.test", "alice");
-            foreach (var name in new[] { "Windows 11", "Calculator", "Notepad" })
-            {
-                Tile(app, name).ToggleFavoriteCommand.Execute();
-            }
+            Tile(app, "Windows 11").ToggleFavoriteCommand.Execute();
+            Assert.Equal(["Notepad", "Windows 11"], Favourites(app).EntitlementItems.Select(e => e.Name).Order());
             server.Disconnect(true);
             Until(() => Shown(app) is ServersView);
 
             server = SignIn(app, "broker.example.test", "alice");
-            var home = (ServerEntitlementsViewModel)((Avalonia.Controls.Control)Shown(app)!).DataContext!;
-            home.SelectedItem = home.Categories.First(c => c.View == nameof(ServerEntitlementsFavoriteView));
-            var favourites = Page<ServerEntitlementsFavoriteView, ServerEntitlementsFavoriteViewModel>(Region(app, "MainRegion"), _ => true);
-            Assert.Equal(["Calculator", "Windows 11"], favourites.EntitlementItems.Select(e => e.Name).Order());
+            var favourites = Favourites(app);
+            Assert.Equal(["Notepad", "Windows 11"], favourites.EntitlementItems.Select(e => e.Name).Order());
+            favourites.EntitlementItems.First(e => e.Name == "Windows 11").IsFavorite = false;
+            Assert.Equal(["Notepad"], Favourites(app).EntitlementItems.Select(e => e.Name));
         }
         finally
         {

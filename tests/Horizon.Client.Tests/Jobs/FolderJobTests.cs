@@ -65,12 +65,13 @@ public class FolderJobTests
     [AvaloniaFact]
     public void ApplicationSettingsDisplayTabListsTheMonitors()
     {
-        Run((app, main) =>
+        // Headless has no screen: the application with one monitor, on the program's themes.
+        var app = SessionJobTests.Start();
+        try
         {
-            // The headless test application stands in for the program's, so the program's themes are added to it.
-            Ui.AddTheme();
+            var server = SessionJobTests.SignIn(app);
+            var main = Region(app, "MainRegion");
             var views = app.Container.Resolve<IViewsService>();
-            var server = Screen<ServerEntitlementsView, ServerEntitlementsViewModel>(main).Server;
             app.Container.Resolve<IRegionManager>().RequestNavigate("MainRegion", views.ApplicationSettingView,
                 result => Assert.Null(result.Error), new NavigationParameters { { "Server", server }, { "RegionName", "MainRegion" } });
             var applicationsViewModel = Screen<ApplicationSettingView, ApplicationSettingViewModel>(main);
@@ -79,8 +80,13 @@ public class FolderJobTests
             var display = (ApplicationDisplaySettingViewModel)Until(() => applications.GetLogicalDescendants().OfType<ApplicationDisplaySettingView>().FirstOrDefault(), main)!.DataContext!;
 
             var monitors = app.Container.Resolve<IMonitorService>().AllMonitors;
+            Assert.NotEmpty(display.MonitorViewModels!);
             Assert.Equal(monitors.Select(monitor => monitor.Index), display.MonitorViewModels!.Select(monitor => monitor.Index));
-        });
+        }
+        finally
+        {
+            Stop(app);
+        }
     }
 
     /// <summary>

@@ -92,7 +92,7 @@ public class ServerEventJobTests
 
     /// <summary>Resuming from sleep shows its progress, relaunches the prepared desktop, then its warning, whose OK quits the client.</summary>
     [AvaloniaFact]
-    public void ResumingFromSleepShowsItsProgressRelaunchesAndWarns() => Run("resume.example.test", app =>
+    public void ResumingFromSleepShowsItsProgressRelaunchesAndWarnsAndTheWarningsOKQuitsTheClient() => Run("resume.example.test", app =>
     {
         Until(() => Shown(app) is ResumingFromWakeUpProgressView view && Shows(view, "Reconnecting after sleep…"));
         Connects(app, "Windows 11");

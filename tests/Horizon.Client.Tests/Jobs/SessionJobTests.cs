@@ -169,32 +169,6 @@ public partial class SessionJobTests
         }
     }
 
-    [AvaloniaFact]
-    public void MarkingAndUnmarkingAFavouriteShowsInTheFavouritesView()
-    {
-        var app = Start();
-        try
-        {
-            SignIn(app);
-            Tile(app, "Windows 11").ToggleFavoriteCommand.Execute();
-            var entitlements = (ViewModels.ServerEntitlementsViewModel)((Control)Shown(app)!).DataContext!;
-            entitlements.SelectedItem = entitlements.Categories.First(c => c.View == nameof(ServerEntitlementsFavoriteView));
-            Dispatcher.UIThread.RunJobs();
-            var favourites = (ViewModels.ServerEntitlementsFavoriteViewModel)((Control)app.Container.Resolve<IRegionManager>().Regions["ServerMainRegion"].ActiveViews.First()).DataContext!;
-            Assert.Equal(["Notepad", "Windows 11"], favourites.EntitlementItems.Select(e => e.Name).Order());
-
-            favourites.EntitlementItems.First(e => e.Name == "Windows 11").IsFavorite = false;
-            entitlements.SelectedItem = entitlements.Categories.First(c => c.View == nameof(ServerEntitlementsAllView));
-            entitlements.SelectedItem = entitlements.Categories.First(c => c.View == nameof(ServerEntitlementsFavoriteView));
-            Dispatcher.UIThread.RunJobs();
-            Assert.Equal(["Notepad"], favourites.EntitlementItems.Select(e => e.Name));
-        }
-        finally
-        {
-            Stop(app);
-        }
-    }
-
     /// <summary>Picks the settings pages shown in the main region one by one; returns the view each one brings up.</summary>
     static string[] Pages(Platforms.Linux.App app, string region, params SettingType[] pages)
     {

@@ -228,7 +228,7 @@ public class ViewMenuJobTests
     /// asked for over a file copy's progress, it stays when the copy ends. A copy done at once leaves no dialog.
     /// </summary>
     [AvaloniaFact]
-    public void TheScreenCaptureConsentPromptCanBeRead()
+    public void ACopyDoneAtOnceLeavesNoDialogAndTheScreenCaptureConsentPromptCanBeReadAndStaysWhenTheCopyEnds()
     {
         InWindows11((_, remote) =>
         {

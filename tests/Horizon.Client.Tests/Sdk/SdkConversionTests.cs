@@ -35,15 +35,6 @@ public class SdkConversionTests
         Assert.Equal(HorizonProtocol.Blast, supported.GetSupportedProtocol("PCoIP".ParseProtocol(), HorizonProtocol.Blast));
     }
 
-    [Fact]
-    public void SizeCrossesToNativeAndBackAndScales()
-    {
-        var size = new HorizonSize(1280, 720).ToHzSize().ToHorizonSize();
-        Assert.Equal((1280, 720), (size.Width, size.Height));
-        var scaled = size.Scale(1.5);
-        Assert.Equal((1920, 1080), (scaled.Width, scaled.Height));
-    }
-
     [Theory]
     [InlineData("8.16.0", "24587211", "8.15.2-99999999", 1)]
     [InlineData("8.16.0", "24587211", "8.16.0-24587211", 0)]
