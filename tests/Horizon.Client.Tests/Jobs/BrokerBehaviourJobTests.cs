@@ -10,7 +10,6 @@ using Horizon.Client.Views;
 using Horizon.Client.Views.Settings;
 using Prism.Events;
 using Prism.Ioc;
-using Prism.Regions;
 using Xunit;
 using static Horizon.Client.Tests.AppRun;
 using static Horizon.Client.Tests.Jobs.SessionJobTests;
@@ -39,7 +38,7 @@ public class BrokerBehaviourJobTests
         home.SelectedItem = home.Categories.First(c => c.View == nameof(ServerEntitlementsAllView));
         home.SelectedItem = home.Categories.First(c => c.View == nameof(ServerEntitlementsFavoriteView));
         Dispatcher.UIThread.RunJobs();
-        return (ServerEntitlementsFavoriteViewModel)((Avalonia.Controls.Control)app.Container.Resolve<IRegionManager>().Regions["ServerMainRegion"].ActiveViews.First()).DataContext!;
+        return (ServerEntitlementsFavoriteViewModel)((Avalonia.Controls.Control)Region(app, "ServerMainRegion").ActiveViews.First()).DataContext!;
     }
 
     [AvaloniaFact]

@@ -14,7 +14,6 @@ using Horizon.Client.Contracts;
 using Horizon.Client.Views;
 using Horizon.Client.Views.Settings;
 using Prism.Ioc;
-using Prism.Regions;
 using Xunit;
 using static Horizon.Client.Tests.AppRun;
 
@@ -53,7 +52,7 @@ public partial class SessionJobTests
     }
 
     internal static object? Shown(Platforms.Linux.App app) =>
-        app.Container.Resolve<IRegionManager>().Regions["MainRegion"].ActiveViews.FirstOrDefault();
+        Region(app, "MainRegion").ActiveViews.FirstOrDefault();
 
     /// <summary>Signs the user (alice) in on the host (broker.example.test) through the server's own submit calls, after its disclaimer where it has one; returns the server.</summary>
     internal static IServer SignIn(Platforms.Linux.App app, string host = "broker.example.test", string user = "alice")
@@ -90,7 +89,7 @@ public partial class SessionJobTests
 
     static ViewModels.ServerEntitlementsAllViewModel AllView(Platforms.Linux.App app)
     {
-        var all = (ViewModels.ServerEntitlementsAllViewModel)((Control)app.Container.Resolve<IRegionManager>().Regions["ServerMainRegion"].ActiveViews.First()).DataContext!;
+        var all = (ViewModels.ServerEntitlementsAllViewModel)((Control)Region(app, "ServerMainRegion").ActiveViews.First()).DataContext!;
         Until(() => all.DesktopItems.Count > 0);
         return all;
     }
@@ -177,7 +176,7 @@ public partial class SessionJobTests
         {
             settings.SelectedItem = settings.SettingItems.Concat(settings.FooterItems).First(item => item.Category == page.ToString());
             Dispatcher.UIThread.RunJobs();
-            return app.Container.Resolve<IRegionManager>().Regions[region].ActiveViews.Single().GetType().Name;
+            return Region(app, region).ActiveViews.Single().GetType().Name;
         }).ToArray();
     }
 
