@@ -200,7 +200,7 @@ public class WrapPanelItemDragBehavior : Behavior<Control>
 
         var eventArgsPosition = e.GetPosition(itemsControl);
 
-        if (itemsControl == null || !itemsControl.Bounds.Contains(eventArgsPosition))
+        if (itemsControl == null || !new Rect(itemsControl.Bounds.Size).Contains(eventArgsPosition))
         {
             return;
         }
@@ -276,7 +276,7 @@ public class WrapPanelItemDragBehavior : Behavior<Control>
             {
                 // A release outside the ItemsControl cancels the move, but DropAction still fires
                 // if the drag had started.
-                if (!((itemsControl != null) && (itemsControl.Bounds.Contains(e.GetCurrentPoint(itemsControl).Position))))
+                if (!((itemsControl != null) && (new Rect(itemsControl.Bounds.Size).Contains(e.GetCurrentPoint(itemsControl).Position))))
                 {
                     targetIndex = -1;
                 }
@@ -313,6 +313,11 @@ public class WrapPanelItemDragBehavior : Behavior<Control>
 
         // This clears every child of the layer, not only the drag presenter.
         adornerLayer?.Children.Clear();
+
+        if (adornerLayer != null)
+        {
+            adornerLayer.RenderTransform = null;
+        }
 
         if (draggedContainer != null)
         {
@@ -477,7 +482,7 @@ public class WrapPanelItemDragBehavior : Behavior<Control>
 
             if (itemsControl is SelectingItemsControl selector)
             {
-                selector.SelectedIndex = targetIndex;
+                selector.SelectedIndex = draggedIndex < targetIndex ? targetIndex - 1 : targetIndex;
             }
         }
         else
@@ -506,7 +511,7 @@ public class WrapPanelItemDragBehavior : Behavior<Control>
 
                 if (itemsControl is SelectingItemsControl selector)
                 {
-                    selector.SelectedIndex = targetIndex;
+                    selector.SelectedIndex = draggedIndex < targetIndex ? targetIndex - 1 : targetIndex;
                 }
             }
         }
