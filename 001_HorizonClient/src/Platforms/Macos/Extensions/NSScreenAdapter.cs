@@ -20,13 +20,12 @@ internal class NSScreenAdapter : IMonitor
     public int Index => _index;
     public Rect WorkingArea => _screen.VisibleFrame.ToRect();
     /// <summary>
-    /// MainScreen is the screen holding the key window, so this can change with focus. It is not
-    /// necessarily the menu-bar screen.
+    /// The first entry of Screens is the menu-bar screen, so this does not change with focus.
     /// </summary>
-    public bool IsPrimary => _screen.Frame == NSScreen.MainScreen.Frame;
+    public bool IsPrimary => _screen.Frame == NSScreen.Screens[0].Frame;
     public string DeviceName => _screen.LocalizedName;
     public Rect Bounds => _screen.Frame.ToRect();
     public int BitsPerPixel { get; }
     public uint Dpi { get; }
-    public double Scaling => _screen.UserSpaceScaleFactor;
+    public double Scaling => _screen.BackingScaleFactor;
 }
