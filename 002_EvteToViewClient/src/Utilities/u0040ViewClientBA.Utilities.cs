@@ -60,9 +60,9 @@ namespace EvteTo.ViewClient.Utilities
             if (value != null)
             {
                 // A REG_MULTI_SZ comes back as string[]; it is joined with NUL separators, e.g.
-                // {"a","b"} becomes "a\0b". REG_BINARY is also an Array, and the string[] cast
-                // throws InvalidCastException for it, which escapes this method.
-                if (value is Array)                
+                // {"a","b"} becomes "a\0b". Any other value, REG_BINARY's byte[] included, goes
+                // through ToString.
+                if (value is string[])
                     return String.Join("\0", (string[])value);
                 else
                     return value.ToString();               
@@ -305,7 +305,7 @@ namespace EvteTo.ViewClient.Utilities
                         string value = "";
                         if (obj != null)
                         {
-                            if (obj is Array)
+                            if (obj is string[])
                                 value = String.Join("\0", (string[])obj);
                             else
                                 value = obj.ToString();
