@@ -759,15 +759,16 @@ namespace Horizon.Client.SDK
 
         public bool CancelFido2Operation(IHorizonFido2Message message)
         {
+            bool result = false;
             try
             {
-                // A false result from the native call is only logged.
-                if (!Dispatcher.Invoke(() =>
+                // A false result from the native call is logged.
+                if (!(result = Dispatcher.Invoke(() =>
                 {
                     return NativeApi.HzRemoteContext.CancelFido2Operation(
                         Handle,
                         message.Handle);
-                }))
+                })))
                 {
                     HorizonLog.Error("HzRemoteContext_CancelFido2Operation is not correctly executed, this can be caused by null HorizonFido2Message or"
                         + "remote authentication processing exception.");
@@ -778,8 +779,8 @@ namespace Horizon.Client.SDK
                 HorizonLog.Error("Failed to invoke SDK function HzRemoteContext_CancelFido2Operation, " + "exception: {0}", ex.Message);
             }
 
-            // The method returns false on every path.
-            return false;
+            // The method returns false if the native call fails or throws.
+            return result;
         }
 
         protected override void DisposeHandle()
