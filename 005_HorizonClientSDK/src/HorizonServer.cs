@@ -65,9 +65,10 @@ namespace Horizon.Client.SDK
                             Dispatcher.UI.InvokeAsync(() => Handoff?.Invoke());
                             break;
                         case HorizonEvent.AuthenticationRequired:
-                            // The authentication object is built inside the queued lambda, so it
-                            // reads args when the UI thread runs it, not when the event arrives.
-                            Dispatcher.UI.InvokeAsync(() => AuthenticationRequired?.Invoke(new HorizonAuthentication(args)));
+                            // The authentication object is built before queueing, so it reads args
+                            // when the event arrives, not when the UI thread runs it.
+                            HorizonAuthentication authentication = new HorizonAuthentication(args);
+                            Dispatcher.UI.InvokeAsync(() => AuthenticationRequired?.Invoke(authentication));
                             break;
                         case HorizonEvent.AuthenticationFailed:
                             horizonError = new HorizonError { Message = Marshal.PtrToStringUTF8(args) };
@@ -92,9 +93,10 @@ namespace Horizon.Client.SDK
                             Dispatcher.UI.InvokeAsync(() => FileInstallAllDone?.Invoke());
                             break;
                         case HorizonEvent.FileInstallDone:
-                            // The plugin info is created inside the queued lambda, so args is read
-                            // on the UI thread after the callback has returned.
-                            Dispatcher.UI.InvokeAsync(() => FileInstallDone?.Invoke(HorizonFactory.CreatePluginInfo(args)));
+                            // The plugin info is created before queueing, so args is read while
+                            // the callback is still running.
+                            IHorizonPluginInfo pluginInfo = HorizonFactory.CreatePluginInfo(args);
+                            Dispatcher.UI.InvokeAsync(() => FileInstallDone?.Invoke(pluginInfo));
                             break;
                         case HorizonEvent.Loaded:
                             // The list is fetched again from the server rather than taken from
@@ -163,12 +165,10 @@ namespace Horizon.Client.SDK
                             Dispatcher.UI.InvokeAsync(() => SessionEnded?.Invoke(session2));
                             break;
                         case HorizonEvent.PrelaunchFailed:
-                            // Unlike the other error cases, the message here is read inside the
-                            // queued lambda and uses the platform default string encoding.
-                            Dispatcher.UI.InvokeAsync(() => PrelaunchFailed?.Invoke(new HorizonError
-                            {
-                                Message = Marshal.PtrToStringAuto(args)
-                            }));
+                            // Like the other error cases, the message is read as UTF-8 before
+                            // queueing.
+                            horizonError = new HorizonError { Message = Marshal.PtrToStringUTF8(args) };
+                            Dispatcher.UI.InvokeAsync(() => PrelaunchFailed?.Invoke(horizonError));
                             break;
                         case HorizonEvent.GetAuthStatusDone:
                             Dispatcher.UI.InvokeAsync(() => AuthStatusUpdated?.Invoke());
