@@ -176,8 +176,8 @@ namespace EvteTo.Horizon.Client.Models.EntitlementActionSchedule {
                 logger.For().Debug("There get authentication status request is in progress, other actions have to wait.");
                 return;
             }
-            // A launch already in flight means no new launch may start; only one queued general
-            // action is run.
+            // A launch already in flight means no new launch may start; only queued general
+            // actions are run.
             if (server.HasPendingLaunch) {
                 ExecuteGeneralActions();
                 return;
@@ -211,7 +211,7 @@ namespace EvteTo.Horizon.Client.Models.EntitlementActionSchedule {
             }
 
             Clear();
-            // Only one general action runs per Process; the rest wait for later events.
+            // All queued general actions run at the end of Process.
             ExecuteGeneralActions();
         }
 
@@ -291,7 +291,7 @@ namespace EvteTo.Horizon.Client.Models.EntitlementActionSchedule {
                 return;
             }
             logger.For().Debug("Server Request general action for '{Entitlement}'", action.Entitlement);
-            // Any other action type goes to a queue that Process drains one item per call.
+            // Any other action type goes to a queue that Process drains on each call.
             generalActions.Enqueue(action);
         }
 
@@ -301,10 +301,10 @@ namespace EvteTo.Horizon.Client.Models.EntitlementActionSchedule {
         /// </summary>
         internal void ExecuteGeneralActions() {
             logger.For().Debug("Server process non-launch requests");
-            if (generalActions.TryDequeue(out var action)) {
+            while (generalActions.TryDequeue(out var action)) {
                 // An action without an entitlement is dequeued and dropped without running.
                 if (string.IsNullOrEmpty(action.Entitlement)) {
-                    return;
+                    continue;
                 }
                 logger.For().Debug("Server handle non-launch for '{Entitlement}'.", action.Entitlement);
                 // A failed action is logged and not queued again.
