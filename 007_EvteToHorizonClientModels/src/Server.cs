@@ -1987,7 +1987,7 @@ namespace EvteTo.Horizon.Client.Models
                 return;
             }
 
-            entitlementActionScheduler.CancelAll(validRemove: true);
+            entitlementActionScheduler?.CancelAll(validRemove: true);
             logger.For().Debug("The entitlement actions are also canceled because of the re-auth is canceled.");
             CancelLaunchItemConnect(false);
             HorizonServer.CancelUnlockSSO();
