@@ -292,8 +292,11 @@ namespace EvteTo.Horizon.Client.Models.Services
 			sdkClient.ComplianceCheckSupported = !groupPolicies.IsFeatureDisabled(Features.ComplianceCheck);
 			sdkClient.CodeMonitor = !groupPolicies.IsFeatureDisabled(Features.CodeMonitor);
 			sdkClient.FoldersSupported = !groupPolicies.IsFeatureDisabled(Features.Folders);
-			// Calls Value directly, so this throws if the policy has no value.
-			sdkClient.CanDisableAVBuffering = groupPolicies.CanDisableAVBuffering.Value;
+			// Left at the engine default when the policy has no value.
+			if (groupPolicies.CanDisableAVBuffering.HasValue)
+			{
+				sdkClient.CanDisableAVBuffering = groupPolicies.CanDisableAVBuffering.Value;
+			}
 			sdkClient.UsbVirtualChannelEnabled = !(groupPolicies.UsbVirtualChannelEnabled == false);
 			var deniedMacs = groupPolicies.DeniedMacAddressList;
 			// Empty entries are dropped, and a missing list becomes an empty array.
