@@ -145,7 +145,7 @@ namespace EvteTo.Horizon.Client.Models.Services
                 var servers = GetAll();
                 foreach (var s in servers)
                 {
-                    s.UnregisterAppAssociationsAsync();
+                    s?.UnregisterAppAssociationsAsync();
                 }
             }
         }
