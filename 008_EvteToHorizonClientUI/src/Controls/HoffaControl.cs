@@ -83,13 +83,13 @@ namespace EvteTo.Horizon.Client.UI.Controls
             switch (CertificateState)
             {
                case CertificateState.Trust:
-                  automationName += " " + Resources.TrustCertificate_Tooltip;
+                  automationName += " " + global::EvteTo.Horizon.Client.UI.Properties.Resources.TrustCertificate_Tooltip;
                   break;
                case CertificateState.Untrust:
-                  automationName += " " + Resources.UntrustCertificate_Tooltip;
+                  automationName += " " + global::EvteTo.Horizon.Client.UI.Properties.Resources.UntrustCertificate_Tooltip;
                   break;
                case CertificateState.Intermediate:
-                  automationName += " " + Resources.IntermediateCertificate_Tooltip;
+                  automationName += " " + global::EvteTo.Horizon.Client.UI.Properties.Resources.IntermediateCertificate_Tooltip;
                   break;
                // Any other state adds no trust suffix.
                default:
