@@ -121,8 +121,8 @@ internal class AppMgtAppService : BaseApplicationService
 
     public override void OnServerCertificateError(ServerCertificateErrorEventArgs args)
     {
-        if (args.PeerCertificateErrorCode is PeerCertificateErrorCode.SSL_PEER_CERTIFICATE ||
-            args.PeerCertificateErrorCode is PeerCertificateErrorCode.RootCaUnknown)
+        // Only a self-signed certificate goes on; one chained to an unknown root CA ends the run.
+        if (args.PeerCertificateErrorCode is PeerCertificateErrorCode.SSL_PEER_CERTIFICATE)
         {
             logger.For().Warn("Self-signed certificate detected in {Url}.", args.Url);
             args.Server?.ProceedToConnection(args.SecondaryConnection);
