@@ -517,7 +517,7 @@ namespace EvteTo.Horizon.Client.UI.Services
             Logger.For().Info("The session {id} has been disconnected: {error}", session?.Id, args.Error ?? ("(empty)"));
             // Only sessions that are not in prelaunch mode and that report a non-empty error raise
             // a user notification; a plain close with no error stays silent.
-            if (!session.InPrelaunchMode && !string.IsNullOrEmpty(args.Error))
+            if (session != null && !session.InPrelaunchMode && !string.IsNullOrEmpty(args.Error))
             {
                 // Suppress disconnect messages via group policy.
                 bool? disableDisconnect = groupPolicies.DisableDisconnectMessages;
