@@ -65,7 +65,7 @@ namespace EvteTo.Horizon.Client.UI.Services
 
                     this.logger.For().Info($"The system have {this.monitors?.Length} monitors: {string.Join(", ", this.monitors.Select(m => m.Bounds.ToString()))}.");
 
-                    Microsoft.Win32.SystemEvents.DisplaySettingsChanging += this.OnDisplaySettingsChanging;
+                    Microsoft.Win32.SystemEvents.DisplaySettingsChanged += this.OnDisplaySettingsChanging;
                 }
 
                 return this.monitors;
@@ -197,7 +197,7 @@ namespace EvteTo.Horizon.Client.UI.Services
             this.logger.For().Info($"The system display settings has been changed.");
 
             // invoke only once during one session.
-            Microsoft.Win32.SystemEvents.DisplaySettingsChanging -= this.OnDisplaySettingsChanging;
+            Microsoft.Win32.SystemEvents.DisplaySettingsChanged -= this.OnDisplaySettingsChanging;
 
             // trigger recalculate.
             this.monitors = null;
