@@ -360,6 +360,10 @@ namespace EvteTo.Horizon.Client.UI.ViewModels
 
                 applicationService.OnClientShow();
                 IEntitlement entitlement = args?.Server.LookupEntitlement(args.Entitlement);
+                if (entitlement == null)
+                {
+                    return;
+                }
 
                 IEntitlementView entitlementView = DisplayEntitlementItems.FirstOrDefault((item) => item.Entitlement.Id == entitlement.Id);
                 if (entitlementView != null)
@@ -454,6 +458,13 @@ namespace EvteTo.Horizon.Client.UI.ViewModels
                 ForceSelectedItemGetFocus();
                 // The resumption prompt is decided per server on each navigation.
                 IsShowResumptionPrompt = server.ShouldShowResumptionPrompt();
+            }
+            else
+            {
+                RaisePropertyChanged(nameof(IsFavoriteView));
+                RaisePropertyChanged(nameof(IsFavoriteModeDisabled));
+                UpdateDisplayEntitlementItems();
+                UpdateSelectedItem();
             }
 
             RaisePropertyChanged(nameof(ServerUri));
