@@ -225,6 +225,11 @@ namespace EvteTo.Horizon.Client.UI.ViewModels
                applicationService.OnClientShow();
 
                var entitlement = args?.Server.LookupEntitlement(args.Entitlement);
+               if (entitlement == null)
+               {
+                  return;
+               }
+
                // Selection, focus and scrolling happen only when the browsed entitlement is in
                // this folder's list.
                var item = DisplayEntitlementItems.FirstOrDefault(item => item.Entitlement.Id == entitlement.Id);
@@ -279,7 +284,7 @@ namespace EvteTo.Horizon.Client.UI.ViewModels
          iconsReadyToken = eventAggregator.GetEvent<EntitlementIconsReadyEvent>()?.Subscribe(s =>
          {
             // Icons are refreshed only when the event is for this view's server, matched by Uri.
-            if (s.Uri == server.Uri)
+            if (server != null && s.Uri == server.Uri)
             {
                foreach (var item in DisplayEntitlementItems)
                {
