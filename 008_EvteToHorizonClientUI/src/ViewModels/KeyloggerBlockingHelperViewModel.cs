@@ -164,7 +164,7 @@ namespace EvteTo.Horizon.Client.UI.ViewModels
                     // in that mode before returning to the server home.
                     if (app.ParametricType == ParametricType.None)
                     {
-                        regionService.ResumeNavigation(nameof(RegionNames.MainRegion));
+                        regionService.ResumeNavigation(region);
                     }
 
                     eventAggregator.GetEvent<ShowServerHomeEvent>().Publish(server);
