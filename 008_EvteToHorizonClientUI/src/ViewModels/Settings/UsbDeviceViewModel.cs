@@ -201,8 +201,9 @@ public class UsbDeviceViewModel : BindableBase, IUsbDeviceView
         this.isConnected = usbDevice.State.IsConnected();
         this.usbDevice.Connected += (s, e) => OnConnectionStateChanged(true);
         this.usbDevice.Disconnected += (s, e) => OnConnectionStateChanged(false);
-        AutoConnectUsbOnStartup = EvaluateAutoConnectUsbOnStartup();
-        AutoConnectUsbOnInsert = EvaluateAutoConnectOnInsert();
+        autoConnectUsbOnStartup = EvaluateAutoConnectUsbOnStartup();
+        autoConnectUsbOnInsert = EvaluateAutoConnectOnInsert();
+        AutoConnectDesc = EvaluatesAutoConnectDesc();
     }
 
     private void OnConnectionStateChanged(bool connected)
