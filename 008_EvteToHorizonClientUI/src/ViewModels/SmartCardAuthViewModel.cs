@@ -150,7 +150,11 @@ namespace EvteTo.Horizon.Client.UI.ViewModels
         public bool IsPinBlocked
         {
             get { return isPinBlocked; }
-            set { SetProperty(ref isPinBlocked, value); }
+            set
+            {
+                SetProperty(ref isPinBlocked, value);
+                LoginCommand.RaiseCanExecuteChanged();
+            }
         }
 
         public string LoginButtonText
