@@ -55,8 +55,14 @@ sealed class ConsoleHelperImplementation : IConsoleHelper, IDisposable
     {
         // Writers are disposed before the attach check, so this also runs when no console is
         // attached.
+        if (output != null)
+            Console.SetOut(TextWriter.Null);
+        if (errorOutput != null)
+            Console.SetError(TextWriter.Null);
         output?.Dispose();
         errorOutput?.Dispose();
+        output = null;
+        errorOutput = null;
 
         // Skips FreeConsole when there is no console to free.
         if (!IsAttached)
