@@ -31,9 +31,15 @@ namespace Horizon.Client.InterProcess
                 options: PipeOptions.CurrentUserOnly,
                 impersonationLevel: System.Security.Principal.TokenImpersonationLevel.Anonymous);
 
-            // Waits at most 100 ms; if no instance is listening, Connect throws TimeoutException
-            // rather than returning.
-            client.Connect(100); // milli-second
+            // Waits at most 100 ms; if no instance is listening, Connect throws TimeoutException,
+            // which leaves the client unconnected so that false is returned below.
+            try
+            {
+                client.Connect(100); // milli-second
+            }
+            catch (System.TimeoutException)
+            {
+            }
 
             if (client.IsConnected)
             {
