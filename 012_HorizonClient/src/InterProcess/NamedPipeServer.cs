@@ -50,7 +50,16 @@ namespace Horizon.Client.InterProcess
                     {
                         // All lines from one client are gathered before launching, so one
                         // connection equals one command line.
-                        await ProcessLinesAsync(pipeServer).ConfigureAwait(false);
+                        try
+                        {
+                            await ProcessLinesAsync(pipeServer).ConfigureAwait(false);
+                        }
+                        catch (Exception ex)
+                        {
+                            // A failing request must not end the listening loop.
+                            this.logger.For().Info("Failed to process client request: {Message}", ex.Message);
+                        }
+
                         await pipeServer.DisposeAsync()
                                         .ConfigureAwait(false);
                     }
