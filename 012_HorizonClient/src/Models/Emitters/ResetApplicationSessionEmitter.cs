@@ -25,8 +25,13 @@ namespace Horizon.Client.Models.Emitters
 
         public void ResetApplicationSessions()
         {
-            // Subscribes on the UI thread; the handler unsubscribes itself, so each call triggers
+            // Subscribes on the UI thread; the handler unsubscribes itself, so pending calls trigger
             // one reset on the next load.
+            if (subscriptionToken != null)
+            {
+                eventAggregator.GetEvent<EntitlementLoadedEvent>().Unsubscribe(subscriptionToken);
+            }
+
             subscriptionToken = eventAggregator.GetEvent<EntitlementLoadedEvent>().Subscribe(PerformReset, ThreadOption.UIThread);
         }
 
