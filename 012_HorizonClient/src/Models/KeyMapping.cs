@@ -5,7 +5,7 @@ namespace Horizon.Client.Models;
 /// <summary>
 /// Represents a key combination for Keyboard/Mouse Settings
 /// </summary>
-public class KeyMapping
+public class KeyMapping : INotifyPropertyChanged
 {
     private bool enabled;
 
@@ -22,7 +22,7 @@ public class KeyMapping
         }
     }
 
-    public event PropertyChangedEventHandler? PropertyChanged;
+    public event System.ComponentModel.PropertyChangedEventHandler? PropertyChanged;
 
     protected virtual void OnPropertyChanged(string propertyName)
     {
