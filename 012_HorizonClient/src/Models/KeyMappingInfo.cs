@@ -182,7 +182,7 @@ namespace Horizon.Client.Models
         /// </summary>
         public KeyMappingInfo(string mappingString)
         {
-            foreach (var keyMapping in mappingString.Split(" ", StringSplitOptions.None))
+            foreach (var keyMapping in (mappingString.Length == 0 ? Array.Empty<string>() : mappingString.Split(" ", StringSplitOptions.None)))
             {
                 // Check for MOUSE keyword
                 if (keyMapping.IndexOf("MOUSE", StringComparison.OrdinalIgnoreCase) >= 0)
