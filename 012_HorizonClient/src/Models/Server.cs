@@ -168,7 +168,7 @@ public class Server : IServer
       .For()
       .Info("Connecting to {server} by {parametricType}", Uri, parametricPreference?.ParametricType ?? ParametricType.User);
 
-    this.entitlementActionScheduler.Start();
+    this.entitlementActionScheduler?.Start();
     this.ParametricPreference = parametricPreference;
     // If another client instance takes over the connection, this instance does not reset its login
     // state or connect.
@@ -2423,7 +2423,7 @@ public class Server : IServer
     }
     else
     {
-      entitlementActionScheduler.CancelAll(true);
+      entitlementActionScheduler?.CancelAll(true);
       logger.For().Debug("The entitlement actions are also canceled because of the re-auth is canceled.");
       CancelLaunchItemConnect(false);
       HorizonServer.CancelUnlockSSO();
