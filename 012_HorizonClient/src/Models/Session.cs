@@ -247,7 +247,7 @@ public class Session : ISession
             return;
         }
 
-        this.RemoteContext.RemoteResolutionChanged(args.Width, args.Height);
+        this.RemoteContext?.RemoteResolutionChanged(args.Width, args.Height);
     }
 
     private void OnRemoteDpiScalingChanged(RemoteDpiScalingChangedEventArgs args)
@@ -257,7 +257,7 @@ public class Session : ISession
             return;
         }
 
-        this.RemoteContext.RemoteDpiScalingChanged(args.DPI);
+        this.RemoteContext?.RemoteDpiScalingChanged(args.DPI);
     }
 
     public void Dispose()
