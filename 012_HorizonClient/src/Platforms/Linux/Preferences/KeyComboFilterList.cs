@@ -160,9 +160,9 @@ public class KeyComboFilterList : PreferenceListFile
                 continue;
             }
 
-            // Lowercasing lets the modifier names match in any case, since the prefix search
-            // compares ordinally.
-            string trimmedLine = line.TrimStart().ToLowerInvariant();
+            // Modifier names match in any case, since the prefix search ignores case; key names
+            // keep their case.
+            string trimmedLine = line.TrimStart();
 
             if (trimmedLine.Length == 0)
             {
@@ -186,7 +186,7 @@ public class KeyComboFilterList : PreferenceListFile
             int scanCodeIndex = trimmedLine.LastIndexOf('>');
             string scanCodeText = scanCodeIndex < 0 ? trimmedLine : trimmedLine[(scanCodeIndex + 1)..];
 
-            if (TryParseScanCode(scanCodeText, out var scanCode) == false)
+            if (TryParseScanCode(scanCodeText, out var scanCode) == false && TryParseAccelerator(trimmedLine, out _, out _) == false)
             {
                 logger.For(nameof(ParseLines)).Info("Ignore line that has incorrect format \"{line}\"", line);
                 continue;
@@ -214,7 +214,7 @@ public class KeyComboFilterList : PreferenceListFile
                 continue;
             }
 
-            if (trimmedLine.Contains(ANY_MOD_NAME, StringComparison.Ordinal))
+            if (trimmedLine.Contains(ANY_MOD_NAME, StringComparison.OrdinalIgnoreCase))
             {
                 // Counts down from 16 to 1; bits 0-3 of anyIndex choose Shift, Ctrl, Alt and
                 // Super, so all 16 mixes are added on top of the parsed modifier, and 16 and 0
@@ -349,7 +349,7 @@ public class KeyComboFilterList : PreferenceListFile
         (string text, string value, int index, int limit)
     {
         return index + value.Length <= limit
-            && string.CompareOrdinal(text, index, value, 0, value.Length) == 0;
+            && string.Compare(text, index, value, 0, value.Length, StringComparison.OrdinalIgnoreCase) == 0;
     }
 
     /// <summary>
