@@ -20,6 +20,10 @@ namespace Horizon.Client.Platforms.Macos.RecentList
             {
                // Reads the file back to recover the URL; the path alone does not carry it.
                var url = NSFileManager.DefaultManager.Contents(item.Path);
+               if (url == null)
+               {
+                  continue;
+               }
                var decodedURl = (NSString)NSString.FromData(url, NSStringEncoding.UTF8);
                recentServers.Add(new RecentListItem(item.Path, decodedURl));
             }
