@@ -30,7 +30,7 @@ namespace Horizon.Client.Platforms.Macos.Services
         private static string ActiveKeyboardAndMouseProfileKey => "activeKeyboardAndMouseProfile";
         private static NSString EnableKeyMappingsKey => new NSString("enableKeyMappings");
         private static NSString ProfileNameKey => new NSString("profileName");
-        private static NSString ActiveKeyboardAndMouseProfileUniqueId => new NSString(UserDefaults.GetString(ActiveKeyboardAndMouseProfileKey));
+        private static NSString ActiveKeyboardAndMouseProfileUniqueId => UserDefaults.GetString(ActiveKeyboardAndMouseProfileKey) is string uniqueId ? new NSString(uniqueId) : null;
 
         private string keyboardLayoutId;
         private readonly IEventAggregator eventAggregator;
@@ -73,7 +73,7 @@ namespace Horizon.Client.Platforms.Macos.Services
         {
             get
             {
-                var isEnabled = ((NSNumber)ActiveKeyboardAndMouseProfile.ValueForKey(LanguageSpecificKeyMappingsEnabledKey)).BoolValue;
+                var isEnabled = (ActiveKeyboardAndMouseProfile?.ValueForKey(LanguageSpecificKeyMappingsEnabledKey) as NSNumber)?.BoolValue ?? false;
                 this.logger.For().Debug($"Accessing {nameof(EnableLanguageSpecificKeyMappings)} getter in {nameof(KeyMappingService)}.cs. Value: {isEnabled}");
                 return isEnabled;
             }
