@@ -51,14 +51,14 @@ namespace Horizon.Client.Platforms.Macos.Services
 
       /// <summary>
       /// A timeout of 0 means the server disallows caching. Certificate checking must not be
-      /// switched off, and the state must be exactly InvalidServerLevel3, or saving is refused.
+      /// switched off, and the state must be Trusted, or saving is refused.
       /// </summary>
       public bool SavePasswordSupported(int credentialCacheTimeout, HorizonCertificateState certificateState)
       {
          bool enabledByserver = credentialCacheTimeout != 0;
          bool securityLevelSatisfied =
             (groupPolicies.CertificateVerification ?? preference.CertificateVerification) != HorizonCertificateMode.Disable; // here we don't consider the security exemptions, if the exemptions applied, the picked certificateMode will be level 3, according to the protocol-client SDK
-         bool trusted = certificateState == HorizonCertificateState.InvalidServerLevel3;
+         bool trusted = certificateState == HorizonCertificateState.Trusted;
 
          logger.For().Info(
             "Support Save Password check. enabledByserver: {enabledByserver}, trustedCertificate: {trusted}, securityLevelSatisfied: {securityLevel}",
