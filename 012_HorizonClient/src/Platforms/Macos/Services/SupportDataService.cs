@@ -79,8 +79,10 @@ public class SupportDataService : ISupportDataService
          };
 
          process.Start();
-         // Waits up to five minutes and then kills the script. Both pipes are read only after
-         // exit, so a script that fills a pipe buffer will block until the timeout.
+         var outputTask = process.StandardOutput.ReadToEndAsync();
+         var errorTask = process.StandardError.ReadToEndAsync();
+         // Waits up to five minutes and then kills the script. Both pipes are drained while the
+         // script runs, so a full pipe buffer does not block it.
          if (!process.WaitForExit(TimeSpan.FromMinutes(5)))
          {
             logger.LogWarning("Process did not finish within the timeout. Killing the process.");
@@ -88,8 +90,8 @@ public class SupportDataService : ISupportDataService
             process.WaitForExit();
          }
 
-         string output = process.StandardOutput.ReadToEnd();
-         string error = process.StandardError.ReadToEnd();
+         string output = outputTask.GetAwaiter().GetResult();
+         string error = errorTask.GetAwaiter().GetResult();
 
          logger.LogInformation($"Process Output: {output}");
          logger.LogError($"Process Error: {error}");
