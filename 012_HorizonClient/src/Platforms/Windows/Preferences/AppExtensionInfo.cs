@@ -24,8 +24,9 @@ public class AppExtensionInfo
         {
             // RemoveNodes drops every child but keeps the AppId and AppName attributes, so
             // assigning replaces the extension list only.
+            var extensions = value.ToList();
             Preference.RemoveNodes();
-            foreach (var appExtension in value)
+            foreach (var appExtension in extensions)
             {
                 // Builds a fresh element for each extension so that a node already attached under
                 // another parent is never moved out of it.
