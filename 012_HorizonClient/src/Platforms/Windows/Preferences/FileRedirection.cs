@@ -18,9 +18,10 @@ public class FileRedirection
         get => Preference.Elements("AppExtensionInfo").Where(e => !string.IsNullOrEmpty(e.Attribute("AppId")!.Value)).Select(e => new AppExtensionInfo(e));
         set
         {
+            var appInfos = value.ToList();
             // RemoveAll clears attributes as well as children.
             Preference.RemoveAll();
-            foreach(var appInfo in value)
+            foreach(var appInfo in appInfos)
             {
                 // Apps with no extensions or no AppId are never written, so each saved entry has
                 // both.
