@@ -86,9 +86,7 @@ public class ServerPreference : IServerPreference {
 			Preference.SetAttributeValue("serverName", uri.Host);
 			// For HTTPS, port 443 counts as the default and is not written. Port then falls back
 			// to 443 when read.
-			if (!uri.IsDefaultPort) {
-				Preference.SetAttributeValue("serverPort", uri.Port);
-			}
+			Preference.SetAttributeValue("serverPort", uri.IsDefaultPort ? (int?)null : uri.Port);
 		}
 	}
 
