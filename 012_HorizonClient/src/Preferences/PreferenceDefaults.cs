@@ -137,7 +137,16 @@ namespace Horizon.Client.Preferences
                 {
                     LoadFromFile();
                 }
-                updating.Invoke();
+                try
+                {
+                    updating.Invoke();
+                }
+                catch (Exception exception)
+                {
+                    Interlocked.Decrement(ref concurrency);
+                    logger.For().Warn("Unable to update {file}: {error}.", filePath, exception.Message);
+                    return;
+                }
             }
 
             await Task.Run(() =>
@@ -167,9 +176,15 @@ namespace Horizon.Client.Preferences
                 {
                     LoadFromFile();
                 }
-                updating.Invoke();
-                SaveToFile();
-                Interlocked.Decrement(ref concurrency);
+                try
+                {
+                    updating.Invoke();
+                    SaveToFile();
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref concurrency);
+                }
             }
         }
 
@@ -217,6 +232,7 @@ namespace Horizon.Client.Preferences
 
         protected void SaveToFile()
         {
+            bool acquired = false;
             try
             {
                 // Serialization happens before taking the file lock so the lock covers only the
@@ -225,8 +241,9 @@ namespace Horizon.Client.Preferences
 
                 WriteToStream(memory).GetAwaiter().GetResult();
 
-                // If Wait throws, finally still calls Release.
+                // Release runs only once Wait has succeeded.
                 accessLock.Wait();
+                acquired = true;
                 Essentials.FileSystem.Current.SaveToFile(filePath, memory, TimeoutMs);
             }
             catch (Exception exception)
@@ -237,12 +254,13 @@ namespace Horizon.Client.Preferences
             }
             finally
             {
-                accessLock.Release();
+                if (acquired) accessLock.Release();
             }
         }
 
         protected async Task SaveToFileAsync()
         {
+            bool acquired = false;
             try
             {
                 using var stream = new MemoryStream();
@@ -250,6 +268,7 @@ namespace Horizon.Client.Preferences
                 await WriteToStream(stream).ConfigureAwait(false);
 
                 await accessLock.WaitAsync().ConfigureAwait(false);
+                acquired = true;
                 await Essentials.FileSystem.Current.SaveToFileAsync(filePath, stream, TimeoutMs).ConfigureAwait(false);
             }
             catch (Exception exception)
@@ -259,7 +278,7 @@ namespace Horizon.Client.Preferences
             }
             finally
             {
-                accessLock.Release();
+                if (acquired) accessLock.Release();
             }
         }
 
