@@ -115,8 +115,9 @@ internal class AppMgtAppService : BaseApplicationService
 
     public override void OnServerCertificateError(ServerCertificateErrorEventArgs args)
     {
-        if (args.ErrorCode == SDK.HorizonCertificateErrorCode.ServerCertError ||
-            args.ErrorCode == SDK.HorizonCertificateErrorCode.WarnButProceed)
+        // Only a self-signed certificate under the warn-and-allow mode goes on; an untrusted
+        // certificate ends the run.
+        if (args.ErrorCode == SDK.HorizonCertificateErrorCode.WarnButProceed)
         {
             logger?.For().Warn("Self-signed certificate detected in {Url}.", args.Url);
             args.Server?.ProceedToConnection(args.SecondaryConnection);
