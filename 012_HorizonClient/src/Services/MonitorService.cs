@@ -131,9 +131,9 @@ public class MonitorService(ILoggerFactory loggerFactory, IDeviceDisplay deviceD
     /// </summary>
     public IList<int> ValidateMonitors(IList<int>? monitors)
     {
-        if (IsValidateMonitors(monitors, out string message))
+        if (monitors is not null && IsValidateMonitors(monitors, out string message))
         {
-            return monitors!;
+            return monitors;
         }
 
         if (Primary is not null)
