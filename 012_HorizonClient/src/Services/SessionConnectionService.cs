@@ -70,7 +70,7 @@ public class SessionConnectionService : ISessionConnectionService
         remoteContext.AllowDisplayScaling = groupPolicies.AllowDisplayScaling ??
             (session.IsApplication ? server!.ServerPreference.IsAppScalingEnabled : session.Preference.AllowDisplayScaling);
         // Entitlement-driven settings are applied only when the server knows this session id.
-        var entitlement = server.LookupEntitlement(session.Id);
+        var entitlement = server?.LookupEntitlement(session.Id);
         if (entitlement is not null)
         {
             var redirectUrls = entitlement.GetRedirectUrls();
