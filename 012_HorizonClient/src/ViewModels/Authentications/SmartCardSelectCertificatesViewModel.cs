@@ -136,10 +136,20 @@ public partial class SmartCardSelectCertificatesViewModel : ViewModelBase, INavi
             }
         }
         this.AcceptCommand.NotifyCanExecuteChanged();
-        // Accept is called directly here, which bypasses CanAccept. With an error, a blocked PIN
-        // or no certificates, Accept goes to the PIN screen, even with no selection, so it can
-        // report the state.
-        if (!String.IsNullOrEmpty(authentication?.Error) || (authentication?.IsPinBlocked ?? false) || this.Certificates.Count == 0 || autoContinue)
+        // With an error or a blocked PIN, the PIN screen is shown directly, even with no
+        // selection, so it can report the state. Accept is called directly here, which bypasses
+        // CanAccept. With no certificates, Accept goes to the PIN screen.
+        if (!String.IsNullOrEmpty(authentication?.Error) || (authentication?.IsPinBlocked ?? false))
+        {
+            logger.For().Debug("Navigating to {Screen}", "SmartCardAuth");
+            this.regionManager.RequestNavigate("ServerAuthRegion", "SmartCardAuth", new NavigationParameters()
+            {
+                { "Authentication", authentication },
+                { "Server", this.Server },
+                { "SelectedCertificate", this.SelectedCertificate }
+            });
+        }
+        else if (this.Certificates.Count == 0 || autoContinue)
         {
             this.Accept();
         }
