@@ -77,6 +77,7 @@ public partial class CertificateErrorViewModel : ViewModelBase, INavigationAware
         RaisePropertyChanged(nameof(Error));
         RaisePropertyChanged(nameof(CertErrorText));
         RaisePropertyChanged(nameof(CanContinue));
+        RaisePropertyChanged(nameof(ServerTrustState));
     }
 
     #endregion
