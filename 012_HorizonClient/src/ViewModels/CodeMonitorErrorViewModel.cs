@@ -22,8 +22,9 @@ public partial class CodeMonitorErrorViewModel : BindableBase, INavigationAware
     {
         // Switches to the logging-out view first, then reports the logout for the server captured
         // in OnNavigatedTo.
+        var loggingOutServer = server;
         regionService.NavigateTo(viewsService.ServerLoggingOutView, "MainRegion");
-        serverService.LoggedOut(server);
+        serverService.LoggedOut(loggingOutServer);
     }
 
     public CodeMonitorErrorViewModel(IRegionService regionService, ILoggerFactory loggerFactory, IViewsService viewsService, IServerService serverService)
