@@ -182,6 +182,7 @@ namespace Horizon.Client.ViewModels
                 selectedFromSearching = true;
                 SetProperty(ref selectedEntitlement, value);
                 SelectEntitlement();
+                selectedFromSearching = false;
             }
         }
 
