@@ -80,7 +80,7 @@ namespace Horizon.Client.ViewModels
         [RelayCommand]
         private void Select()
         {
-            isSelected = true;
+            IsSelected = true;
         }
 
         private bool isSelected;
