@@ -85,7 +85,7 @@ namespace Horizon.Client.ViewModels
             {
                 // Any colour value outside the seven known colours falls back to the light green
                 // icon.
-                return colorType switch
+                return (selectedColorType != null ? (uint)selectedColorType.ColorType : colorType) switch
                 {
                     (uint)FolderColorType.LightGreen => "/Assets/lightgreenfoldericon.svg",
                     (uint)FolderColorType.Purple => "/Assets/purplefoldericon.svg",
