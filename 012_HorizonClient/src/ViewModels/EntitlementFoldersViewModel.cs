@@ -270,7 +270,7 @@ namespace Horizon.Client.ViewModels
                 IsEntitlementFolderGuidePageHidden = true;
             }
 
-            SelectedItem = item;
+            SelectedItem = item == null ? null : FolderItems.FirstOrDefault(f => f.Name == item.Name);
             UpdateSelectedItem();
             ForceSelectedItemGetFocus();
 
