@@ -67,6 +67,11 @@ internal class EntitlementsViewModel : BindableBase, INavigationAware
 
             applicationService.OnClientShow();
             var entitlement = args?.Server.LookupEntitlement(args.Entitlement);
+            if (entitlement == null)
+            {
+                return;
+            }
+
             // Only displayed items are searched, so an entitlement hidden by the favourites filter
             // is not selected.
             var item = DisplayEntitlementItems.FirstOrDefault(item => item.Entitlement.Id == entitlement.Id);
