@@ -107,7 +107,7 @@ namespace Horizon.Client.ViewModels
             if (SelectedItem is not null)
             {
                 // Swaps the old instance for the one with the same Id in the rebuilt lists.
-                SelectedItem = items.FirstOrDefault(item => item.Entitlement.Id == selectedItem.Entitlement.Id);
+                SetProperty(ref selectedItem, items.FirstOrDefault(item => item.Entitlement.Id == selectedItem.Entitlement.Id)!);
             }
 
             // Try last-used item
@@ -153,6 +153,11 @@ namespace Horizon.Client.ViewModels
                 applicationService.OnClientShow();
 
                 var entitlement = args?.Server.LookupEntitlement(args.Entitlement);
+                if (entitlement == null)
+                {
+                    return;
+                }
+
                 var item = new ObservableCollection<EntitlementViewModel>(DesktopItems.Concat(AppItems)).FirstOrDefault(item => item.Entitlement.Id == entitlement.Id);
                 if (item is not null)
                 {
