@@ -134,7 +134,8 @@ public partial class ServerSettingsViewModel : SettingsViewModelBase, INavigatio
             
         if (softwareUpdateItem != null)
         {
-            var shouldShowBadge = pluginInstallationService.PluginsAvailable && !pluginInstallationService.ArePluginsUpToDate;
+            var shouldShowBadge = autoUpdateService?.HasNewVersion == true ||
+                (pluginInstallationService.PluginsAvailable && !pluginInstallationService.ArePluginsUpToDate);
             softwareUpdateItem.ShowBadge = shouldShowBadge;
             logger.For().Info("OnPluginInfoAllReady: Updated Software Update item badge. ShowBadge = {ShowBadge} (PluginsAvailable = {PluginsAvailable}, ArePluginsUpToDate = {ArePluginsUpToDate})", 
                 shouldShowBadge, pluginInstallationService.PluginsAvailable, pluginInstallationService.ArePluginsUpToDate);
