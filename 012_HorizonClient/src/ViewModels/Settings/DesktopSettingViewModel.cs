@@ -793,12 +793,6 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
 
         AutoConnectUsbOnStartup = DesktopPreference!.AutoConnectUsbOnStartup;
         AutoConnectUsbOnInsert = DesktopPreference.AutoConnectUsbOnInsert;
-        // Without a session, the device list is left unchanged.
-        if (session == null)
-        {
-            return;
-        }
-
         // Old device views are disposed before the list is cleared, because each view is tied to
         // the session it was created for.
         foreach (var item in UsbDevices)
@@ -807,6 +801,14 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
         }
 
         UsbDevices.Clear();
+        // Without a session, the device list stays empty.
+        if (session == null)
+        {
+            RaisePropertyChanged(nameof(HasUsbDevices));
+            RaisePropertyChanged(nameof(DesktopConnected));
+            return;
+        }
+
         foreach (var device in session.RemoteContext.EnumerateUsbDevices())
         {
             var usbDeviceSettingView = sessionViewFactory.CreateUsbDeviceSettingView(device, session);
