@@ -366,6 +366,7 @@ public partial class KeyboardKeyMappingViewModel : NavigationViewModelBase, IKey
 
 		foreach (var keyMapping in keyMappings)
 		{
+			keyMapping.PropertyChanged -= KeyboardPropertyChanged;
 			keyMapping.PropertyChanged += KeyboardPropertyChanged;
 		}
 
