@@ -180,9 +180,10 @@ public partial class PluginUpdateSettingViewModel : ServerSettingViewModelBase
         Plugins?.Clear();
         IList<IHorizonPluginInfo> plugins = pluginInstallService.Plugins;
         // When the service has no plugin list yet, the old items are still cleared and Plugins
-        // keeps the emptied collection.
+        // keeps the emptied collection, or gets an empty one if it had none.
         if (plugins is null)
         {
+            Plugins ??= pluginList;
             return;
         }
 
