@@ -160,11 +160,11 @@ public partial class SecurityAdvancedSettingViewModel : NavigationViewModelBase
     {
         // When the range equals the default, null is stored instead of the range. Clearing the
         // preference lets a later change to the default take effect.
-        if (TlsFromVersion == defaultHorizonTlsVerRange.MinVer && TlsToVersion == defaultHorizonTlsVerRange.MaxVer)
+        if (groupPolicies.TlsVerRange == null && TlsFromVersion == defaultHorizonTlsVerRange.MinVer && TlsToVersion == defaultHorizonTlsVerRange.MaxVer)
         {
             preference.TlsVerRange = null;
         }
-        else
+        else if (groupPolicies.TlsVerRange == null)
         {
             preference.TlsVerRange = new HorizonTlsVerRange
             {
@@ -175,22 +175,22 @@ public partial class SecurityAdvancedSettingViewModel : NavigationViewModelBase
 
         // A blank cipher string is treated as a request for the default. The field is refilled
         // with the default so the page shows what will actually be used.
-        if (defaultCipherString.Equals(CipherString) || string.IsNullOrWhiteSpace(CipherString))
+        if (groupPolicies.CipherString == null && (defaultCipherString.Equals(CipherString) || string.IsNullOrWhiteSpace(CipherString)))
         {
             preference.CipherString = null;
             CipherString = defaultCipherString;
         }
-        else
+        else if (groupPolicies.CipherString == null)
         {
             preference.CipherString = CipherString;
         }
 
-        if (defaultCipherSuites.Equals(CipherSuites) || string.IsNullOrWhiteSpace(CipherSuites))
+        if (groupPolicies.CipherSuites == null && (defaultCipherSuites.Equals(CipherSuites) || string.IsNullOrWhiteSpace(CipherSuites)))
         {
             preference.CipherSuites = null;
             CipherSuites = defaultCipherSuites;
         }
-        else
+        else if (groupPolicies.CipherSuites == null)
         {
             preference.CipherSuites = CipherSuites;
         }
