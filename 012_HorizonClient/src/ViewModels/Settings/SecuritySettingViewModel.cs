@@ -87,7 +87,7 @@ public partial class SecuritySettingViewModel : NavigationViewModelBase
         }
     }
 
-    public bool CertCheckModeChangeAllowed => groupPolicies.CertificateVerification == null;
+    public bool CertCheckModeChangeAllowed => groupPolicies.CertificateVerification == null && !IsFIPSMode;
 
     /// <summary>
     /// Locked when certificate checking is ignored, or when either policy is set.
