@@ -127,6 +127,8 @@ public class SessionViewModel : BindableBase, ISessionView
         {
             StorageDrives.Add(sessionViewFactory.CreateStorageDriveView(storageDrive, session));
         }
+
+        RaisePropertyChanged(nameof(HasStorageDrives));
     }
 
     public virtual void OnDeactivated()
