@@ -102,9 +102,12 @@ public partial class StorageSharingSettingViewModel : ServerSettingViewModelBase
         base.OnNavigatedTo(navigationContext);
         parentRegionName = navigationContext.Parameters.GetValue<string>("RegionName");
         Server = navigationContext.Parameters.GetValue<IServer>("Server");
-        // The first item is selected on first entry, then the previous selection is kept; First
-        // throws if both entries were removed by policy.
-        NavigateTo(SelectedItem ??= SettingItems.First());
+        // The first item is selected on first entry, then the previous selection is kept; nothing
+        // is navigated if both entries were removed by policy.
+        if ((SelectedItem ??= SettingItems.FirstOrDefault()) != null)
+        {
+            NavigateTo(SelectedItem);
+        }
     }
 
     partial void OnSelectedItemChanged(NavigationItem oldValue, NavigationItem newValue)
