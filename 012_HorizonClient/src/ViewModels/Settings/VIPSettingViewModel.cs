@@ -70,6 +70,11 @@ public partial class VIPSettingViewModel : NavigationViewModelBase
         {
             // The same collection instance is cleared and refilled, which raises CollectionChanged
             // for each item added.
+            foreach (IPrinterDeviceInfo oldItem in printerList)
+            {
+                if (oldItem is PrinterDeviceInfo oldPrinter)
+                    oldPrinter.PropertyChanged -= ChildOnPropertyChanged;
+            }
             printerList.Clear();
 
             foreach (IPrinterDeviceInfo printerDeviceInfo in printerService.PrinterList)
