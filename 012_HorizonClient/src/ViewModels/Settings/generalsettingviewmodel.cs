@@ -189,6 +189,7 @@ public class GeneralSettingViewModel(
         // update bindings to current value sets
         RaisePropertyChanged(nameof(AutoInstallShortcutsEnabled));
         RaisePropertyChanged(nameof(UnauthenticatedAccess));
+        RaisePropertyChanged(nameof(UnauthenticatedAccessEnabled));
         RaisePropertyChanged(nameof(IsHideClientAfterLaunchSessionVisible));
         RaisePropertyChanged(nameof(IsDisplayPreferenceVisible));
     }
