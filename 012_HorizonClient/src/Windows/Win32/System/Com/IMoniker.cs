@@ -43,7 +43,7 @@ public interface IMoniker : IPersistStream {
 
 	void Hash(out uint pdwHash);
 
-	void IsRunning(IBindCtx pbc, IMoniker? pmkToLeft, IMoniker? pmkNewlyRunning);
+	[PreserveSig] HRESULT IsRunning(IBindCtx pbc, IMoniker? pmkToLeft, IMoniker? pmkNewlyRunning);
 
 	unsafe void GetTimeOfLastChange(IBindCtx pbc, IMoniker? pmkToLeft, FILETIME* pFileTime);
 
