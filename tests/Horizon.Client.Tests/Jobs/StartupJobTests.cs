@@ -6,6 +6,7 @@ using Horizon.Client.Contracts;
 using Horizon.Client.InterProcess;
 using Horizon.Client.ViewModels.OOBE;
 using Horizon.Client.Views.OOBE;
+using Microsoft.Extensions.Logging;
 using Prism.Ioc;
 using Xunit;
 using static Horizon.Client.Tests.AppRun;
@@ -85,6 +86,40 @@ public class StartupJobTests
         finally
         {
             ((NamedPipeServer)ipcServer).Stop();
+            Stop(app);
+        }
+    }
+
+    [AvaloniaFact]
+    public void ASecondInstanceStillHandsOverAfterARequestThatFailed()
+    {
+        var app = Start();
+        var pipeName = $".horizon-client.test.{Guid.NewGuid():N}";
+        using var ipcServer = new NamedPipeServer(app.Container.Resolve<IParametricLauncher>(), app.Container.Resolve<ILoggerFactory>());
+        var ipcClient = app.Container.Resolve<IIpcClient>();
+        var serverService = app.Container.Resolve<IServerService>();
+        try
+        {
+            _ = ipcServer.StartAsync(pipeName);
+
+            Assert.True(ipcClient.SendMessage(pipeName, ["--noSuchOption"]));
+            // A link that connects while the failed request is still being handled goes with that
+            // request's pipe, so it is sent again until the running instance takes it.
+            Until(() =>
+            {
+                ipcClient.SendMessage(pipeName, ["horizon-client://broker.example.test/win11?userName=alice"]);
+                Thread.Sleep(200);
+                Dispatcher.UIThread.RunJobs();
+                return serverService.Current is not null;
+            });
+
+            var server = WaitForServer(app);
+            Assert.Equal("broker.example.test", server.Uri.Host);
+            Assert.Equal("alice", server.ParametricPreference.UserName);
+        }
+        finally
+        {
+            ipcServer.Stop();
             Stop(app);
         }
     }
