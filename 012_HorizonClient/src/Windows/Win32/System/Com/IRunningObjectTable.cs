@@ -2,6 +2,7 @@ using System.CodeDom.Compiler;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Runtime.Versioning;
+using Windows.Win32.Foundation;
 
 namespace Windows.Win32.System.Com;
 
@@ -20,10 +21,9 @@ public interface IRunningObjectTable {
     void Revoke(uint dwRegister);
 
     /// <summary>
-    /// A not-running result arrives as a failing HRESULT, so this call throws rather than returning
-    /// a flag.
+    /// PreserveSig because S_FALSE means not running and must reach the caller.
     /// </summary>
-    void IsRunning(IMoniker pmkObjectName);
+    [PreserveSig] HRESULT IsRunning(IMoniker pmkObjectName);
 
     void GetObject(IMoniker pmkObjectName, [MarshalAs(UnmanagedType.IUnknown)] out object ppunkObject);
 
