@@ -10,7 +10,7 @@ namespace Horizon.Client.Models.EntitlementActionSchedule;
 
 /// <summary>
 /// Schedules one server's pending actions. Refresh runs first, then the sign-in status check, then
-/// enforced and requested launches, then one queued general action per pass.
+/// enforced and requested launches, then the queued general actions.
 /// </summary>
 public class EntitlementActionScheduler : IEntitlementActionScheduler, IDisposable
 {
@@ -159,7 +159,7 @@ public class EntitlementActionScheduler : IEntitlementActionScheduler, IDisposab
             return;
         }
 
-        // While a launch is pending, no further launches start; only one general action is tried.
+        // While a launch is pending, no further launches start; only the general actions are run.
         if (server.HasPendingLaunch)
         {
             ExecuteGeneralActions();
@@ -288,13 +288,12 @@ public class EntitlementActionScheduler : IEntitlementActionScheduler, IDisposab
     {
         logger.For().Debug("Server process non-launch requests");
 
-        // At most one action runs per call; an action with no entitlement is dropped without being
-        // run.
-        if (generalActions.TryDequeue(out var action))
+        // Every queued action runs; an action with no entitlement is dropped without being run.
+        while (generalActions.TryDequeue(out var action))
         {
             if (string.IsNullOrEmpty(action.Entitlement))
             {
-                return;
+                continue;
             }
 
             logger.For().Debug("Server handle non-launch for '{Entitlement}'.", action.Entitlement);
