@@ -234,10 +234,10 @@ public class UsbDeviceViewModel : Prism.Mvvm.BindableBase, IUsbDeviceView
         this.horizonUsbDevice.Connected += () => this.OnConnectionStateChanged(true);
         this.horizonUsbDevice.Disconnected += () => this.OnConnectionStateChanged(false);
 
-        // Assigning through the properties runs the update methods, which can rewrite stored
-        // preferences and set AutoConnectDesc during construction.
-        AutoConnectUsbOnStartup = EvaluateAutoConnectUsbOnStartup();
-        AutoConnectUsbOnInsert = EvaluateAutoConnectOnInsert();
+        // The fields are set directly, so building the row writes no stored preference.
+        autoConnectUsbOnStartup = EvaluateAutoConnectUsbOnStartup();
+        autoConnectUsbOnInsert = EvaluateAutoConnectOnInsert();
+        AutoConnectDesc = EvaluatesAutoConnectDesc();
     }
 
     private void OnConnectionStateChanged(bool connected)
