@@ -49,6 +49,27 @@ public class CommandLineActionJobTests
         }
     }
 
+    /// <summary>Two action links reaching the running instance together both ask their question.</summary>
+    [AvaloniaFact]
+    public void TwoActionLinksArrivingTogetherBothAsk()
+    {
+        var app = SessionJobTests.Start();
+        try
+        {
+            SessionJobTests.SignIn(app);
+
+            var launcher = app.Container.Resolve<IParametricLauncher>();
+            launcher.Launch(["horizon-client://broker.example.test/Windows%2011?action=logoff"], isStartup: false);
+            launcher.Launch(["horizon-client://broker.example.test/Windows%2011?action=restart"], isStartup: false);
+            SessionJobTests.Press(Resources.LogoffDesktopConfirm_Title, Resources.Cancel_Text);
+            SessionJobTests.Press(Resources.RestartDesktopConfirm_Text, Resources.Cancel_Text);
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
     /// <summary>Installing shortcuts then quitting ends with success; with a wrong password it ends with AuthFailure.</summary>
     [AvaloniaFact]
     public void InstallShortcutsThenQuitEndsWithTheSignInsExitCode()
