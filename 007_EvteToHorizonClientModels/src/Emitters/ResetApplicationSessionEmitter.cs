@@ -22,6 +22,11 @@ namespace EvteTo.Horizon.Client.Models.Emitters
         {
             // Subscribes on the UI thread, so the reset runs on the UI thread when the next
             // EntitlementLoadedEvent arrives, not now.
+            if (subscriptionToken != null)
+            {
+                eventAggregator.GetEvent<EntitlementLoadedEvent>().Unsubscribe(subscriptionToken);
+            }
+
             subscriptionToken = eventAggregator.GetEvent<EntitlementLoadedEvent>().Subscribe(PerformReset, ThreadOption.UIThread);
         }
 
