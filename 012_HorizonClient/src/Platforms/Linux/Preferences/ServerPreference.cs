@@ -49,8 +49,7 @@ namespace Horizon.Client.Platforms.Linux.Preferences
                 // The value must not be null, because the next lines read its Host and Port.
                 uri = value;
                 Preference.SetAttributeValue("serverName", uri.Host);
-                if (!uri.IsDefaultPort)
-                    Preference.SetAttributeValue("serverPort", uri.Port);
+                Preference.SetAttributeValue("serverPort", uri.IsDefaultPort ? (int?)null : uri.Port);
             }
         }
         public string Host => Preference.GetAttributeValue("serverName", "");
