@@ -89,6 +89,25 @@ public class CommandLineActionJobTests
         }
     }
 
+    /// <summary>Installing shortcuts then quitting, with certificates checked (warn and allow), from a server whose
+    /// certificate is invalid ends with CertificateError.</summary>
+    [AvaloniaFact]
+    public void InstallShortcutsThenQuitStopsAtAnInvalidCertificate()
+    {
+        var args = new[] { "-installShortcutsThenQuit", "-nonInteractive", "--serverURL", "badcert.example.test",
+            "--userName", "bob", "--password", "old", "--domainName", "LAB" };
+        var lifetime = Fake<IClassicDesktopStyleApplicationLifetime>.Create(("Args", args));
+        var app = Start("view.sslVerificationMode = '2'\n", create: () => new Platforms.Linux.App { ApplicationLifetime = lifetime });
+        try
+        {
+            Assert.Equal([(int)ExitCode.CertificateError], ShutdownArgs(Fake<IClassicDesktopStyleApplicationLifetime>.Of(lifetime)));
+        }
+        finally
+        {
+            Stop(app);
+        }
+    }
+
     [AvaloniaFact]
     public void AStartEndedByARefusedOptionLeavesNoPidFile()
     {
