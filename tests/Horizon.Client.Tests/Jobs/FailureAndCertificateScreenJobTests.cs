@@ -2,7 +2,9 @@ using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
 using Horizon.Client.Contracts;
+using Horizon.Client.Controls;
 using Horizon.Client.Events;
+using Horizon.Client.SDK;
 using Horizon.Client.ViewModels;
 using Horizon.Client.ViewModels.Authentications;
 using Horizon.Client.Views;
@@ -88,6 +90,27 @@ public class FailureAndCertificateScreenJobTests
             Assert.Equal(["Windows 11"], all.DesktopItems.Select(item => item.Name));
         });
     }
+
+    [AvaloniaFact]
+    public void CertificateErrorShowsTheTrustStateOfEachServersCertificate()
+    {
+        Run((_, main) =>
+        {
+            AddServer(main, "badcert.example.test");
+            var error = Screen<CertificateErrorView, CertificateErrorViewModel>(main);
+            Assert.Equal(HorizonCertificateState.Untrusted, Trust(main));
+            error.CancelCommand.Execute(null);
+            Screen<ServersView, ServersViewModel>(main);
+
+            AddServer(main, "selfsigned.example.test");
+            error = Screen<CertificateErrorView, CertificateErrorViewModel>(main);
+            Assert.Equal("selfsigned.example.test", error.ServerUrl.Host);
+            Assert.Equal(HorizonCertificateState.Trusted, Trust(main));
+        }, "view.sslVerificationMode = '2'\n");
+    }
+
+    private static HorizonCertificateState Trust(Prism.Regions.IRegion main) =>
+        main.ActiveViews.OfType<CertificateErrorView>().Single().GetLogicalDescendants().OfType<HoffaControl>().Single().CertificateState;
 
     [AvaloniaFact]
     public void ShowCertificateOpensTheCertificateDialogWithTheServersCertificateAndClosesIt()
