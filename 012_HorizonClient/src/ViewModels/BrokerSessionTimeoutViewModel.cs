@@ -99,9 +99,10 @@ public partial class BrokerSessionTimeoutViewModel : BindableBase, INavigationAw
         {
             // Without a meaningful forever session the client logs off, and the logging-out view
             // is shown before the server service is told.
+            var loggingOutServer = server;
             regionService.NavigateTo(viewsService.ServerLoggingOutView, RegionNames.MainRegion);
 
-            serverService.LoggedOut(server);
+            serverService.LoggedOut(loggingOutServer);
         }
         else
         {
