@@ -276,8 +276,8 @@ public partial class ServerEntitlementsFavoriteViewModel : ViewModelBase, INavig
 
             RaisePropertyChanged(nameof(EntitlementFolderItems));
 
-            // Reassigning the old instance; it may no longer be in the rebuilt collection.
-            SelectedEntitlementFolderItem = oldSelection;
+            // The rebuilt item with the old selection's name replaces it; none if it is gone.
+            SelectedEntitlementFolderItem = oldSelection == null ? null : EntitlementFolderItems.FirstOrDefault(f => f.Name == oldSelection.Name);
         }
     }
 }
