@@ -63,6 +63,40 @@ public class FolderJobTests
     }
 
     [AvaloniaFact]
+    public void DeletingTheSelectedFolderSelectsTheFirstFolderLeft()
+    {
+        Run((app, main) =>
+        {
+            var home = Screen<ServerEntitlementsView, ServerEntitlementsViewModel>(main);
+            var views = app.Container.Resolve<IViewsService>();
+            home.SelectedItem = Until(() => home.Categories.FirstOrDefault(item => item.View == views.EntitlementFoldersView), main);
+            var folders = Page<EntitlementFoldersView, EntitlementFoldersViewModel>(main, _ => true);
+            foreach (var name in new[] { "Apps", "Work" })
+            {
+                folders.CreateFolderCommand.Execute(null);
+                var naming = Dialog<EditEntitlementFolderNameView, EditEntitlementFolderNameViewModel>(main);
+                naming.Name = name;
+                naming.DoneCommand.Execute(null);
+                var picker = Dialog<EditFolderEntitlementsView, EditFolderEntitlementsViewModel>(main);
+                picker.DesktopsSelection.Select(0);
+                picker.UpdateFolderInfoCommand.Execute(null);
+                Until(() => folders.FolderItems.FirstOrDefault(item => item.Name == name), main);
+            }
+
+            folders.SelectedItem = folders.FolderItems.Single(item => item.Name == "Work");
+            folders.SelectedItem.DeleteCommand.Execute(null);
+            ConfirmDialog(main);
+            Until(() => folders.FolderItems.Count == 1);
+            Assert.Same(folders.FolderItems.Single(), folders.SelectedItem);
+
+            folders.SelectedItem.DeleteCommand.Execute(null);
+            ConfirmDialog(main);
+            Until(() => folders.FolderItems.Count == 0);
+            Assert.Null(folders.SelectedItem);
+        });
+    }
+
+    [AvaloniaFact]
     public void ApplicationSettingsDisplayTabListsTheMonitors()
     {
         // Headless has no screen: the application with one monitor, on the program's themes.
