@@ -153,6 +153,7 @@ namespace Horizon.Client.ViewModels.Settings
             _logger.For().Debug($"Entering {nameof(AttachEventHandlers)} in {nameof(MouseKeyMappingViewModel)}.cs. KeyMapType: {keyMapType}, KeyMappings Count: {keyMappings.Count}");
             foreach (var keyMapping in keyMappings)
             {
+                keyMapping.PropertyChanged -= KeyboardPropertyChanged;
                 keyMapping.PropertyChanged += KeyboardPropertyChanged;
             }
 
