@@ -152,6 +152,7 @@ namespace Horizon.Client.ViewModels.Settings
 
             foreach (var kb in keyMappings)
             {
+                kb.PropertyChanged -= KeyboardPropertyChanged;
                 kb.PropertyChanged += KeyboardPropertyChanged;
             }
 
