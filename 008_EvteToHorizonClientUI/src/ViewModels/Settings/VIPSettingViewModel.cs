@@ -32,6 +32,10 @@ public class VIPSettingViewModel : ServerSettingViewModelBase
     {
         get
         {
+            foreach (var oldItem in printerList)
+            {
+                (oldItem as PrinterDeviceInfo)!.PropertyChanged -= ChildOnPropertyChanged;
+            }
             printerList.Clear();
             foreach (IPrinterDeviceInfo printerInfo in printerService.PrinterList)
             {
