@@ -8,7 +8,9 @@ using Horizon.Client.Models.Services;
 using Horizon.Client.SDK;
 using Horizon.Client.ViewModels.Settings;
 using Horizon.Client.Views.Settings;
+using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging.Abstractions;
+using Prism.Regions;
 using Xunit;
 using static Horizon.Client.Tests.Ui;
 
@@ -74,6 +76,34 @@ public class SettingsViewsTests
         Assert.True(h264.IsChecked);
         h264.IsChecked = false;
         Assert.False(preference.BlastAllowH264);
+    }
+
+    [AvaloniaFact]
+    public void SecurityAdvancedSaveStoresTheUsersTlsRangeButNotThePolicyCipherString()
+    {
+        var preference = Fake<IPreference>.Create();
+        var viewModel = new SecurityAdvancedSettingViewModel(preference,
+            Fake<IGroupPolicies>.Create(("CipherString", "ECDHE-RSA-AES256-GCM-SHA384")), Fake<IStringLocalizer>.Create());
+        viewModel.OnNavigatedTo(null!);
+
+        viewModel.TlsFromVersion = HorizonTlsVersion.TlsV13;
+        viewModel.SaveCommand.Execute(null);
+
+        Assert.Equal(HorizonTlsVersion.TlsV13, preference.TlsVerRange?.MinVer);
+        Assert.Null(preference.CipherString);
+    }
+
+    [AvaloniaFact]
+    public void StorageSharingPageOpensWhenPolicyRemovesBothEntries()
+    {
+        var viewModel = new StorageSharingSettingViewModel(
+            Fake<IGroupPolicies>.Create(("DisableClientDriveRedirection", true), ("DisableSDR", true)), Fake<IPreference>.Create(),
+            NullLoggerFactory.Instance, Fake<INavigationService>.Create(), Fake<IViewsService>.Create());
+
+        viewModel.OnNavigatedTo(new NavigationContext(null!, null!, new NavigationParameters()));
+
+        Assert.Empty(viewModel.SettingItems);
+        Assert.Null(viewModel.SelectedItem);
     }
 
     private class RecordingUriLauncher : IUriLauncherService
