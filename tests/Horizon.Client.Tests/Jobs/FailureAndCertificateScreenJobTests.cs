@@ -110,7 +110,7 @@ public class FailureAndCertificateScreenJobTests
     }
 
     private static HorizonCertificateState Trust(Prism.Regions.IRegion main) =>
-        main.ActiveViews.OfType<CertificateErrorView>().Single().GetLogicalDescendants().OfType<HoffaControl>().Single().CertificateState;
+        main.ActiveViews.OfType<CertificateErrorView>().Single().GetLogicalDescendants().OfType<ServerAddressControl>().Single().CertificateState;
 
     [AvaloniaFact]
     public void ShowCertificateOpensTheCertificateDialogWithTheServersCertificateAndClosesIt()

@@ -24,7 +24,7 @@ public class MainViewsTests
 
         var view = Show(new AuthenticationFailedView { DataContext = viewModel });
 
-        Assert.Equal(BrokerUri, Assert.Single(Of<HoffaControl>(view)).ServerUri);
+        Assert.Equal(BrokerUri, Assert.Single(Of<ServerAddressControl>(view)).ServerUri);
         var infoBar = Assert.Single(Of<InfoBar>(view));
         Assert.Equal("Wrong password", infoBar.Message);
         Assert.True(infoBar.IsOpen);

@@ -11,12 +11,12 @@ namespace EvteTo.Horizon.Client.UI.Controls
    /// Shows a server address and its certificate trust. The automation name is rebuilt whenever
    /// ServerUri or CertificateState changes, so screen readers hear both.
    /// </summary>
-   public class HoffaControl : Control
+   public class ServerAddressControl : Control
    {
       public static readonly DependencyProperty ServerUriProperty =
-         DependencyProperty.Register("ServerUri", typeof(Uri), typeof(HoffaControl), new PropertyMetadata(null, (d, e) =>
+         DependencyProperty.Register("ServerUri", typeof(Uri), typeof(ServerAddressControl), new PropertyMetadata(null, (d, e) =>
          {
-            ((HoffaControl)d).UpdateAutomationName();
+            ((ServerAddressControl)d).UpdateAutomationName();
          }));
 
       /// <summary>
@@ -24,22 +24,22 @@ namespace EvteTo.Horizon.Client.UI.Controls
       /// suffix.
       /// </summary>
       public static readonly DependencyProperty CertificateStateProperty =
-         DependencyProperty.Register("CertificateState", typeof(CertificateState), typeof(HoffaControl), new PropertyMetadata(CertificateState.Untrust, (d, e) =>
+         DependencyProperty.Register("CertificateState", typeof(CertificateState), typeof(ServerAddressControl), new PropertyMetadata(CertificateState.Untrust, (d, e) =>
          {
-            ((HoffaControl)d).UpdateAutomationName();
+            ((ServerAddressControl)d).UpdateAutomationName();
          }));
 
       public static readonly DependencyProperty IconWidthProperty =
-         DependencyProperty.Register("IconWidth", typeof(double), typeof(HoffaControl), new FrameworkPropertyMetadata(20d));
+         DependencyProperty.Register("IconWidth", typeof(double), typeof(ServerAddressControl), new FrameworkPropertyMetadata(20d));
 
       public static readonly DependencyProperty IconHeightProperty =
-          DependencyProperty.Register("IconHeight", typeof(double), typeof(HoffaControl), new FrameworkPropertyMetadata(20d));
+          DependencyProperty.Register("IconHeight", typeof(double), typeof(ServerAddressControl), new FrameworkPropertyMetadata(20d));
 
-      static HoffaControl()
+      static ServerAddressControl()
       {
          DefaultStyleKeyProperty.OverrideMetadata(
-            typeof(HoffaControl),
-            new FrameworkPropertyMetadata(typeof(HoffaControl)));
+            typeof(ServerAddressControl),
+            new FrameworkPropertyMetadata(typeof(ServerAddressControl)));
       }
 
       public Uri ServerUri
@@ -68,7 +68,7 @@ namespace EvteTo.Horizon.Client.UI.Controls
 
       protected override AutomationPeer OnCreateAutomationPeer()
       {
-         return new HoffaControlAutomationPeer(this);
+         return new ServerAddressControlAutomationPeer(this);
       }
 
       private void UpdateAutomationName()
@@ -102,9 +102,9 @@ namespace EvteTo.Horizon.Client.UI.Controls
       }
    }
 
-   class HoffaControlAutomationPeer : UIElementAutomationPeer
+   class ServerAddressControlAutomationPeer : UIElementAutomationPeer
    {
-      public HoffaControlAutomationPeer(HoffaControl control)
+      public ServerAddressControlAutomationPeer(ServerAddressControl control)
          : base(control)
       {
       }
