@@ -1,7 +1,7 @@
 # Stand-in for the native engine, which can't be had: writes exports.h (every export the SDK declares) and plain.c (those standin.c leaves out).
 import re, glob, os, subprocess, sys, tempfile
 here = os.path.dirname(os.path.abspath(__file__))
-src = sys.argv[1] if len(sys.argv) > 1 else os.path.join(here, '../../005_HorizonClientSDK/src')
+src = sys.argv[1] if len(sys.argv) > 1 else os.path.join(here, '../../Horizon.Client.SDK/src')
 structs = {'HzSize': 'HzSize', 'HzHotKey': 'HzHotKey', 'HzUsbDeviceEnumResult': 'HzUsbDeviceEnumResult', 'HorizonTlsVerRange': 'HzTlsVerRange'}
 cbs = {'HorizonEventDelegate': 'HzEventCb', 'HorizonCdsEventDelegate': 'HzEventCb', 'HorizonLogHandler': 'HzLogCb', 'HorizonInvokable': 'HzInvokeCb', 'ProcessDataFunc': 'HzForeachCb', 'HzList.ProcessDataFunc': 'HzForeachCb'}
 prims = {'void': 'void', 'int': 'int32_t', 'uint': 'uint32_t', 'ulong': 'uint64_t', 'UInt16': 'uint16_t', 'double': 'double'}
