@@ -141,13 +141,7 @@ public partial class SmartCardSelectCertificatesViewModel : ViewModelBase, INavi
         // CanAccept. With no certificates, Accept goes to the PIN screen.
         if (!String.IsNullOrEmpty(authentication?.Error) || (authentication?.IsPinBlocked ?? false))
         {
-            logger.For().Debug("Navigating to {Screen}", "SmartCardAuth");
-            this.regionManager.RequestNavigate("ServerAuthRegion", "SmartCardAuth", new NavigationParameters()
-            {
-                { "Authentication", authentication },
-                { "Server", this.Server },
-                { "SelectedCertificate", this.SelectedCertificate }
-            });
+            NavigateToPinScreen();
         }
         else if (this.Certificates.Count == 0 || autoContinue)
         {
@@ -192,17 +186,22 @@ public partial class SmartCardSelectCertificatesViewModel : ViewModelBase, INavi
         // goes to the PIN screen with the current selection.
         if ((this.SelectedCertificate?.IsPinRequired ?? false) || this.Certificates.Count == 0)
         {
-            logger?.For().Debug("Navigating to {Screen}", "SmartCardAuth");
-            this.regionManager.RequestNavigate("ServerAuthRegion", "SmartCardAuth", new NavigationParameters()
-            {
-                { "Authentication", authentication },
-                { "Server", this.Server },
-                { "SelectedCertificate", this.SelectedCertificate }
-            });
+            NavigateToPinScreen();
         }
         else if (SelectedCertificate != null)
         {
             Server?.SubmitCertificateAuth(SelectedCertificate.HzCertificate);
         }
+    }
+
+    private void NavigateToPinScreen()
+    {
+        logger?.For().Debug("Navigating to {Screen}", "SmartCardAuth");
+        this.regionManager.RequestNavigate("ServerAuthRegion", "SmartCardAuth", new NavigationParameters()
+        {
+            { "Authentication", authentication },
+            { "Server", this.Server },
+            { "SelectedCertificate", this.SelectedCertificate }
+        });
     }
 }
