@@ -158,41 +158,51 @@ public partial class SecurityAdvancedSettingViewModel : NavigationViewModelBase
     [RelayCommand(CanExecute = nameof(CanUpdateTlsSetting))]
     private void Save()
     {
-        // When the range equals the default, null is stored instead of the range. Clearing the
-        // preference lets a later change to the default take effect.
-        if (groupPolicies.TlsVerRange == null && TlsFromVersion == defaultHorizonTlsVerRange.MinVer && TlsToVersion == defaultHorizonTlsVerRange.MaxVer)
+        // Each value is written only if no policy locks it, as in RestoreDefaults.
+        if (groupPolicies.TlsVerRange == null)
         {
-            preference.TlsVerRange = null;
-        }
-        else if (groupPolicies.TlsVerRange == null)
-        {
-            preference.TlsVerRange = new HorizonTlsVerRange
+            // When the range equals the default, null is stored instead of the range. Clearing the
+            // preference lets a later change to the default take effect.
+            if (TlsFromVersion == defaultHorizonTlsVerRange.MinVer && TlsToVersion == defaultHorizonTlsVerRange.MaxVer)
             {
-                MinVer = TlsFromVersion,
-                MaxVer = TlsToVersion
-            };
+                preference.TlsVerRange = null;
+            }
+            else
+            {
+                preference.TlsVerRange = new HorizonTlsVerRange
+                {
+                    MinVer = TlsFromVersion,
+                    MaxVer = TlsToVersion
+                };
+            }
         }
 
-        // A blank cipher string is treated as a request for the default. The field is refilled
-        // with the default so the page shows what will actually be used.
-        if (groupPolicies.CipherString == null && (defaultCipherString.Equals(CipherString) || string.IsNullOrWhiteSpace(CipherString)))
+        if (groupPolicies.CipherString == null)
         {
-            preference.CipherString = null;
-            CipherString = defaultCipherString;
-        }
-        else if (groupPolicies.CipherString == null)
-        {
-            preference.CipherString = CipherString;
+            // A blank cipher string is treated as a request for the default. The field is refilled
+            // with the default so the page shows what will actually be used.
+            if (defaultCipherString.Equals(CipherString) || string.IsNullOrWhiteSpace(CipherString))
+            {
+                preference.CipherString = null;
+                CipherString = defaultCipherString;
+            }
+            else
+            {
+                preference.CipherString = CipherString;
+            }
         }
 
-        if (groupPolicies.CipherSuites == null && (defaultCipherSuites.Equals(CipherSuites) || string.IsNullOrWhiteSpace(CipherSuites)))
+        if (groupPolicies.CipherSuites == null)
         {
-            preference.CipherSuites = null;
-            CipherSuites = defaultCipherSuites;
-        }
-        else if (groupPolicies.CipherSuites == null)
-        {
-            preference.CipherSuites = CipherSuites;
+            if (defaultCipherSuites.Equals(CipherSuites) || string.IsNullOrWhiteSpace(CipherSuites))
+            {
+                preference.CipherSuites = null;
+                CipherSuites = defaultCipherSuites;
+            }
+            else
+            {
+                preference.CipherSuites = CipherSuites;
+            }
         }
 
         // Setting the properties above already notifies the command, but the preference just
