@@ -802,17 +802,13 @@ public partial class DesktopSettingViewModel : NavigationViewModelBase
 
         UsbDevices.Clear();
         // Without a session, the device list stays empty.
-        if (session == null)
+        if (session != null)
         {
-            RaisePropertyChanged(nameof(HasUsbDevices));
-            RaisePropertyChanged(nameof(DesktopConnected));
-            return;
-        }
-
-        foreach (var device in session.RemoteContext.EnumerateUsbDevices())
-        {
-            var usbDeviceSettingView = sessionViewFactory.CreateUsbDeviceSettingView(device, session);
-            UsbDevices.Add(usbDeviceSettingView);
+            foreach (var device in session.RemoteContext.EnumerateUsbDevices())
+            {
+                var usbDeviceSettingView = sessionViewFactory.CreateUsbDeviceSettingView(device, session);
+                UsbDevices.Add(usbDeviceSettingView);
+            }
         }
 
         RaisePropertyChanged(nameof(HasUsbDevices));
