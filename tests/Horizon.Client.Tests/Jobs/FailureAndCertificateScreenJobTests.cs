@@ -109,6 +109,17 @@ public class FailureAndCertificateScreenJobTests
         }, "view.sslVerificationMode = '2'\n");
     }
 
+    /// <summary>A profile that never chose a verification mode is warned of a self-signed certificate.</summary>
+    [AvaloniaFact]
+    public void ANewProfileIsWarnedOfASelfSignedCertificate()
+    {
+        Run((_, main) =>
+        {
+            AddServer(main, "selfsigned.example.test");
+            Assert.Equal("selfsigned.example.test", Screen<CertificateErrorView, CertificateErrorViewModel>(main).ServerUrl.Host);
+        });
+    }
+
     private static HorizonCertificateState Trust(Prism.Regions.IRegion main) =>
         main.ActiveViews.OfType<CertificateErrorView>().Single().GetLogicalDescendants().OfType<ServerAddressControl>().Single().CertificateState;
 

@@ -201,7 +201,7 @@ namespace Horizon.Client.Platforms.Linux.Preferences
         }
         public HorizonCertificateMode CertificateVerification
         {
-            get => globalPrefs.GetValue("view.sslVerificationMode", HorizonCertificateMode.NotVerified);
+            get => globalPrefs.GetValue("view.sslVerificationMode", HorizonCertificateMode.AllowWarnAndContinue);
             set
             {
                 globalPrefs.SaveAsync(() => {
