@@ -37,6 +37,10 @@ public class SettingsChoiceJobTests
             tabs.SelectedItem = tabs.SettingItems.Last();
             tabs.SelectedItem = general;
             Assert.Equal(Assets.Resources.ApplicationReconnectBehavior_Always, Reconnect().SelectedItem);
+            var protocols = (ApplicationGeneralSettingViewModel)applications.GetLogicalDescendants().OfType<ApplicationGeneralSettingView>().Single().DataContext!;
+            protocols.SelectedProtocol = protocols.Protocols.Single(protocol => protocol.Protocol == SDK.HorizonProtocol.RDP);
+            protocols.SelectedProtocol = protocols.Protocols.Single(protocol => protocol.Protocol == SDK.HorizonProtocol.Blast);
+            Assert.Equal(SDK.HorizonProtocol.Blast, protocols.SelectedProtocol?.Protocol);
 
             var desktops = Open<DesktopsSettingView>(app, server, v => v.DesktopsSettingView, new() { { "Data", "win11" } });
             ((DesktopSettingViewModel)desktops.GetLogicalDescendants().OfType<DesktopSettingView>().Single().DataContext!).AdvancedCommand.Execute(null);

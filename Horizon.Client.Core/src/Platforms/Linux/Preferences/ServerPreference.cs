@@ -115,9 +115,9 @@ namespace Horizon.Client.Platforms.Linux.Preferences
                 : null;
             set
             {
-                // Setting BLAST leaves whatever was stored before. Setting null removes the
-                // attribute.
-                if (value == HorizonProtocol.Blast) return;
+                // PCoIP is not supported for apps, so setting it leaves whatever was stored before.
+                // Setting null removes the attribute.
+                if (value == HorizonProtocol.PCoIP) return;
                 else Preference.SetAttributeValue("appPreferredProtocol", value);
             }
         }
