@@ -23,6 +23,17 @@ public class FileCopyViewModelTests
     }
 
     [Fact]
+    public void CopyReportedDoneBeforeItsProgressReachesTheEndStillClosesTheDialog()
+    {
+        var viewModel = new FileCopyViewModel(NullLoggerFactory.Instance);
+        var closed = 0;
+        viewModel.RequestClose += _ => closed++;
+
+        viewModel.OnFileCopyStateChanged(new HorizonOperationState { State = HorizonOperationState.States.Completed, Progress = 0 });
+        Assert.Equal((100, 1), (viewModel.Progress, closed));
+    }
+
+    [Fact]
     public void FailedCopyKeepsTheDialogOpenWithAnError()
     {
         var viewModel = new FileCopyViewModel(NullLoggerFactory.Instance);

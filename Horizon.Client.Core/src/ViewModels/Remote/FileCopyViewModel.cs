@@ -69,10 +69,9 @@ public partial class FileCopyViewModel : ViewModelBase, IDialogAware
                 UpdateProgress(state.Progress);
                 break;
 
-            // Ok goes through the same progress path, so it closes the dialog only when its
-            // progress is at least Max.
+            // Ok completes and closes the dialog whatever progress it reports.
             case HorizonOperationState.States.Completed:
-                UpdateProgress(state.Progress);
+                Completed();
                 break;
 
             // An error keeps the dialog open to show the message, and makes Cancel skip
