@@ -99,9 +99,9 @@ public class DesktopPreference : ISessionPreference
         }
         set
         {
-            // Setting Blast is ignored and leaves the stored protocol as it was. A null value goes
-            // through to SetAttributeValue.
-            if (value == HorizonProtocol.Blast)
+            // Setting Unknown, which reads back as unset, is ignored and leaves the stored protocol
+            // as it was. A null value goes through to SetAttributeValue.
+            if (value == HorizonProtocol.Unknown)
                 return;
 
             Preference.SetAttributeValue("protocol", value);
