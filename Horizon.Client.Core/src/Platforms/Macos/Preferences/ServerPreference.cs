@@ -322,10 +322,10 @@ namespace Horizon.Client.Platforms.Macos.Preferences
                     UserDefaults.SetObject(hostNamesData, hostNamesKeyNew);
                     UserDefaults.Remove(hostNamesKeyOld);
                 }
-
-                // The URL-to-guid mapping is rewritten only when an old guid existed.
-                UserDefaults.SetString(newGuid, serverUrl);
             }
+
+            // The URL-to-guid mapping is written for a first guid too.
+            UserDefaults.SetString(newGuid, serverUrl);
         }
     }
 }
