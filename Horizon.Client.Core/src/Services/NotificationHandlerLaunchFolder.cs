@@ -28,7 +28,7 @@ public class NotificationHandlerLaunchFolder : INotificationHandler
     {
         return new UriBuilder
         {
-            Scheme = "horizon-client",
+            Scheme = NotificationHandlerService.Scheme,
             Host = NotificationHandlerService.Host,
             Path = Action,
             Query = QueryHelpers.AddQueryString("", "path", path),
