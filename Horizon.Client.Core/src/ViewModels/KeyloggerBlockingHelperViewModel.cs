@@ -132,13 +132,15 @@ namespace Horizon.Client.ViewModels
         {
             journal = navigationContext.NavigationService.Journal;
 
+            // The "startupInfo" parameter is required; it is dereferenced without a null check.
+            // It is read first, so the restart button's visibility raised below can use it.
+            startupInfo = navigationContext.Parameters.GetValue<IClientApplicationStartupMode>("startupInfo");
+
             // Applies the current state before subscribing, so the view starts from the service's
             // present state instead of waiting for the next change.
             OnKeyloggerBlockingStateChanged(this, EventArgs.Empty);
             keyloggerBlockingService.StateChanged += OnKeyloggerBlockingStateChanged;
 
-            // The "startupInfo" parameter is required; it is dereferenced without a null check.
-            startupInfo = navigationContext.Parameters.GetValue<IClientApplicationStartupMode>("startupInfo");
             if (startupInfo.ParametricType == ParametricType.User)
             {
                 // Holds MainRegion on this view in User mode until GoBack resumes navigation.
