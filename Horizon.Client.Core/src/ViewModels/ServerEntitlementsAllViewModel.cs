@@ -134,9 +134,10 @@ namespace Horizon.Client.ViewModels
             RequeryPluginUpdate();
         }
 
-        public ServerEntitlementsAllViewModel(IApplicationService applicationService, IServerService serverService, IEventAggregator eventAggregator, IPreference preference, IPluginInstallationService pluginInstallationService, IEntitlementItemService entitlementItemService)
+        public ServerEntitlementsAllViewModel(IApplicationService applicationService, IServerService serverService, IEventAggregator eventAggregator, IPreference preference, IPluginInstallationService pluginInstallationService, IEntitlementItemService entitlementItemService, IGroupPolicies groupPolicies)
         {
             this.serverService = serverService;
+            this.groupPolicies = groupPolicies;
             this.eventAggregator = eventAggregator;
             this.preference = preference;
             this.pluginInstallationService = pluginInstallationService;
