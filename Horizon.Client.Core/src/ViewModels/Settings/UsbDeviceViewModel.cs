@@ -103,6 +103,7 @@ public class UsbDeviceViewModel : Prism.Mvvm.BindableBase, IUsbDeviceView
         }
 
         RaisePropertyChanged(nameof(AutoConnectUsbOnStartup));
+        RaisePropertyChanged(nameof(ShouldHideDesc));
 
         this.AutoConnectDesc = EvaluatesAutoConnectDesc();
     }
@@ -159,6 +160,7 @@ public class UsbDeviceViewModel : Prism.Mvvm.BindableBase, IUsbDeviceView
         }
 
         RaisePropertyChanged(nameof(AutoConnectUsbOnInsert));
+        RaisePropertyChanged(nameof(ShouldHideDesc));
 
         this.AutoConnectDesc = EvaluatesAutoConnectDesc();
     }
