@@ -1,11 +1,12 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using Horizon.Client.SDK.NativeApi;
 
 namespace Horizon.Client.SDK;
 
 /// <summary>
 /// Holds the registered delegate and its token so the delegate stays reachable while this object
-/// lives.
+/// lives. Dispose frees the token, which ends the registration.
 /// </summary>
 internal class HorizonCdsEventCallback : IDisposable
 {
@@ -28,6 +29,12 @@ internal class HorizonCdsEventCallback : IDisposable
         if (disposed)
         {
             return;
+        }
+
+        if (token != IntPtr.Zero)
+        {
+            HzEventToken.Free(token);
+            token = IntPtr.Zero;
         }
 
         disposed = true;
