@@ -331,8 +331,9 @@ namespace EvteTo.Horizon.Client.UI.Services
             /*
              * It is still valid while the self-signed certificate is detected.
              * It is by design to still compatible with RDP client UX
+             * An untrusted or mismatched CA ends the run.
              */
-            if (args.PeerCertificateErrorCode == PeerCertificateErrorCode.MISMATCH_CA || args.PeerCertificateErrorCode == PeerCertificateErrorCode.UNTRUSTED_CA)
+            if (args.PeerCertificateErrorCode == PeerCertificateErrorCode.SSL_PEER_CERTIFICATE)
             {
                 this.logger.For().Warn("Self-signed certificate detected in {ServerURL}.", args.Url);
                 args.Server?.ProceedToConnection(args.SecondaryConnection);
