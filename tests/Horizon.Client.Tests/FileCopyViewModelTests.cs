@@ -9,7 +9,7 @@ namespace Horizon.Client.Tests;
 public class FileCopyViewModelTests
 {
     [Fact]
-    public void CopyClosesTheDialogOnlyWhenProgressReachesTheEnd()
+    public void CopyClosesTheDialogWhenDoneButNotWhileInProgress()
     {
         var viewModel = new FileCopyViewModel(NullLoggerFactory.Instance);
         var closed = 0;
